@@ -1,0 +1,11 @@
+public partial class CommonControl_DesignControl_PortletDivLayout {
+    
+    /// <summary>
+    /// portletDivContainer control.
+    /// </summary>
+    /// <remarks>
+    /// Auto-generated field.
+    /// To modify move field declaration from designer file to code-behind file.
+    /// </remarks>
+    protected global::System.Web.UI.WebControls.Panel portletDivContainer;
+}

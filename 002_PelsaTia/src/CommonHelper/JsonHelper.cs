@@ -1,0 +1,106 @@
+using System.Data;
+using System.Text;
+
+namespace PelsaTia.CommonHelper
+{
+    public class JsonHelper
+    {
+        /// <summary>
+        /// convert DataTable to Json format item
+        /// </summary>
+        /// <param name="dt"></param>
+        /// <returns>json string seperated by []</returns>
+        public static string CreateJsonParameters(DataTable dt)
+        {
+            //build json string
+            StringBuilder jsonString = new StringBuilder();
+            if (dt != null && dt.Rows.Count > 0)
+            {
+                //contructing json string
+                jsonString.Append("[ ");
+                for (int i = 0; i < dt.Rows.Count; i++)
+                {
+                    jsonString.Append("{ ");
+                    for (int j = 0; j < dt.Columns.Count; j++)
+                    {
+                        if (j < dt.Columns.Count - 1)
+                        {
+                            jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\",");
+                        }
+                        else if (j == dt.Columns.Count - 1)
+                        {
+                            jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\"");
+                        }
+                    }
+                    if (i == dt.Rows.Count - 1)
+                    {
+                        jsonString.Append("} ");
+                    }
+                    else
+                    {
+                        jsonString.Append("}, ");
+                    }
+                }
+                jsonString.Append("]");
+                return jsonString.ToString();
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// convert DataSet to Json format item
+        /// </summary>
+        /// <param name="ds"></param>
+        /// <returns>json string seperated by sets of []</returns>
+        public static string CreateJsonParameters(DataSet ds)
+        {
+            StringBuilder jsonString = new StringBuilder();
+            int j1 = 0;
+            foreach (DataTable dt in ds.Tables)
+            {
+                if (dt != null && dt.Rows.Count > 0)
+                {
+                    //contructing json string
+                    jsonString.Append("[ ");
+                    for (int i = 0; i < dt.Rows.Count; i++)
+                    {
+                        jsonString.Append("{ ");
+                        for (int j = 0; j < dt.Columns.Count; j++)
+                        {
+                            if (j < dt.Columns.Count - 1)
+                            {
+                                jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\",");
+                            }
+                            else if (j == dt.Columns.Count - 1)
+                            {
+                                jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\"");
+                            }
+                        }
+                        if (i == dt.Rows.Count - 1)
+                        {
+                            jsonString.Append("} ");
+                        }
+                        else
+                        {
+                            jsonString.Append("}, ");
+                        }
+                    }
+                    if (j1 == ds.Tables.Count - 1)
+                        jsonString.Append("]");
+                    else
+                        jsonString.Append("],");
+                    j1++;
+                }
+                else
+                {
+                    jsonString.Append("");
+                }
+            }
+            return jsonString.ToString();
+        }
+
+    }
+}

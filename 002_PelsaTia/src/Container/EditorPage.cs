@@ -1,0 +1,82 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+namespace PelsaTia.Container
+{
+    public class EditorPage : Page
+    {
+        internal string opener;
+        internal string script = "";
+        internal string script2 = "";
+        internal string ajaxScript = "";
+        internal string ajaxURL = "~/Component/PortletPropertyService.aspx";
+        public EditorPage()
+            : base()
+        {
+        }
+        protected void InitJavascript()
+        {
+            try
+            {             
+                ajaxURL = this.ResolveUrl(ajaxURL);
+                
+                string editorID = "";
+                HtmlGenericControl js = new HtmlGenericControl("script");
+                js.Attributes["type"] = "text/javascript";
+                js.Attributes["src"] = "../Component/js/MainScript.js";
+                this.Page.Header.Controls.Add(js);
+
+                HtmlGenericControl js2 = new HtmlGenericControl("script");
+                js2.Attributes["type"] = "text/javascript";
+                js2.Attributes["src"] = "../TypeLibrary/JSLibrary/JQuery/js/new-jquery.min.js";
+                this.Page.Header.Controls.Add(js2);
+
+                HtmlGenericControl js3 = new HtmlGenericControl("script");
+                js3.Attributes["type"] = "text/javascript";
+                js3.Attributes["src"] = "../TypeLibrary/JSLibrary/JQuery/js/new-jquery-ui.custom.min.js";
+                this.Page.Header.Controls.Add(js3);
+
+                HtmlGenericControl js4 = new HtmlGenericControl("script");
+                js4.Attributes["type"] = "text/javascript";
+                js4.Attributes["src"] = "../TypeLibrary/JSLibrary/JQuery/plugin/prettyPhoto/js/jquery.prettyPhoto.js";
+                this.Page.Header.Controls.Add(js4);
+
+                if (Request["editorID"] != null)
+                    editorID = Request["editorID"].ToString();
+
+                if (Request["ID"] != null)
+                    opener = Request["ID"].ToString();
+                if (Request["PreviewViewConfig"] != null && Request["Page"] != null && Request["PortletName"] != null && Request["Instance"] != null && Request["Property"] != null)
+                {
+                    this.ajaxScript = "function PostProtletProperty(retValue) { $.post('" + this.ajaxURL + "', { PreviewViewConfig: '" + HttpUtility.JavaScriptStringEncode(Request["PreviewViewConfig"].ToString()) + "', Page:'" + HttpUtility.JavaScriptStringEncode(Request["Page"].ToString()) + "', pName:'" + HttpUtility.JavaScriptStringEncode(Request["PortletName"].ToString()) + "', pInstance:'" + HttpUtility.JavaScriptStringEncode(Request["Instance"].ToString()) + "', PropertyName:'" + HttpUtility.JavaScriptStringEncode(Request["Property"].ToString()) + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
+                }
+
+                this.script = "try {var sourceObj;var targetObj;";
+                this.script = this.script + "targetObj=window.document.getElementById('" + HttpUtility.JavaScriptStringEncode(editorID) + "');";
+
+                if (Request["EditMode"] == null && Request["Opener"] == null)
+                {
+                    this.script = this.script + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + HttpUtility.JavaScriptStringEncode(opener) + "');";
+                }
+                else if (Request["EditMode"] == null && Request["Opener"] != null)
+                {
+                    this.script = (this.script + "sourceObj=getIFrameDocument('") + HttpUtility.JavaScriptStringEncode(Request["Opener"].ToString()) + "').getElementById('" + HttpUtility.JavaScriptStringEncode(opener) + "');";
+                }
+                else
+                {
+                    this.script = this.script + "sourceObj=window.parent.document.getElementById('" + HttpUtility.JavaScriptStringEncode(opener) + "');";
+                }
+                this.script = this.script + "}catch(e){}";
+                ClientScript.RegisterStartupScript(this.GetType(), "myopen", this.script, true);
+                ClientScript.RegisterStartupScript(this.GetType(), "myAjax", this.ajaxScript, true);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using PelsaTia;
+using PelsaTia.Container;
+
+	public partial class Component_EditPortlet : PelsaTia.PropertyEditorPage ,  System.Web.SessionState.IRequiresSessionState
+	{
+		protected void Page_Load(object sender, EventArgs e)
+		{
+			Response.Cache.SetNoServerCaching();
+			Response.Expires = -1;
+		}
+
+		protected System.Web. Profile. DefaultProfile Profile {
+			get {
+				return ( System.Web. Profile. DefaultProfile) this. Context. Profile;
+			}
+		}
+	
+
+		protected  ASP . global_asax ApplicationInstance {
+			get {
+				return ( ASP . global_asax) this. Context. ApplicationInstance;
+			}
+		}
+	}

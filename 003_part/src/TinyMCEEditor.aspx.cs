@@ -1,0 +1,91 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using PelsaTia;
+using PelsaTia.Container;
+using System.Runtime.Remoting;
+
+
+
+
+	public partial class Component_TinyMCEEditor : PelsaTia.PropertyEditorPage ,  System.Web.SessionState.IRequiresSessionState
+	{		
+		protected System.Web. Profile. DefaultProfile Profile {
+			get {
+				return ( System.Web. Profile. DefaultProfile) this. Context. Profile;
+			}
+		}
+	
+
+		protected  ASP . global_asax ApplicationInstance {
+			get {
+				return ( ASP . global_asax) this. Context. ApplicationInstance;
+			}
+		}
+
+		protected void Page_Load(object sender, EventArgs e)
+		{
+			//受影響的 ID 需要傳入進來.
+			string idValue="";
+			if (Request["ID"]!=null)
+				{
+					idValue = Request["ID"].ToString();
+				}
+			else
+				{
+					Response.End();
+				}
+			//PortletPropertyService.aspx
+				
+			string  strTargetAppPath = "~/Component/PortletPropertyService.aspx";
+			
+			strTargetAppPath = this. ResolveUrl(strTargetAppPath);
+
+			
+			string str2Script ="";
+			if (Request["PreviewViewConfig"]!=null && Request["Page"]!=null && Request["PortletName"]!=null && Request["Instance"]!=null  && Request["Property"] !=null)
+				{
+					str2Script = "function PostProtletProperty(retValue) { $.post('"+ strTargetAppPath +"', { PreviewViewConfig: '" + Request["PreviewViewConfig"].ToString() +  "', Page:'" + Request["Page"].ToString()+  "', pName:'" +  Request["PortletName"].ToString() +  "', pInstance:'" + Request["Instance"].ToString() + "', PropertyName:'"  + Request["Property"].ToString() + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
+				}
+				
+			string strTargetInitJScript = "";
+			string strTargetCloseJScript = "";
+			
+			
+			strTargetInitJScript = "var sourceObj;var targetObj;";
+			if (Request["EditMode"]==null)
+				{
+			
+					strTargetInitJScript = strTargetInitJScript + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + idValue + "');";
+				}
+			else
+				{
+					strTargetInitJScript = strTargetInitJScript + "sourceObj=window.parent.document.getElementById('" + idValue + "');";
+				}
+				
+			strTargetInitJScript = strTargetInitJScript + "targetObj=window.document.getElementById('tinyeditorarea');";
+			
+			if (!IsPostBack )
+				{
+					if (Request["EditMode"]==null)
+						{
+							strTargetInitJScript = strTargetInitJScript + "targetObj.value=sourceObj.value;";
+							strTargetCloseJScript ="function closeTinyEditor() { sourceObj.value = tinyMCE.get('tinyeditorarea').getContent();saveEditor(tinyMCE.get('tinyeditorarea').getContent());}";
+						}
+					else 
+						{
+							strTargetInitJScript = strTargetInitJScript + "targetObj.value=sourceObj.innerHTML;";
+							strTargetCloseJScript ="function closeTinyEditor() { sourceObj.innerHTML = tinyMCE.get('tinyeditorarea').getContent();saveEditor(tinyMCE.get('tinyeditorarea').getContent());}";
+						}
+
+					 this.ClientScript.RegisterStartupScript(this.GetType(), "myopen", strTargetInitJScript, true);	
+					 this.ClientScript.RegisterStartupScript(this.GetType(), "myclose", strTargetCloseJScript, true);	
+					 this.ClientScript.RegisterStartupScript(this.GetType(), "myAjax", str2Script, true);	
+				}
+
+		}
+	}

@@ -1,0 +1,294 @@
+#region Using Directives
+	using System;
+	using System.IO;
+	using System.Xml;
+	using System.Web;
+	using System.Web.Security;
+	using System.Web.UI;
+	using System.Web.UI.WebControls;
+	using System.Web.UI.WebControls.WebParts;
+	using System.Web.UI.HtmlControls;
+	using PelsaTia;
+	using PelsaTia.Xml;
+	using PelsaTia.CommonHelper;
+
+#endregion
+
+public partial class Component_PageTreeService : PropertyEditorPage
+{
+	private string result = "";
+	private string view = "";
+	private string site = "";
+	private string action = "";
+	private string page = "";
+	private string postBackURL = "";
+	private string siteRootPath = "";
+	private string PageResult = "";
+	private string siteName = "";
+	private string previewSiteName = "";
+
+	protected void Page_Load(object sender, EventArgs e)
+	{
+	}
+
+	#region Protected Methods
+
+	protected override void Render(HtmlTextWriter writer)
+	{
+		//Retrieve process information
+		if (Request["PreviewSiteKey"] != null && Request["PreviewSiteKey"].ToString() != "")
+		{
+			site = Request["PreviewSiteKey"].ToString();
+			view = this.Server.MapPath(Request["PreviewViewConfig"].ToString());
+			siteRootPath = this.Server.MapPath(Request["PreviewSiteRootURL"].ToString());
+		}
+		else if (Request["SiteKey"] != null && Request["SiteKey"].ToString() != "")
+		{
+			site = Request["SiteKey"].ToString();
+			view = this.Server.MapPath(Request["ViewConfig"].ToString());
+			siteRootPath = this.Server.MapPath(Request["SiteRootURL"].ToString());
+		}
+		if (Request["SiteName"] != null && Request["SiteName"].ToString() != null)
+		{
+			siteName = Request["SiteName"].ToString();
+			previewSiteName = siteName + "_Preview";
+		}
+		if (Request["ActionMode"] != null)
+		{
+			action = Request["ActionMode"].ToString();
+		}
+		if (Request["PageName"] != null)
+		{
+			page = Request["PageName"].ToString();
+		}
+		if (action == "copy")
+		{
+			// copy mode just copy the page to common memory
+			Session["CurrentSelectedPage"] = page;
+			PageResult = "<div>" + page + "</div>";
+		}
+		else if (action == "delete")
+		{
+			// delete mode just delete the selected page (except first page)
+			page = DeleteSelectedPage(page);
+			if (page != "")
+			{
+				if (Request["EditMode"] != null)
+				{
+					postBackURL = "~/" + Request["SiteName"].ToString() + "/" + page + "?Preview=true&EditAdmin=true&EditMode=" + Request["EditMode"].ToString() + "&action=" + Request["EditMode"].ToString();
+				}
+				else
+				{
+					postBackURL = "~/" + Request["SiteName"].ToString() + "/" + page + "?Preview=true&EditAdmin=true&EditMode=" + Request["action"].ToString() + "&action=" + Request["action"].ToString();
+				}
+				postBackURL = ResolveUrl(postBackURL);
+			}
+			else
+			{
+				postBackURL = "";
+			}
+			PageResult = "<div><![CDATA[" + postBackURL + "]]></div>";
+		}
+		else if (action == "paste")
+		{
+			// paste mode just paste the page to target page
+			page = PasteSelectedPage(page);
+			if (page != "")
+			{
+				if (Request["EditMode"] != null)
+				{
+					postBackURL = "~/" + Request["SiteName"].ToString() + "/" + page + "?Preview=true&EditAdmin=true&EditMode=" + Request["EditMode"].ToString() + "&action=" + Request["EditMode"].ToString();
+				}
+				else
+				{
+					postBackURL = "~/" + Request["SiteName"].ToString() + "/" + page + "?Preview=true&EditAdmin=true&EditMode=" + Request["action"].ToString() + "&action=" + Request["action"].ToString();
+				}
+				postBackURL = ResolveUrl(postBackURL);
+			}
+			else
+			{
+				postBackURL = "";
+			}
+			PageResult = "<div><![CDATA[" + postBackURL + "]]></div>";
+		}
+		else if (action == "revert")
+		{
+			// Revert mode just delete preview file selected page
+			String revertedPage = RevertSelectedPage();
+			if (revertedPage != "")
+			{
+				//redraw site editor page
+				if (Request["EditMode"] != null)
+				{
+					postBackURL = "~/" + Request["SiteName"].ToString() + "/" + page + "?Preview=true&EditAdmin=true&EditMode=" + Request["EditMode"].ToString() + "&action=" + Request["EditMode"].ToString();
+				}
+				else
+				{
+					postBackURL = "~/" + Request["SiteName"].ToString() + "/" + page + "?Preview=true&EditAdmin=true&EditMode=" + Request["action"].ToString() + "&action=" + Request["action"].ToString();
+				}
+				postBackURL = ResolveUrl(postBackURL);
+			}
+			else
+			{
+				postBackURL = "";
+			}
+			PageResult = "<div><![CDATA[" + postBackURL + "]]></div>";
+		}
+		if (Request["Mode"] != null && Request["Mode"].ToString().ToLower() == "xml")
+		{
+			result = "<?xml version=\"1.0\" encoding=\"utf-8\" ?>";
+			result += PageResult;
+			this.Response.ContentType = "text/xml";
+			writer.Write(result);
+		}
+		else
+		{
+			base.Render(writer);
+		}
+	}
+	
+	#endregion
+
+	#region RevertSelectedPage
+	/// <summary>
+	/// RevertSelectedPage just delete preview file selected page
+	/// </summary>
+	/// <returns>new selected pagename</returns>
+	private String RevertSelectedPage()
+	{
+		String resultPageName = page;
+		// Retrieve basic Properties saved
+		String formalPath = Page.Request["SiteRootURL"].ToString();
+		String previewPath = Page.Request["PreviewSiteRootURL"].ToString();
+
+		try
+		{
+			// Retrieve Preview data and Original Data
+			XmlDocument document = new XmlDocument();
+			document.Load(Page.Server.MapPath(site));
+
+			// Retrieving selected Page
+			XmlNode node = document.SelectSingleNode("//Page[@Name='" + page + "']");
+			//  retrieved Page view file location
+			String viewFileUrl = node.Attributes["View"].Value;
+			// physical file paths for revert
+			String sourceFilePath = Page.Server.MapPath(previewPath + viewFileUrl); // Preview
+			String targetFilePath = Page.Server.MapPath(formalPath + viewFileUrl); // formal
+
+			// Set the original status
+			node.Attributes["Status"].Value = "Published";
+			// And Copy local physical files
+			SitePublishHelper.CopyPortletFile(targetFilePath, sourceFilePath, previewSiteName, siteName);
+			document.Save(Page.Server.MapPath(site));
+		}
+		catch (Exception) { resultPageName = ""; }
+
+		return resultPageName;
+	}
+	#endregion
+
+	#region DeleteSelectedPage
+	private string DeleteSelectedPage(string targetPageName)
+	{
+		try
+		{
+			String path = Server.MapPath(site);
+			XmlDocument document = new XmlDocument();
+			document.Load(path);
+			XmlNode node = document.SelectSingleNode("//Page[@Name='" + targetPageName + "']");
+
+			if (node != null)
+			{
+				if (node.Attributes["AllowDelete"] != null && node.Attributes["AllowDelete"].Value.ToLower() == "false")
+				{
+					return "";
+				}
+
+				if (node.Attributes["Status"] != null)
+				{
+					node.Attributes["Status"].Value = "Deleted";
+				}
+				else
+				{
+					XmlAttribute attribute = document.CreateAttribute("Status");
+					attribute.Value = "Deleted";
+					node.Attributes.Append(attribute);
+				}
+				document.Save(path);
+			}
+		}
+		catch (Exception)
+		{ }
+
+		return targetPageName;
+	}
+	#endregion
+
+	#region PasteSelectedPage
+	private string PasteSelectedPage(string targetPageName)
+	{
+		String newSelectedPage = "";
+		String sourcePage = "";
+
+		String path = Server.MapPath(site);
+		try
+		{
+			if (Session["CurrentSelectedPage"] != null)
+			{
+				sourcePage = Session["CurrentSelectedPage"].ToString();
+				XmlDocument document = new XmlDocument();
+				document.Load(path);
+				XmlNode source = document.SelectSingleNode("//Page[@Name='" + sourcePage + "']");
+				XmlNode target = document.SelectSingleNode("//Page[@Name='" + targetPageName + "']");
+
+				if (source != null && target != null)
+				{
+					// Clone node
+					XmlNode cloned = source.CloneNode(false);
+					newSelectedPage = source.Attributes["Name"].Value + "Clone";
+
+					// Set Clone information
+					cloned.Attributes["Name"].Value = newSelectedPage;
+					cloned.Attributes["Title"].Value = source.Attributes["Title"].Value + "Clone";
+					cloned.Attributes["View"].Value = source.Attributes["View"].Value.Replace(".", "Clone.");
+					
+					if (cloned.Attributes["Status"] != null)
+					{
+						cloned.Attributes["Status"].Value = "Edited";
+					}
+					else
+					{
+						XmlAttribute attribute = document.CreateAttribute("Status");
+						attribute.Value = "Edited";
+						cloned.Attributes.Append(attribute);
+					}
+
+					// Check duplicated node
+					XmlNode toDelete = document.SelectSingleNode("//Page[@Name='" + newSelectedPage + "']");
+					
+					// Insert paste información
+					if (toDelete != null)
+					{
+						target.ParentNode.InsertAfter(cloned, target);
+						toDelete.ParentNode.RemoveChild(toDelete);
+					}
+					else
+						target.ParentNode.InsertAfter(cloned, target);
+								
+					// Copy view files
+					String sourceFile = siteRootPath + source.Attributes["View"].Value;
+					String targetFile = siteRootPath + cloned.Attributes["View"].Value;
+					
+					File.Copy(sourceFile, targetFile, true);
+				
+					document.Save(path);
+				}
+			}
+		}
+		catch (Exception) { newSelectedPage = ""; }
+
+		return newSelectedPage;
+	}
+	#endregion
+	
+}

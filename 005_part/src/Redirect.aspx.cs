@@ -1,0 +1,41 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+
+
+public partial class Redirect : System.Web.UI.Page
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+
+        string directUrl = Request["DirectURL"];
+
+        if (directUrl == null || directUrl == "") // default to permission 
+        {
+            directUrl = "/PermissionPage.htm";
+            string setValueJs = "openModalDialogue('Alert','" + directUrl + "','380','380');";
+            
+            ClientScript.RegisterStartupScript(this.GetType(), "myredirect", setValueJs,true);
+        }
+        else if (Request["SiteKey"] != null)
+        {
+            string url = "/" + Request["SiteKey"].ToString();
+            string setValueJS = "window.top.location='" + HttpUtility.JavaScriptStringEncode(url) + "'";
+
+            ClientScript.RegisterStartupScript(this.GetType(), "myredirect", setValueJS,true);
+        }
+        else
+        {
+            string url = Request["DirectURL"].ToString();
+            Random rnd = new Random();
+            string setValueJS = "window.location.href='" + HttpUtility.JavaScriptStringEncode(url) + (url.Contains("?") ? "&" : "?") + "seed=" + rnd.Next().ToString() + "'";
+
+            ClientScript.RegisterStartupScript(this.GetType(), "myredirect", setValueJS,true);
+        }
+    }
+}
