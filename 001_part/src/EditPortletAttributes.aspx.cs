@@ -41,7 +41,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
     private int selectIndex = 0;
     private string defaultLocation = "/Common/";
     private string mvcControllerLocation = "/Controllers/";
-    private string mvcViewLocation = PelsaTia.RakuGlobal.sitesTopURL;
+    private string mvcViewLocation = PelsaTia.SyririoGlobal.sitesTopURL;
     private string mvcCommonName = "";
     private string mvcActionName = "";
     private string siteName = "";

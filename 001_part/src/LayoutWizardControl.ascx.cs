@@ -13,7 +13,6 @@ using System.Web.Caching;
 
 
 using PelsaTia;
-using PelsaTia.InlineText;
 
 public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI.UserControl
 {
@@ -37,7 +36,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
 
     
 
-    public string themeTopURL=  RakuGlobal.sitesTopURL + "Default_Preview/LayoutTemplate/";
+    public string themeTopURL=  SyririoGlobal.sitesTopURL + "Default_Preview/LayoutTemplate/";
 
     protected void Page_Load(object sender, System.EventArgs e)
     {

@@ -12,7 +12,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.Caching;
 
 using PelsaTia;
-using PelsaTia.InlineText;
 
 public class Navigation_MenuNavigation : System.Web.UI.UserControl
 {

@@ -83,8 +83,8 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
         portletDoc.Load(Server.MapPath(uSiteKey));
         string userId = SiteUserHelper.GetUserID(Context);
         allowAdmin = SiteUserHelper.AllowSiteAdmin(portletDoc, uSiteKey, userId, Request.UserHostAddress);
-        packageConfigFile = Server.MapPath(RakuGlobal.packageListURL);
-        packageSourcePath = Server.MapPath(RakuGlobal.packageSourceURL);
+        packageConfigFile = Server.MapPath(SyririoGlobal.packageListURL);
+        packageSourcePath = Server.MapPath(SyririoGlobal.packageSourceURL);
         if (!IsPostBack)
         {
             BindSourceList();

@@ -4,10 +4,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Xml.XPath;
-using PortalControlSite.Controller;
 using PelsaTia;
 using System.Web.Profile;
-using PortalControlSite.Core;
 
 public partial class Design_PortletLayout : System.Web.UI.UserControl
 {

@@ -12,7 +12,6 @@ using System.Web.Caching;
 
 
 using PelsaTia;
-using PelsaTia.InlineText;
 
 public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserControl
 {

@@ -7,6 +7,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Xml;
 using PelsaTia;
+using CommonHelper = PelsaTia.CommonHelper;
 
 public partial class SiteAdminMenu : System.Web.UI.UserControl
 {

@@ -9,7 +9,6 @@ using System.Web.UI.WebControls;
 using System.IO;
 using System.Xml.XPath;
 using System.Web.Profile;
-using RAKUWEBENTITY.FILE_OBJECT;
 
 public partial class CommonControl_DesignControl_SiteFileBrowser : System.Web.UI.UserControl
 {

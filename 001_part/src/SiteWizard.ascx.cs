@@ -606,7 +606,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
 
                 File.WriteAllText(currVersionPath, currentVersion);
             }
-            var packages = nuget.GetPackageList(view, TargetName, ref TotalCount);
+            var packages = nuget.GetPackageList(view, TargetName, out TotalCount);
             foreach (var package in packages)
             {
                 try

@@ -391,7 +391,7 @@ public string Text {
             {
                
                 ctrlType.GetProperty("Name").SetValue(ctrl, controlAttributes.GetNamedItem("Name").Value, null);
-                ctrlType.GetProperty("SiteKey").SetValue(ctrl, this.portletConfigurePath, null);
+                ctrlType.GetProperty("SiteKey").SetValue(ctrl, Context.Request["SiteKey"], null);
                 ctrlType.GetProperty("PageKey").SetValue(ctrl, page.Request["page"].ToString(), null);//this is necessary to identity the where page loaded the portlet manager
                 ctrlType.GetProperty("ContainerPage").SetValue(ctrl, this.page, null);
                 ctrlType.GetProperty("SiteName").SetValue(ctrl, page.Request["SiteName"].ToString(),null);
@@ -430,8 +430,8 @@ public string Text {
                     ctrlType.GetProperty("AllowRawOutput").SetValue(ctrl, "false",null);
                 }
                 
-                if ((controlAttributes.GetNamedItem("InnerHelpHTML") != null && controlAttributes.GetNamedItem("InnerHelpHTML").Value!="") ||
-                        (controlAttributes.GetNamedItem("InnerHelpURL") != null && controlAttributes.GetNamedItem("InnerHelpURL").Value != ""))
+                if ((controlAttributes.GetNamedItem("HelpHTML") != null && controlAttributes.GetNamedItem("HelpHTML").Value!="") ||
+                        (controlAttributes.GetNamedItem("HelpURL") != null && controlAttributes.GetNamedItem("HelpURL").Value != ""))
                 {
                     ctrlType.GetProperty("AllowHelp").SetValue(ctrl, "true", null);
                 }
@@ -695,7 +695,7 @@ public string Text {
                  try
                  {
                      ctrlType.GetProperty("Name").SetValue(ctrl, controlAttributes.GetNamedItem("Name").Value, null); 
-                     ctrlType.GetProperty("SiteKey").SetValue(ctrl, this.portletConfigurePath, null);
+                     ctrlType.GetProperty("SiteKey").SetValue(ctrl, Context.Request["SiteKey"], null);
                      ctrlType.GetProperty("PageKey").SetValue(ctrl, page.Request["page"].ToString(), null);//this is necessary to identity the where page loaded the portlet manager
                      ctrlType.GetProperty("ContainerPage").SetValue(ctrl, this.page, null);
                      ctrlType.GetProperty("SiteName").SetValue(ctrl, page.Request["SiteName"].ToString(), null);
@@ -734,8 +734,8 @@ public string Text {
                          ctrlType.GetProperty("AllowRawOutput").SetValue(ctrl, "false", null);
                      }
 
-                     if ((controlAttributes.GetNamedItem("InnerHelpHTML") != null && controlAttributes.GetNamedItem("InnerHelpHTML").Value != "") ||
-                        (controlAttributes.GetNamedItem("InnerHelpURL") != null && controlAttributes.GetNamedItem("InnerHelpURL").Value != ""))
+                     if ((controlAttributes.GetNamedItem("HelpHTML") != null && controlAttributes.GetNamedItem("HelpHTML").Value != "") ||
+                        (controlAttributes.GetNamedItem("HelpURL") != null && controlAttributes.GetNamedItem("HelpURL").Value != ""))
                      {
                          ctrlType.GetProperty("AllowHelp").SetValue(ctrl, "true", null);
                      }
@@ -953,7 +953,7 @@ public string Text {
                             portletCtrlType.GetProperty("Name").SetValue(portletCtrl, portletAttributes.GetNamedItem("Name").Value, null);
                             
                             portletCtrlType.GetProperty("Height", typeof(string)).SetValue(portletCtrl, "1", null);
-                            portletCtrlType.GetProperty("SiteKey").SetValue(portletCtrl, this.portletConfigurePath, null);
+                            portletCtrlType.GetProperty("SiteKey").SetValue(portletCtrl, Context.Request["SiteKey"], null);
                             portletCtrlType.GetProperty("PageKey").SetValue(portletCtrl, this.page.Request["Page"].ToString(), null);//this is necessary to identity the where page loaded the portlet manager
                             portletCtrlType.GetProperty("SiteName").SetValue(portletCtrl, this.page.Request["SiteName"].ToString(), null);
                             portletCtrlType.GetProperty("SiteURL").SetValue(portletCtrl, this.page.Request["SiteURL"].ToString(), null);
@@ -1509,7 +1509,7 @@ public string Text {
              portletCtrlType.GetProperty("HostedFrom").SetValue(portletCtrl, hostFrom, null);
              try
              {
-                 portletCtrlType.GetProperty("SiteKey").SetValue(portletCtrl, this.portletConfigurePath, null);
+                 portletCtrlType.GetProperty("SiteKey").SetValue(portletCtrl, Context.Request["SiteKey"], null);
                  portletCtrlType.GetProperty("ContainerPage").SetValue(portletCtrl, this.page, null);
                  portletCtrlType.GetProperty("PageConfigPath").SetValue(portletCtrl, this.ViewState["portletConfigurePath"], null);
                  portletCtrlType.GetProperty("PageKey").SetValue(portletCtrl, this.Context.Request["Page"].ToString(), null);//this is necessary to identity the where page loaded the portlet manager

@@ -50,14 +50,14 @@ namespace PelsaTia
         #region  method
         private void CreateObjectInstance()
         {
-            if (Type.GetType(objTypeName).FullName.Contains("System.Web.UI.UserControl") || Type.GetType(objTypeName).FullName.Contains("System.Web.UI.WebControl"))
+            if (typeof(Control).IsAssignableFrom(System.Type.GetType(objTypeName)))
             {
-                objectInstance = this.Parent.Page.LoadControl(Type.GetType(objTypeName), null);
+                objectInstance = this.Parent.Page.LoadControl(System.Type.GetType(objTypeName), null);
                 ContentPanel.Controls.Add((Control)objectInstance);
             }
             else
             {
-                objectInstance = Activator.CreateInstance(Type.GetType(objTypeName));
+                objectInstance = Activator.CreateInstance(System.Type.GetType(objTypeName));
             }
             string filePath = pageConfigPath;
             XmlDocument doc = new XmlDocument();
@@ -65,7 +65,7 @@ namespace PelsaTia
             XmlNode node = doc.DocumentElement.SelectSingleNode("//Portlet" + "[@Name='" + name + "' and @Instance='" + instance + "']");
             if (objTypeName != "")
             {
-                Type propType = Type.GetType(objTypeName);
+                Type propType = System.Type.GetType(objTypeName);
                 XmlNodeList list = node.SelectNodes("Dependency" + "[@Name='" + objTypeName + "' and @Type='Attribute']");
                 for (int j = 0; j < list.Count; j++)
                 {

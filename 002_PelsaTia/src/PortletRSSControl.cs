@@ -132,6 +132,8 @@ namespace PelsaTia
                     }
                 }
             }
+            if ((designMode != "true") && (allowIcon.ToLower() != "true") && rssParser.Trim() != "")
+                PortLetContentContainer.InnerHtml = ParseRss(LoadXmlDocument(rssPath.Trim() != "" ? rssPath : innerXML), rssParser);
         }
        
         #endregion
@@ -201,7 +203,7 @@ namespace PelsaTia
                 }
                 catch (Exception)
                 {
-                    oXslTransform.Load(GetInternetFile(xslPath));
+                    oXslTransform.Load(XmlReader.Create(new StringReader(GetInternetFile(xslPath))));
                 }
 
                 XmlWriterSettings setting = new XmlWriterSettings();

@@ -103,13 +103,13 @@ namespace PelsaTia
                         }
                         else if (Page != null)
                         {
-                            Type myControlType = Type.GetType(userCtrUrl);//namespace.xx
+                            Type myControlType = System.Type.GetType(userCtrUrl);//namespace.xx
                             userControl = Page.LoadControl(myControlType, null);
 
                         }
                         else if (containerPage != null)
                         {
-                            Type myControlType = Type.GetType(userCtrUrl);//namespace.xx
+                            Type myControlType = System.Type.GetType(userCtrUrl);//namespace.xx
                             userControl = containerPage.LoadControl(myControlType, null);
 
                         }

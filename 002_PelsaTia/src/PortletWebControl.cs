@@ -12,21 +12,16 @@ using System.IO;
 using System.Xml.Xsl;
 using System.Xml.XPath;
 using System.Data.Odbc;
-using ICSharpCode.SharpZipLib.Zip;
 using System.Runtime.CompilerServices;
 using System.Net;
 using System.Text;
 using System.Threading;
 using System.ComponentModel;
 using System.Reflection;
-using Syririo.Common;
-using Syririo.Component.layout;
 using System.Web.Routing;
 using System.Web.Caching;
 using System.Net.Security;
 using PelsaTia.CommonHelper;
-using ICSharpCode.SharpZipLib.GZip;
-using PelsaTia.WebPortlet;
 namespace PelsaTia
 {
     public class PortletWebControl : CompositeControl
@@ -912,7 +907,7 @@ namespace PelsaTia
             string fileContent = "";
             System.Text.StringBuilder sb = new System.Text.StringBuilder(10000000);
 
-            string proxyAddress = System.Configuration.ConfigurationManager.AppSettings["ProxyAddress"];
+            string proxyAddress = System.Configuration.ConfigurationManager.AppSettings["ProxyAddress"] ?? "";
             System.Net.WebProxy myProxy = null;
             if (proxyAddress.Trim() != "") myProxy = new System.Net.WebProxy(proxyAddress);
 
@@ -958,6 +953,7 @@ namespace PelsaTia
                         r = new System.IO.StreamReader(resStream);
 
                     fileContent = r.ReadToEnd();
+                    response.Close();
                 }
 
             }
@@ -988,7 +984,6 @@ namespace PelsaTia
 
         internal void GetHTMLData(HtmlTextWriter writer)
         {
-             Render(writer); 
              CreateChildControls();
              RenderControl(writer);
         }
@@ -1152,14 +1147,14 @@ namespace PelsaTia
 
             if (this.userID == "" && this.windowState == "" && this.allowCache == "memory" && CacheHelper.GetFileCache(deleteFileMap, this.cacheTime))
             {
-                if (this.Page.Cache[cacheName] == null)
+                if (Context.Cache[deleteFileMap] == null)
                 {
                     htmlContent = System.IO.File.ReadAllText(deleteFileMap);
                     CacheDependency fileDependency = new CacheDependency(deleteFileMap);
                      
-                    this.Page.Cache.Insert(cacheName, htmlContent, fileDependency);
+                    Context.Cache.Insert(deleteFileMap, htmlContent, fileDependency);
                 }
-                writer.Write(this.Page.Cache[cacheName].ToString());
+                writer.Write(Context.Cache[deleteFileMap].ToString());
             }
             else if (this.userID == "" && this.windowState == "" && this.allowCache == "file" && CacheHelper.GetFileCache(deleteFileMap, this.cacheTime))
             {

@@ -495,7 +495,7 @@ namespace PelsaTia
               
 				XslCompiledTransform objXSLTran = new XslCompiledTransform();
 				string newXSLPath="";
-				if(rssparser.EndsWith(".xsl")) 
+				if(rssparser.EndsWith(".xsl") && !rssparser.StartsWith("http")) 
 					newXSLPath=this.Context.Server.MapPath(rssparser);
                 else if (!rssparser.StartsWith("http") && !rssparser.EndsWith(".xsl"))
 				{
@@ -525,7 +525,7 @@ namespace PelsaTia
 				catch(Exception ex)
 				{
 					sb.Append("XSL\u3000Coetent isn't available due to : <p>" + ex.Message + "</p>");
-					objXSLTran.Load(this.GetInternetFile(newXSLPath));
+					objXSLTran.Load(XmlReader.Create(new StringReader(this.GetInternetFile(newXSLPath))));
 				}
               
 				XmlWriterSettings objWriterSetting=new XmlWriterSettings();

@@ -6,12 +6,12 @@ using System.Configuration;
 
 namespace PelsaTia
 {
-	public class SiteRequestHandler :IHttpHandler 
+	public class SiteRequestHandler :IHttpHandler, System.Web.SessionState.IRequiresSessionState
 	{
         #region IHttpHandler Members
         public bool IsReusable
 		{
-                       get{return true;}
+                       get{return false;}
 		}        
         public void ProcessRequest(HttpContext context)
         {            
@@ -32,12 +32,12 @@ namespace PelsaTia
                 if (context.Request["SiteName"] == null || context.Request["SiteName"].ToString()=="")
                 {
                     //set redirect URL
-                    if(rawUrl.IndexOf("?") >= 0)
-                        siteRequestURL = rawUrl.Substring(0, rawUrl.IndexOf("?"));
-                    else if (rawUrl.IndexOf(".site") >= 0)
+                    if (rawUrl.IndexOf(".site") >= 0)
                     {
                         siteRequestURL = rawUrl.Substring(0, rawUrl.IndexOf(".site") + 5);
                     }
+                    else if(rawUrl.IndexOf("?") >= 0)
+                        siteRequestURL = rawUrl.Substring(0, rawUrl.IndexOf("?"));
                     else
                         siteRequestURL = rawUrl;
                     siteName = siteRequestURL.Substring(siteRequestURL.LastIndexOf("/") + 1);
@@ -62,7 +62,7 @@ namespace PelsaTia
                 else
                     targetPage = "PortalStart.aspx";
                 strNewURL = "SiteKey=" + strSitePath+"&SiteRootURL="+fileRoot;
-                strNewURL = strNewURL + "&SiteName=" + siteName;
+                strNewURL = strNewURL + "&SiteName=" + siteName.Replace(".site", "");
                 if (context.Request["SiteURL"] != null && context.Request["SiteURL"].ToString() !="")
                     strNewURL = strNewURL + "&SiteURL=" + context.Request["SiteURL"];
                 else {

@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using System.Drawing.Design;
 using System.Web.UI.WebControls.WebParts;
 using PelsaTia.CommonHelper;
-using PelsaTia.CommonControl;
 
 namespace PelsaTia
 {

@@ -33,9 +33,9 @@ using System.Web.Services;
 		}
 	
 
-		protected  ASP . global_asax ApplicationInstance {
+		protected  PelsaTia.Global ApplicationInstance {
 			get {
-				return ( ASP . global_asax) this. Context. ApplicationInstance;
+				return ( PelsaTia.Global) this. Context. ApplicationInstance;
 			}
 		}
 	

@@ -26,11 +26,11 @@ public class Component_PortletAjaxService : PropertyEditorPage
         }
     }
 
-    protected ASP.global_asax ApplicationInstance
+    protected PelsaTia.Global ApplicationInstance
     {
         get
         {
-            return (ASP.global_asax)this.Context.ApplicationInstance;
+            return (PelsaTia.Global)this.Context.ApplicationInstance;
         }
     }
 

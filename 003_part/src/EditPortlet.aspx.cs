@@ -23,9 +23,9 @@ using PelsaTia.Container;
 		}
 	
 
-		protected  ASP . global_asax ApplicationInstance {
+		protected  PelsaTia.Global ApplicationInstance {
 			get {
-				return ( ASP . global_asax) this. Context. ApplicationInstance;
+				return ( PelsaTia.Global) this. Context. ApplicationInstance;
 			}
 		}
 	}

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using PelsaTia.Container;
 
-	public partial class Component_WebPageBrowser : PelsaTia.Container.EditorPage ,  System.Web.SessionState.IRequiresSessionState
+	public partial class Component_SelectFromPage : PelsaTia.Container.EditorPage ,  System.Web.SessionState.IRequiresSessionState
 	{
 		protected void Page_Load(object sender, EventArgs e)
 		{
@@ -28,9 +28,9 @@ using PelsaTia.Container;
 		}
 	
 
-		protected  ASP . global_asax ApplicationInstance {
+		protected  PelsaTia.Global ApplicationInstance {
 			get {
-				return ( ASP . global_asax) this. Context. ApplicationInstance;
+				return ( PelsaTia.Global) this. Context. ApplicationInstance;
 			}
 		}
 	}

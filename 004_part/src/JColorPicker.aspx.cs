@@ -7,7 +7,6 @@
 	using System.Web.UI.WebControls.WebParts;
 	using System.Web.UI.HtmlControls;
 	using PelsaTia;
-	using PelsaTia.Xml;
 
 #endregion
 public partial class Component_JColorPicker : PropertyEditorPage

@@ -9,7 +9,6 @@
 	using System.Web.UI.WebControls.WebParts;
 	using System.Web.UI.HtmlControls;
 	using PelsaTia;
-	using PelsaTia.Xml;
 	using PelsaTia.CommonHelper;
 
 #endregion

@@ -9,7 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using PelsaTia;
 
-public class PortalStart : PelsaTia.RakuServicePage, System.Web.SessionState.IRequiresSessionState
+public class PortalStart : PelsaTia.SyririoServicePage, System.Web.SessionState.IRequiresSessionState
 {
 
 protected System.Web.Profile.DefaultProfile Profile {
@@ -17,9 +17,9 @@ protected System.Web.Profile.DefaultProfile Profile {
         return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
     }
 }
-protected ASP.global_asax ApplicationInstance {
+protected PelsaTia.Global ApplicationInstance {
     get {
-        return ((ASP.global_asax)(this.Context.ApplicationInstance));
+        return ((PelsaTia.Global)(this.Context.ApplicationInstance));
     }
 }
 
@@ -412,21 +412,22 @@ public void ProcessContextRequest()
     }
     else
     {
+        string requestURL;
         if (rawURL.IndexOf("?") >= 0)
         {
-            RootURL = rawURL.Substring(0, rawURL.IndexOf("?"));
+            requestURL = rawURL.Substring(0, rawURL.IndexOf("?"));
         }
         else
             if (Request["Site"] != null && rawURL.IndexOf(Request["Site"].ToString()) != -1)
             {
-                RootURL = rawURL.Substring(0, rawURL.IndexOf(Request["Site"].ToString()) + sitekey.Length);
+                requestURL = rawURL.Substring(0, rawURL.IndexOf(Request["Site"].ToString()) + sitekey.Length);
             }
             else
             {
-                RootURL = rawURL;
+                requestURL = rawURL;
             }
 
-        para += "&SiteURL=" + RootURL;
+        para += "&SiteURL=" + requestURL;
     }
 
 
@@ -574,7 +575,7 @@ public void ProcessContextRequest()
         }
 
         targetUrl = "/" + sitekey + noPermissionPage;
-        Response.End();
+        Response.Redirect(targetUrl);
         return;
     }
 
@@ -654,7 +655,7 @@ public void ProcessContextRequest()
         if (Request["Source"] != null)
             root = Request["Source"].ToString();
 
-        String logPath = this.Page.MapPath(RakuGlobal.packageListURL);
+        String logPath = this.Page.MapPath(SyririoGlobal.packageListURL);
         PelsaTia.CommonHelper.NuGetWebClient client = new PelsaTia.CommonHelper.NuGetWebClient(root);
         client.packageLogPath = logPath;
 
@@ -686,7 +687,7 @@ public void ProcessContextRequest()
         if (Request["Source"] != null)
             root = Request["Source"].ToString();
 
-        String logPath = this.Page.MapPath(RakuGlobal.packageListURL);
+        String logPath = this.Page.MapPath(SyririoGlobal.packageListURL);
         PelsaTia.CommonHelper.NuGetWebClient client2 = new PelsaTia.CommonHelper.NuGetWebClient(root);
         client2.packageLogPath = logPath;
 
@@ -719,7 +720,7 @@ public void ProcessContextRequest()
         if (Request["Source"] != null)
             root = Request["Source"].ToString();
 
-        String logPath = this.Page.MapPath(RakuGlobal.packageListURL);
+        String logPath = this.Page.MapPath(SyririoGlobal.packageListURL);
         PelsaTia.CommonHelper.NuGetWebClient client3 = new PelsaTia.CommonHelper.NuGetWebClient(root);
         client3.packageLogPath = logPath;
 
@@ -869,7 +870,7 @@ protected override void Render(HtmlTextWriter writer)
     // pass-through to physical pages
     if (allowPageCache == "file" && PelsaTia.CommonHelper.CacheHelper.GetFileCache(filename, pageCahceTime) && defaultTarget && loginValid!="true")
     {
-        Response.TransmitFile(fileUrl);
+        Response.TransmitFile(filename);
         return;
     }
 

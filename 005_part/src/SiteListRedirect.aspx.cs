@@ -11,7 +11,7 @@ using System.Xml;
 using System.Reflection;
 using System.Drawing;
 
-public partial class _Default : System.Web.UI.Page
+public partial class ControlContainerPage : System.Web.UI.Page
 {
     string configPath="";
     string pagePath="";

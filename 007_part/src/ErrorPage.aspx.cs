@@ -39,8 +39,8 @@ public class ErrorPage : System.Web.UI.Page, System.Web.SessionState.IRequiresSe
 
 
             // The rewrite rules must contain a url pattern starting with this directory name, e.g.
-            // "/forum" gives url="^forum/"; otherwise visitors are sent to rebuild the rules.
-            if (!(webConfigCont.Contains("url=\"^" + applicationPath + "/")))
+            // "/forum" gives url="^/forum/"; otherwise visitors are sent to rebuild the rules.
+            if (!(webConfigCont.Contains("url=\"^/" + applicationPath + "/")))
             {
                 Response.Redirect("~/Install/UpdateUrlRule.aspx");
             }

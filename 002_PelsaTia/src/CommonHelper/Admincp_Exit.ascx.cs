@@ -19,7 +19,13 @@ namespace PelsaTia.CommonHelper
         public enum View
         {
             Installed,
+            // Installed packages, as Installed.
+            Local,
             Updates,
+            // The feed versions of one package id (the search term) newer than the installed one.
+            Last_,
+            // The gallery search of the selected feed, as Online.
+            NuGetOrgWithLocal,
             Online
         }
 
@@ -215,6 +221,11 @@ namespace PelsaTia.CommonHelper
                     case View.Online:
                         packages = manager.GetRemotePackages(searchTerms);
                         break;
+                    case View.Last_:
+                        // One id is asked for, so the preferred-package filter below is not applied.
+                        NuGet.IPackage installedPackage = manager.LocalRepository.FindPackage(searchTerms);
+                        packages = manager.SourceRepository.FindPackagesById(searchTerms).Where(p => installedPackage == null || p.Version > installedPackage.Version).OrderByDescending(p => p.Version).AsQueryable();
+                        break;
                     default:
                         packages = manager.GetInstalledPackages(searchTerms);
                         break;
@@ -237,6 +248,21 @@ namespace PelsaTia.CommonHelper
                 throw ex;
             }
 
+        }
+
+        /// <summary>
+        /// As the three-argument GetPackageList; with latestOnly only the highest version of each
+        /// package id is kept, so a feed holding several versions of a package lists it once.
+        /// </summary>
+        public List<NuGet.IPackage> GetPackageList(View view, string searchTerms, out int numOfPackages, bool latestOnly)
+        {
+            List<NuGet.IPackage> packages = GetPackageList(view == View.NuGetOrgWithLocal ? View.Online : view, searchTerms, out numOfPackages);
+            if (latestOnly)
+            {
+                packages = packages.GroupBy(p => p.Id, StringComparer.OrdinalIgnoreCase).Select(g => g.OrderByDescending(p => p.Version).First()).ToList();
+                numOfPackages = packages.Count;
+            }
+            return packages;
         }
 
         #region "dynamic method"

@@ -68,7 +68,7 @@ namespace PelsaTia.CommonHelper
                 if (defaultTarget == true && loginValid != "true")
                 {
 
-                    string pathdir = filename.Substring(0, filename.LastIndexOf("\\"));
+                    string pathdir = Path.GetDirectoryName(filename);
                     if (!Directory.Exists(pathdir))
                     {
                         Directory.CreateDirectory(pathdir);

@@ -1,0 +1,94 @@
+// Stand-in for the IIS URL Rewrite module, which Mono's hosts do not have. It reads the
+// <system.webServer><rewrite><rules> of ~/web.config and applies them at BeginRequest with
+// RewritePath, so Request.RawUrl stays the visitor's URL. Supported: <match url ignoreCase>,
+// <conditions> on {REQUEST_FILENAME} with matchType IsFile/IsDirectory and negate, and
+// <action type="Rewrite|Redirect" url appendQueryString> with {R:n} back-references.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Xml;
+
+namespace IIS.UrlRewrite
+{
+    public class RewriteModule : IHttpModule
+    {
+        private static List<XmlElement> rules;
+        private static DateTime loadedFrom;
+
+        public void Init(HttpApplication application)
+        {
+            application.BeginRequest += OnBeginRequest;
+        }
+
+        public void Dispose()
+        {
+        }
+
+        private static List<XmlElement> GetRules(HttpContext context)
+        {
+            string configPath = context.Server.MapPath("~/web.config");
+            DateTime stamp = File.GetLastWriteTimeUtc(configPath);
+            if (rules == null || stamp != loadedFrom)
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.Load(configPath);
+                List<XmlElement> list = new List<XmlElement>();
+                foreach (XmlElement rule in doc.SelectNodes("/configuration/system.webServer/rewrite/rules/rule"))
+                    list.Add(rule);
+                rules = list;
+                loadedFrom = stamp;
+            }
+            return rules;
+        }
+
+        private void OnBeginRequest(object sender, EventArgs e)
+        {
+            HttpContext context = ((HttpApplication)sender).Context;
+            string path = context.Request.Path;
+            foreach (XmlElement rule in GetRules(context))
+            {
+                XmlElement match = (XmlElement)rule.SelectSingleNode("match");
+                RegexOptions options = match.GetAttribute("ignoreCase") == "false" ? RegexOptions.None : RegexOptions.IgnoreCase;
+                Match m = Regex.Match(path, match.GetAttribute("url"), options);
+                if (!m.Success || !ConditionsHold(context, rule))
+                    continue;
+
+                XmlElement action = (XmlElement)rule.SelectSingleNode("action");
+                string target = Regex.Replace(action.GetAttribute("url"), @"\{R:(\d+)\}", r => m.Groups[int.Parse(r.Groups[1].Value)].Value);
+                string query = context.Request.Url.Query.TrimStart('?');
+                if (action.GetAttribute("appendQueryString") != "false" && query != "")
+                    target += (target.IndexOf('?') >= 0 ? "&" : "?") + query;
+
+                if (action.GetAttribute("type") == "Redirect")
+                {
+                    context.Response.Redirect(target, false);
+                    context.ApplicationInstance.CompleteRequest();
+                }
+                else
+                {
+                    int q = target.IndexOf('?');
+                    context.RewritePath(q < 0 ? target : target.Substring(0, q), "", q < 0 ? "" : target.Substring(q + 1));
+                }
+                if (rule.GetAttribute("stopProcessing") == "true")
+                    return;
+                path = context.Request.Path;
+            }
+        }
+
+        private static bool ConditionsHold(HttpContext context, XmlElement rule)
+        {
+            foreach (XmlElement condition in rule.SelectNodes("conditions/add"))
+            {
+                if (condition.GetAttribute("input") != "{REQUEST_FILENAME}")
+                    continue;
+                string file = context.Request.PhysicalPath;
+                bool holds = condition.GetAttribute("matchType") == "IsDirectory" ? Directory.Exists(file) : File.Exists(file);
+                if (holds == (condition.GetAttribute("negate") == "true"))
+                    return false;
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Portal.Tests
+{
+    /// <summary>Starts the site with start.sh over a temporary copy of web/ on a free port.</summary>
+    public class SiteFixture : IDisposable
+    {
+        public readonly string Root;
+        public readonly string WebRoot;
+        public readonly string BaseUrl;
+        private readonly Process host;
+
+        public SiteFixture()
+        {
+            Root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(Root, "Portal.csproj")))
+                Root = Path.GetDirectoryName(Root.TrimEnd('/'));
+            WebRoot = Path.Combine(Path.GetTempPath(), "portal-test-" + Guid.NewGuid().ToString("N"));
+            Run("cp", "-r " + Path.Combine(Root, "web") + " " + WebRoot);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            BaseUrl = "http://127.0.0.1:" + port;
+
+            ProcessStartInfo info = new ProcessStartInfo("bash", Path.Combine(Root, "start.sh")) { UseShellExecute = false };
+            info.EnvironmentVariables["PORT"] = port.ToString();
+            info.EnvironmentVariables["WEB_ROOT"] = WebRoot;
+            host = Process.Start(info);
+            for (int i = 0; i < 240; i++)
+            {
+                try
+                {
+                    if (Get("/ErrorPage.aspx").Status == 200)
+                        return;
+                }
+                catch (WebException) { }
+                Thread.Sleep(500);
+            }
+            throw new Exception("the site did not start");
+        }
+
+        public static void Run(string file, string args)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false }))
+                p.WaitForExit();
+        }
+
+        public string Path2(string relative)
+        {
+            return Path.Combine(WebRoot, relative);
+        }
+
+        public Response Get(string path, CookieContainer cookies = null, string referer = null)
+        {
+            return Send("GET", path, null, cookies, referer);
+        }
+
+        public Response Post(string path, string form, CookieContainer cookies = null, string referer = null)
+        {
+            return Send("POST", path, form, cookies, referer);
+        }
+
+        public Response Send(string method, string path, string form, CookieContainer cookies, string referer)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(BaseUrl + path);
+            request.Method = method;
+            request.AllowAutoRedirect = false;
+            request.Timeout = 120000;
+            request.CookieContainer = cookies ?? new CookieContainer();
+            request.UserAgent = "Mozilla/5.0 (X11; Linux x86_64) Chrome/120.0 Safari/537.36";
+            if (referer != null)
+                request.Referer = BaseUrl + referer;
+            if (form != null)
+            {
+                byte[] body = Encoding.UTF8.GetBytes(form);
+                request.ContentType = "application/x-www-form-urlencoded";
+                request.ContentLength = body.Length;
+                using (Stream s = request.GetRequestStream())
+                    s.Write(body, 0, body.Length);
+            }
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException e)
+            {
+                if (e.Response == null)
+                    throw;
+                response = (HttpWebResponse)e.Response;
+            }
+            using (response)
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                return new Response
+                {
+                    Status = (int)response.StatusCode,
+                    Location = response.Headers["Location"],
+                    ContentType = response.ContentType,
+                    Body = reader.ReadToEnd()
+                };
+        }
+
+        public void Dispose()
+        {
+            Run("kill", "-TERM " + host.Id);
+            host.WaitForExit(10000);
+            Run("rm", "-rf " + WebRoot);
+        }
+    }
+
+    public class Response
+    {
+        public int Status;
+        public string Location;
+        public string ContentType;
+        public string Body;
+    }
+
+    [CollectionDefinition("site")]
+    public class SiteCollection : ICollectionFixture<SiteFixture>
+    {
+    }
+}

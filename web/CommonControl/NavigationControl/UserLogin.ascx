@@ -1,0 +1,7 @@
+<%@ Control Language="C#" AutoEventWireup="true" Inherits="CommonControl_NavigationControl_UserLogin" %>
+<asp:Panel ID="loginForm" runat="server">
+    <div>User ID: <asp:TextBox ID="UserID" runat="server" /></div>
+    <div>Password: <asp:TextBox ID="Password" runat="server" TextMode="Password" /></div>
+    <div><asp:Button ID="LoginButton" runat="server" Text="Login" OnClick="LoginButton_Click" /></div>
+</asp:Panel>
+<asp:Label ID="ErrorMsg" runat="server" />

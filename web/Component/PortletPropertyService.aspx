@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Component_PortletPropertyService" %><%@ Register TagPrefix="portal" Namespace="PelsaTia" Assembly="PelsaTia" %><portal:PortalPanel ID="PortalPanel" runat="server" Visible="false" />
