@@ -29,6 +29,9 @@ namespace Portal.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             BaseUrl = "http://127.0.0.1:" + port;
+            foreach (string file in Directory.GetFiles(WebRoot, "*.*", SearchOption.AllDirectories))
+                if (file.EndsWith(".config") || file.EndsWith(".xml"))
+                    File.WriteAllText(file, File.ReadAllText(file).Replace("http://127.0.0.1:8080", BaseUrl));
 
             ProcessStartInfo info = new ProcessStartInfo("bash", Path.Combine(Root, "start.sh")) { UseShellExecute = false };
             info.EnvironmentVariables["PORT"] = port.ToString();

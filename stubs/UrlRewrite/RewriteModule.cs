@@ -1,7 +1,8 @@
 // Stand-in for the IIS URL Rewrite module, which Mono's hosts do not have. It reads the
 // <system.webServer><rewrite><rules> of ~/web.config and applies them at BeginRequest with
 // RewritePath, so Request.RawUrl stays the visitor's URL. Supported: <match url ignoreCase>,
-// <conditions> on {REQUEST_FILENAME} with matchType IsFile/IsDirectory and negate, and
+// <conditions> on {REQUEST_FILENAME} with matchType IsFile/IsDirectory or on {QUERY_STRING}
+// with a pattern, each with negate, and
 // <action type="Rewrite|Redirect" url appendQueryString> with {R:n} back-references.
 using System;
 using System.Collections.Generic;
@@ -81,10 +82,14 @@ namespace IIS.UrlRewrite
         {
             foreach (XmlElement condition in rule.SelectNodes("conditions/add"))
             {
-                if (condition.GetAttribute("input") != "{REQUEST_FILENAME}")
-                    continue;
-                string file = context.Request.PhysicalPath;
-                bool holds = condition.GetAttribute("matchType") == "IsDirectory" ? Directory.Exists(file) : File.Exists(file);
+                bool holds;
+                if (condition.GetAttribute("input") == "{QUERY_STRING}")
+                    holds = Regex.IsMatch(context.Request.Url.Query.TrimStart('?'), condition.GetAttribute("pattern"), RegexOptions.IgnoreCase);
+                else
+                {
+                    string file = context.Request.PhysicalPath;
+                    holds = condition.GetAttribute("matchType") == "IsDirectory" ? Directory.Exists(file) : File.Exists(file);
+                }
                 if (holds == (condition.GetAttribute("negate") == "true"))
                     return false;
             }
