@@ -1,15 +1,17 @@
 #!/bin/bash
 # Starts the portal on http://127.0.0.1:$PORT/ (default 8080): fastcgi-mono-server4 serving
-# $WEB_ROOT (default web/) behind nginx, both on 127.0.0.1. Ctrl-C stops both.
+# $WEB_ROOT (default web/) at the virtual directory $APP_PATH (default /) behind nginx, both on
+# 127.0.0.1. Ctrl-C stops both.
 set -e
 cd "$(dirname "$0")"
 PORT=${PORT:-8080}
+APP_PATH=${APP_PATH:-/}
 [ -f web/bin/PelsaTia.dll ] || ./build.sh
 ROOT=$(realpath "${WEB_ROOT:-web}")
 RUN=$(mktemp -d /tmp/portal-run.XXXXXX)
 chmod 755 "$RUN"
 export MONO_IOMAP=all
-fastcgi-mono-server4 /applications=/:"$ROOT" /socket=unix:"$RUN/mono.sock" /printlog=false >"$RUN/mono.log" 2>&1 &
+fastcgi-mono-server4 /applications="$APP_PATH":"$ROOT" /socket=unix:"$RUN/mono.sock" /printlog=false >"$RUN/mono.log" 2>&1 &
 MONO_PID=$!
 sed -e "s|@PORT@|$PORT|g" -e "s|@ROOT@|$ROOT|g" -e "s|@RUN@|$RUN|g" host/nginx.conf >"$RUN/nginx.conf"
 for i in $(seq 50); do [ -S "$RUN/mono.sock" ] && break; sleep 0.2; done

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -17,7 +18,11 @@ namespace Portal.Tests
         public readonly string BaseUrl;
         private readonly Process host;
 
-        public SiteFixture()
+        public SiteFixture() : this("/")
+        {
+        }
+
+        protected SiteFixture(string appPath)
         {
             Root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(Root, "Portal.csproj")))
@@ -36,12 +41,13 @@ namespace Portal.Tests
             ProcessStartInfo info = new ProcessStartInfo("bash", Path.Combine(Root, "start.sh")) { UseShellExecute = false };
             info.EnvironmentVariables["PORT"] = port.ToString();
             info.EnvironmentVariables["WEB_ROOT"] = WebRoot;
+            info.EnvironmentVariables["APP_PATH"] = appPath;
             host = Process.Start(info);
             for (int i = 0; i < 240; i++)
             {
                 try
                 {
-                    if (Get("/ErrorPage.aspx").Status == 200)
+                    if (Get(appPath.TrimEnd('/') + "/ErrorPage.aspx").Status < 500)
                         return;
                 }
                 catch (WebException) { }
@@ -69,6 +75,15 @@ namespace Portal.Tests
         public Response Post(string path, string form, CookieContainer cookies = null, string referer = null)
         {
             return Send("POST", path, form, cookies, referer);
+        }
+
+        /// <summary>Posts the form of the page at path back with its hidden fields and the given ones.</summary>
+        public Response Submit(string path, string fields, CookieContainer cookies = null, string referer = null)
+        {
+            string hidden = "";
+            foreach (Match m in Regex.Matches(Get(path, cookies, referer).Body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                hidden += m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
+            return Post(path, hidden + fields, cookies, referer);
         }
 
         public Response Send(string method, string path, string form, CookieContainer cookies, string referer)
@@ -125,6 +140,13 @@ namespace Portal.Tests
         public string Location;
         public string ContentType;
         public string Body;
+    }
+
+    public class VirtualDirectoryFixture : SiteFixture
+    {
+        public VirtualDirectoryFixture() : base("/portal")
+        {
+        }
     }
 
     [CollectionDefinition("site")]

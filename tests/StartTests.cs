@@ -80,3 +80,26 @@ namespace Portal.Tests
         }
     }
 }
+
+namespace Portal.Tests
+{
+    public class VirtualDirectoryTests : IClassFixture<VirtualDirectoryFixture>
+    {
+        private readonly SiteFixture site;
+
+        public VirtualDirectoryTests(VirtualDirectoryFixture site)
+        {
+            this.site = site;
+        }
+
+        [Fact]
+        public void UpdateUrlRulePrefixesTheRulesAndErrorPageStopsSendingVisitorsThere()
+        {
+            Assert.Equal("/portal/Install/UpdateUrlRule.aspx", site.Get("/portal/ErrorPage.aspx").Location);
+            Assert.Contains("Mapping rules have been updated", site.Submit("/portal/Install/UpdateUrlRule.aspx", "Update=Update").Body);
+            Assert.Contains("url=\"^/portal/([^/.]+)/?$\"", File.ReadAllText(site.Path2("web.config")));
+            Assert.Equal(200, site.Get("/portal/ErrorPage.aspx").Status);
+            Assert.Contains("Welcome to the Default site", site.Get("/portal/Default").Body);
+        }
+    }
+}
