@@ -80,11 +80,26 @@ namespace Portal.Tests
         /// <summary>Posts the form of the page at path back with its hidden fields and the given ones.</summary>
         public Response Submit(string path, string fields, CookieContainer cookies = null, string referer = null)
         {
+            string body = Get(path, cookies, referer).Body;
             string hidden = "";
-            foreach (Match m in Regex.Matches(Get(path, cookies, referer).Body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-                hidden += m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
-            return Post(path, hidden + fields, cookies, referer);
+            foreach (Match m in Regex.Matches(body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                if (!fields.Contains(m.Groups[1].Value + "="))
+                    hidden += m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
+            string action = WebUtility.HtmlDecode(Regex.Match(body, "<form[^>]* action=\"([^\"]*)\"").Groups[1].Value);
+            return Post(new Uri(new Uri(BaseUrl + path), action).PathAndQuery, hidden + fields, cookies, referer);
         }
+
+        /// <summary>Signs in on the Login page's UserLogin control and returns the session's cookies.</summary>
+        public CookieContainer SignIn(string login, string password, CookieContainer cookies = null)
+        {
+            cookies = cookies ?? new CookieContainer();
+            Response r = Submit("/Default?Page=Login&Target=~/ControlContainer.aspx&Control=~/CommonControl/NavigationControl/UserLogin.ascx&PortletName=Login&Instance=1",
+                "ctl02%24UserID=" + login + "&ctl02%24Password=" + password + "&ctl02%24LoginButton=Login", cookies);
+            LastSignIn = r.Body;
+            return cookies;
+        }
+
+        public string LastSignIn;
 
         public Response Send(string method, string path, string form, CookieContainer cookies, string referer)
         {

@@ -98,6 +98,7 @@ namespace Portal.Tests
             Assert.Equal("/portal/Install/UpdateUrlRule.aspx", site.Get("/portal/ErrorPage.aspx").Location);
             Assert.Contains("Mapping rules have been updated", site.Submit("/portal/Install/UpdateUrlRule.aspx", "Update=Update").Body);
             Assert.Contains("url=\"^/portal/([^/.]+)/?$\"", File.ReadAllText(site.Path2("web.config")));
+            Thread.Sleep(3000); // Mono restarts the application for the changed web.config
             Assert.Equal(200, site.Get("/portal/ErrorPage.aspx").Status);
             Assert.Contains("Welcome to the Default site", site.Get("/portal/Default").Body);
         }

@@ -76,7 +76,7 @@ public partial class CommonControl_DesignControl_PortletLayoutMaster : System.We
     public string UserSelectedPortletList
     {
         get { return selectedPortletList; }
-        set { selectedPortletList = ""; }
+        set { selectedPortletList = value; }
     }
 
     public string UserID

@@ -322,7 +322,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
         //logout , remove then rebind
         CommonHelper.SiteUserHelper.Userlogout(Server.MapPath(Request["SiteKey"].ToString()),
             Server.MapPath(Request["PreviewSiteRootURL"].ToString()),
-            this.Page.Request.UserHostName,
+            this.Page.Request.UserHostAddress,
             this.Page.Request.Browser.Browser);
 
         if (Request.Cookies["UserLogin"] != null) Response.Cookies["UserLogin"].Expires = DateTime.Now.AddDays(-1d);

@@ -1339,7 +1339,7 @@ public string Text {
              try
              {
                  doc.Load(this.siteConfigPath);
-                 string pageView = userLayoutPortletConfigurePath.Substring(userLayoutPortletConfigurePath.LastIndexOf("\\") + 1);
+                 string pageView = userLayoutPortletConfigurePath.Substring(userLayoutPortletConfigurePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
                  XmlNode pageNode = doc.SelectSingleNode("//Page[@View='" + pageView + "']");
                  if (pageNode != null && pageNode.Attributes["Status"] != null)
                  {
@@ -3073,7 +3073,7 @@ public string Text {
                    /*load the scope configuration file*/
                    XmlDocument siteDoc = new XmlDocument();
                    string privatePortletListURL = doc.DocumentElement.SelectSingleNode("//PortletManager").Attributes["PortletList"].Value;
-                   string scopeURL = userLayoutPortletConfigurePath.Substring(0, userLayoutPortletConfigurePath.LastIndexOf("\\") + 1) + privatePortletListURL;
+                   string scopeURL = userLayoutPortletConfigurePath.Substring(0, userLayoutPortletConfigurePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1) + privatePortletListURL;
                    siteDoc.Load(scopeURL);
                    /*updated edited marked*/
                    XmlNode pageNode = siteDoc.SelectSingleNode("//Page[@Name='" + pageName + "']");

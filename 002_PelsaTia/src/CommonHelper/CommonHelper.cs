@@ -458,8 +458,11 @@ namespace PelsaTia.CommonHelper
                     siteDoc.Save(siteConfig);
                 }
 
-                siteDoc.Load(previewSitePath);
-                string defaultTarget = siteConfig.Substring(siteConfig.LastIndexOf("\\") + 1);
+                string defaultTarget = Path.GetFileName(siteConfig);
+                siteDoc.Load(Path.Combine(previewSitePath, defaultTarget));
+                foreach (XmlNode previewValid in siteDoc.SelectNodes("//User/Valid[@IP=" + XPathLiteral(hostName) + " and @Browser=" + XPathLiteral(broswerName) + "]"))
+                    previewValid.ParentNode.RemoveChild(previewValid);
+                siteDoc.Save(Path.Combine(previewSitePath, defaultTarget));
                 DirectoryInfo directorInfo = new DirectoryInfo(previewSitePath);
                 FileInfo[] files = directorInfo.GetFiles();
                 foreach (FileInfo file in files)

@@ -108,8 +108,8 @@ namespace PelsaTia.CommonHelper
             {
                 if (File.Exists(FileFromPath))
                 {
-                    string fromFileName = FileFromPath.Substring(FileFromPath.LastIndexOf("\\") + 1);
-                    int splitIndex = FileToPath.LastIndexOf("\\");
+                    string fromFileName = FileFromPath.Substring(FileFromPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
+                    int splitIndex = FileToPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                     string toFolder = FileToPath.Substring(0, splitIndex + 1);
                     string toFileName = FileToPath.Substring(splitIndex + 1);
                     if (!Directory.Exists(toFolder)) Directory.CreateDirectory(toFolder);
@@ -294,8 +294,8 @@ namespace PelsaTia.CommonHelper
                     string layoutURL =layoutNodeList[i].Attributes["URL"].Value;
                     string layoutRealPath = currentPage.Server.MapPath(layoutURL);
                     string toLayoutRealPath = currentPage.Server.MapPath(layoutURL.Replace("/" + previewSiteName + "/", "/" + siteName + "/"));
-                    string layoutPath = layoutRealPath.Substring(0, layoutRealPath.LastIndexOf("\\"));
-                    string toLayoutPath =  toLayoutRealPath.Substring(0, toLayoutRealPath.LastIndexOf("\\"));
+                    string layoutPath = layoutRealPath.Substring(0, layoutRealPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
+                    string toLayoutPath =  toLayoutRealPath.Substring(0, toLayoutRealPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
                     string layoutName = layoutURL.Substring( layoutURL.LastIndexOf("/") + 1);
 
                     //copy layout configuraion
@@ -323,8 +323,8 @@ namespace PelsaTia.CommonHelper
                         string layoutURL = cNode.Attributes["URL"].Value;
                         string layoutRealPath = currentPage.Server.MapPath(layoutURL);
                         string toLayoutRealPath = currentPage.Server.MapPath(layoutURL.Replace("/" + previewSiteName + "/", "/" + siteName + "/"));
-                        string layoutPath = layoutRealPath.Substring(0, layoutRealPath.LastIndexOf("\\"));
-                        string toLayoutPath = toLayoutRealPath.Substring(0, toLayoutRealPath.LastIndexOf("\\"));
+                        string layoutPath = layoutRealPath.Substring(0, layoutRealPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
+                        string toLayoutPath = toLayoutRealPath.Substring(0, toLayoutRealPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
                        
                         
 
@@ -606,7 +606,7 @@ namespace PelsaTia.CommonHelper
 
             siteMap.LoadXml(pageListNode.OuterXml);
 
-            string fileName = prodConfiguPath.Substring(0, prodConfiguPath.LastIndexOf("\\") + 1) + siteMapName;
+            string fileName = prodConfiguPath.Substring(0, prodConfiguPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1) + siteMapName;
 
             //copy page information
             XmlNodeList pages = pageListNode.SelectNodes("//*/Page[@Visible='True' and @Template='False']");
