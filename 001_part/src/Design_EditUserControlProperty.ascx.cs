@@ -199,7 +199,7 @@ public partial class Design_EditUserControlProperty : System.Web.UI.UserControl
                 }
             }
 
-            PageHelper.CreateAttribute(portletDoc, portletNode, "Status", "Edited");
+            PageHelper.CreateAttribute(portletNode.OwnerDocument, portletNode, "Status", "Edited");
 
             //4 Based on the attribution, save to target location     
             if (portletFrom == "site")

@@ -415,7 +415,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
             }
             if (!save)
                 return;
-            string OldIconURL = note.Attributes["IconURL"].Value;
+            string OldIconURL = note.Attributes["IconURL"] != null ? note.Attributes["IconURL"].Value : "";
             if (portletFrom == "site") {
                 PageHelper.CreateAttribute(portletDoc, note, "BKIconURL", OldIconURL);
                 PageHelper.CreateAttribute(portletDoc, note, "Status", "Edited");
@@ -645,7 +645,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
         int RawFile = uploadedFile.PostedFile.ContentLength;
         string fileName = uploadedFile.PostedFile.FileName; //return full path from client
         string contentType = uploadedFile.PostedFile.ContentType;
-        string saveLocation = configPath.Substring(0, configPath.LastIndexOf("\\"));
+        string saveLocation = configPath.Substring(0, configPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
         string SaveToURL = siteConfigPath.Substring(0, siteConfigPath.LastIndexOf("/")) + defaultLocation;
         string tmpDirLocation = "";

@@ -69,7 +69,7 @@ public partial class CommonControl_DesignControl_SiteLayoutBrowser : System.Web.
 
     public string SelectedKey
     {
-        get { return selectedURL; }
+        get { return selectKey; }
         set { selectKey = value; }
     }
 

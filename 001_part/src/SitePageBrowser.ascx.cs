@@ -87,7 +87,7 @@ public partial class CommonControl_DesignControl_SitePageBrowser: System.Web.UI.
     public string SelectedKey
     {
         get { 
-            return selectedURL; 
+            return selectKey; 
         }
         set { 
             selectKey = value; 

@@ -2516,7 +2516,7 @@ public string Text {
                 String path ="";
                 String temppath ="~/Component/WebPageBrowser.aspx";
                 temppath =  this.ResolveUrl(temppath);
-                path = currentPath + "?Target=" + temppath + "&SiteTopURL=" + this.Page.Request["SiteRootURL"].ToString() + " =" + this.Page.Server.UrlPathEncode(tempProperityValue) + "&Browser=";                
+                path = currentPath + "?Target=" + temppath + "&SiteTopURL=" + this.Page.Request["SiteRootURL"].ToString() + "&SelectedPropertyValue=" + this.Page.Server.UrlPathEncode(tempProperityValue) + "&Browser=";                
                  editorImage = new Image();
                  editorImage.ImageUrl = "~/Images/document.gif";             
                  editorImage.BorderWidth = new Unit("0");

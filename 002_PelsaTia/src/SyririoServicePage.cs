@@ -209,6 +209,8 @@ namespace PelsaTia
 
                     doc.Save(Server.MapPath(previewSiteURL));
                 }
+                else if (fileNode != null)
+                    doc.Save(Server.MapPath(previewSiteURL));
             }
             catch (Exception)
             {

@@ -61,9 +61,9 @@ using System.Runtime.Remoting;
 			string strtestValue = "";
 			strtestValue = "~/" + Request["SiteName"].ToString() +  "/" + Request["Page"].ToString() + "?Target=/Component/PortletPropertyService.aspx";
 			
-			strtestValue = strtestValue  + "&pName= " + Request["PortletName"].ToString();
-			strtestValue = strtestValue  + "&pInstance= " + Request["Instance"].ToString();
-			strtestValue = strtestValue  + "&PropertyName= " + Request["Property"].ToString();
+			strtestValue = strtestValue  + "&pName=" + Request["PortletName"].ToString();
+			strtestValue = strtestValue  + "&pInstance=" + Request["Instance"].ToString();
+			strtestValue = strtestValue  + "&PropertyName=" + Request["Property"].ToString();
 			requestURL.Value = strtestValue;
 				
 			string strTargetInitJScript = "";

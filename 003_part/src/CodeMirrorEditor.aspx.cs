@@ -140,6 +140,7 @@ using System.Web.Services;
 			//' Get the URl of the service..
 			string strTargetAppPath = "~/Component/PortletPropertyService.aspx";
 			strTargetAppPath = this.ResolveUrl(strTargetAppPath);
+			string strFileServicePath = this.ResolveUrl("~/Component/EditTextFile.aspx");
 
 			
 
@@ -157,13 +158,13 @@ using System.Web.Services;
 					
 					this.redirectURL = RequestURl.Substring(0,RequestURl.IndexOf("?")) + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
 					
-					str2Script = "function PostProtletProperty(retValue) {$.post('" + strTargetAppPath + "', { path: '" + requestFilePath +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');" +
+					str2Script = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + requestFilePath +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');" +
 												"try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}}";
 				}
 			else if ((requestFilePath.EndsWith(".asp")==true) || (requestFilePath.EndsWith(".htm")==true) || (requestFilePath.EndsWith(".html")==true) || (requestFilePath.EndsWith(".xml")==true))
 				{
 					this.redirectURL = this.ResolveUrl(requestFilePath);
-					str2Script = "function PostProtletProperty(retValue) {$.post('" + strTargetAppPath + "', { path: '" + requestFilePath +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');" +
+					str2Script = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + requestFilePath +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');" +
 												"try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}};";
 				}				
 
@@ -241,6 +242,7 @@ using System.Web.Services;
 						{
 							if ((File.Exists(Server.MapPath(requestFilePath))))
 								{
+									File.WriteAllText(Server.MapPath(requestFilePath), code.Value);
 								}
 						}				
 					catch(Exception)

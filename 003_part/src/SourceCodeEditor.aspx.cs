@@ -87,6 +87,7 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
 
         String serviceURL = "~/Component/PortletPropertyService.aspx";
         serviceURL = ResolveUrl(serviceURL);
+        String fileServiceURL = ResolveUrl("~/Component/EditTextFile.aspx");
         //关闭时保存编辑结果的Ajax接口
         String callbackScript = "";
         if (Request["PreviewViewConfig"] != null && Request["Page"] != null && Request["PortletName"] != null && Request["Instance"] != null && Request["Property"] != null)
@@ -100,14 +101,14 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
         {
             reAjaxScript = Request.UrlReferrer.AbsoluteUri;
             redirectURL = reAjaxScript.Substring(0, reAjaxScript.IndexOf("?")) + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
-            callbackScript = "function PostProtletProperty(retValue) {$.post('" + serviceURL + "', { path: '" + requestFilePath + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}}";
+            callbackScript = "function PostProtletProperty(retValue) {$.post('" + fileServiceURL + "', { path: '" + requestFilePath + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}}";
 
         }
         else if (requestFilePath.EndsWith(".asp") || requestFilePath.EndsWith(".htm") || requestFilePath.EndsWith(".html") || requestFilePath.EndsWith(".xml"))
         {
             redirectURL = ResolveUrl(requestFilePath);
 
-            callbackScript = "function PostProtletProperty(retValue) {$.post('" + serviceURL + "', { path: '" + requestFilePath + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}};";
+            callbackScript = "function PostProtletProperty(retValue) {$.post('" + fileServiceURL + "', { path: '" + requestFilePath + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}};";
         }
 
 

@@ -417,6 +417,8 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
 
                 myconfigxml.Save(Server.MapPath(previewSiteURL));
             }
+            else if (selectedNode != null)
+                myconfigxml.Save(Server.MapPath(previewSiteURL));
         }
         catch (Exception ex)
         { }
@@ -479,5 +481,10 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
 
     protected void ButtonCreate_Click(object sender, EventArgs e)
     {
+        if (requestFilePath.Trim() != "" && !System.IO.File.Exists(Server.MapPath(requestFilePath)))
+        {
+            System.IO.File.WriteAllText(Server.MapPath(requestFilePath), richeditor.Value);
+            this.Errormsg.Text = "File was created successfully";
+        }
     }
 }
