@@ -11,6 +11,7 @@ if [ -n "$missing" ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
 fi
+host/frontend.sh   # front-end libraries from npm and stand-ins into web/TypeLibrary/; returns at once when in place
 dotnet build Portal.csproj -nologo -v q -clp:ErrorsOnly
 [ "$1" = test ] || exit 0
 dotnet build tests/Portal.Tests.csproj -nologo -v q -clp:ErrorsOnly

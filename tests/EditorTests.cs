@@ -125,10 +125,10 @@ namespace Portal.Tests
         [Fact]
         public void CodeEditorsSaveTheFileAndPostPreviewsToEditTextFile()
         {
-            string page = Open("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/notes.txt&ID=x");
-            Assert.Contains("Plain &lt;text&gt; read from a text file.", page);
-            Submit("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/notes.txt&ID=x", "code=Saved+by+CodeMirror&SaveButton=Save");
-            Assert.Equal("Saved by CodeMirror", File2("SampleContent/notes.txt"));
+            File.WriteAllText(site.Path2("SampleContent/code.txt"), "Code <before>");
+            Assert.Contains("Code &lt;before&gt;", Open("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/code.txt&ID=x"));
+            Submit("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/code.txt&ID=x", "code=Saved+by+CodeMirror&SaveButton=Save");
+            Assert.Equal("Saved by CodeMirror", File2("SampleContent/code.txt"));
             Assert.Contains("$.post('/Component/EditTextFile.aspx', { path: '/SampleContent/remote.html', RemoteSave:'FileEdit'", Open("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/remote.html&ID=x"));
             Assert.Contains("$.post('/Component/EditTextFile.aspx', { path: '/SampleContent/remote.html', RemoteSave:'FileEdit'", Open("Portlets", "SourceCodeEditor.aspx&path=/SampleContent/remote.html&ID=x"));
         }
@@ -136,15 +136,16 @@ namespace Portal.Tests
         [Fact]
         public void EditTextFileSavesPreviewsUploadsCreatesAndRefusesServerScript()
         {
-            string edit = "EditTextFile.aspx&path=/SampleContent/gallery.css";
+            File.WriteAllText(site.Path2("SampleContent/edit.css"), ".before{}");
+            string edit = "EditTextFile.aspx&path=/SampleContent/edit.css";
             site.Post(Target("Portlets", edit), "RemoteSave=FileEdit&FileValue=" + Uri.EscapeDataString(".preview{}"), cookies, "/Default/Portlets");
-            Assert.Equal(".preview{}", File2("SampleContent/gallery_Preview.css"));
+            Assert.Equal(".preview{}", File2("SampleContent/edit_Preview.css"));
             site.Post(Target("Portlets", edit), "RemoteDelete=FileDelete", cookies, "/Default/Portlets");
-            Assert.False(File.Exists(site.Path2("SampleContent/gallery_Preview.css")));
+            Assert.False(File.Exists(site.Path2("SampleContent/edit_Preview.css")));
             Assert.Contains("File was saved successfully", Submit("Portlets", edit, "richeditor=" + Uri.EscapeDataString(".saved{}") + "&SaveButton=Save").Body);
-            Assert.Equal(".saved{}", File2("SampleContent/gallery.css"));
+            Assert.Equal(".saved{}", File2("SampleContent/edit.css"));
             Assert.Contains("server side code can not be used in template", Submit("Portlets", edit, "richeditor=" + Uri.EscapeDataString("<script runat=\"server\">x</script>") + "&SaveButton=Save").Body);
-            Assert.Equal(".saved{}", File2("SampleContent/gallery.css"));
+            Assert.Equal(".saved{}", File2("SampleContent/edit.css"));
             Assert.Contains(".uploaded{}", Upload("Portlets", edit, "uploadedFile", "up.css", ".uploaded{}", "UploadButton=Upload").Body);
             Submit("Portlets", "EditTextFile.aspx&path=/SampleContent/made.css", "richeditor=.made%7B%7D&ButtonCreate=Create");
             Assert.Equal(".made{}", File2("SampleContent/made.css"));
@@ -217,11 +218,12 @@ namespace Portal.Tests
             string original = File.ReadAllText(config);
             try
             {
-                Response saved = site.Post("/Default/Home?Mode=saveeditortext&EditAdmin=true", "fileURL=/SampleContent/intro.html&propertyName=InnerHTMLFile&sourceCode=" + Uri.EscapeDataString("<p>Saved text</p>"), cookies, "/Default/Home");
+                File.WriteAllText(site.Path2("SampleContent/saved.html"), "<p>before</p>");
+                Response saved = site.Post("/Default/Home?Mode=saveeditortext&EditAdmin=true", "fileURL=/SampleContent/saved.html&propertyName=InnerHTMLFile&sourceCode=" + Uri.EscapeDataString("<p>Saved text</p>"), cookies, "/Default/Home");
                 Assert.Equal("File saved succefssfully !", saved.Body);
-                Assert.Equal("<p>Saved text</p>", File2("SampleContent/intro.html"));
-                Assert.Matches("<Page Name=\"Home\"[^>]*>\\s*<ToPublish Name=\"InnerHTMLFile\" URL=\"/SampleContent/intro.html\"", File.ReadAllText(config));
-                Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home?Mode=saveeditortext", "fileURL=/SampleContent/intro.html&sourceCode=x", cookies).Body);
+                Assert.Equal("<p>Saved text</p>", File2("SampleContent/saved.html"));
+                Assert.Matches("<Page Name=\"Home\"[^>]*>\\s*<ToPublish Name=\"InnerHTMLFile\" URL=\"/SampleContent/saved.html\"", File.ReadAllText(config));
+                Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home?Mode=saveeditortext", "fileURL=/SampleContent/saved.html&sourceCode=x", cookies).Body);
                 Assert.Contains("CS1525", site.Post("/Default/Home?Mode=compilecode", "sourceCode=" + Uri.EscapeDataString("class A { void M() { int x = ; } }"), cookies, "/Default/Home").Body);
                 Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home?Mode=compilecode", "sourceCode=class+A%7B%7D", cookies).Body);
             }
