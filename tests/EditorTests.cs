@@ -224,7 +224,7 @@ namespace Portal.Tests
                 Assert.Equal("<p>Saved text</p>", File2("SampleContent/saved.html"));
                 Assert.Matches("<Page Name=\"Home\"[^>]*>\\s*<ToPublish Name=\"InnerHTMLFile\" URL=\"/SampleContent/saved.html\"", File.ReadAllText(config));
                 Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home?Mode=saveeditortext", "fileURL=/SampleContent/saved.html&sourceCode=x", cookies).Body);
-                Assert.Contains("CS1525", site.Post("/Default/Home?Mode=compilecode", "sourceCode=" + Uri.EscapeDataString("class A { void M() { int x = ; } }"), cookies, "/Default/Home").Body);
+                Assert.Contains("Unexpected symbol", site.Post("/Default/Home?Mode=compilecode", "sourceCode=" + Uri.EscapeDataString("class A { void M() { int x = ; } }"), cookies, "/Default/Home").Body);
                 Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home?Mode=compilecode", "sourceCode=class+A%7B%7D", cookies).Body);
             }
             finally
