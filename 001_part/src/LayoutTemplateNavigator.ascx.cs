@@ -329,6 +329,8 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
         XmlNode backup = top.CloneNode(false);
         XmlNode n = SaveTreeMap(SiteTreeView.RootNode.ChildNodes[0],
             top, backup);
+        foreach (XmlNode deleted in top.SelectNodes("LayoutTemplate[@Status='Deleted']"))
+            if (n.SelectSingleNode("LayoutTemplate[@Name='" + deleted.Attributes["Name"].Value + "']") == null) n.AppendChild(deleted.CloneNode(false));
 
         top.InnerXml = n.InnerXml;
 

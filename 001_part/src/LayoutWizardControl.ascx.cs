@@ -53,6 +53,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
         }
 
         siteURL=uSiteKey.ToString().Substring(0,uSiteKey.LastIndexOf("/")+1);
+        themeTopURL = siteURL + "LayoutTemplate/";
 
         //page jus load first 
         uPageName=Request["Page"].ToString(); 
@@ -64,7 +65,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
         }
         if (!IsPostBack)
         {
-           
+            BindForm();
         }
 
     }

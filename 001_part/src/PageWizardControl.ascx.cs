@@ -66,7 +66,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
     public string portalRoot = ConfigurationManager.AppSettings["SitesRootURL"].ToString();
     public string defaultLayoutConfig = "";
     private string pageTemplateURL = "PageTemplate/";
-    private string siteTemplateURL = "../PageTemplate/";
+    private string siteTemplateURL = "~/PageTemplate/";
 
     protected DefaultProfile Profile
     {
@@ -330,7 +330,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 LayoutTemplateList.Items.Add(templateItem);
             }
         }
-        if (layoutList[0].Attributes["previewURL"] != null && layoutList[0].Attributes["previewURL"].ToString().Trim() != "" && File.Exists(Server.MapPath(layoutList[0].Attributes["previewURL"].ToString().Trim())))
+        if (layoutList[0].Attributes["previewURL"] != null && layoutList[0].Attributes["previewURL"].Value.Trim() != "" && File.Exists(Server.MapPath(layoutList[0].Attributes["previewURL"].Value.Trim())))
         {
             layoutIcon.ImageUrl = layoutList[0].Attributes["previewURL"].Value;
         }
@@ -525,7 +525,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 }
 
                 siteDoc.Save(Server.MapPath(uSiteKey));
-                string visitURL = "~/" + Request["SiteName"].ToString() + "/" + PageKey.Text + "?EditAdmin=true&action=" + Request["EditMode"].ToString() + "&EditMode=" + Request["EditMode"].ToString() + "&Preview=false";
+                string visitURL = "~/" + Request["SiteName"].ToString() + "/" + PageKey.Text + "?EditAdmin=true&action=" + Request["EditMode"] + "&EditMode=" + Request["EditMode"] + "&Preview=false";
                 visitURL = this.ResolveUrl(visitURL);
                 ErrorMsg.Text = "New page has been created ! Please click <a href='" + visitURL + "' target='_top' > Here to visit </a>";
 
@@ -604,7 +604,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                         xa.Value = "Deleted";
                         refNode.Attributes.Append(xa);
                     }
-                    redirectURL = "~/" + Request["SiteName"].ToString() + "/404?Preview=true&EditAdmin=true&action=" + Request["EditMode"].ToString() + "&EditMode=" + Request["EditMode"].ToString();
+                    redirectURL = "~/" + Request["SiteName"].ToString() + "/404?Preview=true&EditAdmin=true&action=" + Request["EditMode"] + "&EditMode=" + Request["EditMode"];
                     redirectURL = this.ResolveUrl(redirectURL);
 
                 }
@@ -659,7 +659,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                         refNode.Attributes["PageURL"].Value = PageHelper.GetPathURL(siteDoc, PageKey.Text, Title.Text);
                     }
 
-                    redirectURL = "~/" + Request["SiteName"].ToString() + "/" + PageKey.Text + "?EditAdmin=true&action=" + Request["EditMode"].ToString() + "&EditMode=" + Request["EditMode"].ToString() + "&Preview=true";
+                    redirectURL = "~/" + Request["SiteName"].ToString() + "/" + PageKey.Text + "?EditAdmin=true&action=" + Request["EditMode"] + "&EditMode=" + Request["EditMode"] + "&Preview=true";
                     redirectURL = this.ResolveUrl(redirectURL);
                 }
                 if (File.Exists(Server.MapPath(siteURL + pageConfigURL)))
@@ -988,7 +988,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         siteDoc.Load(Server.MapPath(uSiteKey));
 
         XmlNode layoutTNode = siteDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@URL='" + LayoutTemplateList.SelectedValue + "']");
-        if (layoutTNode.Attributes["previewURL"] != null && layoutTNode.Attributes["previewURL"].ToString().Trim() != "" && File.Exists(Server.MapPath(layoutTNode.Attributes["previewURL"].ToString().Trim())))
+        if (layoutTNode.Attributes["previewURL"] != null && layoutTNode.Attributes["previewURL"].Value.Trim() != "" && File.Exists(Server.MapPath(layoutTNode.Attributes["previewURL"].Value.Trim())))
         {
             layoutIcon.ImageUrl = layoutTNode.Attributes["previewURL"].Value;
         }

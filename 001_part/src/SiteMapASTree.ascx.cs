@@ -115,7 +115,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
         {
             sb.Append(string.Format("[NODE DELETED]Original Node: {0}<br />", d));
 
-            XmlNode node = listNode.SelectSingleNode("Page[@Name='" + d + "']");
+            XmlNode node = listNode.SelectSingleNode(".//Page[@Name='" + d + "']");
             if (node != null)
             {
                 try
@@ -314,6 +314,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
                     }
                 }
                 resultNode = newTop.AppendChild(srcNode.CloneNode(false));
+                foreach (XmlNode rule in srcNode.SelectNodes("*[not(self::Page)]")) resultNode.AppendChild(rule.CloneNode(true));
                 if (node.ChildNodes[i].ChildNodes != null && node.ChildNodes[i].ChildNodes.Count > 0)
                     SaveTreeMap(node.ChildNodes[i], oldTop, resultNode);
             }

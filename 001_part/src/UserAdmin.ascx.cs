@@ -181,7 +181,8 @@ public partial class CommonControl_NavigationControl_UserAdmin : System.Web.UI.U
 
 
                             XmlNode publishUserNode = siteDoc.DocumentElement.SelectSingleNode("//User[@Login=" + XPathLiteral(uLogin) + "]");
-                            publishUserNode.Attributes["Password"].Value = SecurityHelper.GenerateHash(Password.Text);
+                            if (publishUserNode != null)
+                                publishUserNode.Attributes["Password"].Value = SecurityHelper.GenerateHash(Password.Text);
 
                             siteDoc.Save(Server.MapPath(siteKey));
                         }

@@ -138,12 +138,6 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
                     String portletListManagerSite = "";
                     String portletListManagerPreview = "";
                     #region editor urls
-                    if (Request.ApplicationPath != "/")
-                    {
-                        portletListManagerSite += Request.ApplicationPath;
-                        portletListManagerPreview += Request.ApplicationPath;
-
-                    }
                     portletListManagerSite += Request["siteURL"].ToString() +
                                 "?Page=" + Request["Page"].ToString() + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=5842ec35-6f01-4083-aa8c-66bff5ea8462&Instance=0&Design=true";
                     portletListManagerPreview += Request["siteURL"].ToString() +

@@ -19,7 +19,6 @@ public partial class Component_SiteMapNavigator : PropertyEditorPage
 	protected void Page_Load(object sender, EventArgs e)
 	{
 		// Invoke Component 
-		if (!IsPostBack)
 		{
 			// Load Site Map Control
 			LoadSiteMapControl();
