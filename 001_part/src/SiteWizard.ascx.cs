@@ -82,6 +82,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
         {
             BindSiteConfig();
         }
+        BindEditorList();
         BindUpdateList();
        
     }
@@ -89,9 +90,9 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
     #region page event
     protected void BindSiteConfig()
     {
-        if (Request["action"] != null && Request["action"].ToString() == "editsite")
+        if (Request["action"] != null && (Request["action"].ToString() == "editsite" || Request["action"].ToString() == "deletesite"))
         {
-            CreateButton.Text = "  Update  ";
+            CreateButton.Text = Request["action"].ToString() == "deletesite" ? "  Delete  " : "  Update  ";
             ccJoin.Visible = false;
             CheckCaptcha.Visible = false;
             try
@@ -294,6 +295,27 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
                 }
             }
         }
+        else if (Request["action"] != null && Request["action"].ToString() == "deletesite")
+        {
+            // mark the site deleted in the site list, as the site list's own delete does
+            if (validateFlag)
+            {
+                XmlDocument siteDoc = new XmlDocument();
+                siteDoc.Load(Server.MapPath(uSiteKey));
+                XmlDocument siteListDoc = new XmlDocument();
+                siteListDoc.Load(Server.MapPath(portalRoot + siteListName));
+                XmlNode listNode = siteListDoc.SelectSingleNode("//Site[@Name='" + siteDoc.DocumentElement.Attributes["Name"].Value + "']");
+                if (listNode != null && (listNode.Attributes["AllowDelete"] == null || listNode.Attributes["AllowDelete"].Value.ToLower() != "false"))
+                {
+                    PageHelper.CreateAttribute(siteListDoc, listNode, "Status", "Deleted");
+                    siteListDoc.Save(Server.MapPath(portalRoot + siteListName));
+                    ErrorMsg.Text = "Site has been deleted : " + listNode.Attributes["Name"].Value;
+                    CreateButton.Enabled = false;
+                }
+                else
+                    ErrorMsg.Text = "This site can not be deleted !<br>";
+            }
+        }
         else
         {
             try
@@ -340,7 +362,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
                     string newSiteURL = portalRoot + newSiteId + "/" + defaultSiteConfig;
                     siteDoc.Load(Server.MapPath(newSiteURL));
                     XmlNode siteNode = siteDoc.SelectSingleNode("//Site");
-                    XmlNode userNode = siteDoc.SelectSingleNode("//Site/User[@Role='Admin']");
+                    XmlNode userNode = siteDoc.SelectSingleNode("//Site//User[@Role='Admin']");
                     siteNode.Attributes["Name"].Value = SiteName.Text.Trim();
                     siteNode.Attributes["Login"].Value = OwnerID.Text.Trim();
                     siteNode.Attributes["Password"].Value = SecurityHelper.GenerateHash(Password.Text.Trim());
@@ -398,11 +420,11 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
                             }
                             if (Request.Url.Port != 80)
                             {
-                                siteRegistUrl = "http://" + Request.Url.Host + ":" + Request.Url.Port + "/" + newSiteId + "?Activation=" + siteNode.Attributes["Password"].Value;
+                                siteRegistUrl = "http://" + Request.Url.Host + ":" + Request.Url.Port + "/" + newSiteId + "?Activation=" + Server.UrlEncode(siteNode.Attributes["Password"].Value);
                             }
                             else
                             {
-                                siteRegistUrl = "http://" + Request.Url.Host + "/" + newSiteId + "?Activation=" + siteNode.Attributes["Password"].Value;
+                                siteRegistUrl = "http://" + Request.Url.Host + "/" + newSiteId + "?Activation=" + Server.UrlEncode(siteNode.Attributes["Password"].Value);
                             }
                             string siteLogInUrl = "http://" + Request.Url.Host + ":" + Request.Url.Port + "/" + newSiteId + "/Login";
                             mailBody = "Thank you to register in AlviLor ! <br> "
@@ -438,7 +460,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
 
                 ErrorMsg.Text = e2.Message;
                 if (IsInsideSitesRoot(newSiteId))
-                    Directory.Delete(Server.MapPath(portalRoot + newSiteId));
+                    Directory.Delete(Server.MapPath(portalRoot + newSiteId), true);
             }
             finally
             {
@@ -519,7 +541,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
          }
          if (siteNode.Attributes["SessionTimeout"] != null)
          {
-             if(int.Parse(PageCacheTime.Text)>=5)
+             if(int.TryParse(SessionTimeout.Text, out int sessionTimeout) && sessionTimeout>=5)
                 siteNode.Attributes["SessionTimeout"].Value = SessionTimeout.Text;
              else
                  siteNode.Attributes["SessionTimeout"].Value = "5";
@@ -649,7 +671,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
             }
             upgradeHtml += "</tbody></table>";
             ErrorMsg.Text = "<br><b>&nbsp;&nbsp;Current version : "+ currentVersion+"</b><br>"  ;
-            UpgradeDiv.InnerHtml = upgradeHtml;
+            UpgradeDiv.InnerHtml += upgradeHtml;
         }
         catch (Exception ex)
         {

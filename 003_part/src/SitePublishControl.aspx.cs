@@ -70,7 +70,7 @@ using PelsaTia.Container;
             this.selectedPageList =  this.SitePageBrowser1.SelectNodeList;
             this.selectedLayoutList =  this.SiteLayoutBrowser1.SelectNodeList;
 						
-			if ((this.selectedPageList=="") && (this.selectedLayoutList=="") && (this.SitePageBrowser1.SiteNodeChangedList.Count==0))
+			if ((this.selectedPageList=="") && (this.selectedLayoutList=="") && (this.SitePageBrowser1.SiteNodeChangedList==null || this.SitePageBrowser1.SiteNodeChangedList.Count==0))
 					{
 						this.PublishButton.Enabled = false;
 						this.RevertButton.Enabled = false;

@@ -44,6 +44,12 @@ namespace MSCaptcha
             HttpRuntime.Cache.Remove(CodeKey);
         }
 
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ViewState["CodeKey"] = CodeKey; // the view state is saved before Render, so the key is made here
+        }
+
         protected override void Render(HtmlTextWriter writer)
         {
             byte[] random = new byte[5];

@@ -35,7 +35,7 @@
         Session timeout (minutes): <asp:TextBox ID="SessionTimeout" runat="server" />
     </div>
     <div id="CacheDiv" runat="server">
-        Page cache time (minutes): <asp:TextBox ID="PageCacheTime" runat="server" />
+        Page cache time (minutes): <asp:TextBox ID="PageCacheTime" runat="server" Text="0" />
         <asp:RadioButtonList ID="PageCacheClean" runat="server" RepeatDirection="Horizontal">
             <asp:ListItem Value="page" Text="Clean page cache" Selected="True" />
             <asp:ListItem Value="site" Text="Clean site cache" />
@@ -54,3 +54,21 @@
     <asp:Label ID="ErrorMsg" runat="server" />
 </div>
 <div id="UpgradeDiv" runat="server"></div>
+<script type="text/javascript">
+    // Download and Rollback of a shared editor, Update of the edition package: PortalStart at the site's URL answers.
+    document.addEventListener('click', function (e) {
+        var b = e.target, name = b.getAttribute && b.getAttribute('Editor'), query;
+        if (!name) return;
+        if (b.className == 'UpdateEditor')
+            query = 'Mode=packageupdate&PackageName=' + encodeURIComponent(name) + '&Version=' + encodeURIComponent(b.getAttribute('version')) + '&Source=' + encodeURIComponent(b.getAttribute('source'));
+        else if (b.className == 'DownloadEditor')
+            query = 'Mode=editordownload&EditorName=' + encodeURIComponent(name) + '&DownloadURL=' + encodeURIComponent(document.getElementById(name + '_url').value);
+        else if (b.className == 'RollbackEditor')
+            query = 'Mode=editorrollback&EditorName=' + encodeURIComponent(name);
+        else return;
+        var xhr = new XMLHttpRequest();
+        xhr.open('GET', location.pathname + '?' + query);
+        xhr.onload = function () { document.getElementById(name + '_status').innerHTML = xhr.responseText; };
+        xhr.send();
+    });
+</script>

@@ -66,7 +66,7 @@ namespace PelsaTia.CommonHelper
                     string innerXML = "";
                     innerXML = fileDocumet.InnerXml.Replace(FromSiteName + "/Theme/", NewSiteName + "/Theme/");
                     innerXML = innerXML.Replace(FromSiteName + "/LayoutTemplate/", NewSiteName + "/LayoutTemplate/");
-                    innerXML = innerXML.Replace(FromSiteName + "/", NewSiteName + "/");
+                    innerXML = innerXML.Replace("/" + FromSiteName + "/", "/" + NewSiteName + "/");
                     fileDocumet.InnerXml = innerXML;
                     fileDocumet.Save(toFile);
                 }
@@ -157,7 +157,7 @@ namespace PelsaTia.CommonHelper
                     string innerXML = "";
                     innerXML = toDocument.InnerXml.Replace(FromSiteName + "/Theme/", NewSiteName + "/Theme/");
                     innerXML = innerXML.Replace(FromSiteName + "/LayoutTemplate/", NewSiteName + "/LayoutTemplate/");
-                    innerXML = innerXML.Replace(FromSiteName + "/", NewSiteName + "/");
+                    innerXML = innerXML.Replace("/" + FromSiteName + "/", "/" + NewSiteName + "/");
                     toDocument.InnerXml = innerXML;
                     toDocument.Save(FileToPath);
                 }
@@ -489,7 +489,7 @@ namespace PelsaTia.CommonHelper
                             if (pageToPublish[i].Attributes["PageURL"] != null && pageToPublish[i].Attributes["PageURL"].Value.Trim() != "")
                                 filePageName = pageToPublish[i].Attributes["PageURL"].Value;
                             else
-                                filePageName = PageHelper.GetPathURL(previewSiteDoc, pageContextKey, pageToPublish[i].Attributes["Title"].Value);
+                                filePageName = PageHelper.GetPathURL(previewSiteDoc, pageToPublish[i].Attributes["Name"].Value, pageToPublish[i].Attributes["Title"].Value);
 
                             string dataFileName = PageHelper.GetCachePageLocation(
                                 prodSitePageCacheURL, pageToPublish[i].Attributes["Name"].Value, filePageName);
@@ -510,7 +510,7 @@ namespace PelsaTia.CommonHelper
 
                 bool containsPublishedItem = false;
                 XmlNodeList publishedItemlist = previewSiteDoc.SelectNodes("//Category/Portlet[@Status!='Published']");
-                if (publishedItemlist != null)
+                if (publishedItemlist.Count > 0)
                 {
                     containsPublishedItem = true;
                 }
