@@ -19,6 +19,8 @@ namespace PelsaTia
             ViewEngines.Engines.Add(new SyririoAreasViewEngine(
                 new[] { sites + "{1}/{0}.aspx", sites + "{1}/{0}.ascx", sites + "Shared/{0}.aspx" }, null,
                 new[] { sites + "{1}/{0}.master", sites + "Shared/{0}.master" }));
+            // The site areas that AssemblyHelper compiles into bin (SiteAreaRegistration.csource).
+            AreaRegistration.RegisterAllAreas();
 
             Application["SourceName"] = ConfigurationManager.AppSettings["SourceName"];
             Application["AlviLor_Edition"] = ConfigurationManager.AppSettings["AlviLor_Edition"];

@@ -128,7 +128,7 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
                     {
                         continue;
                     }
-                    System.Xml.XmlNode xn = packageDoc.SelectSingleNode("//package[@id='" + package.Id.ToLower() + "' and @version='" + package.Version.ToString() + "']");
+                    System.Xml.XmlNode xn = packageDoc.SelectSingleNode("//package[@id='" + package.Id + "' and @version='" + package.Version.ToString() + "']");
 
 
                     tableString += "<tr style='border-bottom:1px solid #999999;'>";
@@ -151,7 +151,7 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
                     else
                     {
                         var local = webClient.GetInstalledPackage(package.Id);
-                        xn = packageDoc.SelectSingleNode("//package[@id='" + package.Id.ToLower() + "']");
+                        xn = packageDoc.SelectSingleNode("//package[@id='" + package.Id + "']");
                         if ((local != null && package.Version != local.Version) || (xn != null && xn.Attributes["version"].Value != package.Version.ToString()))
                         {
                             packageStatus = "New version";

@@ -370,7 +370,7 @@ namespace PelsaTia
                         node.Attributes["Download"].Value = downloadURL;                        
                     }
                     // update config file with download date
-                    node.Attributes["UpdatedDate"].Value = System.DateTime.Today.ToShortDateString() + " " + System.DateTime.Today.ToShortTimeString();
+                    node.Attributes["UpdatedDate"].Value = System.DateTime.Now.ToShortDateString() + " " + System.DateTime.Now.ToShortTimeString();
                     doc.Save(absolutePath);
 
                     // clear download cache
@@ -433,7 +433,7 @@ namespace PelsaTia
             try
             {
                 WebClient wcDownLoad = new WebClient();
-                string proxyAddress = ConfigurationManager.AppSettings["ProxyAddress"];
+                string proxyAddress = ConfigurationManager.AppSettings["ProxyAddress"] ?? "";
                 if (proxyAddress.Trim() != "")
                     wcDownLoad.Proxy = new WebProxy(proxyAddress);
                 byte[] pageData = wcDownLoad.DownloadData(url);
@@ -484,7 +484,7 @@ namespace PelsaTia
             string fileContent = "";
             StringBuilder strContent = new StringBuilder(10000000);
 
-            string proxyAddress = ConfigurationManager.AppSettings["ProxyAddress"];
+            string proxyAddress = ConfigurationManager.AppSettings["ProxyAddress"] ?? "";
             WebProxy myProxy = null;
             if (proxyAddress.Trim() != "")
                 myProxy = new WebProxy(proxyAddress);

@@ -18,4 +18,14 @@
 </div>
 <script type="text/javascript">
     if (window.jQuery && jQuery.fn.tabs) { jQuery(function () { jQuery('.tabs-container').tabs(); }); }
+    // Install, Update and Uninstall ask PortalStart at the site's URL and show its answer.
+    document.addEventListener('click', function (e) {
+        var b = e.target, mode = { DownloadEditor: 'packagedownload', UpdateEditor: 'packageupdate', RollbackEditor: 'packageuninstall' }[b.className];
+        if (!mode || !b.getAttribute('Editor')) return;
+        var xhr = new XMLHttpRequest();
+        xhr.open('GET', location.pathname + '?Mode=' + mode + '&PackageName=' + encodeURIComponent(b.getAttribute('Editor')) +
+            '&Version=' + encodeURIComponent(b.getAttribute('version')) + '&Source=' + encodeURIComponent(b.getAttribute('source') || ''));
+        xhr.onload = function () { document.getElementById(b.getAttribute('Editor') + '_status').innerHTML = xhr.responseText; };
+        xhr.send();
+    });
 </script>

@@ -71,9 +71,6 @@ namespace PelsaTia.CommonHelper
             AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.InitPackageSourceFile();
             foreach (AlviLor.WebPages.Administration.PackageManager.WebPackageSource Item in AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.PackageSources)
                 AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.AddPackageSource(Item);
-            GetPackageSource();
-            // The explicit name is used for the lookup, but GetPackageSource has already replaced
-            // packageSourceName, so the log entries record the last registered source instead.
             packageSource = AlviLor.WebPages.Administration.PackageManager.Utils.GetPackageSource(name);
             manager = new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(((NuGet.PackageSource)packageSource).Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
         }
@@ -126,11 +123,8 @@ namespace PelsaTia.CommonHelper
                     GetPackageFileList(package);
                     status = "install";
                     UpdateConfig(packageLogPath,packageId,package.Version.ToString(),currentUser,status,packageSourceName);
+                    status = "installed";
                 }
-
-                // The status is "installed" whether or not the package was found, so a missing id
-                // also reports "installed" and writes no log entry.
-                status = "installed";
                
             }
             catch (Exception ex)
@@ -360,11 +354,10 @@ namespace PelsaTia.CommonHelper
         public void UpdateConfig(string packageConfigFile,string packageid,string packageversion,string user,string action,string packagesource)
         {
             System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
-                // When the file does not exist, the document is empty,
-                // SelectSingleNode("//packages") returns null and AppendChild throws outside the
-                // try block.
                 if(System.IO.File.Exists(packageConfigFile))
                     xDoc.Load(packageConfigFile);
+                else
+                    xDoc.LoadXml("<packages/>");
 
                 System.Xml.XmlNode node = null;
                 foreach (System.Xml.XmlNode packageNode in xDoc.SelectNodes("//package"))
@@ -553,7 +546,7 @@ namespace PelsaTia.CommonHelper
 
             string tempAssemblyPathURL = SyririoGlobal.sitesTempURL;
 
-            string binAssemblyURL = context.Server.MapPath("/Bin/");
+            string binAssemblyURL = context.Server.MapPath("/bin/");
 
             try
             {
@@ -585,7 +578,7 @@ namespace PelsaTia.CommonHelper
                         {
                             if (!nextFile.Name.Contains("System."))
                             {
-                                // The stored names are "~/Bin/x.dll", but the lookup compares
+                                // The stored names are "~/bin/x.dll", but the lookup compares
                                 // against the bare file name. A Bin dll listed in the config with
                                 // that prefix is therefore added again.
                                 XmlNode compareNode = assemblyReferNode.SelectSingleNode("//AssemblyName[@Name='" + nextFile.Name + "']");
@@ -593,7 +586,7 @@ namespace PelsaTia.CommonHelper
                                 {
                                     compareNode = referXML.CreateNode(XmlNodeType.Element, "AssemblyName", "");
                                     XmlAttribute typeId = referXML.CreateAttribute("Name");
-                                    typeId.Value = "~/Bin/" + nextFile.Name;
+                                    typeId.Value = "~/bin/" + nextFile.Name;
                                     compareNode.Attributes.Append(typeId);
                                     assemblyReferNode.AppendChild(compareNode);
                                 }
@@ -677,10 +670,10 @@ namespace PelsaTia.CommonHelper
 
             string[] ArrSource = null;
 
-            string binAssemblyURL = context.Server.MapPath("/Bin/");
+            string binAssemblyURL = context.Server.MapPath("/bin/");
 
             string sourceFilesURL = context.Server.MapPath(sourceRootURL);
-            string backupDllFilesURL = context.Server.MapPath("/Bin/") + dllName;
+            string backupDllFilesURL = context.Server.MapPath("/bin/") + dllName;
             string outFilesURL = sourceFilesURL + dllName;
 
             // Temporary files go in a Temp folder beside the source folder, and its files are
@@ -746,7 +739,7 @@ namespace PelsaTia.CommonHelper
                             {
                                 compareNode = referXML.CreateNode(XmlNodeType.Element, "AssemblyName", "");
                                 XmlAttribute typeId = referXML.CreateAttribute("Name");
-                                typeId.Value = "~/Bin/" + File.Name;
+                                typeId.Value = "~/bin/" + File.Name;
                                 compareNode.Attributes.Append(typeId);
                                 assemblyReferNode.AppendChild(compareNode);
                             }
@@ -856,7 +849,7 @@ namespace PelsaTia.CommonHelper
                             var File = nextFile;
                             // Old per-file dlls in Bin are removed in both modes, so switching
                             // from per-file to single output does not leave stale assemblies.
-                            string createSourcePath = context.Server.MapPath("/Bin/") + File.Name.Replace(".cs", ".dll");
+                            string createSourcePath = context.Server.MapPath("/bin/") + File.Name.Replace(".cs", ".dll");
                             if (System.IO.File.Exists(createSourcePath))
                                 System.IO.File.Delete(createSourcePath);
                         }
@@ -869,7 +862,7 @@ namespace PelsaTia.CommonHelper
                         foreach (FileInfo nextFileInfo in dllFiles)
                         {
                             var File = nextFileInfo;
-                            sourceDLLFiles = context.Server.MapPath("/Bin/") + File.Name;
+                            sourceDLLFiles = context.Server.MapPath("/bin/") + File.Name;
                             System.IO.File.Copy(File.FullName, sourceDLLFiles, true);
                             System.IO.File.Delete(File.FullName);
                         }

@@ -87,7 +87,7 @@ namespace PelsaTia.CommonHelper
 				{
 					if (theEntry.CompressedSize== 0)
 					{
-						break;
+						continue;
 					}
                     
 					string entryPath = GetEntryPath(unzippath, theEntry.Name);

@@ -18,6 +18,9 @@ namespace AlviLor.WebPages.Administration.PackageManager
         public WebProjectManager(string remoteSource, string siteRoot)
         {
             this.siteRoot = siteRoot;
+            // A source starting with "~/" is a folder of the site, such as ~/App_Data/PackageFeed.
+            if (remoteSource.StartsWith("~/"))
+                remoteSource = Path.Combine(siteRoot, remoteSource.Substring(2));
             SourceRepository = PackageRepositoryFactory.Default.CreateRepository(remoteSource);
             IFileSystem packagesFileSystem = new PhysicalFileSystem(Path.Combine(siteRoot, "App_Data", "packages"));
             DefaultPackagePathResolver pathResolver = new DefaultPackagePathResolver(packagesFileSystem);
