@@ -80,12 +80,17 @@ namespace Portal.Tests
         /// <summary>Posts the form of the page at path back with its hidden fields and the given ones.</summary>
         public Response Submit(string path, string fields, CookieContainer cookies = null, string referer = null)
         {
-            string body = Get(path, cookies, referer).Body;
+            return PostBack(Get(path, cookies, referer), path, fields, cookies, referer);
+        }
+
+        /// <summary>Posts a fetched page's form back with its hidden fields and the given ones; its action is resolved against path.</summary>
+        public Response PostBack(Response page, string path, string fields, CookieContainer cookies = null, string referer = null)
+        {
             string hidden = "";
-            foreach (Match m in Regex.Matches(body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            foreach (Match m in Regex.Matches(page.Body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
                 if (!fields.Contains(m.Groups[1].Value + "="))
                     hidden += m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
-            string action = WebUtility.HtmlDecode(Regex.Match(body, "<form[^>]* action=\"([^\"]*)\"").Groups[1].Value);
+            string action = WebUtility.HtmlDecode(Regex.Match(page.Body, "<form[^>]* action=\"([^\"]*)\"").Groups[1].Value);
             return Post(new Uri(new Uri(BaseUrl + path), action).PathAndQuery, hidden + fields, cookies, referer);
         }
 

@@ -46,16 +46,6 @@ namespace Portal.Tests
             doc.Save(path);
         }
 
-        /// <summary>Posts a fetched page's form back with its hidden fields and the given ones.</summary>
-        private Response PostBack(Response page, string path, string fields, CookieContainer cookies, string referer)
-        {
-            string hidden = "";
-            foreach (Match m in Regex.Matches(page.Body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-                hidden += m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
-            string action = WebUtility.HtmlDecode(Regex.Match(page.Body, "<form[^>]* action=\"([^\"]*)\"").Groups[1].Value);
-            return site.Post(new Uri(new Uri(site.BaseUrl + path), action).PathAndQuery, hidden + fields, cookies, referer);
-        }
-
         /// <summary>Fills the site wizard of the Default site as a browser does; a shown captcha is read from its image.</summary>
         private Response Create(string name, string password, string mail, CookieContainer cookies, string action = "", string captcha = null)
         {
@@ -63,7 +53,7 @@ namespace Portal.Tests
             Response form = site.Get(path, cookies, "/Default");
             if (captcha == null && form.Body.Contains("alt=\"captcha\""))
                 captcha = ReadCaptcha(form.Body);
-            return PostBack(form, path, F + "SiteName=" + name + "&" + F + "OwnerID=owner&" + F + "Password=" + password + "&" + F + "ContactMail=" + Uri.EscapeDataString(mail)
+            return site.PostBack(form, path, F + "SiteName=" + name + "&" + F + "OwnerID=owner&" + F + "Password=" + password + "&" + F + "ContactMail=" + Uri.EscapeDataString(mail)
                 + "&" + F + "KeepPreviewFlag=on&" + F + "CheckCaptcha=" + captcha + "&" + F + "CreateButton=Create", cookies, "/Default");
         }
 
@@ -203,7 +193,7 @@ namespace Portal.Tests
                 Response form = site.Get(path, admin, "/Default");
                 Assert.Contains("value=\"  Update  \"", form.Body);
                 string hash = Regex.Match(form.Body, "name=\"ctl02\\$ctl03\\$Password\" id=\"[^\"]*\" value=\"([^\"]*)\"").Groups[1].Value;
-                Response saved = PostBack(form, path, F + "SiteTitle=Shop+window&" + F + "Description=Edited&" + F + "OwnerID=admin&" + F + "Password=" + Uri.EscapeDataString(hash)
+                Response saved = site.PostBack(form, path, F + "SiteTitle=Shop+window&" + F + "Description=Edited&" + F + "OwnerID=admin&" + F + "Password=" + Uri.EscapeDataString(hash)
                     + "&" + F + "ContactMail=boss%40example.org&" + F + "SiteActiveFlag=on&" + F + "HtmlEditorList=~%2FComponent%2FCKEditor.aspx&" + F + "ScriptEditorList=~%2FComponent%2FSourceCodeEditor.aspx&"
                     + F + "ColorEditorList=~%2FComponent%2FJColorPicker.aspx&" + F + "ImageEditorList=~%2FComponent%2FAviaryImageEditor.aspx&" + F + "SessionTimeout=30&" + F + "PageCacheTime=10&"
                     + F + "PageCacheClean=page&" + F + "CreateButton=Update", admin, "/Default");
@@ -255,7 +245,7 @@ namespace Portal.Tests
                 Response dialog = site.Get(Publish, admin, "/Default/News");
                 Assert.Matches("value=\"\\d+\" checked=\"checked\" /><img class=\"ast-icon\" alt=\"\" src=\"[^\"]*Pencil.png\" /><a [^>]*>News<", dialog.Body);
 
-                Assert.Contains("window.top.location='/Default/News'", PostBack(dialog, Publish, "PublishButton=Publish", admin, "/Default/News").Body);
+                Assert.Contains("window.top.location='/Default/News'", site.PostBack(dialog, Publish, "PublishButton=Publish", admin, "/Default/News").Body);
                 Assert.Contains("<Portlet Name=\"Welcome\"", Text("Default/News.config"));
                 Assert.Contains("Status=\"Published\"", Regex.Match(Text("Default/SiteDefault.config"), "<Page Name=\"News\"[^>]*>").Value);
                 Assert.Contains("<loc>" + site.BaseUrl + "/Default/news</loc>", Text("Default/SiteMap.xml"));
@@ -305,7 +295,7 @@ namespace Portal.Tests
                 {
                     Response form = site.Get(path, admin, "/Default");
                     string hash = Regex.Match(form.Body, "name=\"ctl02\\$ctl03\\$Password\" id=\"[^\"]*\" value=\"([^\"]*)\"").Groups[1].Value;
-                    PostBack(form, path, F + "OwnerID=admin&" + F + "Password=" + Uri.EscapeDataString(hash) + "&" + F + "ContactMail=admin%40localhost&" + F + "SiteActiveFlag=on&"
+                    site.PostBack(form, path, F + "OwnerID=admin&" + F + "Password=" + Uri.EscapeDataString(hash) + "&" + F + "ContactMail=admin%40localhost&" + F + "SiteActiveFlag=on&"
                         + F + "SessionTimeout=" + minutes + "&" + F + "PageCacheTime=10&" + F + "CreateButton=Update", admin, "/Default");
                     Assert.Contains("SessionTimeout=\"5\"", Text("Default_Preview/SiteDefault.config"));
                     SetPreview("//Site", "SessionTimeout", "0");
@@ -327,7 +317,7 @@ namespace Portal.Tests
                     "ctl02%24UserID=owner&ctl02%24Password=clubpass&ctl02%24LoginButton=Login", owner);
                 Response form = site.Get("/Club" + Wizard + "&action=deletesite", owner, "/Club");
                 Assert.Contains("value=\"  Delete  \"", form.Body);
-                Assert.Contains("Site has been deleted : Club", PostBack(form, "/Club" + Wizard + "&action=deletesite", F + "CreateButton=Delete", owner, "/Club").Body);
+                Assert.Contains("Site has been deleted : Club", site.PostBack(form, "/Club" + Wizard + "&action=deletesite", F + "CreateButton=Delete", owner, "/Club").Body);
                 Assert.Matches("Name=\"Club\"[^>]*Status=\"Deleted\"", Text("PortalSiteList.config"));
                 Assert.DoesNotContain("Deleted", Regex.Match(Text("PortalSiteList.config"), "<Site [^>]*Name=\"Default\"[^>]*>").Value);
             }
@@ -342,7 +332,7 @@ namespace Portal.Tests
                 site.Post("/Default/News?Target=~/Component/PortletListService.aspx&Preview=true&EditAdmin=true", "OrderList=" + Uri.EscapeDataString("0:Welcome#0"), admin, "/Default/News");
                 Assert.NotEqual(Text("Default/News.config"), Text("Default_Preview/News.config"));
 
-                Response reverted = PostBack(site.Get(Publish, admin, "/Default/News"), Publish, "RevertButton=Revert", admin, "/Default/News");
+                Response reverted = site.PostBack(site.Get(Publish, admin, "/Default/News"), Publish, "RevertButton=Revert", admin, "/Default/News");
                 Assert.Contains("window.top.location='/Default/News?EditAdmin=true&Preview=false", reverted.Body);
                 Assert.Equal(Text("Default/News.config"), Text("Default_Preview/News.config"));
                 Assert.Contains("Status=\"Published\"", Regex.Match(Text("Default_Preview/SiteDefault.config"), "<Page Name=\"News\"[^>]*>").Value);
@@ -357,7 +347,7 @@ namespace Portal.Tests
                 CookieContainer admin = site.SignIn("admin", "admin123");
                 SetPreview("//Page[@Name='Team']", "Status", "Deleted");
 
-                PostBack(site.Get(Publish, admin, "/Default/News"), Publish, "PublishButton=Publish", admin, "/Default/News");
+                site.PostBack(site.Get(Publish, admin, "/Default/News"), Publish, "PublishButton=Publish", admin, "/Default/News");
                 Assert.False(File.Exists(site.Path2(Sites + "Default/Team.config")));
                 Assert.False(File.Exists(site.Path2(Sites + "Default_Preview/Team.config")));
                 Assert.True(File.Exists(site.Path2(Sites + "Default/Archive/Team.config")));
@@ -375,7 +365,7 @@ namespace Portal.Tests
                 site.Post("/Default/News?Target=~/Component/PortletListService.aspx&Preview=true&EditAdmin=true", "OrderList=" + Uri.EscapeDataString("0:Welcome#0"), admin, "/Default/News");
                 string live = Text("Default/SiteDefault.config"), news = Text("Default/News.config");
 
-                Response published = PostBack(site.Get(Publish, admin, "/Default/News"), Publish, "SitePageBrowser1%24SitePageView=&SiteLayoutBrowser1%24SiteLayoutView=&PublishButton=Publish", admin, "/Default/News");
+                Response published = site.PostBack(site.Get(Publish, admin, "/Default/News"), Publish, "SitePageBrowser1%24SitePageView=&SiteLayoutBrowser1%24SiteLayoutView=&PublishButton=Publish", admin, "/Default/News");
                 Assert.Contains("window.top.location='/Default/News'", published.Body);
                 Assert.Equal(live, Text("Default/SiteDefault.config"));
                 Assert.Equal(news, Text("Default/News.config"));
@@ -395,7 +385,7 @@ namespace Portal.Tests
                 File.WriteAllText(site.Path2(Sites + "Default_Preview/Images/picture.txt"), "a picture");
                 File.AppendAllText(site.Path2(Sites + "Default_Preview/LayoutTemplate/TwoColumn/TwoColumn.ascx"), "<!-- edited layout -->");
 
-                PostBack(site.Get(Publish, admin, "/Default/News"), Publish, "PublishButton=Publish", admin, "/Default/News");
+                site.PostBack(site.Get(Publish, admin, "/Default/News"), Publish, "PublishButton=Publish", admin, "/Default/News");
                 Assert.Contains("<!-- edited layout -->", Text("Default/LayoutTemplate/TwoColumn/TwoColumn.ascx"));
                 Assert.Equal("a picture", Text("Default/Images/picture.txt"));
                 Assert.DoesNotContain("ToPublish", Text("Default_Preview/SiteDefault.config"));
@@ -418,7 +408,7 @@ namespace Portal.Tests
 
                 Response dialog = site.Get(Publish, admin, "/Default/News");
                 string news = Regex.Match(dialog.Body, "value=\"(\\d+)\" checked=\"checked\" /><img [^>]*/><a [^>]*>News<").Groups[1].Value;
-                PostBack(dialog, Publish, "SitePageBrowser1%24SitePageView=&SitePageBrowser1%24SitePageView%24chk=" + news + "&SiteLayoutBrowser1%24SiteLayoutView=&PublishButton=Publish", admin, "/Default/News");
+                site.PostBack(dialog, Publish, "SitePageBrowser1%24SitePageView=&SitePageBrowser1%24SitePageView%24chk=" + news + "&SiteLayoutBrowser1%24SiteLayoutView=&PublishButton=Publish", admin, "/Default/News");
                 Assert.False(File.Exists(site.Path2(Sites + "Default/PageCache/news.html")));
                 Assert.True(File.Exists(site.Path2(Sites + "Default/PageCache/about.html")));
             }

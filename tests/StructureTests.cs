@@ -49,12 +49,7 @@ namespace Portal.Tests
         /// <summary>Posts a component page's form back with its hidden fields; the page posts to itself under ~/Component/.</summary>
         private Response PostBack(Response page, string fields, CookieContainer cookies)
         {
-            string hidden = "";
-            foreach (Match m in Regex.Matches(page.Body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-                if (!fields.Contains(m.Groups[1].Value + "="))
-                    hidden += m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
-            string action = WebUtility.HtmlDecode(Regex.Match(page.Body, "<form[^>]* action=\"([^\"]*)\"").Groups[1].Value);
-            return site.Post(new Uri(new Uri(site.BaseUrl + "/Component/"), action).PathAndQuery, hidden + fields, cookies, "/Default/Home");
+            return site.PostBack(page, "/Component/", fields, cookies, "/Default/Home");
         }
 
         private Response Send(string path, string fields, CookieContainer cookies)
