@@ -15,8 +15,8 @@ namespace IIS.UrlRewrite
 {
     public class RewriteModule : IHttpModule
     {
+        // A change of web.config restarts the application, so the rules are read once per start.
         private static List<XmlElement> rules;
-        private static DateTime loadedFrom;
 
         public void Init(HttpApplication application)
         {
@@ -29,17 +29,14 @@ namespace IIS.UrlRewrite
 
         private static List<XmlElement> GetRules(HttpContext context)
         {
-            string configPath = context.Server.MapPath("~/web.config");
-            DateTime stamp = File.GetLastWriteTimeUtc(configPath);
-            if (rules == null || stamp != loadedFrom)
+            if (rules == null)
             {
                 XmlDocument doc = new XmlDocument();
-                doc.Load(configPath);
+                doc.Load(context.Server.MapPath("~/web.config"));
                 List<XmlElement> list = new List<XmlElement>();
                 foreach (XmlElement rule in doc.SelectNodes("/configuration/system.webServer/rewrite/rules/rule"))
                     list.Add(rule);
                 rules = list;
-                loadedFrom = stamp;
             }
             return rules;
         }
