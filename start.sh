@@ -13,7 +13,7 @@ chmod 755 "$RUN"
 export MONO_IOMAP=all
 TMPDIR="$RUN" fastcgi-mono-server4 /applications="$APP_PATH":"$ROOT" /socket=unix:"$RUN/mono.sock" /printlog=false >"$RUN/mono.log" 2>&1 &
 MONO_PID=$!
-sed -e "s|@PORT@|$PORT|g" -e "s|@ROOT@|$ROOT|g" -e "s|@RUN@|$RUN|g" host/nginx.conf >"$RUN/nginx.conf"
+sed -e "s|@PORT@|$PORT|g" -e "s|@APP@|${APP_PATH%/}/|g" -e "s|@ROOT@|$ROOT|g" -e "s|@RUN@|$RUN|g" host/nginx.conf >"$RUN/nginx.conf"
 for i in $(seq 50); do [ -S "$RUN/mono.sock" ] && break; sleep 0.2; done
 chmod 666 "$RUN/mono.sock"
 nginx -c "$RUN/nginx.conf" -g 'daemon off;' &

@@ -129,6 +129,9 @@ namespace Portal.Tests
             Assert.Contains("Code &lt;before&gt;", Open("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/code.txt&ID=x"));
             Submit("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/code.txt&ID=x", "code=Saved+by+CodeMirror&SaveButton=Save");
             Assert.Equal("Saved by CodeMirror", File2("SampleContent/code.txt"));
+            Assert.Contains("function saveCodeEditor()", Open("Portlets", "SourceCodeEditor.aspx&path=/SampleContent/code.txt&ID=x"));
+            Submit("Portlets", "SourceCodeEditor.aspx&path=/SampleContent/code.txt&ID=x", "codeEditor=Saved+by+EditArea");
+            Assert.Equal("Saved by EditArea", File2("SampleContent/code.txt"));
             Assert.Contains("$.post('/Component/EditTextFile.aspx', { path: '/SampleContent/remote.html', RemoteSave:'FileEdit'", Open("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/remote.html&ID=x"));
             Assert.Contains("$.post('/Component/EditTextFile.aspx', { path: '/SampleContent/remote.html', RemoteSave:'FileEdit'", Open("Portlets", "SourceCodeEditor.aspx&path=/SampleContent/remote.html&ID=x"));
         }
@@ -149,6 +152,8 @@ namespace Portal.Tests
             Assert.Contains(".uploaded{}", Upload("Portlets", edit, "uploadedFile", "up.css", ".uploaded{}", "UploadButton=Upload").Body);
             Submit("Portlets", "EditTextFile.aspx&path=/SampleContent/made.css", "richeditor=.made%7B%7D&ButtonCreate=Create");
             Assert.Equal(".made{}", File2("SampleContent/made.css"));
+            Assert.Contains("server side code can not be used in template", Submit("Portlets", "EditTextFile.aspx&path=/SampleContent/run.aspx", "richeditor=" + Uri.EscapeDataString("<script runat='server'>x</script>") + "&ButtonCreate=Create").Body);
+            Assert.False(File.Exists(site.Path2("SampleContent/run.aspx")));
         }
 
         [Fact]

@@ -114,6 +114,7 @@ namespace Portal.Tests
             File.WriteAllText(site.Path2(Log), log);
             Delete("App_Data/packages");
             Delete("SampleContent/SampleModule.html");
+            Delete("SampleContent/PlainModule.html");
         }
 
         [Fact]
@@ -126,6 +127,7 @@ namespace Portal.Tests
                     "ctl02%24ctl03%24keyword=Module&ctl02%24ctl03%24SearchPackage=Search", cookies, "/Default/Home");
                 Assert.Contains("<input type='button' source='Local' id='SampleModule_control' version='1.1.0' class='DownloadEditor' title='' value= 'Install' Editor='SampleModule'>", search.Body);
                 Assert.DoesNotContain("PelsaTia.Edition_control", search.Body);
+                Assert.Contains("<td style='height:45px;'>PlainModule<br>", search.Body);
 
                 Assert.Equal("installed", Mode("packagedownload&PackageName=SampleModule&Version=1.0.0&Source=Local"));
                 Assert.Matches("<package id=\"SampleModule\" version=\"1.0.0\">\\s*<install version=\"1.0.0\" updatedate=\"[^\"]+\" updateby=\"admin\" source=\"Local\" />", File2(Log));
@@ -133,6 +135,8 @@ namespace Portal.Tests
                 string manager = Portlet("Nuget_Admin");
                 Assert.Contains("<input type='button' id='SampleModule_control' version='1.0.0' class='RollbackEditor' title='' value= 'Uninstall' Editor='SampleModule'>", manager);
                 Assert.Contains("version='1.1.0' class='UpdateEditor' title='' value= 'Update' Editor='SampleModule'></td><td style='color:#299152' id='SampleModule_status'>New version", manager);
+                Assert.Equal("installed", Mode("packagedownload&PackageName=PlainModule&Version=1.0.0&Source=Local"));
+                Assert.Contains("<input type='button' id='PlainModule_control' version='1.0.0' class='RollbackEditor'", Portlet("Nuget_Admin"));
 
                 Assert.Equal("updated", Mode("packageupdate&PackageName=SampleModule&Version=1.1.0&Source=Local"));
                 Assert.Contains("Sample module 1.1.0", File2("SampleContent/SampleModule.html"));
@@ -290,7 +294,7 @@ namespace Portal.Tests
                 File.WriteAllText(site.Path2(Preview + "Models/Broken.cs"), "");
                 string answer = PostWithReferer("Mode=saveeditortext&propertyName=Code&fileURL=" + Uri.EscapeDataString("~/PortletConfig/Sites/Default_Preview/Models/Broken.cs")
                     + "&sourceCode=" + Uri.EscapeDataString(broken), site.BaseUrl + "/Default/Home");
-                Assert.Contains("Broken.cs</td><td width='100'>1</td><td width='500'>Cannot implicitly convert", answer);
+                Assert.Contains("<td width='200'>Broken.cs</td><td width='100'>1</td><td width='500'>Cannot implicitly convert", answer);
                 Assert.Equal(broken, File2(Preview + "Models/Broken.cs"));
                 Assert.False(File.Exists(site.Path2("bin/DefaultSite_Model.dll")));
             }

@@ -77,6 +77,7 @@ namespace Portal.Tests
         {
             Assert.Contains("Welcome to the Default site", site.Get("/Default.site").Body);
             Assert.Contains("About this portal", site.Get("/Default.site/about").Body);
+            Assert.Contains("Our team", site.Get("/Default.site/team").Body);
         }
     }
 }
@@ -101,6 +102,8 @@ namespace Portal.Tests
             Thread.Sleep(3000); // Mono restarts the application for the changed web.config
             Assert.Equal(200, site.Get("/portal/ErrorPage.aspx").Status);
             Assert.Contains("Welcome to the Default site", site.Get("/portal/Default").Body);
+            Assert.Equal("/portal/Default", site.Get("/portal/").Location);
+            Assert.Equal(site.BaseUrl + "/portal/", site.Get("/portal").Location);
         }
     }
 }

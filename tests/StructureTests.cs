@@ -272,6 +272,8 @@ namespace Portal.Tests
                         W + "LayoutName=Wide&" + W + "LayoutTitle=Wide+page&" + W + "Description=One+column&" + W + "CreateButton=Save", cookies)));
                     Assert.Contains("<LayoutTemplate Name=\"Wide\" Title=\"Wide page\" Description=\"One column\" URL=\"~/PortletConfig/Sites/Default_Preview/LayoutTemplate/Wide/Wide.ascx\" Status=\"Added\" />", Config());
                     Assert.Equal(File.ReadAllText(site.Path2(Preview + "LayoutTemplate/TwoColumn/TwoColumn.ascx")), File.ReadAllText(folder + "/Wide.ascx"));
+                    Assert.Contains("already exists", Message(Send(Layouts("action=addpage"), W + "LayoutName=Wide&" + W + "LayoutTitle=Again&" + W + "CreateButton=Save", cookies)));
+                    Assert.Equal(1, Regex.Matches(Config(), "<LayoutTemplate Name=\"Wide\"").Count);
 
                     Assert.Equal("<div>Wide</div>", Service("TemplateTreeService.aspx", "copy", "Wide", cookies));
                     Service("TemplateTreeService.aspx", "paste", "Wide", cookies);
@@ -427,6 +429,7 @@ namespace Portal.Tests
                     Assert.Contains("value=\"Wide\" name=\"ctl02$ctl03$LayoutName\" disabled=\"disabled\"", form.Body);
                     Assert.Contains("value=\"~/PortletConfig/Sites/Default_Preview/LayoutTemplate/Wide/Wide.ascx\" name=\"ctl02$ctl03$URL\"", form.Body);
                     Assert.Contains("value=\"One column\" name=\"ctl02$ctl03$Description\"", form.Body);
+                    Assert.Contains("value=\"Wide\" name=\"ctl02$ctl03$LayoutTitle\"", form.Body);
                     Assert.Contains("Layout template is updated", Message(PostBack(form, W + "LayoutTitle=Wide+layout&" + W + "Description=Single+column&" + W + "CreateButton=Save", cookies)));
                     Assert.Contains("Title=\"Wide layout\" Description=\"Single column\" URL=\"~/PortletConfig/Sites/Default_Preview/LayoutTemplate/Wide/Wide.ascx\" Status=\"Edited\"", Node(Config(), "LayoutTemplate", "Wide"));
 

@@ -86,6 +86,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
         if (LayoutNode != null)
         {
             Description.Text= LayoutNode.Attributes["Description"].Value;
+            LayoutTitle.Text = LayoutNode.Attributes["Title"].Value;
             LayoutName.Text=LayoutNode.Attributes["Name"].Value;
             LayoutName.Enabled = false;
 
@@ -261,13 +262,13 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
 
                     //insert into theme list
                     themeNode.ParentNode.AppendChild(layoutNode);
-                    xmlDoc.Save(Server.MapPath(uSiteKey));
 
 
                     string targetKey = Server.MapPath(layoutURL);
 
 
                     File.Copy(Server.MapPath(themeNode.Attributes["URL"].Value), targetKey);
+                    xmlDoc.Save(Server.MapPath(uSiteKey));
 
                     string redirctPageURL=redirectURL.Substring(0,redirectURL.LastIndexOf("?")) + "?Page=" + uPageName + "&Preview=true&EditAdmin=true&EditMode=customize&action=customize";  
 

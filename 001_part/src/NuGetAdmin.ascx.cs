@@ -132,7 +132,7 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
 
 
                     tableString += "<tr style='border-bottom:1px solid #999999;'>";
-                    if (package.Title.Trim() != "")
+                    if ((package.Title ?? "").Trim() != "")
                         packageName = package.Title;
                     else
                         packageName = package.Id.ToString();
@@ -228,7 +228,7 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
                         continue;
                     }
                     tableString += "<tr style='border-bottom:1px solid #999999;'>";
-                    if (package.Title.Trim() != "")
+                    if ((package.Title ?? "").Trim() != "")
                         packageName = package.Title;
                     else
                         packageName = package.Id.ToString();

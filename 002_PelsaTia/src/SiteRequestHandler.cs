@@ -272,7 +272,7 @@ namespace PelsaTia
             {
                 XmlDocument elementDoc = new XmlDocument();
                 elementDoc.Load(siteConfigurePath);
-                XmlNode configNode = elementDoc.SelectSingleNode("//PageList/Page[@PageURL='" + pageURL + "']");
+                XmlNode configNode = elementDoc.SelectSingleNode("//Page[@PageURL='" + pageURL + "']");
                 if (configNode != null )
                 {
                     fileURL = configNode.Attributes["View"].Value;

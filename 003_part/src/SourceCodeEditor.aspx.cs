@@ -177,6 +177,7 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
                     codeEditor.Value = File.ReadAllText(Server.MapPath(requestFilePath));
                 }
                 fileURL.Value = requestFilePath;
+                scriptCloseStr = "function saveCodeEditor() { document.getElementById('codeEditor').value = editAreaLoader.getValue('codeEditor');document.forms[0].submit();}";
             }
             else if (Request["EditMode"] == null)
             {
@@ -193,6 +194,10 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
             ClientScript.RegisterStartupScript(this.GetType(), "myopen", scriptStr, true);
             ClientScript.RegisterStartupScript(this.GetType(), "closeScript", scriptCloseStr, true);
             ClientScript.RegisterStartupScript(this.GetType(), "myAjax", callbackScript, true);
+        }
+        else if (requestFilePath.Trim() != "" && File.Exists(Server.MapPath(ResolveUrl(requestFilePath))))
+        {
+            File.WriteAllText(Server.MapPath(ResolveUrl(requestFilePath)), codeEditor.Value);
         }
 
 

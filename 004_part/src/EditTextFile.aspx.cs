@@ -481,7 +481,9 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
 
     protected void ButtonCreate_Click(object sender, EventArgs e)
     {
-        if (requestFilePath.Trim() != "" && !System.IO.File.Exists(Server.MapPath(requestFilePath)))
+        if (richeditor.Value.IndexOf("<script runat=\"server\">") != -1 || richeditor.Value.IndexOf("<script runat=server>") != -1 || richeditor.Value.IndexOf("<script runat='server'>") != -1)
+            this.Errormsg.Text = "server side code can not be used in template ~";
+        else if (requestFilePath.Trim() != "" && !System.IO.File.Exists(Server.MapPath(requestFilePath)))
         {
             System.IO.File.WriteAllText(Server.MapPath(requestFilePath), richeditor.Value);
             this.Errormsg.Text = "File was created successfully";

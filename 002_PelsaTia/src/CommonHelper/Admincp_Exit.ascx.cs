@@ -629,9 +629,7 @@ namespace PelsaTia.CommonHelper
                         {
                             if (!e.IsWarning)
                             {
-                                // When the file name has no backslash, LastIndexOf returns -1 and
-                                // the whole name is kept.
-                                string ErrorFileName = e.FileName.Substring(e.FileName.LastIndexOf("\\") + 1);
+                                string ErrorFileName = e.FileName.Substring(e.FileName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
                                 descriptionText += "<tr width='100%'>";
                                 descriptionText += "<td width='200'>" + ErrorFileName + "</td>";
                                 descriptionText += "<td width='100'>" + e.Line + "</td>";
@@ -792,7 +790,7 @@ namespace PelsaTia.CommonHelper
                         {
                             if (!e.IsWarning)
                             {
-                                string ErrorFileName = e.FileName.Substring(e.FileName.LastIndexOf("\\") + 1);
+                                string ErrorFileName = e.FileName.Substring(e.FileName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
                                 descriptionText += "<tr width='100%'>";
                                 descriptionText += "<td width='200'>" + ErrorFileName + "</td>";
                                 descriptionText += "<td width='100'>" + e.Line + "</td>";
@@ -820,7 +818,7 @@ namespace PelsaTia.CommonHelper
                                 var error = (CompilerError)e;
                                 if (!error.IsWarning)
                                 {
-                                    string ErrorFileName = error.FileName.Substring(error.FileName.LastIndexOf("\\") + 1);
+                                    string ErrorFileName = error.FileName.Substring(error.FileName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
                                     descriptionText += "<tr width='100%'>";
                                     descriptionText += "<td width='200'>" + ErrorFileName + "</td>";
                                     descriptionText += "<td width='100'>" + error.Line + "</td>";

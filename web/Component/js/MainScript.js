@@ -485,44 +485,8 @@ function compileSourceCode() {
     return false;
 }
 
-/* ---------- package and editor buttons ---------- */
-
-/* NuGetAdmin's buttons (class DownloadEditor, UpdateEditor or RollbackEditor, with the attributes
- * Editor = package id, version and source) and SiteWizard's editor buttons (Editor = editor name, its
- * download address in the field <name>_url) call the portal page's Mode=packagedownload, packageupdate,
- * packageuninstall, editordownload or editorrollback; the answer goes to the cell <name>_status. */
-function portalPackageButton(button) {
-    var name = button.getAttribute('editor'), version = button.getAttribute('version');
-    var cls = button.className, mode, query;
-    if (version !== null) {
-        mode = /UpdateEditor/.test(cls) ? 'packageupdate' : /RollbackEditor/.test(cls) ? 'packageuninstall' : 'packagedownload';
-        query = '&PackageName=' + encodeURIComponent(name) + '&Version=' + encodeURIComponent(version) +
-            '&Source=' + encodeURIComponent(button.getAttribute('source') || '');
-    } else {
-        var field = document.getElementById(name + '_url');
-        mode = /RollbackEditor/.test(cls) ? 'editorrollback' : 'editordownload';
-        query = '&EditorName=' + encodeURIComponent(name) + '&DownloadURL=' + encodeURIComponent(field ? field.value : '');
-    }
-    if ((mode === 'packageuninstall' || mode === 'editorrollback') && !confirm(button.value.replace(/^\s+|\s+$/g, '') + ' ' + name + '?')) return;
-    var status = document.getElementById(name + '_status');
-    if (status) status.textContent = 'Working...';
-    button.disabled = true;
-    var xhr = new XMLHttpRequest();
-    xhr.open('GET', window.location.pathname + '?Mode=' + mode + query, true);
-    xhr.onload = xhr.onerror = function () {
-        button.disabled = false;
-        var text = (xhr.responseText || '').replace(/<[^>]*>/g, ' ').replace(/^\s+|\s+$/g, '');
-        if (status) status.textContent = xhr.status === 200 ? (text || 'Done') : 'Failed (' + xhr.status + ')';
-    };
-    xhr.send();
-}
-
-/* Generic set-up, once: tabs (NuGetAdmin's and the admin panel's) and the package buttons. */
+/* Generic set-up, once: tabs (NuGetAdmin's and the admin panel's). */
 if (!window.portalMainScriptReady) {
     window.portalMainScriptReady = true;
     document.addEventListener('DOMContentLoaded', function () { portalTabs(); });
-    document.addEventListener('click', function (e) {
-        var b = e.target;
-        if (b && b.tagName === 'INPUT' && b.hasAttribute('editor') && /(Download|Update|Rollback)Editor/.test(b.className)) portalPackageButton(b);
-    });
 }
