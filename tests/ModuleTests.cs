@@ -233,7 +233,7 @@ namespace Portal.Tests
         }
 
         [Fact]
-        public void MvcCodeOfAPortletIsSavedIntoThePreviewSiteAndCompiledIntoBin()
+        public void MvcCodeOfAPortletIsSavedIntoThePreviewSiteCompiledIntoBinAndServedAtItsAreaUrl()
         {
             string page = File2(Preview + "Members.config");
             string siteConfig = File2(Preview + "SiteDefault.config");
@@ -245,14 +245,14 @@ namespace Portal.Tests
                     "      <Portlet Name=\"HelloMvc\" Instance=\"1\" Type=\"~/TypeLibrary/MvcPortlet.ascx\" Title=\"Hello\" ControllerName=\"Hello\" ActionName=\"Index\" SaveToFile=\"true\" ModelCode=\"" + modelURL + "\" />\n    </LayoutGroup>"));
                 Directory.CreateDirectory(site.Path2(Preview + "Models"));
                 File.WriteAllText(site.Path2(Preview + "Models/HelloModel.cs"), "");
-                string controller = "using System.Web.Mvc;\nnamespace Default.Controllers\n{\n    public class HelloController : Controller\n    {\n        public ActionResult Index() { return View(); }\n    }\n}";
+                string controller = "using System.Web.Mvc;\nnamespace Default_Preview.Controllers\n{\n    public class HelloController : Controller\n    {\n        public ActionResult Index() { ViewBag.Greeting = \"Hello \" + 6 * 7; return View(); }\n    }\n}";
                 string model = "namespace Default.Models\n{\n    public class HelloModel { public string Greeting = \"Hello\"; }\n}";
                 SubmitCompiling("/Default/Members?EditAdmin=true&Target=~/Component/EditPortlet.aspx&PortletName=HelloMvc&Instance=1",
                     "EditPortletAttributes1%24ControllerName=Hello&EditPortletAttributes1%24ActionName=Index&EditPortletAttributes1%24SaveToFile=true"
-                    + "&EditPortletAttributes1%24ActionView=" + Uri.EscapeDataString("<p>Hello from the area</p>") + "&EditPortletAttributes1%24ModelCode=" + Uri.EscapeDataString(modelURL)
+                    + "&EditPortletAttributes1%24ActionView=" + Uri.EscapeDataString("<p>@ViewBag.Greeting from the area</p>") + "&EditPortletAttributes1%24ModelCode=" + Uri.EscapeDataString(modelURL)
                     + "&EditPortletAttributes1%24ControllerCode=" + Uri.EscapeDataString(controller)
                     + "&EditPortletAttributes1%24SaveButton.x=1&EditPortletAttributes1%24SaveButton.y=1", "/Default/Members");
-                Assert.Equal("<p>Hello from the area</p>", File2(Preview + "Views/Hello/Index.cshtml"));
+                Assert.Equal("<p>@ViewBag.Greeting from the area</p>", File2(Preview + "Views/Hello/Index.cshtml"));
                 Assert.Equal(controller, File2(Preview + "Controllers/Hello.cs"));
                 Assert.Matches("<Portlet Name=\"HelloMvc\"[^>]* ActionView=\"~/PortletConfig/Sites/Default_Preview/Views/Hello/Index.cshtml\"[^>]* ControllerCode=\"~/PortletConfig/Sites/Default_Preview/Controllers/Hello.cs\"", File2(Preview + "Members.config"));
                 Assert.Contains("public class DefaultAreaRegistration : AreaRegistration", File2(Preview + "Controllers/DefaultAreaRegistration.cs"));
@@ -264,6 +264,9 @@ namespace Portal.Tests
                 Assert.Equal(model, File2(Preview + "Models/HelloModel.cs"));
                 Assert.True(File.Exists(site.Path2("bin/DefaultSite_Model.dll")));
                 Assert.Contains("Welcome to the Default site", site.Get("/Default/Home").Body);
+                Response area = site.Get("/Default_Preview/Hello/Index");
+                Assert.Equal(200, area.Status);
+                Assert.Equal("<p>Hello 42 from the area</p>", area.Body.Trim());
             }
             finally
             {

@@ -1,9 +1,9 @@
 // Stand-in for the IIS URL Rewrite module, which Mono's hosts do not have. It reads the
 // <system.webServer><rewrite><rules> of ~/web.config and applies them at BeginRequest with
 // RewritePath, so Request.RawUrl stays the visitor's URL. Supported: <match url ignoreCase>,
-// <conditions> on {REQUEST_FILENAME} with matchType IsFile/IsDirectory or on {QUERY_STRING}
-// with a pattern, each with negate, and
-// <action type="Rewrite|Redirect" url appendQueryString> with {R:n} back-references.
+// <conditions> whose input holds {R:n}, {REQUEST_FILENAME}, {QUERY_STRING} or a server variable,
+// with matchType IsFile/IsDirectory or a pattern, each with negate, and
+// <action type="Rewrite|Redirect|None" url appendQueryString> with {R:n} back-references.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,7 +50,7 @@ namespace IIS.UrlRewrite
                 XmlElement match = (XmlElement)rule.SelectSingleNode("match");
                 RegexOptions options = match.GetAttribute("ignoreCase") == "false" ? RegexOptions.None : RegexOptions.IgnoreCase;
                 Match m = Regex.Match(path, match.GetAttribute("url"), options);
-                if (!m.Success || !ConditionsHold(context, rule))
+                if (!m.Success || !ConditionsHold(context, rule, m))
                     continue;
 
                 XmlElement action = (XmlElement)rule.SelectSingleNode("action");
@@ -64,7 +64,7 @@ namespace IIS.UrlRewrite
                     context.Response.Redirect(target, false);
                     context.ApplicationInstance.CompleteRequest();
                 }
-                else
+                else if (action.GetAttribute("type") == "Rewrite")
                 {
                     int q = target.IndexOf('?');
                     context.RewritePath(q < 0 ? target : target.Substring(0, q), "", q < 0 ? "" : target.Substring(q + 1));
@@ -75,18 +75,20 @@ namespace IIS.UrlRewrite
             }
         }
 
-        private static bool ConditionsHold(HttpContext context, XmlElement rule)
+        private static bool ConditionsHold(HttpContext context, XmlElement rule, Match match)
         {
             foreach (XmlElement condition in rule.SelectNodes("conditions/add"))
             {
-                bool holds;
-                if (condition.GetAttribute("input") == "{QUERY_STRING}")
-                    holds = Regex.IsMatch(context.Request.Url.Query.TrimStart('?'), condition.GetAttribute("pattern"), RegexOptions.IgnoreCase);
-                else
-                {
-                    string file = context.Request.PhysicalPath;
-                    holds = condition.GetAttribute("matchType") == "IsDirectory" ? Directory.Exists(file) : File.Exists(file);
-                }
+                // {R:n} is a group of the match, {REQUEST_FILENAME} the requested file, {QUERY_STRING}
+                // the query and any other {NAME} the server variable of that name.
+                string input = Regex.Replace(condition.GetAttribute("input"), @"\{([^}]+)\}", v =>
+                    v.Groups[1].Value.StartsWith("R:") ? match.Groups[int.Parse(v.Groups[1].Value.Substring(2))].Value
+                    : v.Groups[1].Value == "REQUEST_FILENAME" ? context.Request.PhysicalPath
+                    : v.Groups[1].Value == "QUERY_STRING" ? context.Request.Url.Query.TrimStart('?')
+                    : context.Request.ServerVariables[v.Groups[1].Value]);
+                string type = condition.GetAttribute("matchType");
+                bool holds = type == "IsDirectory" ? Directory.Exists(input) : type == "IsFile" ? File.Exists(input)
+                    : Regex.IsMatch(input, condition.GetAttribute("pattern"), RegexOptions.IgnoreCase);
                 if (holds == (condition.GetAttribute("negate") == "true"))
                     return false;
             }
