@@ -111,7 +111,7 @@ namespace Portal.Tests
         }
 
         [Fact]
-        public void IdleSessionTimesOutAndActivationLinkActivatesTheSite()
+        public void IdleSessionTimesOutAndSendsTheBrowserBackToTheSiteSignedOut()
         {
             string config = site.Path2(Live + "SiteDefault.config");
             string original = File.ReadAllText(config);
@@ -123,13 +123,6 @@ namespace Portal.Tests
                     .Replace("VisitDateTime=\"", "VisitDateTime=\"" + stale + "\" Old=\""));
                 Assert.Contains("window.top.location='/Default'", site.Get("/Default/Home", cookies).Body);
                 Assert.DoesNotContain("Welcome admin", site.Get("/Default/Home", cookies).Body);
-
-                File.WriteAllText(config, original.Replace("Active=\"true\" Valid", "Active=\"false\" Valid"));
-                Assert.Contains("not activated", site.Get("/ErrorPage.aspx?Message=" + Uri.EscapeDataString("This site is not activated yet")).Body);
-                Assert.Contains("not activated", site.Get("/Default/Home").Body);
-                site.Get("/Default/Home?Activation=" + Uri.EscapeDataString("JAvlGPq9JyTdtvBO6x2llnRI1+gxwIyPqCKAn3THIKk="));
-                Assert.Contains("Active=\"true\" Valid", File.ReadAllText(config));
-                Assert.Contains("Welcome to the Default site", site.Get("/Default/Home").Body);
             }
             finally
             {

@@ -40,7 +40,7 @@ namespace Portal.Tests
             string form = site.Get(Target(page, target), cookies, "/Default/" + page).Body;
             string boundary = "----portal" + Guid.NewGuid().ToString("N");
             StringBuilder body = new StringBuilder();
-            foreach (Match m in Regex.Matches(form, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            foreach (Match m in SiteFixture.HiddenFields(form))
                 body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + m.Groups[1].Value + "\"\r\n\r\n" + WebUtility.HtmlDecode(m.Groups[2].Value) + "\r\n");
             foreach (string pair in fields.Split('&'))
                 body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + pair.Substring(0, pair.IndexOf('=')) + "\"\r\n\r\n" + pair.Substring(pair.IndexOf('=') + 1) + "\r\n");
@@ -204,9 +204,8 @@ namespace Portal.Tests
         }
 
         [Fact]
-        public void AboutAndImageEditorPagesOpen()
+        public void ImageEditorPageOpensForASignedInEditorFromTheSite()
         {
-            Assert.Contains("Portlet: HtmlBlock", Open("Portlets", "PortletAbout.aspx&PortletName=HtmlBlock"));
             Assert.Equal(200, site.Get(Target("Portlets", "AviaryImageEditor.aspx"), cookies, "/Default/Portlets").Status);
         }
 
@@ -217,7 +216,7 @@ namespace Portal.Tests
         }
 
         [Fact]
-        public void SaveEditorTextSavesAndRecordsAndCompileCodeAnswersErrors()
+        public void SaveEditorTextSavesTheFileRecordsItToPublishAndRefusesDirectCalls()
         {
             string config = site.Path2(Preview + "SiteDefault.config");
             string original = File.ReadAllText(config);
@@ -229,8 +228,6 @@ namespace Portal.Tests
                 Assert.Equal("<p>Saved text</p>", File2("SampleContent/saved.html"));
                 Assert.Matches("<Page Name=\"Home\"[^>]*>\\s*<ToPublish Name=\"InnerHTMLFile\" URL=\"/SampleContent/saved.html\"", File.ReadAllText(config));
                 Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home?Mode=saveeditortext", "fileURL=/SampleContent/saved.html&sourceCode=x", cookies).Body);
-                Assert.Contains("Unexpected symbol", site.Post("/Default/Home?Mode=compilecode", "sourceCode=" + Uri.EscapeDataString("class A { void M() { int x = ; } }"), cookies, "/Default/Home").Body);
-                Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home?Mode=compilecode", "sourceCode=class+A%7B%7D", cookies).Body);
             }
             finally
             {

@@ -53,62 +53,6 @@ namespace Portal.Tests
             site.Get("/ErrorPage.aspx");
         }
 
-        /// <summary>
-        /// Posts the form at path back as Submit does, for a request that compiles into bin: Mono restarts the
-        /// application as soon as a dll in bin changes, without waiting for that request, whose answer may be lost.
-        /// </summary>
-        private void SubmitCompiling(string path, string fields, string referer)
-        {
-            string body = site.Get(path, cookies, referer).Body;
-            string form = "";
-            foreach (Match m in Regex.Matches(body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-                form += m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
-            string action = WebUtility.HtmlDecode(Regex.Match(body, "<form[^>]* action=\"([^\"]*)\"").Groups[1].Value);
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(new Uri(site.BaseUrl + path), action));
-            request.Method = "POST";
-            request.Timeout = 20000;
-            request.CookieContainer = cookies;
-            request.Referer = site.BaseUrl + referer;
-            request.ContentType = "application/x-www-form-urlencoded";
-            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(form + fields);
-            using (Stream s = request.GetRequestStream())
-                s.Write(bytes, 0, bytes.Length);
-            try
-            {
-                request.GetResponse().Close();
-            }
-            catch (WebException) { }
-            WaitForRestart();
-        }
-
-        /// <summary>Posts like the site's own editors, with a Referer of the given host.</summary>
-        private string PostWithReferer(string form, string referer)
-        {
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(site.BaseUrl + "/Default/Home");
-            request.Method = "POST";
-            request.CookieContainer = cookies;
-            request.ContentType = "application/x-www-form-urlencoded";
-            if (referer != null)
-                request.Referer = referer;
-            byte[] body = System.Text.Encoding.UTF8.GetBytes(form);
-            using (Stream s = request.GetRequestStream())
-                s.Write(body, 0, body.Length);
-            WebResponse response;
-            try
-            {
-                response = request.GetResponse();
-            }
-            catch (WebException e)
-            {
-                if (e.Response == null)
-                    throw;
-                response = e.Response;
-            }
-            using (response)
-            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
-                return reader.ReadToEnd();
-        }
-
         private void RestorePackages(string log)
         {
             File.WriteAllText(site.Path2(Log), log);
@@ -247,11 +191,17 @@ namespace Portal.Tests
                 File.WriteAllText(site.Path2(Preview + "Models/HelloModel.cs"), "");
                 string controller = "using System.Web.Mvc;\nnamespace Default_Preview.Controllers\n{\n    public class HelloController : Controller\n    {\n        public ActionResult Index() { ViewBag.Greeting = \"Hello \" + 6 * 7; return View(); }\n    }\n}";
                 string model = "namespace Default.Models\n{\n    public class HelloModel { public string Greeting = \"Hello\"; }\n}";
-                SubmitCompiling("/Default/Members?EditAdmin=true&Target=~/Component/EditPortlet.aspx&PortletName=HelloMvc&Instance=1",
-                    "EditPortletAttributes1%24ControllerName=Hello&EditPortletAttributes1%24ActionName=Index&EditPortletAttributes1%24SaveToFile=true"
-                    + "&EditPortletAttributes1%24ActionView=" + Uri.EscapeDataString("<p>@ViewBag.Greeting from the area</p>") + "&EditPortletAttributes1%24ModelCode=" + Uri.EscapeDataString(modelURL)
-                    + "&EditPortletAttributes1%24ControllerCode=" + Uri.EscapeDataString(controller)
-                    + "&EditPortletAttributes1%24SaveButton.x=1&EditPortletAttributes1%24SaveButton.y=1", "/Default/Members");
+                // The compile into bin restarts the application at once, so the answer may be lost.
+                try
+                {
+                    site.Submit("/Default/Members?EditAdmin=true&Target=~/Component/EditPortlet.aspx&PortletName=HelloMvc&Instance=1",
+                        "EditPortletAttributes1%24ControllerName=Hello&EditPortletAttributes1%24ActionName=Index&EditPortletAttributes1%24SaveToFile=true"
+                        + "&EditPortletAttributes1%24ActionView=" + Uri.EscapeDataString("<p>@ViewBag.Greeting from the area</p>") + "&EditPortletAttributes1%24ModelCode=" + Uri.EscapeDataString(modelURL)
+                        + "&EditPortletAttributes1%24ControllerCode=" + Uri.EscapeDataString(controller)
+                        + "&EditPortletAttributes1%24SaveButton.x=1&EditPortletAttributes1%24SaveButton.y=1", cookies, "/Default/Members");
+                }
+                catch (WebException) { }
+                WaitForRestart();
                 Assert.Equal("<p>@ViewBag.Greeting from the area</p>", File2(Preview + "Views/Hello/Index.cshtml"));
                 Assert.Equal(controller, File2(Preview + "Controllers/Hello.cs"));
                 Assert.Matches("<Portlet Name=\"HelloMvc\"[^>]* ActionView=\"~/PortletConfig/Sites/Default_Preview/Views/Hello/Index.cshtml\"[^>]* ControllerCode=\"~/PortletConfig/Sites/Default_Preview/Controllers/Hello.cs\"", File2(Preview + "Members.config"));
@@ -259,7 +209,7 @@ namespace Portal.Tests
                 Assert.Contains("\"Default_Preview/{controller}/{action}/{id}\"", File2(Preview + "Controllers/Default_PreviewAreaRegistration.cs"));
                 Assert.True(File.Exists(site.Path2("bin/DefaultSite_Controllers.dll")));
 
-                PostWithReferer("Mode=saveeditortext&propertyName=ModelCode&fileURL=" + Uri.EscapeDataString(modelURL) + "&sourceCode=" + Uri.EscapeDataString(model), site.BaseUrl + "/Default/Members");
+                site.Post("/Default/Home", "Mode=saveeditortext&propertyName=ModelCode&fileURL=" + Uri.EscapeDataString(modelURL) + "&sourceCode=" + Uri.EscapeDataString(model), cookies, "/Default/Members");
                 WaitForRestart();
                 Assert.Equal(model, File2(Preview + "Models/HelloModel.cs"));
                 Assert.True(File.Exists(site.Path2("bin/DefaultSite_Model.dll")));
@@ -288,15 +238,15 @@ namespace Portal.Tests
             string broken = "class Broken { int count = \"none\"; }";
             try
             {
-                Assert.Contains("Cannot implicitly convert type `string' to `int'", PostWithReferer("Mode=compilecode&sourceCode=" + Uri.EscapeDataString(broken), site.BaseUrl + "/Default/Home"));
-                Assert.Equal("", PostWithReferer("Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), site.BaseUrl + "/Default/Home"));
-                Assert.Equal("cross domain is not allowed", PostWithReferer("Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), site.BaseUrl.Replace("127.0.0.1", "localhost") + "/Default/Home"));
-                Assert.Equal("direct web service call is not allowed", PostWithReferer("Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), null));
+                Assert.Contains("Cannot implicitly convert type `string' to `int'", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString(broken), cookies, "/Default/Home").Body);
+                Assert.Equal("", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies, "/Default/Home").Body);
+                Assert.Equal("cross domain is not allowed", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies, site.BaseUrl.Replace("127.0.0.1", "localhost") + "/Default/Home").Body);
+                Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies).Body);
 
                 Directory.CreateDirectory(site.Path2(Preview + "Models"));
                 File.WriteAllText(site.Path2(Preview + "Models/Broken.cs"), "");
-                string answer = PostWithReferer("Mode=saveeditortext&propertyName=Code&fileURL=" + Uri.EscapeDataString("~/PortletConfig/Sites/Default_Preview/Models/Broken.cs")
-                    + "&sourceCode=" + Uri.EscapeDataString(broken), site.BaseUrl + "/Default/Home");
+                string answer = site.Post("/Default/Home", "Mode=saveeditortext&propertyName=Code&fileURL=" + Uri.EscapeDataString("~/PortletConfig/Sites/Default_Preview/Models/Broken.cs")
+                    + "&sourceCode=" + Uri.EscapeDataString(broken), cookies, "/Default/Home").Body;
                 Assert.Contains("<td width='200'>Broken.cs</td><td width='100'>1</td><td width='500'>Cannot implicitly convert", answer);
                 Assert.Equal(broken, File2(Preview + "Models/Broken.cs"));
                 Assert.False(File.Exists(site.Path2("bin/DefaultSite_Model.dll")));

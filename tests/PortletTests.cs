@@ -146,6 +146,7 @@ namespace Portal.Tests
         {
             Assert.DoesNotContain("An expired note", page);
             Assert.DoesNotContain("A note for editors", page);
+            Assert.Contains("A note for editors", site.Get(Gallery, site.SignIn("editor", "editor123")).Body);
         }
 
         [Fact]

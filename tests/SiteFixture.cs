@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -87,11 +88,17 @@ namespace Portal.Tests
         public Response PostBack(Response page, string path, string fields, CookieContainer cookies = null, string referer = null)
         {
             string hidden = "";
-            foreach (Match m in Regex.Matches(page.Body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            foreach (Match m in HiddenFields(page.Body))
                 if (!fields.Contains(m.Groups[1].Value + "="))
                     hidden += m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
             string action = WebUtility.HtmlDecode(Regex.Match(page.Body, "<form[^>]* action=\"([^\"]*)\"").Groups[1].Value);
             return Post(new Uri(new Uri(BaseUrl + path), action).PathAndQuery, hidden + fields, cookies, referer);
+        }
+
+        /// <summary>The ASP.NET hidden fields (__VIEWSTATE and the like) of a page: name in group 1, value in group 2.</summary>
+        public static MatchCollection HiddenFields(string body)
+        {
+            return Regex.Matches(body, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"");
         }
 
         /// <summary>Signs in on the Login page's UserLogin control and returns the session's cookies.</summary>
@@ -115,7 +122,7 @@ namespace Portal.Tests
             request.CookieContainer = cookies ?? new CookieContainer();
             request.UserAgent = "Mozilla/5.0 (X11; Linux x86_64) Chrome/120.0 Safari/537.36";
             if (referer != null)
-                request.Referer = BaseUrl + referer;
+                request.Referer = referer.StartsWith("http") ? referer : BaseUrl + referer;
             if (form != null)
             {
                 byte[] body = Encoding.UTF8.GetBytes(form);
@@ -160,6 +167,34 @@ namespace Portal.Tests
         public string Location;
         public string ContentType;
         public string Body;
+    }
+
+    /// <summary>Keeps copies of files and folders of the test site and puts them back (or removes what was absent).</summary>
+    public sealed class Restore : IDisposable
+    {
+        private readonly Dictionary<string, string> copies = new Dictionary<string, string>();
+
+        public Restore(SiteFixture site, params string[] relatives)
+        {
+            foreach (string relative in relatives)
+            {
+                string path = site.Path2(relative.TrimEnd('/'));
+                string copy = Path.Combine(Path.GetTempPath(), "site-restore-" + Guid.NewGuid().ToString("N"));
+                if (File.Exists(path) || Directory.Exists(path))
+                    SiteFixture.Run("cp", "-a " + path + " " + copy);
+                copies[path] = copy;
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (KeyValuePair<string, string> item in copies)
+            {
+                SiteFixture.Run("rm", "-rf " + item.Key);
+                if (File.Exists(item.Value) || Directory.Exists(item.Value))
+                    SiteFixture.Run("mv", item.Value + " " + item.Key);
+            }
+        }
     }
 
     public class VirtualDirectoryFixture : SiteFixture

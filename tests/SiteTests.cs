@@ -116,34 +116,6 @@ namespace Portal.Tests
             return sink;
         }
 
-        /// <summary>Keeps copies of files and folders of the test site and puts them back (or removes what was absent).</summary>
-        private sealed class Restore : IDisposable
-        {
-            private readonly Dictionary<string, string> copies = new Dictionary<string, string>();
-
-            public Restore(SiteFixture site, params string[] relatives)
-            {
-                foreach (string relative in relatives)
-                {
-                    string path = site.Path2(relative.TrimEnd('/'));
-                    string copy = Path.Combine(Path.GetTempPath(), "site-restore-" + Guid.NewGuid().ToString("N"));
-                    if (File.Exists(path) || Directory.Exists(path))
-                        SiteFixture.Run("cp", "-a " + path + " " + copy);
-                    copies[path] = copy;
-                }
-            }
-
-            public void Dispose()
-            {
-                foreach (KeyValuePair<string, string> item in copies)
-                {
-                    SiteFixture.Run("rm", "-rf " + item.Key);
-                    if (File.Exists(item.Value) || Directory.Exists(item.Value))
-                        SiteFixture.Run("mv", item.Value + " " + item.Key);
-                }
-            }
-        }
-
         [Fact]
         public void VisitorCreatesASiteFromTheTemplateThatOpensOnceActivatedFromTheMail()
         {

@@ -50,6 +50,7 @@ namespace Portal.Tests
             Assert.Contains("Redirect.aspx", expired.Location);
             Response members = site.Get("/Default/members");
             Assert.DoesNotContain("Members only area", members.Body);
+            Assert.Contains("Members only area", site.Get("/Default/members", site.SignIn("editor", "editor123")).Body);
         }
 
         [Fact]

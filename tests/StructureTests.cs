@@ -131,35 +131,6 @@ namespace Portal.Tests
             return control + "%24SiteTreeView=" + Uri.EscapeDataString(state) + "&" + control + "%24" + button + ".x=1&" + control + "%24" + button + ".y=1";
         }
 
-        /// <summary>Snapshots files of the test site; Dispose (run by using, in its finally) puts them back or removes them.</summary>
-        private sealed class Kept : IDisposable
-        {
-            private readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-
-            public Kept(SiteFixture site, string[] relative)
-            {
-                foreach (string r in relative)
-                {
-                    string file = site.Path2(r);
-                    files[file] = File.Exists(file) ? File.ReadAllBytes(file) : null;
-                }
-            }
-
-            public void Dispose()
-            {
-                foreach (KeyValuePair<string, byte[]> f in files)
-                    if (f.Value != null)
-                        File.WriteAllBytes(f.Key, f.Value);
-                    else if (File.Exists(f.Key))
-                        File.Delete(f.Key);
-            }
-        }
-
-        private Kept Keep(params string[] relative)
-        {
-            return new Kept(site, relative);
-        }
-
         private void Edit(string file, string from, string to)
         {
             Assert.Contains(from, File.ReadAllText(site.Path2(file)));
@@ -172,7 +143,7 @@ namespace Portal.Tests
         public void PageTreeSaveWritesOrderNestingRenamesAndDeletions()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config", Preview + "Team.config"))
+            using (new Restore(site, Preview + "SiteDefault.config", Preview + "Team.config"))
             {
                 List<string[]> nodes = Nodes(site.Get(Designer, cookies).Body, "SiteMapNavigator1_SiteTreeView");
                 string state = "t=" + Id(nodes, "Portlets") + ":Gallery&" + Structure(nodes, "Team", "News", "About");
@@ -192,7 +163,7 @@ namespace Portal.Tests
         public void PageTreeServiceCopiesPastesDeletesAndRevertsPages()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config", Preview + "HomeClone.config", Preview + "News.config", Live + "News.config"))
+            using (new Restore(site, Preview + "SiteDefault.config", Preview + "HomeClone.config", Preview + "News.config", Live + "News.config"))
             {
                 Assert.Equal("<div>Home</div>", Service("PageTreeService.aspx", "copy", "Home", cookies));
                 Assert.Contains("/Default/HomeClone?Preview=true", Service("PageTreeService.aspx", "paste", "Login", cookies));
@@ -214,7 +185,7 @@ namespace Portal.Tests
         public void PageWizardAddsEditsAndDeletesAPage()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config", Preview + "Products.config"))
+            using (new Restore(site, Preview + "SiteDefault.config", Preview + "Products.config"))
             {
                 Assert.Contains("New page has been created", Message(Send(Wizard("Home", "addpage"),
                     W + "PageKey=Products&" + W + "Title=Products&" + W + "VisibleCheckBox=on&" + W + "AllowPageCache=no&" + W + "SaveButton=Create+Page", cookies)));
@@ -241,7 +212,7 @@ namespace Portal.Tests
         public void StandAloneNavigatorSavesThePageTreeAndTheOldNavigatorOpensTheWizard()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config"))
+            using (new Restore(site, Preview + "SiteDefault.config"))
             {
                 Response navigator = Open("/Default/Home?Target=~/Component/SiteMapNavigator.aspx&Preview=true&EditAdmin=true&EditMode=customize&action=customize", cookies);
                 Assert.Contains("data-value=\"TwoColumn\"", navigator.Body);
@@ -266,7 +237,7 @@ namespace Portal.Tests
             string folder = site.Path2(Preview + "LayoutTemplate/Wide");
             try
             {
-                using (Keep(Preview + "SiteDefault.config"))
+                using (new Restore(site, Preview + "SiteDefault.config"))
                 {
                     Assert.Contains("New Layout is created", Message(Send(Layouts("action=addpage"),
                         W + "LayoutName=Wide&" + W + "LayoutTitle=Wide+page&" + W + "Description=One+column&" + W + "CreateButton=Save", cookies)));
@@ -300,7 +271,7 @@ namespace Portal.Tests
         public void UsersAndRolesAreAddedEditedMovedAndDeletedInThePreview()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config"))
+            using (new Restore(site, Preview + "SiteDefault.config"))
             {
                 Response roleForm = Open(Portlet(Roles, "Home", "action=addrole"), cookies);
                 Assert.Contains("New useris added", Message(PostBack(roleForm, W + "RoleName=Writer&" + W + "Description=Writes+pages&" + W + "ActiveFlag=on&" + Box(roleForm, "AdminMenu") + "=AdminMenu&" + W + "ActionButton=Add", cookies)));
@@ -336,7 +307,7 @@ namespace Portal.Tests
         public void NewPageCopiesAChosenPageATemplatePageOrASharedTemplateAndAnExistingFileIsRefused()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config", Preview + "Copied.config", Preview + "Derived.config", Preview + "Shared.config"))
+            using (new Restore(site, Preview + "SiteDefault.config", Preview + "Copied.config", Preview + "Derived.config", Preview + "Shared.config"))
             {
                 Edit(Preview + "SiteDefault.config", "View=\"About.config\" PageURL=\"about\" LayoutTemplateURL=\"" + TwoColumn + "\" Template=\"False\"",
                     "View=\"About.config\" PageURL=\"about\" LayoutTemplateURL=\"" + TwoColumn + "\" Template=\"True\"");
@@ -363,7 +334,7 @@ namespace Portal.Tests
         public void SharedPageTemplatesAreSavedFromAPageAndDeletedFromTheList()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep("PageTemplate/HomeCopy.config"))
+            using (new Restore(site, "PageTemplate/HomeCopy.config"))
             {
                 string save = W + "TemplateName=HomeCopy&" + W + "AllowPageCache=no&" + W + "SaveTemplateButton=Save+template";
                 Assert.Equal("Page template has been saved !", Message(Send(Wizard("Home", "editpage"), save, cookies)));
@@ -381,7 +352,7 @@ namespace Portal.Tests
         public void PagesRolesAndUsersMarkedNotToBeDeletedKeepTheirDeleteClosed()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config"))
+            using (new Restore(site, Preview + "SiteDefault.config"))
             {
                 Edit(Preview + "SiteDefault.config", "<Page Name=\"News\" ", "<Page Name=\"News\" AllowDelete=\"false\" ");
                 string news = Node(Config(), "Page", "News");
@@ -400,7 +371,7 @@ namespace Portal.Tests
         public void WizardShowsTheLayoutsPreviewImageAndLinksAChosenTemplatePageForEditing()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config"))
+            using (new Restore(site, Preview + "SiteDefault.config"))
             {
                 Edit(Preview + "SiteDefault.config", "<LayoutTemplate Name=\"TwoColumn\" ", "<LayoutTemplate Name=\"TwoColumn\" previewURL=\"~/Images/Site.png\" ");
                 Edit(Preview + "SiteDefault.config", "View=\"About.config\" PageURL=\"about\" LayoutTemplateURL=\"" + TwoColumn + "\" Template=\"False\"",
@@ -422,7 +393,7 @@ namespace Portal.Tests
             string folder = site.Path2(Preview + "LayoutTemplate/Wide");
             try
             {
-                using (Keep(Preview + "SiteDefault.config"))
+                using (new Restore(site, Preview + "SiteDefault.config"))
                 {
                     Send(Layouts("action=addpage"), W + "LayoutName=Wide&" + W + "LayoutTitle=Wide&" + W + "Description=One+column&" + W + "CreateButton=Save", cookies);
                     Response form = Open(Layouts("action=editpage&LayoutName=Wide"), cookies);
@@ -449,7 +420,7 @@ namespace Portal.Tests
         public void RoleRenameReachesItsUsersAndEveryAllowAndReservedOrTakenNamesAreRefused()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config"))
+            using (new Restore(site, Preview + "SiteDefault.config"))
             {
                 Response form = Open(Portlet(Roles, "Home", "action=editrole&RoleName=Editor"), cookies);
                 Assert.Contains("Role is updated", Message(PostBack(form, W + "RoleName=Author&" + W + "Description=Writes+articles&" + Box(form, "AdminMenu") + "=AdminMenu&" + W + "ActionButton=Update", cookies)));
@@ -470,7 +441,7 @@ namespace Portal.Tests
         public void UserFormRefusesTakenLoginsAndUnequalPasswordsAndANewPasswordReachesTheLiveSite()
         {
             CookieContainer cookies = site.SignIn("admin", "admin123");
-            using (Keep(Preview + "SiteDefault.config", Live + "SiteDefault.config"))
+            using (new Restore(site, Preview + "SiteDefault.config", Live + "SiteDefault.config"))
             {
                 string add = W + "Password=abc&" + W + "Mail=&" + W + "UserRoleList=Editor&" + W + "ActionButton=Add&" + W + "Login=";
                 Assert.Equal("Login already existes , please input new one !", Message(Send(Portlet(Users, "Home", "action=adduser"), add + "editor&" + W + "Password2=abc", cookies)));

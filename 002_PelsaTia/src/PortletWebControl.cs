@@ -12,6 +12,7 @@ using System.IO;
 using System.Xml.Xsl;
 using System.Xml.XPath;
 using System.Data.Odbc;
+using ICSharpCode.SharpZipLib.Zip;
 using System.Runtime.CompilerServices;
 using System.Net;
 using System.Text;
@@ -22,6 +23,7 @@ using System.Web.Routing;
 using System.Web.Caching;
 using System.Net.Security;
 using PelsaTia.CommonHelper;
+using ICSharpCode.SharpZipLib.GZip;
 namespace PelsaTia
 {
     public class PortletWebControl : CompositeControl

@@ -23,7 +23,6 @@ namespace Geekees.Common.Controls
         private readonly List<ASTreeViewNode> childNodes = new List<ASTreeViewNode>();
         private readonly List<KeyValuePair<string, string>> additionalAttributes = new List<KeyValuePair<string, string>>();
 
-        public ASTreeViewNode() : this("", "") { }
         public ASTreeViewNode(string text, string value)
         {
             NodeText = text;

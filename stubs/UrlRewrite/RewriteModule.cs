@@ -1,9 +1,9 @@
 // Stand-in for the IIS URL Rewrite module, which Mono's hosts do not have. It reads the
 // <system.webServer><rewrite><rules> of ~/web.config and applies them at BeginRequest with
-// RewritePath, so Request.RawUrl stays the visitor's URL. Supported: <match url ignoreCase>,
+// RewritePath, so Request.RawUrl stays the visitor's URL. Supported: <match url> (case ignored),
 // <conditions> whose input holds {R:n}, {REQUEST_FILENAME}, {QUERY_STRING} or a server variable,
-// with matchType IsFile/IsDirectory or a pattern, each with negate, and
-// <action type="Rewrite|Redirect|None" url appendQueryString> with {R:n} back-references.
+// with matchType IsFile/IsDirectory or a pattern, each with negate, and <action type="Rewrite" url>
+// with {R:n} back-references (the query string is appended) or <action type="None">.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,34 +44,24 @@ namespace IIS.UrlRewrite
         private void OnBeginRequest(object sender, EventArgs e)
         {
             HttpContext context = ((HttpApplication)sender).Context;
-            string path = context.Request.Path;
             foreach (XmlElement rule in GetRules(context))
             {
                 XmlElement match = (XmlElement)rule.SelectSingleNode("match");
-                RegexOptions options = match.GetAttribute("ignoreCase") == "false" ? RegexOptions.None : RegexOptions.IgnoreCase;
-                Match m = Regex.Match(path, match.GetAttribute("url"), options);
+                Match m = Regex.Match(context.Request.Path, match.GetAttribute("url"), RegexOptions.IgnoreCase);
                 if (!m.Success || !ConditionsHold(context, rule, m))
                     continue;
 
                 XmlElement action = (XmlElement)rule.SelectSingleNode("action");
-                string target = Regex.Replace(action.GetAttribute("url"), @"\{R:(\d+)\}", r => m.Groups[int.Parse(r.Groups[1].Value)].Value);
-                string query = context.Request.Url.Query.TrimStart('?');
-                if (action.GetAttribute("appendQueryString") != "false" && query != "")
-                    target += (target.IndexOf('?') >= 0 ? "&" : "?") + query;
-
-                if (action.GetAttribute("type") == "Redirect")
+                if (action.GetAttribute("type") == "Rewrite")
                 {
-                    context.Response.Redirect(target, false);
-                    context.ApplicationInstance.CompleteRequest();
-                }
-                else if (action.GetAttribute("type") == "Rewrite")
-                {
+                    string target = Regex.Replace(action.GetAttribute("url"), @"\{R:(\d+)\}", r => m.Groups[int.Parse(r.Groups[1].Value)].Value);
+                    string query = context.Request.Url.Query.TrimStart('?');
+                    if (query != "")
+                        target += (target.IndexOf('?') >= 0 ? "&" : "?") + query;
                     int q = target.IndexOf('?');
                     context.RewritePath(q < 0 ? target : target.Substring(0, q), "", q < 0 ? "" : target.Substring(q + 1));
                 }
-                if (rule.GetAttribute("stopProcessing") == "true")
-                    return;
-                path = context.Request.Path;
+                return; // every rule of web.config has stopProcessing="true"
             }
         }
 

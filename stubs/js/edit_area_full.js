@@ -1,7 +1,7 @@
 /* Stand-in for EditArea (edit_area_full.js), the textarea code editor that no package registry
  * serves. host/frontend.sh copies it to ~/TypeLibrary/Editor/EditArea/edit_area_full.js.
  * It offers what SourceCodeEditor.aspx and EditTextFile.aspx use: editAreaLoader.init({id, syntax,
- * font_size, allow_resize, word_wrap, ...}), getValue(id) and setValue(id, text). The textarea itself
+ * font_size, allow_resize, word_wrap, ...}) and getValue(id). The textarea itself
  * stays the editor (so its value is what the form posts): monospaced, with the Tab key inserting a
  * tab, and the syntax name shown above it. */
 (function () {
@@ -44,13 +44,6 @@
         getValue: function (id) {
             var area = document.getElementById(id);
             return area ? area.value : '';
-        },
-        setValue: function (id, text) {
-            var area = document.getElementById(id);
-            if (area) area.value = text;
-        },
-        delete_instance: function (id) {
-            delete settings[id];
         }
     };
 })();

@@ -9,9 +9,6 @@
     function pad(n) { return (n < 10 ? '0' : '') + n; }
 
     function CDate(y, m, d) {
-        this.year = function () { return y; };
-        this.month = function () { return m; };
-        this.day = function () { return d; };
         this.formatDate = function (format) {
             return String(format || 'mm/dd/yyyy').replace(/yyyy|yy|mm|m|dd|d/g, function (t) {
                 switch (t) {
@@ -51,8 +48,6 @@
             } else if (command === 'setDate') {
                 var d = parse(value);
                 input.val(d ? d.formatDate('yyyy-mm-dd') : '');
-            } else if (command === 'clear') {
-                input.val('');
             }
         });
     };
