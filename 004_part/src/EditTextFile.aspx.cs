@@ -205,7 +205,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
                 if (System.IO.File.Exists(Server.MapPath(requestFilePath)))
                 {
                     //#Add Validation For Server side code
-                    if (richeditor.Value.IndexOf("<script runat=\"server\">") != -1 || richeditor.Value.IndexOf("<script runat=server>") != -1 || richeditor.Value.IndexOf("<script runat='server'>") != -1)
+                    if (HasServerScript())
                     {
                         this.Errormsg.Text = "server side code can not be used in template ~";
                         return;
@@ -244,6 +244,11 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
                 this.Errormsg.Text = ex.Message;
             }
         }
+    }
+
+    private bool HasServerScript()
+    {
+        return richeditor.Value.IndexOf("<script runat=\"server\">") != -1 || richeditor.Value.IndexOf("<script runat=server>") != -1 || richeditor.Value.IndexOf("<script runat='server'>") != -1;
     }
 
     [WebMethod]
@@ -481,7 +486,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
 
     protected void ButtonCreate_Click(object sender, EventArgs e)
     {
-        if (richeditor.Value.IndexOf("<script runat=\"server\">") != -1 || richeditor.Value.IndexOf("<script runat=server>") != -1 || richeditor.Value.IndexOf("<script runat='server'>") != -1)
+        if (HasServerScript())
             this.Errormsg.Text = "server side code can not be used in template ~";
         else if (requestFilePath.Trim() != "" && !System.IO.File.Exists(Server.MapPath(requestFilePath)))
         {

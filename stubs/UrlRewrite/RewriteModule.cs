@@ -54,7 +54,7 @@ namespace IIS.UrlRewrite
                 XmlElement action = (XmlElement)rule.SelectSingleNode("action");
                 if (action.GetAttribute("type") == "Rewrite")
                 {
-                    string target = Regex.Replace(action.GetAttribute("url"), @"\{R:(\d+)\}", r => m.Groups[int.Parse(r.Groups[1].Value)].Value);
+                    string target = Expand(context, action.GetAttribute("url"), m);
                     string query = context.Request.Url.Query.TrimStart('?');
                     if (query != "")
                         target += (target.IndexOf('?') >= 0 ? "&" : "?") + query;
@@ -69,13 +69,7 @@ namespace IIS.UrlRewrite
         {
             foreach (XmlElement condition in rule.SelectNodes("conditions/add"))
             {
-                // {R:n} is a group of the match, {REQUEST_FILENAME} the requested file, {QUERY_STRING}
-                // the query and any other {NAME} the server variable of that name.
-                string input = Regex.Replace(condition.GetAttribute("input"), @"\{([^}]+)\}", v =>
-                    v.Groups[1].Value.StartsWith("R:") ? match.Groups[int.Parse(v.Groups[1].Value.Substring(2))].Value
-                    : v.Groups[1].Value == "REQUEST_FILENAME" ? context.Request.PhysicalPath
-                    : v.Groups[1].Value == "QUERY_STRING" ? context.Request.Url.Query.TrimStart('?')
-                    : context.Request.ServerVariables[v.Groups[1].Value]);
+                string input = Expand(context, condition.GetAttribute("input"), match);
                 string type = condition.GetAttribute("matchType");
                 bool holds = type == "IsDirectory" ? Directory.Exists(input) : type == "IsFile" ? File.Exists(input)
                     : Regex.IsMatch(input, condition.GetAttribute("pattern"), RegexOptions.IgnoreCase);
@@ -83,6 +77,17 @@ namespace IIS.UrlRewrite
                     return false;
             }
             return true;
+        }
+
+        // {R:n} is a group of the match, {REQUEST_FILENAME} the requested file, {QUERY_STRING}
+        // the query and any other {NAME} the server variable of that name.
+        private static string Expand(HttpContext context, string text, Match match)
+        {
+            return Regex.Replace(text, @"\{([^}]+)\}", v =>
+                v.Groups[1].Value.StartsWith("R:") ? match.Groups[int.Parse(v.Groups[1].Value.Substring(2))].Value
+                : v.Groups[1].Value == "REQUEST_FILENAME" ? context.Request.PhysicalPath
+                : v.Groups[1].Value == "QUERY_STRING" ? context.Request.Url.Query.TrimStart('?')
+                : context.Request.ServerVariables[v.Groups[1].Value]);
         }
     }
 }
