@@ -125,15 +125,21 @@ namespace Portal.Tests
         [Fact]
         public void CodeEditorsSaveTheFileAndPostPreviewsToEditTextFile()
         {
-            File.WriteAllText(site.Path2("SampleContent/code.txt"), "Code <before>");
-            Assert.Contains("Code &lt;before&gt;", Open("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/code.txt&ID=x"));
-            Submit("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/code.txt&ID=x", "code=Saved+by+CodeMirror&SaveButton=Save");
-            Assert.Equal("Saved by CodeMirror", File2("SampleContent/code.txt"));
-            Assert.Contains("function saveCodeEditor()", Open("Portlets", "SourceCodeEditor.aspx&path=/SampleContent/code.txt&ID=x"));
-            Submit("Portlets", "SourceCodeEditor.aspx&path=/SampleContent/code.txt&ID=x", "codeEditor=Saved+by+EditArea");
-            Assert.Equal("Saved by EditArea", File2("SampleContent/code.txt"));
-            Assert.Contains("$.post('/Component/EditTextFile.aspx', { path: '/SampleContent/remote.html', RemoteSave:'FileEdit'", Open("Portlets", "CodeMirrorEditor.aspx&path=/SampleContent/remote.html&ID=x"));
-            Assert.Contains("$.post('/Component/EditTextFile.aspx', { path: '/SampleContent/remote.html', RemoteSave:'FileEdit'", Open("Portlets", "SourceCodeEditor.aspx&path=/SampleContent/remote.html&ID=x"));
+            File.WriteAllText(site.Path2("SampleContent/code.html"), "Code <before>");
+            string mirror = "CodeMirrorEditor.aspx&path=/SampleContent/code.html&ID=x", area = "SourceCodeEditor.aspx&path=/SampleContent/code.html&ID=x";
+            string preview = "function PostProtletProperty(retValue) {$.post('/Component/EditTextFile.aspx', { path: '/SampleContent/code.html', RemoteSave:'FileEdit'";
+            string page = Open("Portlets", mirror);
+            Assert.Contains("Code &lt;before&gt;", page);
+            Assert.Contains("function saveCodeEditor() {document.getElementById('SaveButton').click();}", page);
+            page = Submit("Portlets", mirror, "code=Saved+by+CodeMirror&SaveButton=Save").Body;
+            Assert.Equal("Saved by CodeMirror", File2("SampleContent/code.html"));
+            Assert.Contains("function saveCodeEditor() {document.getElementById('SaveButton').click();}", page);
+            Assert.Contains(preview, page);
+            Assert.Contains("function saveCodeEditor()", Open("Portlets", area));
+            page = Submit("Portlets", area, "codeEditor=Saved+by+EditArea").Body;
+            Assert.Equal("Saved by EditArea", File2("SampleContent/code.html"));
+            Assert.Contains("document.forms[0].submit();}", page);
+            Assert.Contains(preview, page);
         }
 
         [Fact]

@@ -188,20 +188,22 @@ using System.Web.Services;
 			strTargetInitJScript = strTargetInitJScript + "targetObj=window.document.getElementById('code');";
 			
 						
-				if (!IsPostBack )
-				{
 
 						if (requestFilePath.Trim() != "")
 						{
-							string   strLine;
-							strLine = "";
-							requestFilePath = this.ResolveUrl (requestFilePath);
-							if ((File.Exists(Server.MapPath(requestFilePath))))
-								{
-									strLine = File.ReadAllText(Server.MapPath(requestFilePath));
-									code.Value =strLine;
-								}
-							fileURL.Value = this.requestFilePath;
+							if (!IsPostBack)
+							{
+								string   strLine;
+								strLine = "";
+								requestFilePath = this.ResolveUrl (requestFilePath);
+								if ((File.Exists(Server.MapPath(requestFilePath))))
+									{
+										strLine = File.ReadAllText(Server.MapPath(requestFilePath));
+										code.Value =strLine;
+									}
+								fileURL.Value = this.requestFilePath;
+							}
+							strTargetCloseJScript ="function saveCodeEditor() {document.getElementById('SaveButton').click();}";
 						}
 					else if (Request["EditMode"]==null)
 						{
@@ -218,9 +220,6 @@ using System.Web.Services;
 					 this.ClientScript.RegisterStartupScript(this.GetType(), "myclose", strTargetCloseJScript, true);	
 					 this.ClientScript.RegisterStartupScript(this.GetType(), "myAjax", str2Script, true);	
 					this.Page.ClientScript.RegisterClientScriptInclude("scriptmode", scriptmode);
-
-					  
-				}
 
 		}//Page Load
 

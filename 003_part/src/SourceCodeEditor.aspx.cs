@@ -165,37 +165,33 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
             scriptStr = scriptStr + "sourceObj=window.parent.document.getElementById('" + opener + "');";
         }
         scriptStr = scriptStr + "targetObj=window.document.getElementById('codeEditor');";
-        if (!IsPostBack)
+        if (requestFilePath.Trim() != "")
+        {
+            requestFilePath = ResolveUrl(requestFilePath);
+            if (!IsPostBack && File.Exists(Server.MapPath(requestFilePath)))
+            {
+
+                codeEditor.Value = File.ReadAllText(Server.MapPath(requestFilePath));
+            }
+            fileURL.Value = requestFilePath;
+            scriptCloseStr = "function saveCodeEditor() { document.getElementById('codeEditor').value = editAreaLoader.getValue('codeEditor');document.forms[0].submit();}";
+        }
+        else if (Request["EditMode"] == null)
         {
 
-            if (requestFilePath.Trim() != "")
-            {
-                requestFilePath = ResolveUrl(requestFilePath);
-                if (File.Exists(Server.MapPath(requestFilePath)))
-                {
-
-                    codeEditor.Value = File.ReadAllText(Server.MapPath(requestFilePath));
-                }
-                fileURL.Value = requestFilePath;
-                scriptCloseStr = "function saveCodeEditor() { document.getElementById('codeEditor').value = editAreaLoader.getValue('codeEditor');document.forms[0].submit();}";
-            }
-            else if (Request["EditMode"] == null)
-            {
-
-                scriptStr += "targetObj.value=sourceObj.value;";
-                scriptCloseStr = "function saveCodeEditor() { sourceObj.value = editAreaLoader.getValue('codeEditor');saveEditor(editAreaLoader.getValue('codeEditor'));}";
-            }
-            else
-            {
-
-                scriptStr += "targetObj.value=sourceObj.innerHTML;";
-                scriptCloseStr = "function saveCodeEditor()  { sourceObj.innerHTML = editAreaLoader.getValue('codeEditor');saveEditor(editAreaLoader.getValue('codeEditor'));}";
-            }
-            ClientScript.RegisterStartupScript(this.GetType(), "myopen", scriptStr, true);
-            ClientScript.RegisterStartupScript(this.GetType(), "closeScript", scriptCloseStr, true);
-            ClientScript.RegisterStartupScript(this.GetType(), "myAjax", callbackScript, true);
+            scriptStr += "targetObj.value=sourceObj.value;";
+            scriptCloseStr = "function saveCodeEditor() { sourceObj.value = editAreaLoader.getValue('codeEditor');saveEditor(editAreaLoader.getValue('codeEditor'));}";
         }
-        else if (requestFilePath.Trim() != "" && File.Exists(Server.MapPath(ResolveUrl(requestFilePath))))
+        else
+        {
+
+            scriptStr += "targetObj.value=sourceObj.innerHTML;";
+            scriptCloseStr = "function saveCodeEditor()  { sourceObj.innerHTML = editAreaLoader.getValue('codeEditor');saveEditor(editAreaLoader.getValue('codeEditor'));}";
+        }
+        ClientScript.RegisterStartupScript(this.GetType(), "myopen", scriptStr, true);
+        ClientScript.RegisterStartupScript(this.GetType(), "closeScript", scriptCloseStr, true);
+        ClientScript.RegisterStartupScript(this.GetType(), "myAjax", callbackScript, true);
+        if (IsPostBack && requestFilePath.Trim() != "" && File.Exists(Server.MapPath(ResolveUrl(requestFilePath))))
         {
             File.WriteAllText(Server.MapPath(ResolveUrl(requestFilePath)), codeEditor.Value);
         }
