@@ -128,12 +128,13 @@ namespace Portal.Tests
             File.WriteAllText(site.Path2("SampleContent/code.html"), "Code <before>");
             string mirror = "CodeMirrorEditor.aspx&path=/SampleContent/code.html&ID=x", area = "SourceCodeEditor.aspx&path=/SampleContent/code.html&ID=x";
             string preview = "function PostProtletProperty(retValue) {$.post('/Component/EditTextFile.aspx', { path: '/SampleContent/code.html', RemoteSave:'FileEdit'";
+            string mirrorOk = "function saveCodeEditor() {document.getElementById('SaveButton').click();}";
             string page = Open("Portlets", mirror);
             Assert.Contains("Code &lt;before&gt;", page);
-            Assert.Contains("function saveCodeEditor() {document.getElementById('SaveButton').click();}", page);
+            Assert.Contains(mirrorOk, page);
             page = Submit("Portlets", mirror, "code=Saved+by+CodeMirror&SaveButton=Save").Body;
             Assert.Equal("Saved by CodeMirror", File2("SampleContent/code.html"));
-            Assert.Contains("function saveCodeEditor() {document.getElementById('SaveButton').click();}", page);
+            Assert.Contains(mirrorOk, page);
             Assert.Contains(preview, page);
             Assert.Contains("function saveCodeEditor()", Open("Portlets", area));
             page = Submit("Portlets", area, "codeEditor=Saved+by+EditArea").Body;

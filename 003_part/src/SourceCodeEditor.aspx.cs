@@ -168,10 +168,17 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
         if (requestFilePath.Trim() != "")
         {
             requestFilePath = ResolveUrl(requestFilePath);
-            if (!IsPostBack && File.Exists(Server.MapPath(requestFilePath)))
+            if (File.Exists(Server.MapPath(requestFilePath)))
             {
 
-                codeEditor.Value = File.ReadAllText(Server.MapPath(requestFilePath));
+                if (IsPostBack)
+                {
+                    File.WriteAllText(Server.MapPath(requestFilePath), codeEditor.Value);
+                }
+                else
+                {
+                    codeEditor.Value = File.ReadAllText(Server.MapPath(requestFilePath));
+                }
             }
             fileURL.Value = requestFilePath;
             scriptCloseStr = "function saveCodeEditor() { document.getElementById('codeEditor').value = editAreaLoader.getValue('codeEditor');document.forms[0].submit();}";
@@ -191,10 +198,6 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
         ClientScript.RegisterStartupScript(this.GetType(), "myopen", scriptStr, true);
         ClientScript.RegisterStartupScript(this.GetType(), "closeScript", scriptCloseStr, true);
         ClientScript.RegisterStartupScript(this.GetType(), "myAjax", callbackScript, true);
-        if (IsPostBack && requestFilePath.Trim() != "" && File.Exists(Server.MapPath(ResolveUrl(requestFilePath))))
-        {
-            File.WriteAllText(Server.MapPath(ResolveUrl(requestFilePath)), codeEditor.Value);
-        }
 
 
 
