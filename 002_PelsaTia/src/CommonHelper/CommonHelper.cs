@@ -172,7 +172,7 @@ namespace PelsaTia.CommonHelper
         /// <summary>
         /// Build a quoted XPath string literal for the given value
         /// </summary>
-        private static string XPathLiteral(string value)
+        public static string XPathLiteral(string value)
         {
             if (value == null)
                 value = "";

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Web;
 using System.Security.Cryptography;
 using System.Text;
@@ -92,6 +93,22 @@ namespace PelsaTia.CommonHelper
             SHA256Managed sha256 = new SHA256Managed();
             byte[] hash = sha256.ComputeHash(bytes);
             return Convert.ToBase64String(hash);
+        }
+
+        /// <summary>
+        /// Map a virtual path taken from a request, kept inside the folder topURL
+        /// </summary>
+        /// <param name="url">virtual path from the request</param>
+        /// <param name="topURL">virtual path of the folder it must stay in</param>
+        /// <returns>physical path</returns>
+        public static string MapPathInside(string url, string topURL)
+        {
+            HttpServerUtility server = HttpContext.Current.Server;
+            string path = Path.GetFullPath(server.MapPath(url));
+            string top = Path.GetFullPath(server.MapPath(topURL)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            if (!path.StartsWith(top))
+                throw new HttpException(403, "Path outside " + topURL);
+            return path;
         }
 
         /// <summary>
