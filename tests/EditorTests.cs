@@ -120,6 +120,7 @@ namespace Portal.Tests
             foreach (string editor in new[] { "TinyMCEEditor.aspx", "CKEditor.aspx", "JColorPicker.aspx&Selected_Color=00ff00" })
                 Assert.Contains("$.post('/Component/PortletPropertyService.aspx', { PreviewViewConfig: '~/PortletConfig/Sites/Default_Preview/About.config', Page:'About', pName:'AboutText', pInstance:'1', PropertyName:'InnerHTML'",
                     Open("About", editor + "&PortletName=AboutText&Instance=1&ID=x&Property=InnerHTML"));
+            Assert.Contains("function closeCKEditor()", Open("About", "CKEditor.aspx&ID=x"));
         }
 
         [Fact]
@@ -176,6 +177,12 @@ namespace Portal.Tests
         {
             Submit("Portlets", "RoleSelectEditor.aspx&PortletName=TextBlock&Instance=1&RoleControlID=x", "UserRoleControl1%24UserRoleList%240=Admin&ReturnButton=OK");
             Assert.Matches("<Portlet Name=\"TextBlock\"(?:(?!</Portlet>).)*<Allow Name=\"Admin\" Action=\"Access\"", File2(Preview + "Portlets.config").Replace("\n", ""));
+            using (new Restore(site, Preview + "Portlets.config"))
+            {
+                File.WriteAllText(site.Path2(Preview + "Portlets.config"), File2(Preview + "Portlets.config").Replace("Name=\"HtmlFile\"", "Name=\"Tom's file\""));
+                Submit("Portlets", "RoleSelectEditor.aspx&PortletName=Tom's+file&Instance=1&RoleControlID=x", "UserRoleControl1%24UserRoleList%240=Admin&ReturnButton=OK");
+                Assert.Matches("<Portlet Name=\"Tom's file\"(?:(?!</Portlet>).)*<Allow Name=\"Admin\" Action=\"Access\"", File2(Preview + "Portlets.config").Replace("\n", ""));
+            }
         }
 
         [Fact]

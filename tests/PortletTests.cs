@@ -120,6 +120,13 @@ namespace Portal.Tests
             string target = "Target=~/Component/PortletAjaxService.aspx&PortletName=XmlInline&Instance=1&Mode=";
             Assert.Contains("PortLetContainer", Alone(target + "html"));
             Assert.Contains("<![CDATA[", Alone(target + "xml"));
+            using (new Restore(site, "SampleContent/intro.html"))
+            {
+                File.WriteAllText(site.Path2("SampleContent/intro.html"), "<p>if (a[b[0]]>1)</p>");
+                System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+                xml.LoadXml(Alone("Target=~/Component/PortletAjaxService.aspx&PortletName=HtmlFile&Instance=1&Mode=xml"));
+                Assert.Contains("<p>if (a[b[0]]>1)</p>", xml.DocumentElement.InnerText);
+            }
             Assert.Equal("<ul class=\"products\"><li>Desk costs 99</li></ul>", Alone(target + "data").Trim());
         }
 

@@ -191,6 +191,7 @@ namespace Portal.Tests
                 Assert.Matches("id=\"SiteListTree_AddSiteButton\"[^>]*PortletName=sitewizard[^>]*action=addsite", tree);
                 Assert.Matches("id=\"SiteListTree_DeleteSiteButton\"[^>]*PortletName=sitewizard[^>]*action=deletesite", tree);
 
+                Assert.Contains("<div>R&amp;D</div>", site.Get(SiteList + "copy&PageName=R%26D", super).Body);
                 Assert.Contains("<div>Club</div>", site.Get(SiteList + "copy&PageName=Club", super).Body);
                 Assert.Contains("/Default/ClubClone?Preview=true", site.Get(SiteList + "paste&PageName=Default", super).Body);
                 Assert.Matches("Name=\"ClubClone\"[^>]*Configuration=\"~/PortletConfig/Sites/ClubClone/SiteClub.config\"[^>]*Status=\"Added\"", Text("PortalSiteList.config"));

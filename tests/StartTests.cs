@@ -105,6 +105,8 @@ namespace Portal.Tests
             Assert.Contains("Welcome to the Default site", site.Get("/portal/Default").Body);
             Assert.Equal("/portal/Default", site.Get("/portal/").Location);
             Assert.Equal(site.BaseUrl + "/portal/", site.Get("/portal").Location);
+            site.Submit("/portal/Install/UpdateUrlRule.aspx", "Update=Update");
+            Assert.DoesNotContain("^/portal/portal/", File.ReadAllText(site.Path2("web.config")));
         }
     }
 }

@@ -148,7 +148,7 @@ using System.Web.Services;
 			string str2Script ="";
 			if (Request["PreviewViewConfig"]!=null && Request["Page"]!=null && Request["PortletName"]!=null && Request["Instance"]!=null  && Request["Property"] !=null)
 				{
-					str2Script = "function PostProtletProperty(retValue) { $.post('"+ strTargetAppPath +"', { PreviewViewConfig: '" + Request["PreviewViewConfig"].ToString() +  "', Page:'" + Request["Page"].ToString()+  "', pName:'" +  Request["PortletName"].ToString() +  "', pInstance:'" + Request["Instance"].ToString() + "', PropertyName:'"  + Request["Property"].ToString() + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
+					str2Script = "function PostProtletProperty(retValue) { $.post('"+ strTargetAppPath +"', { PreviewViewConfig: '" + HttpUtility.JavaScriptStringEncode(Request["PreviewViewConfig"].ToString()) +  "', Page:'" + HttpUtility.JavaScriptStringEncode(Request["Page"].ToString())+  "', pName:'" +  HttpUtility.JavaScriptStringEncode(Request["PortletName"].ToString()) +  "', pInstance:'" + HttpUtility.JavaScriptStringEncode(Request["Instance"].ToString()) + "', PropertyName:'"  + HttpUtility.JavaScriptStringEncode(Request["Property"].ToString()) + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
 				}
 				
 			if ((requestFilePath.IndexOf("LayoutTemplate")!=(0-1)) && (requestFilePath.EndsWith(".ascx")==true))
@@ -158,14 +158,14 @@ using System.Web.Services;
 					
 					this.redirectURL = RequestURl.Substring(0,RequestURl.IndexOf("?")) + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
 					
-					str2Script = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + requestFilePath +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');" +
-												"try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}}";
+					str2Script = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');" +
+												"try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}}";
 				}
 			else if ((requestFilePath.EndsWith(".asp")==true) || (requestFilePath.EndsWith(".htm")==true) || (requestFilePath.EndsWith(".html")==true) || (requestFilePath.EndsWith(".xml")==true))
 				{
 					this.redirectURL = this.ResolveUrl(requestFilePath);
-					str2Script = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + requestFilePath +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');" +
-												"try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}};";
+					str2Script = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');" +
+												"try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}};";
 				}				
 
 
@@ -178,11 +178,11 @@ using System.Web.Services;
 			if (Request["EditMode"]==null)
 				{
 			
-					strTargetInitJScript = strTargetInitJScript + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + idValue + "');";
+					strTargetInitJScript = strTargetInitJScript + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + HttpUtility.JavaScriptStringEncode(idValue) + "');";
 				}
 			else
 				{
-					strTargetInitJScript = strTargetInitJScript + "sourceObj=window.parent.document.getElementById('" + idValue + "');";
+					strTargetInitJScript = strTargetInitJScript + "sourceObj=window.parent.document.getElementById('" + HttpUtility.JavaScriptStringEncode(idValue) + "');";
 				}
 				
 			strTargetInitJScript = strTargetInitJScript + "targetObj=window.document.getElementById('code');";
@@ -432,8 +432,8 @@ using System.Web.Services;
 				
 
 						
-						buffDoc.Save(Server.MapPath(this.previewSiteURL));
 					}//end of record page.
+					buffDoc.Save(Server.MapPath(this.previewSiteURL));
 			} //try
 				catch(Exception)
 					{

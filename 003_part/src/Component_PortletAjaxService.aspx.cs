@@ -94,7 +94,7 @@ public class Component_PortletAjaxService : PropertyEditorPage
         if (Request["Mode"] != null && Request["Mode"].ToString().ToLower() == "xml")
         {
             portlet_Html = "<div id=\"PortletContainer\"><![CDATA["
-            + portlet_Html + "]]></div>";
+            + portlet_Html.Replace("]]>", "]]]]><![CDATA[>") + "]]></div>";
             result = "<?xml version=\"1.0\" encoding=\"utf-8\" ?>";
             result += portlet_Html;
 

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Xml;
 using System.Web.Profile;
 using PelsaTia;
+using PelsaTia.CommonHelper;
 
 
 public class Component_RoleSelectEditor : PropertyEditorPage
@@ -59,11 +60,11 @@ public class Component_RoleSelectEditor : PropertyEditorPage
 
         pageDoc = new XmlDocument();
         pageDoc.Load(Server.MapPath(uPageURL));
-        portletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "' and @Instance='" + portletInstance + "']");
+        portletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + " and @Instance=" + SiteUserHelper.XPathLiteral(portletInstance) + "]");
         if (portletNode == null)
         {
             pageDoc.Load(Server.MapPath(uSiteKey));
-            portletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+            portletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
             if (portletNode != null)
             {
                 portletFrom = "site";
@@ -76,7 +77,7 @@ public class Component_RoleSelectEditor : PropertyEditorPage
                 {
                     shareConfigPath = Server.MapPath(shareConfigLink);
                     pageDoc.Load(shareConfigPath);
-                    portletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                    portletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                     if (portletNode == null)
                     {
                         Response.End();
@@ -146,7 +147,7 @@ public class Component_RoleSelectEditor : PropertyEditorPage
         {
             if (UserRoleControl1.RoleSelectList.Items[i].Selected)
             {
-                XmlNode allowNode = portletNode.SelectSingleNode("Allow[@Name='" + UserRoleControl1.RoleSelectList.Items[i].Value + "']");
+                XmlNode allowNode = portletNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleControl1.RoleSelectList.Items[i].Value) + "]");
                 if (allowNode == null)
                 {
                     XmlNode roleList = pageDoc.CreateNode(XmlNodeType.Element, "Allow", "");
@@ -169,7 +170,7 @@ public class Component_RoleSelectEditor : PropertyEditorPage
             }
             else
             {
-                XmlNode allowNode = portletNode.SelectSingleNode("Allow[@Name='" + UserRoleControl1.RoleSelectList.Items[i].Value + "']");
+                XmlNode allowNode = portletNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleControl1.RoleSelectList.Items[i].Value) + "]");
                 if (allowNode != null)
                 {
                     allowNode.ParentNode.RemoveChild(allowNode);

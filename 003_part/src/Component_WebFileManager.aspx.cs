@@ -14,6 +14,7 @@ using PelsaTia.CommonHelper;
 public class Component_WebFileManager : PropertyEditorPage
 {
     protected System.Web.UI.HtmlControls.HtmlForm codeform;
+    private static readonly object configLock = new object();
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -38,31 +39,34 @@ public class Component_WebFileManager : PropertyEditorPage
                 Directory.CreateDirectory(siteRoot_Path);
             }
             string currentPagePath = Server.MapPath(configPath);
-            FileStream oStreamRead = new FileStream(file_configPath, FileMode.Open);
-            string strReplacedReadString = "";
-            using (StreamReader oCSSFileRead = new StreamReader(oStreamRead))
+            lock (configLock)
             {
-                while (oCSSFileRead.Peek() >= 0)
+                FileStream oStreamRead = new FileStream(file_configPath, FileMode.Open);
+                string strReplacedReadString = "";
+                using (StreamReader oCSSFileRead = new StreamReader(oStreamRead))
                 {
-                    string strtemp = oCSSFileRead.ReadLine();
-                    if (strtemp.Contains("home_dir"))
+                    while (oCSSFileRead.Peek() >= 0)
                     {
-                        string new_dir = "$GLOBALS[\"home_dir\"]='" + siteRoot_Path.Replace("\\", "\\\\").Replace("'", "\\'") + "'";
-                        strtemp = new_dir;
+                        string strtemp = oCSSFileRead.ReadLine();
+                        if (strtemp.Contains("home_dir"))
+                        {
+                            string new_dir = "$GLOBALS[\"home_dir\"]='" + siteRoot_Path.Replace("\\", "\\\\").Replace("'", "\\'") + "'";
+                            strtemp = new_dir;
+                        }
+                        strReplacedReadString = strReplacedReadString + strtemp + "\r\n";
                     }
-                    strReplacedReadString = strReplacedReadString + strtemp + "\r\n";
                 }
-            }
-            oStreamRead.Close();
-            oStreamRead = new FileStream(file_configPath, FileMode.Truncate);
-            using (StreamWriter ww = new StreamWriter(oStreamRead))
-            {
-                ww.Write(strReplacedReadString);
-
-                ww.Close();
-
                 oStreamRead.Close();
+                oStreamRead = new FileStream(file_configPath, FileMode.Truncate);
+                using (StreamWriter ww = new StreamWriter(oStreamRead))
+                {
+                    ww.Write(strReplacedReadString);
 
+                    ww.Close();
+
+                    oStreamRead.Close();
+
+                }
             }
 
         }

@@ -24,7 +24,7 @@ public partial class Component_DatePicker : PropertyEditorPage
         }
         String scriptStr = "";
         scriptStr = "var sourceObj;var targetObj;";
-        scriptStr = scriptStr + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + opener + "');";
+        scriptStr = scriptStr + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + HttpUtility.JavaScriptStringEncode(opener) + "');";
         scriptStr = scriptStr + "targetObj=window.document.getElementById('" + CalendarControl.ClientID + "');";
         scriptStr += "targetObj.value=sourceObj.value;";
         ClientScript.RegisterStartupScript(this.GetType(), "myopen", scriptStr, true);

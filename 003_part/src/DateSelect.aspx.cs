@@ -29,12 +29,12 @@ public partial class Component_DateSelect : PropertyEditorPage
         String callbackScript = "";
         if (Request["PreviewViewConfig"] != null && Request["Page"] != null && Request["PortletName"] != null && Request["Instance"] != null && Request["Property"] != null)
         {
-            callbackScript = "function PostProtletProperty(retValue) { $.post('" + serviceURL + "', { PreviewViewConfig: '" + Request["PreviewViewConfig"].ToString() + "', Page:'" + Request["Page"].ToString() + "', pName:'" + Request["PortletName"].ToString() + "', pInstance:'" + Request["Instance"].ToString() + "', PropertyName:'" + Request["Property"].ToString() + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
+            callbackScript = "function PostProtletProperty(retValue) { $.post('" + serviceURL + "', { PreviewViewConfig: '" + HttpUtility.JavaScriptStringEncode(Request["PreviewViewConfig"].ToString()) + "', Page:'" + HttpUtility.JavaScriptStringEncode(Request["Page"].ToString()) + "', pName:'" + HttpUtility.JavaScriptStringEncode(Request["PortletName"].ToString()) + "', pInstance:'" + HttpUtility.JavaScriptStringEncode(Request["Instance"].ToString()) + "', PropertyName:'" + HttpUtility.JavaScriptStringEncode(Request["Property"].ToString()) + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
 
         }
         String scriptStr = "";
         scriptStr = "var sourceObj;var targetObj;";
-        scriptStr = scriptStr + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + opener + "');";
+        scriptStr = scriptStr + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + HttpUtility.JavaScriptStringEncode(opener) + "');";
         scriptStr = scriptStr + "targetObj=window.document.getElementById('inlineDatepicker');";
         if (!IsPostBack)
         {

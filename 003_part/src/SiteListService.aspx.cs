@@ -61,7 +61,7 @@ public partial class Component_SiteListService : System.Web.UI.Page
         if (action == "copy")
         {
             Session["CurrentSelectedSite"] = page;
-            PageResult = "<div>" + page + "</div>";
+            PageResult = "<div>" + HttpUtility.HtmlEncode(page) + "</div>";
         
         }
         else if (action == "delete")
@@ -133,7 +133,7 @@ public partial class Component_SiteListService : System.Web.UI.Page
         try
         {
              portletDoc.Load(siteListPath);
-             XmlNode selectSite = portletDoc.SelectSingleNode("//Site[@Name='" + targetPageName + "']");
+             XmlNode selectSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(targetPageName) + "]");
              if (selectSite != null)
              {
                  if (selectSite.Attributes["AllowDelete"] != null && selectSite.Attributes["AllowDelete"].Value.ToLower() == "false")
@@ -174,8 +174,8 @@ public partial class Component_SiteListService : System.Web.UI.Page
             {
                 originalPageName = Session["CurrentSelectedSite"].ToString();
                 portletDoc.Load(siteListPath);
-                XmlNode selectSite = portletDoc.SelectSingleNode("//Site[@Name='" + originalPageName + "']");
-                XmlNode TargetSelectSite = portletDoc.SelectSingleNode("//Site[@Name='" + targetSiteName + "']");
+                XmlNode selectSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(originalPageName) + "]");
+                XmlNode TargetSelectSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(targetSiteName) + "]");
                 if (selectSite != null && TargetSelectSite != null)
                 {
                     // clone a new site element
@@ -196,7 +196,7 @@ public partial class Component_SiteListService : System.Web.UI.Page
                     }
                     
                     // If the new site element exist, then to remove it
-                    XmlNode existSite = portletDoc.SelectSingleNode("//Site[@Name='" + pageName + "']");
+                    XmlNode existSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(pageName) + "]");
                     if (existSite != null)
                     {
                         TargetSelectSite.ParentNode.InsertAfter(targetSite, TargetSelectSite);

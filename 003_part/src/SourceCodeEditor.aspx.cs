@@ -92,7 +92,7 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
         String callbackScript = "";
         if (Request["PreviewViewConfig"] != null && Request["Page"] != null && Request["PortletName"] != null && Request["Instance"] != null && Request["Property"] != null)
         {
-            callbackScript = "function PostProtletProperty(retValue) { $.post('" + serviceURL + "', { PreviewViewConfig: '" + Request["PreviewViewConfig"].ToString() + "', Page:'" + Request["Page"].ToString() + "', pName:'" + Request["PortletName"].ToString() + "', pInstance:'" + Request["Instance"].ToString() + "', PropertyName:'" + Request["Property"].ToString() + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
+            callbackScript = "function PostProtletProperty(retValue) { $.post('" + serviceURL + "', { PreviewViewConfig: '" + HttpUtility.JavaScriptStringEncode(Request["PreviewViewConfig"].ToString()) + "', Page:'" + HttpUtility.JavaScriptStringEncode(Request["Page"].ToString()) + "', pName:'" + HttpUtility.JavaScriptStringEncode(Request["PortletName"].ToString()) + "', pInstance:'" + HttpUtility.JavaScriptStringEncode(Request["Instance"].ToString()) + "', PropertyName:'" + HttpUtility.JavaScriptStringEncode(Request["Property"].ToString()) + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
         }
 
 
@@ -101,14 +101,14 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
         {
             reAjaxScript = Request.UrlReferrer.AbsoluteUri;
             redirectURL = reAjaxScript.Substring(0, reAjaxScript.IndexOf("?")) + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
-            callbackScript = "function PostProtletProperty(retValue) {$.post('" + fileServiceURL + "', { path: '" + requestFilePath + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}}";
+            callbackScript = "function PostProtletProperty(retValue) {$.post('" + fileServiceURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}}";
 
         }
         else if (requestFilePath.EndsWith(".asp") || requestFilePath.EndsWith(".htm") || requestFilePath.EndsWith(".html") || requestFilePath.EndsWith(".xml"))
         {
             redirectURL = ResolveUrl(requestFilePath);
 
-            callbackScript = "function PostProtletProperty(retValue) {$.post('" + fileServiceURL + "', { path: '" + requestFilePath + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}};";
+            callbackScript = "function PostProtletProperty(retValue) {$.post('" + fileServiceURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}};";
         }
 
 
@@ -158,11 +158,11 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
         scriptStr = "var sourceObj;var targetObj;";
         if (Request["EditMode"] == null)
         {
-            scriptStr = scriptStr + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + opener + "');";
+            scriptStr = scriptStr + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + HttpUtility.JavaScriptStringEncode(opener) + "');";
         }
         else
         {
-            scriptStr = scriptStr + "sourceObj=window.parent.document.getElementById('" + opener + "');";
+            scriptStr = scriptStr + "sourceObj=window.parent.document.getElementById('" + HttpUtility.JavaScriptStringEncode(opener) + "');";
         }
         scriptStr = scriptStr + "targetObj=window.document.getElementById('codeEditor');";
         if (requestFilePath.Trim() != "")

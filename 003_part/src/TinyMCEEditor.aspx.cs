@@ -49,7 +49,7 @@ using System.Runtime.Remoting;
 			string str2Script ="";
 			if (Request["PreviewViewConfig"]!=null && Request["Page"]!=null && Request["PortletName"]!=null && Request["Instance"]!=null  && Request["Property"] !=null)
 				{
-					str2Script = "function PostProtletProperty(retValue) { $.post('"+ strTargetAppPath +"', { PreviewViewConfig: '" + Request["PreviewViewConfig"].ToString() +  "', Page:'" + Request["Page"].ToString()+  "', pName:'" +  Request["PortletName"].ToString() +  "', pInstance:'" + Request["Instance"].ToString() + "', PropertyName:'"  + Request["Property"].ToString() + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
+					str2Script = "function PostProtletProperty(retValue) { $.post('"+ strTargetAppPath +"', { PreviewViewConfig: '" + HttpUtility.JavaScriptStringEncode(Request["PreviewViewConfig"].ToString()) +  "', Page:'" + HttpUtility.JavaScriptStringEncode(Request["Page"].ToString())+  "', pName:'" +  HttpUtility.JavaScriptStringEncode(Request["PortletName"].ToString()) +  "', pInstance:'" + HttpUtility.JavaScriptStringEncode(Request["Instance"].ToString()) + "', PropertyName:'"  + HttpUtility.JavaScriptStringEncode(Request["Property"].ToString()) + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
 				}
 				
 			string strTargetInitJScript = "";
@@ -60,11 +60,11 @@ using System.Runtime.Remoting;
 			if (Request["EditMode"]==null)
 				{
 			
-					strTargetInitJScript = strTargetInitJScript + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + idValue + "');";
+					strTargetInitJScript = strTargetInitJScript + "sourceObj=getIFrameDocument('PropertyContainer').getElementById('" + HttpUtility.JavaScriptStringEncode(idValue) + "');";
 				}
 			else
 				{
-					strTargetInitJScript = strTargetInitJScript + "sourceObj=window.parent.document.getElementById('" + idValue + "');";
+					strTargetInitJScript = strTargetInitJScript + "sourceObj=window.parent.document.getElementById('" + HttpUtility.JavaScriptStringEncode(idValue) + "');";
 				}
 				
 			strTargetInitJScript = strTargetInitJScript + "targetObj=window.document.getElementById('tinyeditorarea');";

@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using System.Text.RegularExpressions;
 using System.Xml;
 
 public class Install_UpdateUrlRule : System.Web.UI.Page
@@ -27,7 +28,7 @@ public class Install_UpdateUrlRule : System.Web.UI.Page
             string appname = Request.ApplicationPath.Substring(1).Trim();
             if (appname != "")
             {
-                xml = xml.Replace("url=\"^/", "url=\"^/"+appname+"/");
+                xml = Regex.Replace(xml, "url=\"\\^/(?!" + Regex.Escape(appname) + "/)", "url=\"^/" + appname + "/");
                 doc.InnerXml = xml;
                 doc.Save(fileName);
 
