@@ -51,6 +51,7 @@ namespace Portal.Tests
             string editor = site.Get("/Default/Home", site.SignIn("editor", "editor123")).Body;
             Assert.Contains("Welcome editor", editor);
             Assert.DoesNotContain("EditMode", editor);
+            Assert.DoesNotContain("PublishButton", Mode(site.SignIn("editor", "editor123"), "customize"));
         }
 
         [Fact]

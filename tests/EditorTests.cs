@@ -189,6 +189,8 @@ namespace Portal.Tests
             Upload("Home", browser, "SiteFileBrowser1$fileUploader", "note.txt", "uploaded note", "SiteFileBrowser1$SiteFileView=s=" + folder + "&SiteFileBrowser1$UploadButton=Upload");
             Assert.Equal("uploaded note", File2(Preview + "LayoutTemplate/TwoColumn/note.txt"));
             Assert.Equal("uploaded note", File2("PortletConfig/Sites/Default/LayoutTemplate/TwoColumn/note.txt"));
+            Upload("Home", browser, "SiteFileBrowser1$fileUploader", "note.txt", "second note", "SiteFileBrowser1$SiteFileView=s=" + folder + "&SiteFileBrowser1$UploadButton=Upload");
+            Assert.Equal("second note", File2("PortletConfig/Sites/Default/LayoutTemplate/TwoColumn/note.txt"));
             string file = Regex.Match(Open("Home", browser), "<li data-id=\"(\\d+)\" data-value=\"[^\"]*/note.txt\"").Groups[1].Value;
             Submit("Home", browser, "SiteFileBrowser1%24SiteFileView=" + Uri.EscapeDataString("s=" + file) + "&SiteFileBrowser1%24DeleteButton=Delete");
             Assert.False(File.Exists(site.Path2(Preview + "LayoutTemplate/TwoColumn/note.txt")));

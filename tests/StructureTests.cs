@@ -145,14 +145,16 @@ namespace Portal.Tests
             CookieContainer cookies = site.SignIn("admin", "admin123");
             using (new Restore(site, Preview + "SiteDefault.config", Preview + "Team.config"))
             {
+                Edit(Preview + "SiteDefault.config", "<Page Name=\"Offer\"", "<Page Name=\"OfferClone\"");
                 List<string[]> nodes = Nodes(site.Get(Designer, cookies).Body, "SiteMapNavigator1_SiteTreeView");
-                string state = "t=" + Id(nodes, "Portlets") + ":Gallery&" + Structure(nodes, "Team", "News", "About");
+                string state = "t=" + Id(nodes, "Portlets") + ":Gallery," + Id(nodes, "OfferClone") + ":" + Uri.EscapeDataString("Bob's offer") + "&" + Structure(nodes, "Team", "News", "About");
                 Response saved = site.Submit(Designer, TreeSave("SiteMapNavigator1", state, "SaveSiteButton"), cookies);
                 Assert.Contains("TabSelect=0", saved.Location);
                 string config = Config();
                 Assert.Matches("<Page Name=\"About\"[^>]*>\\s*<Page Name=\"News\"", config);
                 Assert.Contains("Title=\"Gallery\"", Node(config, "Page", "Portlets"));
                 Assert.Contains("Status=\"Edited\"", Node(config, "Page", "Portlets"));
+                Assert.Contains("<Page Name=\"Bob's offer\" Title=\"Bob's offer\"", config);
                 Assert.DoesNotContain("Name=\"Team\"", config);
                 Assert.False(File.Exists(site.Path2(Preview + "Team.config")));
                 Assert.Matches("<Page Name=\"Members\"[^>]*>\\s*<Allow Name=\"Editor\" Action=\"Access\" />", config);
@@ -214,11 +216,13 @@ namespace Portal.Tests
             CookieContainer cookies = site.SignIn("admin", "admin123");
             using (new Restore(site, Preview + "SiteDefault.config"))
             {
+                Edit(Preview + "SiteDefault.config", "PageURL=\"team\" LayoutTemplateURL=\"\" Template=\"False\"", "PageURL=\"team\" LayoutTemplateURL=\"\"");
                 Response navigator = Open("/Default/Home?Target=~/Component/SiteMapNavigator.aspx&Preview=true&EditAdmin=true&EditMode=customize&action=customize", cookies);
                 Assert.Contains("data-value=\"TwoColumn\"", navigator.Body);
                 Response saved = PostBack(navigator, TreeSave("ctl02", Structure(Nodes(navigator.Body, "ctl02_SiteTreeView"), null, "Offer", "Home"), "SaveSiteButton"), cookies);
                 Assert.Contains("TabSelect=0", saved.Location);
                 Assert.Matches("<Page Name=\"Home\"[^>]*>\\s*<Page Name=\"Offer\"", Config());
+                Assert.Matches("<Page Name=\"About\"[^>]*>\\s*<Page Name=\"Team\"", Config());
 
                 string old = WebUtility.HtmlDecode(Open(Portlet("SiteMapNavigator", "Home", "EditAdmin=true"), cookies).Body);
                 Assert.Contains(">Old offer</a>", old);

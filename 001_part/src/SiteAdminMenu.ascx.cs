@@ -112,7 +112,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
             {
                 selectedEditMode = Request["EditMode"].ToString();
                 EditMode.SelectedValue = selectedEditMode;
-                if (selectedEditMode != "normal") AdminControPanel.Visible = true;
+                if (selectedEditMode != "normal") AdminControPanel.Visible = CheckUserPermission();
                 else AdminControPanel.Visible = false;
             }
             else
@@ -131,7 +131,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
                 }
 
             }
-            else if (Request["action"].ToString() == "preview")
+            else if (Request["action"] != null && Request["action"].ToString() == "preview")
             {
                 PreviewButton.CssClass = "SelectedAdminLinkButton";
             }
@@ -275,7 +275,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
         try
         {
             XmlDocument previewSite = new XmlDocument();
-            previewSite.Load(Server.MapPath(this.previewSiteURL));
+            previewSite.Load(CommonHelper.SecurityHelper.MapPathInside(this.previewSiteURL, SyririoGlobal.sitesTopURL));
             XmlNode res = previewSite.SelectSingleNode("//Resource[@URL='AdminMenu.ascx']");
             if (res != null)
             {
@@ -343,7 +343,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
 
         String UserID = CommonHelper.SiteUserHelper.GetUserID(this.Context);
 
-        string kSiteConfigPathAndFile = Server.MapPath(previewSiteURL);
+        string kSiteConfigPathAndFile = CommonHelper.SecurityHelper.MapPathInside(previewSiteURL, SyririoGlobal.sitesTopURL);
         string prodSiteConfigPathAndFile = Server.MapPath(prodSiteURL);
 
 
@@ -455,7 +455,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
             //fill edit button link
 
             string actionURL = "";
-            if (Request["action"].ToString() != null && Request["action"].ToString().Trim() != "")
+            if (Request["action"] != null && Request["action"].ToString().Trim() != "")
             {
                 if (Request["EditMode"] != null)
                 {
@@ -546,7 +546,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
 
             bool saved = false;
 
-            configPath = Server.MapPath(this.previewSiteURL);
+            configPath = CommonHelper.SecurityHelper.MapPathInside(this.previewSiteURL, SyririoGlobal.sitesTopURL);
             XmlDocument siteDoc = new XmlDocument();
             siteDoc.Load(configPath);
 
@@ -602,7 +602,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
 
         XmlDocument newDoc = new XmlDocument();
 
-        newDoc.Load(Server.MapPath(previewURL));
+        newDoc.Load(CommonHelper.SecurityHelper.MapPathInside(previewURL, SyririoGlobal.sitesTopURL));
 
         //split by '^'
         String[] listportlet = xmlstring.Split('^');
@@ -723,7 +723,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
 
         }
 
-        newDoc.Save(Server.MapPath(previewURL));
+        newDoc.Save(CommonHelper.SecurityHelper.MapPathInside(previewURL, SyririoGlobal.sitesTopURL));
     }
 
     private void LoadSharedPortletList(XmlDocument portletDoc)

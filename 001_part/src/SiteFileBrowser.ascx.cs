@@ -334,7 +334,7 @@ public partial class CommonControl_DesignControl_SiteFileBrowser : System.Web.UI
             fileName = fileName.Substring(fileName.LastIndexOf("\\") + 1);
 
             bool boolUpload = true;
-            string backList = "asp|aspx|php|perl|jsp";
+            string backList = "asp|aspx|ashx|asmx|config|php|perl|jsp";
 
             if ((uploadedFile.Attributes)["ExtType"] != "")
             {
@@ -369,7 +369,8 @@ public partial class CommonControl_DesignControl_SiteFileBrowser : System.Web.UI
                   SiteFileView.GetSelectedNode().ParentNode.AppendChild(treeNode);
 
                string designFilePath = physicalPath.Replace( "_Preview", "" );
-               System.IO.File.Copy(physicalPath, designFilePath);
+               if (designFilePath != physicalPath)
+                  System.IO.File.Copy(physicalPath, designFilePath, true);
 
                return currentFolderURL;
             }

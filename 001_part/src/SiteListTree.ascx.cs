@@ -115,7 +115,7 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
                         strTreeRoot += this.Request.ApplicationPath;
                     }
 
-                    webURLRoot += Request["siteURL"].ToString() + "?Page=" + Request["Page"].ToString() + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=5842ec35-6f01-4083-aa8c-66bff5ea8462&Instance=0&Design=true";
+                    webURLRoot += Request["siteURL"] + "?Page=" + Request["Page"] + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=5842ec35-6f01-4083-aa8c-66bff5ea8462&Instance=0&Design=true";
 
                     string operationURL = "";
 
@@ -150,7 +150,7 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
 
                         deleteSiteURL = strTreeRoot + "&action=editrole&RoleName=" + strFileName;
 
-                        onclickCMD = "return openEditor('" + operationURL + "','Edit Site');";
+                        onclickCMD = "return openEditor('" + HttpUtility.JavaScriptStringEncode(operationURL) + "','Edit Site');";
 
                         tn.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", onclickCMD));
                         tn.Tooltip = xml_Node[i].Attributes["Description"].Value;
@@ -177,11 +177,11 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
 
                     operationURL = "~/" + siteName + "?Page=Home&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true&action=addsite";
                     operationURL = ResolveUrl(operationURL);
-                    AddSiteButton.Attributes.Add("onclick", "openEditor('" + operationURL + "','Add user')");
+                    AddSiteButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(operationURL) + "','Add user')");
 
                     operationURL = "~/" + siteName + "?Page=Home&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true&action=deletesite";
                     operationURL = ResolveUrl(operationURL);
-                    DeleteSiteButton.Attributes.Add("onclick", "openEditor('" + operationURL + "','Add group')");
+                    DeleteSiteButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(operationURL) + "','Add group')");
 
                     SaveOriginalTreeNodes();
 

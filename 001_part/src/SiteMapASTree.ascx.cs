@@ -12,6 +12,8 @@ using System.Text;
 using System.IO;
 
 using Geekees.Common.Controls;
+using PelsaTia;
+using PelsaTia.CommonHelper;
 
 
 /// <summary>
@@ -115,12 +117,12 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
         {
             sb.Append(string.Format("[NODE DELETED]Original Node: {0}<br />", d));
 
-            XmlNode node = listNode.SelectSingleNode(".//Page[@Name='" + d + "']");
+            XmlNode node = listNode.SelectSingleNode(".//Page[@Name=" + SiteUserHelper.XPathLiteral(d) + "]");
             if (node != null)
             {
                 try
                 {
-                    File.Delete(Server.MapPath(siteRootURL + node.Attributes["View"].Value));
+                    File.Delete(SecurityHelper.MapPathInside(siteRootURL + node.Attributes["View"].Value, SyririoGlobal.sitesTopURL));
                 }
                 catch (Exception ex)
                 { 
@@ -171,7 +173,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
         if (!IsPostBack)
         {
             string delimt = "";
-            delimt = "~/" + Request["SiteName"].ToString();
+            delimt = "~/" + siteName;
             delimt = ResolveUrl(delimt);
 
             try
@@ -197,25 +199,25 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
 
                 SiteTreeView.RootNode.AppendChild(top);
 
-                string pageEditUrl = delimt + "?Page="+ Request["Page"].ToString() + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=CreatePageWizard&Instance=0&Design=true";
+                string pageEditUrl = delimt + "?Page="+ Request["Page"] + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=CreatePageWizard&Instance=0&Design=true";
                
                 string modeStr = "&action=addpage&EditAdmin=true&EditMode=" + Request["action"].ToString();
                 string completePageEditUrl = pageEditUrl + modeStr;
-                AddPageButton.Attributes.Add("onclick", "openEditor('" + completePageEditUrl + "','Add Page')");
+                AddPageButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(completePageEditUrl) + "','Add Page')");
                 
                 modeStr = "&action=deletepage&EditAdmin=true&EditMode=" + Request["action"].ToString();
                 completePageEditUrl = pageEditUrl + modeStr;
-                DeletePageButton.Attributes.Add("onclick", "openEditor('" + completePageEditUrl + "','Delete Page')");
+                DeletePageButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(completePageEditUrl) + "','Delete Page')");
 
                 modeStr = "&action=editpage&EditAdmin=true&EditMode=" + Request["action"].ToString();
                 completePageEditUrl = pageEditUrl + modeStr;
-                EditPageButton.Attributes.Add("onclick", "openEditor('" + completePageEditUrl + "','Edit Page')");
+                EditPageButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(completePageEditUrl) + "','Edit Page')");
 
                 pageEditUrl = delimt + "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true";
 
                 modeStr = "&action=editsite";
                 completePageEditUrl = pageEditUrl + modeStr;
-                SiteButton.Attributes.Add("onclick", "openEditor('" + completePageEditUrl + "','Site setting')");
+                SiteButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(completePageEditUrl) + "','Site setting')");
                 
                 
 
@@ -270,7 +272,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
         doc.Save(Server.MapPath(siteURL));
 
         //refresh mainPage layout
-        string refreshPage = "~/" + Request["SiteName"].ToString() + "/" + Request["Page"].ToString() + "?Preview=true&EditAdmin=true&action=" + Request["action"].ToString() + "&EditMode=" + Request["EditMode"].ToString() + "&TabSelect=0";
+        string refreshPage = "~/" + siteName + "/" + Request["Page"] + "?Preview=true&EditAdmin=true&action=" + Request["action"].ToString() + "&EditMode=" + Request["EditMode"].ToString() + "&TabSelect=0";
         Response.Redirect(refreshPage);
 
     }
@@ -297,7 +299,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
         {
             string pageName = node.ChildNodes[i].NodeValue;
             string pageTitle = node.ChildNodes[i].NodeText.Replace("(*)", "");
-            XmlNode srcNode = oldTop.SelectSingleNode("//Page[@Name='" + pageName + "']");
+            XmlNode srcNode = oldTop.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(pageName) + "]");
             if (srcNode != null)
             {
                 if (srcNode.Attributes["Title"].Value != pageTitle)
@@ -308,7 +310,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
                     }
                     srcNode.Attributes["Title"].Value = pageTitle;
                     //For copied page, convert it to normal page after renamed
-                    if (srcNode.Attributes["Name"].Value.Contains("Clone") && oldTop.SelectSingleNode("//Page[@Name='" + pageTitle + "']") == null)
+                    if (srcNode.Attributes["Name"].Value.Contains("Clone") && oldTop.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(pageTitle) + "]") == null)
                     {
                         srcNode.Attributes["Name"].Value = pageTitle;
                     }
@@ -375,7 +377,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
 
         ASTreeViewLinkNode pNode;
         //get tree node display
-        if (currentNode.Attributes["Template"].Value.ToLower() == "true")
+        if (currentNode.Attributes["Template"] != null && currentNode.Attributes["Template"].Value.ToLower() == "true")
             pNode = new ASTreeViewLinkNode(currentNode.Attributes["Title"].Value+"(*)", currentNode.Attributes["View"].Value);
         else
             pNode = new ASTreeViewLinkNode(currentNode.Attributes["Title"].Value, currentNode.Attributes["View"].Value);
@@ -386,7 +388,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
         pNode.NodeValue = currentNode.Attributes["Name"].Value;
         pNode.NodeIcon = "~/Images/html.png";
 
-        if (currentNode.Attributes["Name"].Value == Request["Page"].ToString())
+        if (currentNode.Attributes["Name"].Value == Request["Page"])
         {
             pNode.Selected = true;
         }

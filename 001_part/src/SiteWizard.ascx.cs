@@ -232,7 +232,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
         }
 
 
-        if (Request["action"] != null && Request["action"].ToString() != "editsite" && !allowAdmin)
+        if ((Request["action"] == null || Request["action"].ToString() != "editsite") && !allowAdmin)
         {
             ccJoin.ValidateCaptcha(CheckCaptcha.Text);
             if (!ccJoin.UserValidated)
@@ -245,7 +245,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
 
         if (Request["action"] != null && Request["action"].ToString() == "editsite")
         {
-            if (validateFlag)
+            if (validateFlag && allowAdmin)
             {
                 try
                 {
@@ -298,7 +298,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
         else if (Request["action"] != null && Request["action"].ToString() == "deletesite")
         {
             // mark the site deleted in the site list, as the site list's own delete does
-            if (validateFlag)
+            if (validateFlag && allowAdmin)
             {
                 XmlDocument siteDoc = new XmlDocument();
                 siteDoc.Load(Server.MapPath(uSiteKey));
