@@ -94,6 +94,8 @@ namespace Portal.Tests
             Assert.Contains("<a href='/Default/team' class='TabA'>Team</a>", about);
             Assert.DoesNotContain("/Default/Login\"", about);
             Assert.DoesNotContain("<a href='/Default/team'", site.Get("/Default/Home").Body);
+            Response framed = site.Get(Gallery + "?Target=~/ControlContainer.aspx&Control=~/Navigation/MenuNavigation.ascx&PortletName=SiteMenu&Instance=1", null, Gallery);
+            Assert.Contains("<li class=\"selectedItem\"><a href=\"/Default/portlets\">Portlets</a></li>", site.PostBack(framed, Gallery, "", null, Gallery).Body);
         }
 
         [Fact]

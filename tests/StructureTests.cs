@@ -393,7 +393,7 @@ namespace Portal.Tests
             string folder = site.Path2(Preview + "LayoutTemplate/Wide");
             try
             {
-                using (new Restore(site, Preview + "SiteDefault.config"))
+                using (new Restore(site, Preview + "SiteDefault.config", Preview + "LayoutTemplate"))
                 {
                     Send(Layouts("action=addpage"), W + "LayoutName=Wide&" + W + "LayoutTitle=Wide&" + W + "Description=One+column&" + W + "CreateButton=Save", cookies);
                     Response form = Open(Layouts("action=editpage&LayoutName=Wide"), cookies);
@@ -407,6 +407,12 @@ namespace Portal.Tests
                     Assert.Contains("Layout template is deleted", Message(Send(Layouts("action=deletepage&LayoutName=Wide"), W + "CreateButton=Save", cookies)));
                     Assert.Contains("Status=\"Deleted\"", Node(Config(), "LayoutTemplate", "Wide"));
                     Assert.False(File.Exists(folder + "/Wide.ascx"));
+                    Assert.Contains("already exists", Message(Send(Layouts("action=addpage"), W + "LayoutName=Wide&" + W + "LayoutTitle=Wide&" + W + "CreateButton=Save", cookies)));
+                    Assert.Equal(1, Regex.Matches(Config(), "<LayoutTemplate Name=\"Wide\"").Count);
+
+                    Send(Layouts("action=addpage"), W + "LayoutName=Ann%27s&" + W + "LayoutTitle=Ann&" + W + "CreateButton=Save", cookies);
+                    Assert.Contains("Layout template is updated", Message(Send(Layouts("action=editpage&LayoutName=Ann%27s"), W + "LayoutTitle=Ann+layout&" + W + "CreateButton=Save", cookies)));
+                    Assert.Contains("Title=\"Ann layout\"", Node(Config(), "LayoutTemplate", "Ann's"));
                 }
             }
             finally
@@ -434,6 +440,12 @@ namespace Portal.Tests
                 Assert.Equal("Please select new role name ", Message(Send(Portlet(Roles, "Home", "action=addrole"), W + "RoleName=Owner&" + W + "ActionButton=Add", cookies)));
                 Assert.Equal("Role already existes , please input new one !", Message(Send(Portlet(Roles, "Home", "action=addrole"), W + "RoleName=Admin&" + W + "ActionButton=Add", cookies)));
                 Assert.Equal(config, Config());
+
+                Edit(Preview + "SiteDefault.config", "Description=\"Writes articles\" Active=\"false\"", "Description=\"Writes articles\"");
+                Assert.Contains("Role is updated", Message(Send(Portlet(Roles, "Home", "action=editrole&RoleName=Author"), W + "RoleName=Author%27s+team&" + W + "Description=Writes&" + W + "ActiveFlag=on&" + W + "ActionButton=Update", cookies)));
+                Assert.Contains("Description=\"Writes\" AllowDelete=\"true\" Active=\"true\"", Node(Config(), "Role", "Author's team"));
+                Assert.Contains("value=\"Author&#39;s team\"", Open(Portlet(Roles, "Home", "action=editrole&RoleName=Author%27s+team"), cookies).Body);
+                Assert.Equal("Role already existes , please input new one !", Message(Send(Portlet(Roles, "Home", "action=addrole"), W + "RoleName=Author%27s+team&" + W + "ActionButton=Add", cookies)));
             }
         }
 

@@ -174,7 +174,7 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
                             formatURL += Request.ApplicationPath;
 
                         formatURL = Request["siteURL"].ToString() + "?Page=" + Request["Page"].ToString() + "&Target=" + sScriptEditor + "&path=" + Server.HtmlEncode(xn[i].Attributes["URL"].Value) + "&SiteURL=" + Request["SiteURL"].ToString() + "&browse=false";
-                        sOnclickScript = "return openEditor('" + formatURL + "','Template Edit');";
+                        sOnclickScript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(formatURL) + "','Template Edit');";
                         node.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", sOnclickScript));
 
                         node.Tooltip = xn[i].Attributes["Description"].Value;
@@ -197,7 +197,7 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
 
                     formatURL = Request["siteURL"].ToString() + "?Page=&Target=~/Component/PortletServiceProcess.aspx&Mode=html&SiteKey=" + siteURL + "&Max=true&PortletName=LayoutWizard&Instance=0&Design=true";
                     string goAction = "&action=addpage";
-                    this.AddPageButton.Attributes.Add("onclick", "openEditor('" + formatURL + goAction + "','Add layout')");
+                    this.AddPageButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(formatURL + goAction) + "','Add layout')");
 
                     // before the tree view build up and then save the nodes on this page load
                     // this is to keep track of the nodes for modification making
@@ -282,7 +282,7 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
         {
             sb.Append(string.Format("[NODE DELETED]Original Node: {0}<br />", originalNodesKey));
 
-            XmlNode pageNode = refNodee.SelectSingleNode("LayoutTemplate[@Name='" + originalNodesKey + "']");
+            XmlNode pageNode = refNodee.SelectSingleNode("LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(originalNodesKey) + "]");
             if (pageNode != null)
             {
                 try
@@ -330,7 +330,7 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
         XmlNode n = SaveTreeMap(SiteTreeView.RootNode.ChildNodes[0],
             top, backup);
         foreach (XmlNode deleted in top.SelectNodes("LayoutTemplate[@Status='Deleted']"))
-            if (n.SelectSingleNode("LayoutTemplate[@Name='" + deleted.Attributes["Name"].Value + "']") == null) n.AppendChild(deleted.CloneNode(false));
+            if (n.SelectSingleNode("LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(deleted.Attributes["Name"].Value) + "]") == null) n.AppendChild(deleted.CloneNode(false));
 
         top.InnerXml = n.InnerXml;
 
@@ -353,7 +353,7 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
         {
             string tagID = node.ChildNodes[i].NodeValue;
             string tagName = node.ChildNodes[i].NodeText;
-            XmlNode oldNode = oldTop.SelectSingleNode("//LayoutTemplate[@Name='" + tagID + "']");
+            XmlNode oldNode = oldTop.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(tagID) + "]");
 
             if (oldNode != null)
             {
@@ -366,7 +366,7 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
 
                     oldNode.Attributes["Title"].Value = tagName;
 
-                    if (oldNode.Attributes["Name"].Value.Contains("Clone") && oldTop.SelectSingleNode("//Page[@Name='" + tagName + "']") == null)
+                    if (oldNode.Attributes["Name"].Value.Contains("Clone") && oldTop.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(tagName) + "]") == null)
                     {
                         oldNode.Attributes["Name"].Value = tagName;
                     }

@@ -13,6 +13,7 @@ using System.Web.Caching;
 
 
 using PelsaTia;
+using PelsaTia.CommonHelper;
 
 public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI.UserControl
 {
@@ -73,7 +74,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
     private void BindForm()
     {
         XmlDocument layoutDoc = new XmlDocument();
-        layoutDoc.Load(Server.MapPath(uSiteKey));
+        layoutDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
         string layoutName="";
         if (Request["LayoutName"] != null)
@@ -81,7 +82,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
         else
             return; 
 
-        XmlNode LayoutNode = layoutDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name='" + layoutName + "']");
+        XmlNode LayoutNode = layoutDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(layoutName) + "]");
 
         if (LayoutNode != null)
         {
@@ -126,9 +127,9 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
     private void EditTemplate()
     {
         XmlDocument xmlDoc = new XmlDocument();
-        xmlDoc.Load(Server.MapPath(uSiteKey));
+        xmlDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
-        XmlNode layoutNode=xmlDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name='" + LayoutName.Text.Trim() + "']"); if (layoutNode!= null)
+        XmlNode layoutNode=xmlDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(LayoutName.Text.Trim()) + "]"); if (layoutNode!= null)
         {
             layoutNode.Attributes["Description"].Value = Description.Text.Trim();
             layoutNode.Attributes["Title"].Value = LayoutTitle.Text.Trim();
@@ -145,11 +146,11 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
                
             }
 
-            xmlDoc.Save(Server.MapPath(uSiteKey));
+            xmlDoc.Save(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
             string redirctPageURL=redirectURL.Substring(0,redirectURL.LastIndexOf("?")) + "?Page=" + uPageName + "&action=customize&TabSelect=1"; 
 
-            ErrorMsg.Text = "Layout template is updated  ! Please click <a href='" + redirctPageURL + "' target='_top' > here to visit </a>";
+            ErrorMsg.Text = "Layout template is updated  ! Please click <a href='" + HttpUtility.HtmlEncode(redirctPageURL) + "' target='_top' > here to visit </a>";
 
 
 
@@ -163,9 +164,9 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
     private void DeleteTemplate()
     {
         XmlDocument xmlDoc = new XmlDocument();
-        xmlDoc.Load(Server.MapPath(uSiteKey));
+        xmlDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
-        XmlNode layoutNode=xmlDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name='" + LayoutName.Text.Trim() + "']"); if (layoutNode!= null)
+        XmlNode layoutNode=xmlDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(LayoutName.Text.Trim()) + "]"); if (layoutNode!= null)
         {
            
 
@@ -181,14 +182,14 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
                
             }
 
-            xmlDoc.Save(Server.MapPath(uSiteKey));
+            xmlDoc.Save(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
             //delete the control file 
             File.Delete(Server.MapPath(layoutNode.Attributes["URL"].Value));
 
 
             string redirctPageURL=redirectURL.Substring(0,redirectURL.LastIndexOf("?")) + "?Page=" + uPageName + "&action=customize&TabSelect=1"; 
 
-            ErrorMsg.Text = "Layout template is deleted  ! Please click <a href='" + redirctPageURL + "' target='_top' > here to visit </a>";
+            ErrorMsg.Text = "Layout template is deleted  ! Please click <a href='" + HttpUtility.HtmlEncode(redirctPageURL) + "' target='_top' > here to visit </a>";
 
 
 
@@ -216,12 +217,15 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
             try
             {
 
-                xmlDoc.Load(Server.MapPath(uSiteKey));
+                xmlDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
                XmlNode themeNode=xmlDoc.DocumentElement.SelectSingleNode("//LayoutTemplate");
 
-
-               if (themeNode != null)
+               if (xmlDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(LayoutName.Text.Trim()) + "]") != null)
+               {
+                   ErrorMsg.Text = "Layout name already exists !";
+               }
+               else if (themeNode != null)
                {
                    XmlNode layoutNode = themeNode.Clone();
 
@@ -234,7 +238,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
                    string layoutURL = ""; 
 
                     string layoutDirURL=themeTopURL+ LayoutName.Text.Trim() + "/" ;
-                    string layoutDirKey=Server.MapPath(layoutDirURL);
+                    string layoutDirKey=SecurityHelper.MapPathInside(layoutDirURL, themeTopURL);
                     if (!Directory.Exists(layoutDirKey))
                     {
                         Directory.CreateDirectory(layoutDirKey);
@@ -264,15 +268,15 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
                     themeNode.ParentNode.AppendChild(layoutNode);
 
 
-                    string targetKey = Server.MapPath(layoutURL);
+                    string targetKey = SecurityHelper.MapPathInside(layoutURL, themeTopURL);
 
 
                     File.Copy(Server.MapPath(themeNode.Attributes["URL"].Value), targetKey);
-                    xmlDoc.Save(Server.MapPath(uSiteKey));
+                    xmlDoc.Save(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
                     string redirctPageURL=redirectURL.Substring(0,redirectURL.LastIndexOf("?")) + "?Page=" + uPageName + "&Preview=true&EditAdmin=true&EditMode=customize&action=customize";  
 
-                    ErrorMsg.Text = "New Layout is created ! Please click <a href='" + redirctPageURL + "' target='_top' > here to visit </a>";
+                    ErrorMsg.Text = "New Layout is created ! Please click <a href='" + HttpUtility.HtmlEncode(redirctPageURL) + "' target='_top' > here to visit </a>";
 
                }
 

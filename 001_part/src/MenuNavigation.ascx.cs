@@ -140,7 +140,7 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
                     menuList.Controls.Add(uTab);
                     MenuContainer.Controls.Add(menuList);
 
-                    if (menuNodeList[i].Attributes.GetNamedItem("Name").Value == Request["Page"].ToString())
+                    if (menuNodeList[i].Attributes.GetNamedItem("Name").Value == Request["Page"])
                     {                        
                         menuList.Attributes.Add("class", "selectedItem"); 
                     }
@@ -151,7 +151,7 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
 
 
 
-                    if (menuNodeList[i].Attributes.GetNamedItem("Name").Value.ToString() == Request["Page"].ToString())
+                    if (menuNodeList[i].Attributes.GetNamedItem("Name").Value.ToString() == Request["Page"])
                     {
                         //if this is the sub menu , need to populate it 
                         
@@ -167,9 +167,9 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
 
                             if (subNodeList[j].Attributes.GetNamedItem("PageURL") == null
                                 || subNodeList[j].Attributes.GetNamedItem("PageURL").Value == "")
-                                strTarget = "<a href='" + this.ResolveUrl("~/" + siteName + "/" + subNodeList[j].Attributes.GetNamedItem("Name").Value.ToString()) + "'";
+                                strTarget = "<a href='" + HttpUtility.HtmlEncode(this.ResolveUrl("~/" + siteName + "/" + subNodeList[j].Attributes.GetNamedItem("Name").Value.ToString())) + "'";
                             else
-                                strTarget = "<a href='" + this.ResolveUrl("~/" + siteName + "/" + subNodeList[j].Attributes.GetNamedItem("PageURL").Value.ToString()) + "'";
+                                strTarget = "<a href='" + HttpUtility.HtmlEncode(this.ResolveUrl("~/" + siteName + "/" + subNodeList[j].Attributes.GetNamedItem("PageURL").Value.ToString())) + "'";
                             
                             if (Request["Page"] != null)
                                 pageName = Request["Page"].ToString();
@@ -237,8 +237,6 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
     private void frmTabMenu_PreRender(object sender, EventArgs e)
     {
                   
-        if (!IsPostBack)
-        {
 
             if(MenuAlign=="center")
                 MenuContainer.Style.Add("text-align","center");
@@ -268,6 +266,5 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
 
 
 
-        }
     }
 }

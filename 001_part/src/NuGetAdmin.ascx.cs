@@ -136,8 +136,8 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
                         packageName = package.Title;
                     else
                         packageName = package.Id.ToString();
-                    tableString += "<td style='height:45px;'>" + packageName + "<br><br><a href='" + package.ProjectUrl + "' style='text-decoration:none;color:#4C1686;'target='_new'>" + package.ProjectUrl + "</a><br><br></td>";
-                    tableString += "<td>" + package.Description + "</td>";
+                    tableString += "<td style='height:45px;'>" + System.Web.HttpUtility.HtmlEncode(packageName) + "<br><br><a href='" + System.Web.HttpUtility.HtmlEncode(package.ProjectUrl) + "' style='text-decoration:none;color:#4C1686;'target='_new'>" + System.Web.HttpUtility.HtmlEncode(package.ProjectUrl) + "</a><br><br></td>";
+                    tableString += "<td>" + System.Web.HttpUtility.HtmlEncode(package.Description) + "</td>";
                     string packageStatus = "Installed";
                     string buttonClass = "Install";
                     string buttonValue = "Install";
@@ -232,8 +232,8 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
                         packageName = package.Title;
                     else
                         packageName = package.Id.ToString();
-                    tableString += "<td style='height:45px;'>" + packageName + "<br><br><a href='" + package.ProjectUrl + "' style='text-decoration:none;color:#4C1686;'target='_new'>" + package.ProjectUrl + "</a><br><br></td>";
-                    tableString += "<td>" + package.Description + "</td>";
+                    tableString += "<td style='height:45px;'>" + System.Web.HttpUtility.HtmlEncode(packageName) + "<br><br><a href='" + System.Web.HttpUtility.HtmlEncode(package.ProjectUrl) + "' style='text-decoration:none;color:#4C1686;'target='_new'>" + System.Web.HttpUtility.HtmlEncode(package.ProjectUrl) + "</a><br><br></td>";
+                    tableString += "<td>" + System.Web.HttpUtility.HtmlEncode(package.Description) + "</td>";
                     string packageStatus = "Installed";
                     string buttonClass = "Install";
                     string buttonValue = "Install";

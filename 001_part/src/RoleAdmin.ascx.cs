@@ -12,6 +12,7 @@ using System.Web.Caching;
 
 
 using PelsaTia;
+using PelsaTia.CommonHelper;
 
 public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserControl
 {
@@ -65,7 +66,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
         }
         
         portletDoc = new XmlDocument();
-        portletDoc.Load(Server.MapPath(uSiteKey));
+        portletDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
         if (!IsPostBack)
         {
@@ -78,7 +79,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
 
     private void BindRole()
     {
-        XmlNode RoleNode = portletDoc.DocumentElement.SelectSingleNode("//Site//Role[@Name='" + uRole + "']"); 
+        XmlNode RoleNode = portletDoc.DocumentElement.SelectSingleNode("//Site//Role[@Name=" + SiteUserHelper.XPathLiteral(uRole) + "]"); 
 
         if (RoleNode != null && uRole.Trim() !="" ){
             DeleteButton.Visible = true;
@@ -112,7 +113,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
             uResourceItem.Text = nodeResourceList[i].Attributes["Name"].Value;
             uResourceItem.Value = nodeResourceList[i].Attributes["Name"].Value;
 
-            XmlNode allowNode = nodeResourceList[i].SelectSingleNode("Allow[@Name='" + uRole + "']");
+            XmlNode allowNode = nodeResourceList[i].SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(uRole) + "]");
 
             if (allowNode != null) uResourceItem.Selected = true;
             else uResourceItem.Selected = false;
@@ -167,7 +168,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
                     //first change the user name if any
                     if (uRole != RoleName.Text)
                     {
-                        roleNode = portletDoc.DocumentElement.SelectSingleNode("//Role[@Name='" + RoleName.Text + "']");
+                        roleNode = portletDoc.DocumentElement.SelectSingleNode("//Role[@Name=" + SiteUserHelper.XPathLiteral(RoleName.Text) + "]");
                         if (roleNode != null) {
                             ErrorMsg.Text = "Role already existes , please change new name !";
                             return ;
@@ -175,10 +176,12 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
 
                         renameRole = true; 
                     }
-                     roleNode = portletDoc.DocumentElement.SelectSingleNode("//Role[@Name='" + uRole + "']");
+                     roleNode = portletDoc.DocumentElement.SelectSingleNode("//Role[@Name=" + SiteUserHelper.XPathLiteral(uRole) + "]");
 
                     roleNode.Attributes["Name"].Value = RoleName.Text;
                     roleNode.Attributes["Description"].Value = Description.Text;
+                    if (roleNode.Attributes["Active"] == null)
+                        roleNode.Attributes.Append(portletDoc.CreateAttribute("Active"));
                     roleNode.Attributes["Active"].Value = ActiveFlag.Checked.ToString().ToLower();
 
                     if (renameRole){
@@ -189,7 +192,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
                             userList[i].Attributes["Role"].Value = RoleName.Text;
                         }
 
-                        XmlNodeList nodeResourceList = portletDoc.DocumentElement.SelectNodes("//Allow[@Name='" + uRole + "']");
+                        XmlNodeList nodeResourceList = portletDoc.DocumentElement.SelectNodes("//Allow[@Name=" + SiteUserHelper.XPathLiteral(uRole) + "]");
 
                         for (int i = 0; i < nodeResourceList.Count; i++)
                             {
@@ -206,7 +209,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
                 else if (action == "add")
                 {
                     //first make sure we have not already have the Role
-                    roleNode = portletDoc.DocumentElement.SelectSingleNode("//Role[@Name='" + RoleName.Text + "']");
+                    roleNode = portletDoc.DocumentElement.SelectSingleNode("//Role[@Name=" + SiteUserHelper.XPathLiteral(RoleName.Text) + "]");
 
 
                     if (roleNode != null)
@@ -246,7 +249,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
                 }
                 else if (action == "delete")
                 {
-                    roleNode = portletDoc.DocumentElement.SelectSingleNode("//Role[@Name='" + uRole + "']");
+                    roleNode = portletDoc.DocumentElement.SelectSingleNode("//Role[@Name=" + SiteUserHelper.XPathLiteral(uRole) + "]");
 
                     if (roleNode != null)
                     {
@@ -267,9 +270,9 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
             
                 
 
-                portletDoc.Save(Server.MapPath(uSiteKey));
+                portletDoc.Save(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
-                ErrorMsg.Text += " ,Please click <a href='" + redirectURL + "' target='_top' > here to visit </a>";
+                ErrorMsg.Text += " ,Please click <a href='" + HttpUtility.HtmlEncode(redirectURL) + "' target='_top' > here to visit </a>";
             }
             catch (Exception ex)
             {
@@ -292,7 +295,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
                {
                 for (int i = 0; i < ResourceList.Items.Count; i++)
                 {
-                    XmlNode allowNode = nodeResourceList[i].SelectSingleNode("Allow[@Name='" + RoleName.Text + "']");
+                    XmlNode allowNode = nodeResourceList[i].SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(RoleName.Text) + "]");
 
                     if (ResourceList.Items[i].Selected)
                     {
@@ -324,7 +327,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
                 }
                }
                else {
-                   XmlNodeList allowNodeList = portletDoc.SelectNodes("//Resource/Allow[@Name='" + uRole + "']");
+                   XmlNodeList allowNodeList = portletDoc.SelectNodes("//Resource/Allow[@Name=" + SiteUserHelper.XPathLiteral(uRole) + "]");
                    for (int i = 0; i < allowNodeList.Count; i++)
                    {
                        allowNodeList[i].ParentNode.RemoveChild(allowNodeList[i]); 
