@@ -88,12 +88,12 @@ namespace Portal.Tests
             {
                 Assert.Contains("value=\"PelsaTia.PortletXmlControl\">XML and XSL</option>", Open("Home", "EditPortlet.aspx&PortletName=_new&Instance="));
                 string fields = "EditPortletAttributes1%24PortletTypeList=PelsaTia.PortletGeneralControl&EditPortletAttributes1%24CategoryList=Basic&EditPortletAttributes1%24Category=Content"
-                    + "&EditPortletAttributes1%24Instance=0&EditPortletAttributes1%24Type=PelsaTia.PortletGeneralControl&EditPortletAttributes1%24Name=Notice";
+                    + "&EditPortletAttributes1%24Instance=0&EditPortletAttributes1%24Type=PelsaTia.PortletGeneralControl&EditPortletAttributes1%24Name=Sam%27s";
                 Assert.Contains("Please input portlet title", Submit("Home", "EditPortlet.aspx&PortletName=_new&Instance=", fields + "&EditPortletAttributes1%24SaveButton.x=1&EditPortletAttributes1%24SaveButton.y=1").Body);
                 Submit("Home", "EditPortlet.aspx&PortletName=_new&Instance=", fields + "&EditPortletAttributes1%24Title=Notice+board&EditPortletAttributes1%24SaveButton.x=1&EditPortletAttributes1%24SaveButton.y=1");
-                Assert.Matches("<Category Name=\"Content\">(?:(?!</Category>).)*<Portlet Type=\"PelsaTia.PortletGeneralControl\"[^>]*Name=\"Notice\" Title=\"Notice board\"", File.ReadAllText(config).Replace("\n", ""));
-                Assert.Contains("Portlet has been removed", Submit("Home", "EditPortlet.aspx&PortletName=Notice&Instance=0", "EditPortletAttributes1%24RemoveButton=Remove").Body);
-                Assert.DoesNotContain("Name=\"Notice\"", File.ReadAllText(config));
+                Assert.Matches("<Category Name=\"Content\">(?:(?!</Category>).)*<Portlet Type=\"PelsaTia.PortletGeneralControl\"[^>]*Name=\"Sam's\" Title=\"Notice board\"", File.ReadAllText(config).Replace("\n", ""));
+                Assert.Contains("Portlet has been removed", Submit("Home", "EditPortlet.aspx&PortletName=Sam's&Instance=0", "EditPortletAttributes1%24RemoveButton=Remove").Body);
+                Assert.DoesNotContain("Name=\"Sam's\"", File.ReadAllText(config));
             }
             finally
             {
@@ -104,6 +104,8 @@ namespace Portal.Tests
         [Fact]
         public void EditPortletUploadsAFileIntoThePreviewSite()
         {
+            Upload("News", "EditPortlet.aspx&PortletName=NewsText&Instance=1", "EditPortletAttributes1$InnerHTMLFile", "", "", "EditPortletAttributes1$SaveButton.x=1&EditPortletAttributes1$SaveButton.y=1");
+            Assert.DoesNotContain("Name=\"InnerHTMLFile\" URL=\"\"", File2(Preview + "SiteDefault.config"));
             Upload("News", "EditPortlet.aspx&PortletName=NewsText&Instance=1", "EditPortletAttributes1$InnerHTMLFile", "story.html", "<p>Uploaded story</p>",
                 "EditPortletAttributes1$SaveButton.x=1&EditPortletAttributes1$SaveButton.y=1");
             Match file = Regex.Match(File2(Preview + "News.config"), "InnerHTMLFile=\"([^\"]*story.html)\"");

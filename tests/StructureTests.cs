@@ -205,6 +205,18 @@ namespace Portal.Tests
 
                 Assert.Contains("Page has been deleted", Message(Send(Wizard("Products", "deletepage"), W + "SaveButton=Delete+Page", cookies)));
                 Assert.Contains("Status=\"Deleted\"", Node(Config(), "Page", "Products"));
+
+                // a page named with a quote and without PageURL, and a typed URL for a page without one
+                Edit(Preview + "SiteDefault.config", "<Page Name=\"Portlets\" Title=\"Portlets\" Description=\"\" View=\"Portlets.config\" PageURL=\"portlets\" ", "<Page Name=\"Bob's\" Title=\"Portlets\" Description=\"\" View=\"Portlets.config\" ");
+                Edit(Preview + "SiteDefault.config", "View=\"Team.config\" PageURL=\"team\" ", "View=\"Team.config\" ");
+                form = Open(Wizard("Bob's", "editpage"), cookies);
+                Assert.Contains("Page=Bob\\u0027s", form.Body);
+                string message = Message(PostBack(form, W + "Title=Bob%27s+page&" + W + "AutomaticURL=on&" + W + "AllowPageCache=no&" + W + "SaveButton=Change+Page", cookies));
+                Assert.Contains("Page configuration has been updated", message);
+                Assert.Contains("/Default/Bob&#39;s?EditAdmin=true&amp;", message);
+                Assert.Contains("PageURL=\"Bob's page\"", Node(Config(), "Page", "Bob's"));
+                Assert.Contains("Page configuration has been updated", Message(Send(Wizard("Team", "editpage"), W + "Title=Team&" + W + "PageURL=our-team&" + W + "AllowPageCache=no&" + W + "SaveButton=Change+Page", cookies)));
+                Assert.Contains("PageURL=\"our-team\"", Node(Config(), "Page", "Team"));
             }
         }
 
@@ -290,9 +302,13 @@ namespace Portal.Tests
                     Assert.Contains(attribute, wendy);
                 Assert.Contains("<User Login=\"wendy\"", Regex.Match(Config(), "<Role Name=\"Editor\".*?</Role>", RegexOptions.Singleline).Value);
 
-                List<string[]> nodes = Nodes(site.Get(Designer, cookies).Body, "UserListNavigator_SiteTreeView");
+                Edit(Preview + "SiteDefault.config", "<User Login=\"editor\"", "<User Login=\"ed's\"");
+                string designer = site.Get(Designer, cookies).Body;
+                Assert.Contains("login=ed\\u0027s", designer);
+                List<string[]> nodes = Nodes(designer, "UserListNavigator_SiteTreeView");
                 Assert.Contains("TabSelect=2", site.Submit(Designer, TreeSave("UserListNavigator", Structure(nodes, null, "wendy", "Writer"), "SaveUserButton"), cookies).Location);
                 Assert.Matches("<Role Name=\"Writer\"[^>]*>\\s*<User Login=\"wendy\"[^>]*Role=\"Writer\"", Config());
+                Assert.Matches("<Role Name=\"Editor\"[^>]*>\\s*<User Login=\"ed's\"", Config());
 
                 Assert.Contains("User is deleted", Message(Send(Portlet(Users, "Home", "action=edituser&login=wendy"), W + "DeleteButton=Delete", cookies)));
                 Assert.Contains("Roleser is deleted", Message(Send(Portlet(Roles, "Home", "action=editrole&RoleName=Writer"), W + "DeleteButton=Delete", cookies)));

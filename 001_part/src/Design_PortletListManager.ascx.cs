@@ -89,7 +89,7 @@ public partial class Design_PortletListManager : System.Web.UI.UserControl
             Response.End();
         }
         // start gathering conmfig information
-        view = Server.MapPath(Request["ViewConfig"].ToString());
+        view = SecurityHelper.MapPathInside(Request["ViewConfig"].ToString(), SyririoGlobal.sitesTopURL);
 
         ///portal pages
         if (Request["keyword"] != null)
@@ -117,10 +117,10 @@ public partial class Design_PortletListManager : System.Web.UI.UserControl
         ViewManagerURL =  this.ResolveUrl(ViewManagerURL);
         String BrowseURL = ViewManagerURL + "?Target=~/Component/WebFileBrowser.aspx&SiteTopURL=" + this.Page.Request["PreviewSiteRootURL"].ToString() + "&SelectedPropertyValue=&Browser=&FileType=";
 
-        FileManager.Attributes.Add("onclick", "openEditor('"  + BrowseURL + "','Resource Manager')");
+        FileManager.Attributes.Add("onclick", "openEditor('"  + HttpUtility.JavaScriptStringEncode(BrowseURL) + "','Resource Manager')");
 
         String nugetURL = ViewManagerURL + "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=Nuget_Admin&Page=Home&Instance=0&Design=true";
-        NugetManager.Attributes.Add("onclick", "openEditor('" + nugetURL + "','Modules Manager')");
+        NugetManager.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(nugetURL) + "','Modules Manager')");
 
 
         if (!IsPostBack)
@@ -160,7 +160,7 @@ public partial class Design_PortletListManager : System.Web.UI.UserControl
     #region control PortalControlPanel
     public void RendorPageControl()
     {
-        PortalControlPanel.SiteConfigurePath = this.Page.Server.MapPath(siteURL);
+        PortalControlPanel.SiteConfigurePath = SecurityHelper.MapPathInside(siteURL, SyririoGlobal.sitesTopURL);
         PortalControlPanel.WebPage = this.Page;
         PortalControlPanel.PortletConfigurePath = view;
         PortalControlPanel.UserSelectedPortletList = _selectedPortletList;

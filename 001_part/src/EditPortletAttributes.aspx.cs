@@ -53,13 +53,13 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
     {
         mvcViewLocation = this.ResolveUrl(mvcViewLocation);
         if (Request["SiteKey"] != null)
-            configPath = Server.MapPath(Request["SiteKey"].ToString());
+            configPath = SecurityHelper.MapPathInside(Request["SiteKey"].ToString(), SyririoGlobal.sitesTopURL);
         if (Request["PreviewSiteKey"] != null)
-            configPath = Server.MapPath(Request["PreviewSiteKey"].ToString());
+            configPath = SecurityHelper.MapPathInside(Request["PreviewSiteKey"].ToString(), SyririoGlobal.sitesTopURL);
         if (Request["ViewConfig"] != null)
-            pagePath = Server.MapPath(Request["ViewConfig"].ToString());
+            pagePath = SecurityHelper.MapPathInside(Request["ViewConfig"].ToString(), SyririoGlobal.sitesTopURL);
         if (Request["PreviewViewConfig"] != null)
-            pagePath = Server.MapPath(Request["PreviewViewConfig"].ToString());
+            pagePath = SecurityHelper.MapPathInside(Request["PreviewViewConfig"].ToString(), SyririoGlobal.sitesTopURL);
         if (Request["Page"] != null)
             pageName = Request["Page"].ToString();
         if (Request["PortletName"] != null)
@@ -98,9 +98,9 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
     private void GetSelectedNode()
     {
         if (portletName != "_new") {
-            pagePortletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "' and @Instance='" + portletInstance + "']");
+            pagePortletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + " and @Instance=" + SiteUserHelper.XPathLiteral(portletInstance) + "]");
             if (pagePortletNode == null) {
-                selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                 portletFrom = "site";
 
                 if (selectedPortletNode == null) {
@@ -110,7 +110,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                         portletDoc.RemoveAll();
                         configPath = Server.MapPath(shareSiteConfigPath);
                         portletDoc.Load(configPath);
-                        selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                        selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                         if (selectedPortletNode == null)
                             Response.End();
                     }
@@ -120,7 +120,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                 portletFrom = "page";
 
                 if (UpdateCheckBox.Checked) {
-                    XmlNode tmp = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                    XmlNode tmp = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                     if(tmp==null){
                         XmlNode root = portletDoc.DocumentElement.SelectSingleNode("//PortletList");
                         string shareSiteConfigPath = root.Attributes["ShareListLink"].Value;
@@ -338,7 +338,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                 if (note.Attributes["Name"] == null || note.Attributes["Name"].Value.Trim() == "") {
                     saveResult.Text = "Error:Please input portlet unique name ! ";
                     return;
-                } else if (portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + note.Attributes["Name"].Value + "']") != null) {
+                } else if (portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(note.Attributes["Name"].Value) + "]") != null) {
                     saveResult.Text = "Error:Please define unique name ! ";
                     save = false;
                 }
@@ -390,7 +390,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
 
             } else {
                 if (pagePortletNode == null && note.Attributes["Category"] != null && note.Attributes["Category"].Value != "") {
-                    XmlNode oldNode = portletDoc.DocumentElement.SelectSingleNode("//PortletList/Category[@Name='" + note.Attributes["Category"].Value + "']");
+                    XmlNode oldNode = portletDoc.DocumentElement.SelectSingleNode("//PortletList/Category[@Name=" + SiteUserHelper.XPathLiteral(note.Attributes["Category"].Value) + "]");
                     if (oldNode != null && note.Attributes["Category"].Value == oldNode.Attributes["Name"].Value)
                     {
                         oldNode.AppendChild(note);
@@ -432,7 +432,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
 
                 pageDoc.Save(pagePath);
 
-                XmlNode editXmlNode = portletDoc.SelectSingleNode("//Page[@Name='" + Request["Page"].ToString() + "']");
+                XmlNode editXmlNode = portletDoc.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(Request["Page"].ToString()) + "]");
                 if(editXmlNode!=null && editXmlNode.Attributes["Status"]!=null){
                     editXmlNode.Attributes["Status"].Value = "Edited";
                 }else if (editXmlNode != null && editXmlNode.Attributes["Status"] == null)
@@ -444,7 +444,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                 portletDoc.Save(configPath);
 
                 if (UpdateCheckBox.Checked) {
-                    XmlNode updateNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                    XmlNode updateNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                     for (int i = 0; i < note.Attributes.Count; i++) {
                         if (updateNode.Attributes[note.Attributes[i].Name] != null)
                             updateNode.Attributes[note.Attributes[i].Name].Value = note.Attributes[i].Value;
@@ -541,7 +541,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                         saveContentToFile = false;
                         try{
                         if (content.Contains("PortletConfig")) {
-                            string CSPath = Server.MapPath(content);
+                            string CSPath = SecurityHelper.MapPathInside(content, siteConfigPath.Substring(0, siteConfigPath.LastIndexOf("/") + 1));
                             if (System.IO.File.Exists(CSPath))
                             {
                                 content = System.IO.File.ReadAllText(CSPath);
@@ -667,12 +667,18 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                         break;
                     }
                 }
-            } else typeLimitation = true;
+            } else {
+                typeLimitation = true;
+                tmpDir = GetContentDirectory(SaveToURL, fileName);
+                tmpDirLocation = Server.MapPath(tmpDir);
+            }
 
             if (uploadedFile.FileName != null && uploadedFile.FileName != "" && !typeLimitation) {
                 okMsg = "Error:file type are not supported for this attribute!";
                 return fileLocation;
             }
+            if (uploadedFile.FileName == null || uploadedFile.FileName == "")
+                return fileLocation;
             uploadedFile.SaveAs(tmpDirLocation + fileName);
             fileLocation = tmpDir + fileName;
 
@@ -689,7 +695,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
     private void RecordFileChange(string URLValue)
     {
         try {
-            XmlNode pageNode = portletDoc.SelectSingleNode("//Page[@Name='" + pageName + "']");
+            XmlNode pageNode = portletDoc.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(pageName) + "]");
             if (null == pageNode) return;
 
             if (pageNode.Attributes["Status"] != null) {
@@ -745,12 +751,12 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
     protected void RemoveButton_Click(object sender, System.EventArgs e)
     {
         try {
-            XmlNode note = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+            XmlNode note = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
             if (note != null) {
                 note.ParentNode.RemoveChild(note);
                 portletDoc.Save(configPath);
             } else {
-                note = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                note = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                 if (note != null) {
                     note.ParentNode.RemoveChild(note);
                 }

@@ -109,8 +109,8 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 try
                 {
                     XmlDocument siteDoc = new XmlDocument();
-                    siteDoc.Load(Server.MapPath(uSiteKey));
-                    XmlNode pageNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name='" + uPageName + "']");
+                    siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                    XmlNode pageNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(uPageName) + "]");
                     Title.Text = pageNode.Attributes["Title"].Value;
                     PageKey.Text = pageNode.Attributes["Name"].Value;
                     if (pageNode.Attributes["AllowDelete"] != null && pageNode.Attributes["AllowDelete"].Value.ToLower() == "false")
@@ -141,14 +141,14 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 try
                 {
                     XmlDocument siteDoc = new XmlDocument();
-                    siteDoc.Load(Server.MapPath(uSiteKey));
-                    XmlNode pageNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name='" + uPageName + "']");
+                    siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                    XmlNode pageNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(uPageName) + "]");
                     BindPageProperty(siteDoc, pageNode);
                     BindLayoutTemplateList();
                     if (pageNode.Attributes["LayoutTemplateURL"] != null)
                     {
                         string str_url = redirectURL + "&action=selectLayout&PreviewPageTemplateURL=" + pageNode.Attributes["LayoutTemplateURL"].Value + "&EditAdmin=false";
-                        string str_script = "openDialogue('Template View','" + str_url + "');";
+                        string str_script = "openDialogue('Template View','" + HttpUtility.JavaScriptStringEncode(str_url) + "');";
                         layoutIcon.Attributes.Add("onclick", str_script);
                         LayoutTemplateList.SelectedValue = pageNode.Attributes["LayoutTemplateURL"].Value;
                     }
@@ -168,7 +168,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 if (LayoutTemplateList.SelectedValue != null)
                 {
                     string str_url = redirectURL + "&action=selectLayout&PreviewPageTemplateURL=" + LayoutTemplateList.SelectedValue + "&EditAdmin=false";
-                    string str_script = "openDialogue('Template View','" + str_url + "');";
+                    string str_script = "openDialogue('Template View','" + HttpUtility.JavaScriptStringEncode(str_url) + "');";
                     layoutIcon.Attributes.Add("onclick", str_script);
 
                 }
@@ -180,7 +180,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 string timeNow = redirectPage;
                 timeNow = this.ResolveUrl(timeNow);
                 string str_url1 = Request["SiteURL"].ToString() + "?Target=/Component/SelectFromPage.aspx&SiteTopURL=" + this.Page.Request["SiteRootURL"].ToString() + "&SelectedPropertyValue=" + timeNow + "&Browser=&ID=" + copyPageFrom.ClientID + "&Opener=Editorframe";
-                string str_script1 = "openFrameDialogue('Select Page','" + str_url1 + "','','');";
+                string str_script1 = "openFrameDialogue('Select Page','" + HttpUtility.JavaScriptStringEncode(str_url1) + "','','');";
                 CopyImage.Attributes.Add("onclick", str_script1);
 
 
@@ -265,7 +265,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             if (PageTemplateList.SelectedValue != "")
             {
                 string str_url = redirectURL.Substring(0, redirectURL.LastIndexOf("?") + 1) + "Page=" + PageTemplateList.SelectedValue + "&EditAdmin=false";
-                string str_script = "openFrameDialogue('Template View','" + str_url + "','','');";
+                string str_script = "openFrameDialogue('Template View','" + HttpUtility.JavaScriptStringEncode(str_url) + "','','');";
                 PreviewLinkImage.Attributes.Add("onclick", str_script);
                 PreviewLinkImage.Visible = true;
             }
@@ -286,7 +286,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         PageTemplateList.Items.Add(templateItem);
 
         XmlDocument siteDoc = new XmlDocument();
-        siteDoc.Load(Server.MapPath(uSiteKey));
+        siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
         XmlNodeList pageList = siteDoc.DocumentElement.SelectNodes("//Page[@Template='True']");
         if (pageList != null)
         {
@@ -305,7 +305,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         if (PageTemplateList.SelectedValue != "")
         {
             string str_url = redirectURL.Substring(0, redirectURL.LastIndexOf("?") + 1) + "Page=" + PageTemplateList.SelectedValue + "&EditAdmin=false";
-            string str_script = "openDialogue('Layout View','" + str_url + "');";
+            string str_script = "openDialogue('Layout View','" + HttpUtility.JavaScriptStringEncode(str_url) + "');";
             PreviewLinkImage.Attributes.Add("onclick", str_script);
 
         }
@@ -318,7 +318,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         ListItem templateItem = new ListItem();
 
         XmlDocument siteDoc = new XmlDocument();
-        siteDoc.Load(Server.MapPath(uSiteKey));
+        siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
         XmlNodeList layoutList = siteDoc.DocumentElement.SelectNodes("//LayoutTemplate");
         if (layoutList != null)
         {
@@ -392,14 +392,14 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 pageConfigURL = uPageKey + ".config";
 
                 XmlDocument siteDoc = new XmlDocument();
-                siteDoc.Load(Server.MapPath(uSiteKey));
+                siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
                 XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//PageList");
 
                 XmlNode newNode = null;
                 XmlNode refNode = null;
                 if (siteNode != null)
                 {
-                    refNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name='" + uPageName + "']");
+                    refNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(uPageName) + "]");
                     if (refNode == null) refNode = siteDoc.DocumentElement.SelectSingleNode("//Page");
                     newNode = refNode.CloneNode(false);
                     newNode.Attributes["Name"].Value = uPageKey;
@@ -527,7 +527,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 siteDoc.Save(Server.MapPath(uSiteKey));
                 string visitURL = "~/" + Request["SiteName"].ToString() + "/" + PageKey.Text + "?EditAdmin=true&action=" + Request["EditMode"] + "&EditMode=" + Request["EditMode"] + "&Preview=false";
                 visitURL = this.ResolveUrl(visitURL);
-                ErrorMsg.Text = "New page has been created ! Please click <a href='" + visitURL + "' target='_top' > Here to visit </a>";
+                ErrorMsg.Text = "New page has been created ! Please click <a href='" + HttpUtility.HtmlAttributeEncode(visitURL) + "' target='_top' > Here to visit </a>";
 
             }
             catch (Exception excep)
@@ -553,10 +553,10 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             {
 
                 XmlDocument siteDoc = new XmlDocument();
-                siteDoc.Load(Server.MapPath(uSiteKey));
+                siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
                 XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//PageList");
                 XmlNodeList pageNodeList = siteNode.SelectNodes("Page");
-                XmlNode refNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name='" + uPageName + "']");
+                XmlNode refNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(uPageName) + "]");
                 if (Request["action"].ToString() == "deletepage")
                 {
 
@@ -582,7 +582,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                                 if (File.Exists(deletedFilePath))
                                 {
                                     pageDoc.Load(deletedFilePath);
-                                    XmlNodeList referPortletNodeList = pageDoc.SelectNodes("//Portlet[@ReferPage='" + refNode.Attributes["Name"].Value + "']");
+                                    XmlNodeList referPortletNodeList = pageDoc.SelectNodes("//Portlet[@ReferPage=" + SiteUserHelper.XPathLiteral(refNode.Attributes["Name"].Value) + "]");
                                     for (int j = 0; j < referPortletNodeList.Count; j++)
                                     {
                                         referPortletNodeList[j].Attributes["ReferPage"].Value = "";
@@ -641,22 +641,22 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                     if (Request["PreviewViewConfig"] != null)
                     {
                         XmlDocument templateDoc = new XmlDocument();
-                        templateDoc.Load(Server.MapPath(Request["PreviewViewConfig"].ToString()));
+                        templateDoc.Load(SecurityHelper.MapPathInside(Request["PreviewViewConfig"].ToString(), SyririoGlobal.sitesTopURL));
                         XmlNodeList refPortletList = templateDoc.SelectNodes("//Portlet");
                         for (int i = 0; i < refPortletList.Count; i++)
                         {
                             if (refPortletList[i].Attributes["ReferPage"] != null)
                                 refPortletList[i].Attributes["ReferPage"].Value = PageTemplateList.SelectedValue;
                         }
-                        templateDoc.Save(Server.MapPath(Request["PreviewViewConfig"].ToString()));
+                        templateDoc.Save(SecurityHelper.MapPathInside(Request["PreviewViewConfig"].ToString(), SyririoGlobal.sitesTopURL));
                     }
-                    if (refNode.Attributes["PageURL"] != null && PageURL.Text.Trim() != "")
+                    if (PageURL.Text.Trim() != "")
                     {
-                        refNode.Attributes["PageURL"].Value = PageURL.Text.Trim();
+                        PageHelper.CreateAttribute(siteDoc, refNode, "PageURL", PageURL.Text.Trim());
                     }
                     else if (AutomaticURL.Checked)
                     {
-                        refNode.Attributes["PageURL"].Value = PageHelper.GetPathURL(siteDoc, PageKey.Text, Title.Text);
+                        PageHelper.CreateAttribute(siteDoc, refNode, "PageURL", PageHelper.GetPathURL(siteDoc, PageKey.Text, Title.Text));
                     }
 
                     redirectURL = "~/" + Request["SiteName"].ToString() + "/" + PageKey.Text + "?EditAdmin=true&action=" + Request["EditMode"] + "&EditMode=" + Request["EditMode"] + "&Preview=true";
@@ -664,11 +664,11 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 }
                 if (File.Exists(Server.MapPath(siteURL + pageConfigURL)))
                 {
-                    ErrorMsg.Text = "Page has been deleted , please close this ! Please click <a href='" + redirectURL + "' target='_top' > Here to return</a>";
+                    ErrorMsg.Text = "Page has been deleted , please close this ! Please click <a href='" + HttpUtility.HtmlAttributeEncode(redirectURL) + "' target='_top' > Here to return</a>";
                 }
                 else
                 {
-                    ErrorMsg.Text = "Page configuration has been updated ! ! Please click <a href='" + redirectURL + "' target='_top' > Here to return</a>";
+                    ErrorMsg.Text = "Page configuration has been updated ! ! Please click <a href='" + HttpUtility.HtmlAttributeEncode(redirectURL) + "' target='_top' > Here to return</a>";
                 }
 
 
@@ -817,7 +817,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             XmlNode roleNode;
             if (UserRoleControl1.RoleSelectList.Items[i].Selected)
             {
-                roleNode = siteNode.SelectSingleNode("Allow[@Name='" + UserRoleControl1.RoleSelectList.Items[i].Value + "']");
+                roleNode = siteNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleControl1.RoleSelectList.Items[i].Value) + "]");
 
                 if (roleNode == null)
                 {
@@ -838,7 +838,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             }
             else
             {
-                roleNode = siteNode.SelectSingleNode("Allow[@Name='" + UserRoleControl1.RoleSelectList.Items[i].Value + "']");
+                roleNode = siteNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleControl1.RoleSelectList.Items[i].Value) + "]");
                 if (roleNode != null)
                 {
                     roleNode.ParentNode.RemoveChild(roleNode);
@@ -855,14 +855,14 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
     {
         try
         {
-            string sourceFullName = Server.MapPath(siteURL + PageKey.Text.Trim() + ".config");
+            string sourceFullName = SecurityHelper.MapPathInside(siteURL + PageKey.Text.Trim() + ".config", siteURL);
             string targetFileName = "";
             if (TemplateName.Text.Trim() == "") targetFileName = PageKey.Text.Trim() + "_TemplatePage.config";
             else targetFileName = TemplateName.Text.Trim() + ".config";
             string targetFilePath = siteTemplateURL;
 
             if (!Directory.Exists(Server.MapPath(targetFilePath))) Directory.CreateDirectory(Server.MapPath(targetFilePath));
-            string targetFullName = Server.MapPath(targetFilePath + targetFileName);
+            string targetFullName = SecurityHelper.MapPathInside(targetFilePath + targetFileName, siteTemplateURL);
             if (File.Exists(sourceFullName))
             {
                 if (!FileOverWrite.Checked)
@@ -921,13 +921,13 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             try
             {
                 string referPageURL = redirectURL.Substring(0, redirectURL.LastIndexOf("?") + 1) + "Page=" + PageTemplateList.SelectedValue + "&EditAdmin=false";
-                string str_script = "openFrameDialogue('Template View','" + referPageURL + "','','');";
+                string str_script = "openFrameDialogue('Template View','" + HttpUtility.JavaScriptStringEncode(referPageURL) + "','','');";
                 PreviewLinkImage.Attributes.Add("onclick", str_script);
                 PreviewLinkImage.Visible = true;
 
                 XmlDocument siteDoc = new XmlDocument();
-                siteDoc.Load(Server.MapPath(uSiteKey));
-                XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name='" + PageTemplateList.SelectedValue + "']");
+                siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(PageTemplateList.SelectedValue) + "]");
                 if (siteNode != null && siteNode.Attributes["LayoutTemplateURL"].Value != "")
                 {
                     LayoutTemplateList.SelectedValue = siteNode.Attributes["LayoutTemplateURL"].Value;
@@ -965,7 +965,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
     protected void ShareTemplateList_SelectedIndexChanged(object sender, EventArgs e)
     {
         string referPageURL = redirectURL.Substring(0, redirectURL.LastIndexOf("?") + 1) + "Preview=true&EditAdmin=false";
-        string str_script = "openDialogue('Template View','" + referPageURL + "');";
+        string str_script = "openDialogue('Template View','" + HttpUtility.JavaScriptStringEncode(referPageURL) + "');";
         SharePreviewButton.Attributes.Add("onclick", str_script);
 
         PageTemplateList.SelectedValue = "";
@@ -981,11 +981,11 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         if (LayoutTemplateList.SelectedValue != "")
         {
             string str_url = redirectURL + "&action=selectLayout&PreviewPageTemplateURL=" + LayoutTemplateList.SelectedValue + "&EditAdmin=false";
-            string str_script = "openDialogue('Template View','" + str_url + "');";
+            string str_script = "openDialogue('Template View','" + HttpUtility.JavaScriptStringEncode(str_url) + "');";
             layoutIcon.Attributes.Add("onclick", str_script);
         }
         XmlDocument siteDoc = new XmlDocument();
-        siteDoc.Load(Server.MapPath(uSiteKey));
+        siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
         XmlNode layoutTNode = siteDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@URL='" + LayoutTemplateList.SelectedValue + "']");
         if (layoutTNode.Attributes["previewURL"] != null && layoutTNode.Attributes["previewURL"].Value.Trim() != "" && File.Exists(Server.MapPath(layoutTNode.Attributes["previewURL"].Value.Trim())))

@@ -45,7 +45,7 @@ public partial class CommonControl_NavigationControl_UserAdmin : System.Web.UI.U
         }
 
         portletDoc = new XmlDocument();
-        portletDoc.Load(Server.MapPath(uSiteKey));
+        portletDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
         if (!IsPostBack)
         {
             BindUser();
@@ -177,7 +177,7 @@ public partial class CommonControl_NavigationControl_UserAdmin : System.Web.UI.U
 
                             // open publish site 
                             XmlDocument siteDoc = new XmlDocument();
-                            siteDoc.Load(Server.MapPath(siteKey));
+                            siteDoc.Load(SecurityHelper.MapPathInside(siteKey, SyririoGlobal.sitesTopURL));
 
 
                             XmlNode publishUserNode = siteDoc.DocumentElement.SelectSingleNode("//User[@Login=" + XPathLiteral(uLogin) + "]");
@@ -246,7 +246,7 @@ public partial class CommonControl_NavigationControl_UserAdmin : System.Web.UI.U
                             ErrorMsg.Text = "User is deleted ! ";
                         }
                 this.portletDoc.Save(Server.MapPath(uSiteKey));
-                this.ErrorMsg.Text += " ,Please click <a href='" + previewURL + "' target='_top' > here to visit </a>";
+                this.ErrorMsg.Text += " ,Please click <a href='" + HttpUtility.HtmlAttributeEncode(previewURL) + "' target='_top' > here to visit </a>";
 
 
             }

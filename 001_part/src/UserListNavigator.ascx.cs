@@ -123,7 +123,7 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
                 if (Request["EditAdmin"] != null)
                 {
                     XmlDocument userDoc = new XmlDocument();
-                    userDoc.Load(Server.MapPath(siteURL));
+                    userDoc.Load(SecurityHelper.MapPathInside(siteURL, SyririoGlobal.sitesTopURL));
                     #region role tree
                     XmlNodeList roles = userDoc.DocumentElement.SelectNodes("//RoleList/Role");
                     ASTreeViewLinkNode SiteRootNode = new ASTreeViewLinkNode("User List", "User List");
@@ -150,7 +150,7 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
                         ASTreeViewLinkNode treeNode1 = new ASTreeViewLinkNode(roles[j].Attributes["Name"].Value, roles[j].Attributes["Name"].Value);
                         //project 
                         projFoler = portletListManagerPreview + "&action=editrole&RoleName=" + roles[j].Attributes["Name"].Value;
-                        jscript = "return openEditor('" + projFoler + "','Edit Role');";
+                        jscript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(projFoler) + "','Edit Role');";
                         treeNode1.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", jscript));
                         treeNode1.Tooltip = roles[j].Attributes["Description"].Value;
                         treeNode1.NodeIcon = "~/Images/lock.png";
@@ -163,7 +163,7 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
                         {
                             ASTreeViewLinkNode treeNode2 = new ASTreeViewLinkNode(users[i].Attributes["Login"].Value, users[i].Attributes["Login"].Value);
                             urlIn = portletListManagerSite + "&action=edituser&login=" + users[i].Attributes["Login"].Value;
-                            jscript = "return openEditor('" + urlIn + "','Edit User');";
+                            jscript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(urlIn) + "','Edit User');";
                             if (users[i].Attributes["AllowDelete"] != null && users[i].Attributes["AllowDelete"].Value.ToLower() == "false")
                                 treeNode2.EnableDeleteContextMenu = false;
                             treeNode2.EnableChildren = false;
@@ -178,12 +178,12 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
                     SiteTreeView.RootNode.AppendChild(SiteRootNode);
                     //project 
                     projFoler = portletListManagerSite + "&action=adduser";
-                    AddUserButton.Attributes.Add("onclick", "openEditor('" + projFoler + "','Add user')");
+                    AddUserButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(projFoler) + "','Add user')");
                     //project 
                     portletListManagerSite = Request["siteURL"].ToString() +
                                 "?Page=" + Request["Page"].ToString() + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=4df32344-33f3-4a42-b677-a2c0033c84ac&Instance=0&Design=true";
                     projFoler = portletListManagerSite + "&action=addrole";
-                    AddGroupButton.Attributes.Add("onclick", "openEditor('" + projFoler + "','Add group')");
+                    AddGroupButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(projFoler) + "','Add group')");
 
                     SaveOriginalTreeNodes();
                     #endregion
@@ -234,7 +234,7 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
         ResolveTreeNodesModification();
 
         XmlDocument userDoc = new XmlDocument();
-        userDoc.Load(Server.MapPath(siteURL));
+        userDoc.Load(SecurityHelper.MapPathInside(siteURL, SyririoGlobal.sitesTopURL));
         XmlNode oldTop = userDoc.SelectSingleNode("//RoleList");
         XmlNode newTop = oldTop.CloneNode(false);
         XmlNode node = SaveTreeMap(SiteTreeView.RootNode.ChildNodes[0], oldTop, newTop);
@@ -254,13 +254,13 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
         {
             string roleName = node.ChildNodes[i].NodeValue;
             //find old role
-            XmlNode oldRoleNode = oldTop.SelectSingleNode("//Role[@Name='" + roleName + "']");
+            XmlNode oldRoleNode = oldTop.SelectSingleNode("//Role[@Name=" + SiteUserHelper.XPathLiteral(roleName) + "]");
             if (oldRoleNode != null)
             {
                 XmlNode newRoleNode = oldRoleNode.CloneNode(false);
                 for (int j = 0; j < node.ChildNodes[i].ChildNodes.Count; j++)
                 {
-                    XmlNode oldUser = oldTop.SelectSingleNode("//User[@Login='" + node.ChildNodes[i].ChildNodes[j].NodeValue + "']");
+                    XmlNode oldUser = oldTop.SelectSingleNode("//User[@Login=" + SiteUserHelper.XPathLiteral(node.ChildNodes[i].ChildNodes[j].NodeValue) + "]");
                     if (oldUser != null)
                     {
                         //change role name
