@@ -155,12 +155,15 @@ namespace Portal.Tests
             Assert.Contains("File was saved successfully", Submit("Portlets", edit, "richeditor=" + Uri.EscapeDataString(".saved{}") + "&SaveButton=Save").Body);
             Assert.Equal(".saved{}", File2("SampleContent/edit.css"));
             Assert.Contains("server side code can not be used in template", Submit("Portlets", edit, "richeditor=" + Uri.EscapeDataString("<script runat=\"server\">x</script>") + "&SaveButton=Save").Body);
+            Assert.Contains("server side code can not be used in template", Submit("Portlets", edit, "richeditor=" + Uri.EscapeDataString("<%= DateTime.Now %>") + "&SaveButton=Save").Body);
             Assert.Equal(".saved{}", File2("SampleContent/edit.css"));
             Assert.Contains(".uploaded{}", Upload("Portlets", edit, "uploadedFile", "up.css", ".uploaded{}", "UploadButton=Upload").Body);
             Submit("Portlets", "EditTextFile.aspx&path=/SampleContent/made.css", "richeditor=.made%7B%7D&ButtonCreate=Create");
             Assert.Equal(".made{}", File2("SampleContent/made.css"));
             Assert.Contains("server side code can not be used in template", Submit("Portlets", "EditTextFile.aspx&path=/SampleContent/run.aspx", "richeditor=" + Uri.EscapeDataString("<script runat='server'>x</script>") + "&ButtonCreate=Create").Body);
             Assert.False(File.Exists(site.Path2("SampleContent/run.aspx")));
+            string layout = Open("Home", "EditTextFile.aspx&path=~/" + Preview + "LayoutTemplate/TwoColumn/TwoColumn.ascx");
+            Assert.Contains("/Default/Home?action=selectLayout&PreviewPageTemplateURL=~/" + Preview + "LayoutTemplate/TwoColumn/TwoColumn_Preview.ascx", layout);
         }
 
         [Fact]

@@ -178,6 +178,11 @@ namespace Portal.Tests
                 Assert.Contains("/Default/News?Preview=true", Service("PageTreeService.aspx", "revert", "News", cookies));
                 Assert.Contains("Status=\"Published\"", Node(Config(), "Page", "News"));
                 Assert.Equal(File.ReadAllText(site.Path2(Live + "News.config")), File.ReadAllText(site.Path2(Preview + "News.config")));
+
+                Edit(Preview + "SiteDefault.config", "<Page Name=\"Team\" ", "<Page Name=\"R&amp;D's team\" ");
+                Assert.Equal("<div>R&amp;D&apos;s team</div>", Service("PageTreeService.aspx", "copy", Uri.EscapeDataString("R&D's team"), cookies));
+                Service("PageTreeService.aspx", "delete", Uri.EscapeDataString("R&D's team"), cookies);
+                Assert.Contains("Status=\"Deleted\"", Node(Config(), "Page", "R&amp;D's team"));
             }
         }
 
@@ -224,6 +229,8 @@ namespace Portal.Tests
                 Assert.Contains(">Old offer</a>", old);
                 string edit = Regex.Match(old, "EditPageButton\"[^>]*?'src','([^']*)'").Groups[1].Value;
                 Assert.DoesNotContain("EditMode", edit);
+                Assert.Contains("href=\"/Default/Home?Page=About&aa=Home\"", WebUtility.HtmlDecode(Open(Portlet("SiteMapNavigator", "Home", "EditAdmin=true&parentURL=" + Uri.EscapeDataString("/Default/Home?Page=Home")), cookies).Body));
+                Assert.Contains("PortletName=CreatePageWizard&Page=&Instance", WebUtility.HtmlDecode(Open(Portlet("SiteMapNavigator", "Nope", "EditAdmin=true"), cookies).Body));
                 Response changed = Send("/Default/Home" + edit, W + "Title=Home+page&" + W + "AllowPageCache=no&" + W + "SaveButton=Change+Page", cookies);
                 Assert.Contains("Page configuration has been updated", Message(changed));
                 Assert.Contains("Title=\"Home page\"", Node(Config(), "Page", "Home"));
@@ -258,6 +265,11 @@ namespace Portal.Tests
                     Assert.Contains("Title=\"Wide layout\"", Node(config, "LayoutTemplate", "Wide"));
                     Assert.Contains("Status=\"Deleted\"", Node(config, "LayoutTemplate", "WideClone"));
                     Assert.Contains("Status=\"Published\"", Node(config, "LayoutTemplate", "TwoColumn"));
+
+                    Edit(Preview + "SiteDefault.config", "<LayoutTemplate Name=\"Wide\" ", "<LayoutTemplate Name=\"R&amp;D's wide\" ");
+                    Assert.Equal("<div>R&amp;D&apos;s wide</div>", Service("TemplateTreeService.aspx", "copy", Uri.EscapeDataString("R&D's wide"), cookies));
+                    Service("TemplateTreeService.aspx", "delete", Uri.EscapeDataString("R&D's wide"), cookies);
+                    Assert.Contains("Status=\"Deleted\"", Node(Config(), "LayoutTemplate", "R&amp;D's wide"));
                 }
             }
             finally

@@ -88,7 +88,8 @@ public class CommonControl_DesignControl_SiteMapNavigator
                 if (Request["EditAdmin"] != null)
                 {
                     XmlDocument xdoc = new XmlDocument();
-                    xdoc.Load(Server.MapPath(siteURL));
+                    xdoc.XmlResolver = null;
+                    xdoc.Load(PelsaTia.CommonHelper.SecurityHelper.MapPathInside(siteURL, PelsaTia.SyririoGlobal.sitesTopURL));
 
                     XmlNodeList xn = xdoc.DocumentElement.SelectNodes("//PageList/Page");
 
@@ -102,7 +103,7 @@ public class CommonControl_DesignControl_SiteMapNavigator
                         top.ChildNodes.Add(treeNode);
                     }
                     SiteTreeView.Nodes.Add(top);
-                    string formatURL = "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&SiteKey=" + siteURL + "&Max=true&PortletName=CreatePageWizard&Page=" + SiteTreeView.SelectedNode.Value + "&Instance=0&Design=true";
+                    string formatURL = "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&SiteKey=" + HttpUtility.JavaScriptStringEncode(siteURL) + "&Max=true&PortletName=CreatePageWizard&Page=" + (SiteTreeView.SelectedNode != null ? SiteTreeView.SelectedNode.Value : "") + "&Instance=0&Design=true";
                     this.AddPageButton.PostBackUrl = null;
                     string frameURL = "var targetLayout=window.parent.document.getElementById('LayoutDIV');targetLayout.style.display='none';";
                     frameURL += "var targetFrame=window.parent.document.getElementById('Editorframe');targetFrame.style.display='block';targetFrame.setAttribute('src','";
@@ -119,7 +120,7 @@ public class CommonControl_DesignControl_SiteMapNavigator
                     this.EditPageButton.Attributes.Add("onclick", onClick);
 
                     this.SiteButton.PostBackUrl = null;
-                    formatURL = "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&SiteKey=" + siteURL + "&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true";
+                    formatURL = "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&SiteKey=" + HttpUtility.JavaScriptStringEncode(siteURL) + "&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true";
                     goAction = "&action=editsite";
                     onClick = frameURL + formatURL + goAction + "');return false;";
                     this.SiteButton.Attributes.Add("onclick", onClick);
@@ -149,7 +150,7 @@ public class CommonControl_DesignControl_SiteMapNavigator
             }
             else
             {
-                url = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", "Page=" + newID + "&aa=");
+                url = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", newID + "&aa=");
             }
         }
 

@@ -89,23 +89,23 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
             }
             else
             {
-                requestURLValue = Request.UrlReferrer.AbsoluteUri;
+                requestURLValue = Request.UrlReferrer != null ? Request.UrlReferrer.AbsoluteUri : Request.RawUrl;
                 requestURL.Value = requestURLValue;
             }
 
-            redirectURL = requestURLValue.Substring(0, requestURLValue.IndexOf("?")) + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
-            jsContent = "function PostProtletProperty(retValue) {$.post('" + thisPageURL + "', { path: '" + requestFilePath + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}}";
+            redirectURL = requestURLValue.Split('?')[0] + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
+            jsContent = "function PostProtletProperty(retValue) {$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}}";
             string ajaxCont = jsContent;
 
-            jsContent = ajaxCont + "function PostDeletePreview(){$.post('" + thisPageURL + "', { path: '" + requestFilePath + "', RemoteDelete:'FileDelete' },  function (data, textStatus) { }, 'json');};try {document.getElementById('InlineFrame').src='';} catch(e){}";
+            jsContent = ajaxCont + "function PostDeletePreview(){$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteDelete:'FileDelete' },  function (data, textStatus) { }, 'json');};try {document.getElementById('InlineFrame').src='';} catch(e){}";
         }
         else
         {
             redirectURL = "~/Redirect.aspx?DirectURL=" + previewFileURL;
-            jsContent = "function PostProtletProperty(retValue) {$.post('" + thisPageURL + "', { path: '" + requestFilePath + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');try {document.getElementById('InlineFrame').src='" + redirectURL + "';} catch(e){}};";
+            jsContent = "function PostProtletProperty(retValue) {$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}};";
             string ajaxCont = jsContent;
 
-            jsContent = ajaxCont + "function PostDeletePreview(){$.post('" + thisPageURL + "', { path: '" + requestFilePath + "', RemoteDelete:'FileDelete' },  function (data, textStatus) { alert(data.result)}, 'json');};try {document.getElementById('InlineFrame').src='';}catch(e){}";
+            jsContent = ajaxCont + "function PostDeletePreview(){$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteDelete:'FileDelete' },  function (data, textStatus) { alert(data.result)}, 'json');};try {document.getElementById('InlineFrame').src='';}catch(e){}";
         }
 
         iPanelJsContent = @" try {
@@ -189,9 +189,9 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         if (requestFilePath.Trim() != "")
         {
             requestFilePath = ResolveUrl(requestFilePath);
-            if (System.IO.File.Exists(Server.MapPath(requestFilePath)))
+            if (System.IO.File.Exists(SecurityHelper.MapPathInside(requestFilePath, "~/")))
             {
-                this.richeditor.Value = System.IO.File.ReadAllText(Server.MapPath(requestFilePath));
+                this.richeditor.Value = System.IO.File.ReadAllText(SecurityHelper.MapPathInside(requestFilePath, "~/"));
             }
         }
     }
@@ -202,7 +202,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         {
             try
             {
-                if (System.IO.File.Exists(Server.MapPath(requestFilePath)))
+                if (System.IO.File.Exists(SecurityHelper.MapPathInside(requestFilePath, "~/")))
                 {
                     //#Add Validation For Server side code
                     if (HasServerScript())
@@ -211,7 +211,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
                         return;
                     }
 
-                    System.IO.File.WriteAllText(Server.MapPath(requestFilePath), richeditor.Value);
+                    System.IO.File.WriteAllText(SecurityHelper.MapPathInside(requestFilePath, "~/"), richeditor.Value);
                     this.Errormsg.Text = "File was saved successfully";
 
                     //if file is cs
@@ -248,7 +248,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
 
     private bool HasServerScript()
     {
-        return richeditor.Value.IndexOf("<script runat=\"server\">") != -1 || richeditor.Value.IndexOf("<script runat=server>") != -1 || richeditor.Value.IndexOf("<script runat='server'>") != -1;
+        return System.Text.RegularExpressions.Regex.IsMatch(richeditor.Value, @"<script\b[^>]*\brunat\s*=\s*[""']?server|<%(?![@$]|--)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
     }
 
     [WebMethod]
@@ -264,7 +264,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
     {
         if (requestFilePath.Trim() != "")
         {
-            FileStream fs = new FileStream(Server.MapPath(previewFileURL), FileMode.Create);
+            FileStream fs = new FileStream(SecurityHelper.MapPathInside(previewFileURL, "~/"), FileMode.Create);
             StreamWriter sw = new StreamWriter(fs);
 
             try
@@ -299,9 +299,9 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         XmlDocument myconfigxml = new XmlDocument();
         try
         {
-            myconfigxml.Load(Server.MapPath(previewSiteURL));
+            myconfigxml.Load(SecurityHelper.MapPathInside(previewSiteURL, PelsaTia.SyririoGlobal.sitesTopURL));
             //Find LayoutTemplate
-            XmlNode selectedNode = myconfigxml.SelectSingleNode("//LayoutTemplate[@URL='~" + requestFilePath + "']");
+            XmlNode selectedNode = myconfigxml.SelectSingleNode("//LayoutTemplate[@URL=" + SiteUserHelper.XPathLiteral("~" + requestFilePath) + "]");
             if (selectedNode != null)
             {
                 //Mark status
@@ -317,7 +317,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
                 }
 
                 // Find ToPublish
-                XmlNode ToPublish = selectedNode.SelectSingleNode("ToPublish[@Name='" + nodeName + "']");
+                XmlNode ToPublish = selectedNode.SelectSingleNode("ToPublish[@Name=" + SiteUserHelper.XPathLiteral(nodeName) + "]");
                 if (ToPublish == null)
                 {
                     ToPublish = myconfigxml.CreateNode(XmlNodeType.Element, "ToPublish", "");
@@ -359,7 +359,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
             }
 
             //Find page,because user edite the file belong to a page, so need to mark related page in preview config as 'Edited'
-            XmlNode selectedPageNode = myconfigxml.SelectSingleNode("//Page[@Name='" + pageName + "']");
+            XmlNode selectedPageNode = myconfigxml.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(pageName) + "]");
             if (selectedPageNode != null)
             {
                 //Mark status
@@ -380,7 +380,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
                 }
 
                 // Find ToPublish
-                XmlNode ToPublish = selectedPageNode.SelectSingleNode("ToPublish[@Name='" + nodeName + "']");
+                XmlNode ToPublish = selectedPageNode.SelectSingleNode("ToPublish[@Name=" + SiteUserHelper.XPathLiteral(nodeName) + "]");
                 if (ToPublish == null)
                 {
                     ToPublish = myconfigxml.CreateNode(XmlNodeType.Element, "ToPublish", "");
@@ -420,10 +420,10 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
                     ToPublish.Attributes["UpdateDate"].Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
                 }
 
-                myconfigxml.Save(Server.MapPath(previewSiteURL));
+                myconfigxml.Save(SecurityHelper.MapPathInside(previewSiteURL, PelsaTia.SyririoGlobal.sitesTopURL));
             }
             else if (selectedNode != null)
-                myconfigxml.Save(Server.MapPath(previewSiteURL));
+                myconfigxml.Save(SecurityHelper.MapPathInside(previewSiteURL, PelsaTia.SyririoGlobal.sitesTopURL));
         }
         catch (Exception ex)
         { }
@@ -437,9 +437,9 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
 
     protected void Remove_PreviewFile()
     {
-        if (System.IO.File.Exists(Server.MapPath(previewFileURL)))
+        if (System.IO.File.Exists(SecurityHelper.MapPathInside(previewFileURL, "~/")))
         {
-            System.IO.File.Delete(Server.MapPath(previewFileURL));
+            System.IO.File.Delete(SecurityHelper.MapPathInside(previewFileURL, "~/"));
         }
     }
 
@@ -488,9 +488,9 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
     {
         if (HasServerScript())
             this.Errormsg.Text = "server side code can not be used in template ~";
-        else if (requestFilePath.Trim() != "" && !System.IO.File.Exists(Server.MapPath(requestFilePath)))
+        else if (requestFilePath.Trim() != "" && !System.IO.File.Exists(SecurityHelper.MapPathInside(requestFilePath, "~/")))
         {
-            System.IO.File.WriteAllText(Server.MapPath(requestFilePath), richeditor.Value);
+            System.IO.File.WriteAllText(SecurityHelper.MapPathInside(requestFilePath, "~/"), richeditor.Value);
             this.Errormsg.Text = "File was created successfully";
         }
     }

@@ -64,7 +64,7 @@ public partial class Component_PageTreeService : PropertyEditorPage
 		{
 			// copy mode just copy the page to common memory
 			Session["CurrentSelectedPage"] = page;
-			PageResult = "<div>" + page + "</div>";
+			PageResult = "<div>" + System.Security.SecurityElement.Escape(page) + "</div>";
 		}
 		else if (action == "delete")
 		{
@@ -86,7 +86,7 @@ public partial class Component_PageTreeService : PropertyEditorPage
 			{
 				postBackURL = "";
 			}
-			PageResult = "<div><![CDATA[" + postBackURL + "]]></div>";
+			PageResult = "<div><![CDATA[" + postBackURL.Replace("]]>", "]]]]><![CDATA[>") + "]]></div>";
 		}
 		else if (action == "paste")
 		{
@@ -108,7 +108,7 @@ public partial class Component_PageTreeService : PropertyEditorPage
 			{
 				postBackURL = "";
 			}
-			PageResult = "<div><![CDATA[" + postBackURL + "]]></div>";
+			PageResult = "<div><![CDATA[" + postBackURL.Replace("]]>", "]]]]><![CDATA[>") + "]]></div>";
 		}
 		else if (action == "revert")
 		{
@@ -131,7 +131,7 @@ public partial class Component_PageTreeService : PropertyEditorPage
 			{
 				postBackURL = "";
 			}
-			PageResult = "<div><![CDATA[" + postBackURL + "]]></div>";
+			PageResult = "<div><![CDATA[" + postBackURL.Replace("]]>", "]]]]><![CDATA[>") + "]]></div>";
 		}
 		if (Request["Mode"] != null && Request["Mode"].ToString().ToLower() == "xml")
 		{
@@ -164,10 +164,10 @@ public partial class Component_PageTreeService : PropertyEditorPage
 		{
 			// Retrieve Preview data and Original Data
 			XmlDocument document = new XmlDocument();
-			document.Load(Page.Server.MapPath(site));
+			document.Load(SecurityHelper.MapPathInside(site, SyririoGlobal.sitesTopURL));
 
 			// Retrieving selected Page
-			XmlNode node = document.SelectSingleNode("//Page[@Name='" + page + "']");
+			XmlNode node = document.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(page) + "]");
 			//  retrieved Page view file location
 			String viewFileUrl = node.Attributes["View"].Value;
 			// physical file paths for revert
@@ -178,7 +178,7 @@ public partial class Component_PageTreeService : PropertyEditorPage
 			node.Attributes["Status"].Value = "Published";
 			// And Copy local physical files
 			SitePublishHelper.CopyPortletFile(targetFilePath, sourceFilePath, previewSiteName, siteName);
-			document.Save(Page.Server.MapPath(site));
+			document.Save(SecurityHelper.MapPathInside(site, SyririoGlobal.sitesTopURL));
 		}
 		catch (Exception) { resultPageName = ""; }
 
@@ -191,10 +191,10 @@ public partial class Component_PageTreeService : PropertyEditorPage
 	{
 		try
 		{
-			String path = Server.MapPath(site);
+			String path = SecurityHelper.MapPathInside(site, SyririoGlobal.sitesTopURL);
 			XmlDocument document = new XmlDocument();
 			document.Load(path);
-			XmlNode node = document.SelectSingleNode("//Page[@Name='" + targetPageName + "']");
+			XmlNode node = document.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(targetPageName) + "]");
 
 			if (node != null)
 			{
@@ -229,7 +229,7 @@ public partial class Component_PageTreeService : PropertyEditorPage
 		String newSelectedPage = "";
 		String sourcePage = "";
 
-		String path = Server.MapPath(site);
+		String path = SecurityHelper.MapPathInside(site, SyririoGlobal.sitesTopURL);
 		try
 		{
 			if (Session["CurrentSelectedPage"] != null)
@@ -237,8 +237,8 @@ public partial class Component_PageTreeService : PropertyEditorPage
 				sourcePage = Session["CurrentSelectedPage"].ToString();
 				XmlDocument document = new XmlDocument();
 				document.Load(path);
-				XmlNode source = document.SelectSingleNode("//Page[@Name='" + sourcePage + "']");
-				XmlNode target = document.SelectSingleNode("//Page[@Name='" + targetPageName + "']");
+				XmlNode source = document.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(sourcePage) + "]");
+				XmlNode target = document.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(targetPageName) + "]");
 
 				if (source != null && target != null)
 				{
@@ -263,7 +263,7 @@ public partial class Component_PageTreeService : PropertyEditorPage
 					}
 
 					// Check duplicated node
-					XmlNode toDelete = document.SelectSingleNode("//Page[@Name='" + newSelectedPage + "']");
+					XmlNode toDelete = document.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(newSelectedPage) + "]");
 					
 					// Insert paste información
 					if (toDelete != null)

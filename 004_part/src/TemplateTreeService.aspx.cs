@@ -9,6 +9,7 @@
 		using System.Web.UI.WebControls.WebParts;
 		using System.Web.UI.HtmlControls;
 		using PelsaTia;
+		using PelsaTia.CommonHelper;
 #endregion
 
 public partial class Component_TemplateTreeService : PropertyEditorPage
@@ -54,7 +55,7 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 		{
 			// copy mode just copy the page to common memory
 			Session["CurrentSelectedLayoutTemplate"] = page;
-			PageResult = "<div>" + page + "</div>";
+			PageResult = "<div>" + System.Security.SecurityElement.Escape(page) + "</div>";
 		}
 		else if (action == "delete")
 		{
@@ -77,7 +78,7 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 			{
 				postBackURL = "";
 			}
-			PageResult = "<div><![CDATA[" + postBackURL + "]]></div>";
+			PageResult = "<div><![CDATA[" + postBackURL.Replace("]]>", "]]]]><![CDATA[>") + "]]></div>";
 		}
 		else if (action == "paste")
 		{
@@ -100,7 +101,7 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 			{
 				postBackURL = "";
 			}
-			PageResult = "<div><![CDATA[" + postBackURL + "]]></div>";
+			PageResult = "<div><![CDATA[" + postBackURL.Replace("]]>", "]]]]><![CDATA[>") + "]]></div>";
 		}
 		if (Request["Mode"] != null && Request["Mode"].ToString().ToLower() == "xml")
 		{
@@ -122,10 +123,10 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 	{
 		try
 		{
-			String path = Server.MapPath(site);
+			String path = SecurityHelper.MapPathInside(site, SyririoGlobal.sitesTopURL);
 			XmlDocument document = new XmlDocument();
 			document.Load(path);
-			XmlNode node = document.SelectSingleNode("//LayoutTemplate[@Name='" + targetPageName + "']");
+			XmlNode node = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(targetPageName) + "]");
 
 			if (node != null)
 			{
@@ -160,7 +161,7 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 		String newSelectedPage = "";
 		String sourcePage = "";
 
-		String path = Server.MapPath(site);
+		String path = SecurityHelper.MapPathInside(site, SyririoGlobal.sitesTopURL);
 		try
 		{
 			if (Session["CurrentSelectedLayoutTemplate"] != null)
@@ -168,8 +169,8 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 				sourcePage = Session["CurrentSelectedLayoutTemplate"].ToString();
 				XmlDocument document = new XmlDocument();
 				document.Load(path);
-				XmlNode source = document.SelectSingleNode("//LayoutTemplate[@Name='" + sourcePage + "']");
-				XmlNode target = document.SelectSingleNode("//LayoutTemplate[@Name='" + targetPageName + "']");
+				XmlNode source = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(sourcePage) + "]");
+				XmlNode target = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(targetPageName) + "]");
 
 				if (source != null && target != null)
 				{
@@ -194,7 +195,7 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 					}
 
 					// Check duplicated node
-					XmlNode toDelete = document.SelectSingleNode("//LayoutTemplate[@Name='" + newSelectedPage + "']");
+					XmlNode toDelete = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(newSelectedPage) + "]");
 					
 					// Insert paste information
 					if (toDelete != null)
