@@ -148,6 +148,7 @@ namespace Portal.Tests
         {
             File.WriteAllText(site.Path2("SampleContent/edit.css"), ".before{}");
             string edit = "EditTextFile.aspx&path=/SampleContent/edit.css";
+            Assert.Contains(".src='/Redirect.aspx?DirectURL=/SampleContent/edit_Preview.css'", Open("Portlets", edit));
             site.Post(Target("Portlets", edit), "RemoteSave=FileEdit&FileValue=" + Uri.EscapeDataString(".preview{}"), cookies, "/Default/Portlets");
             Assert.Equal(".preview{}", File2("SampleContent/edit_Preview.css"));
             site.Post(Target("Portlets", edit), "RemoteDelete=FileDelete", cookies, "/Default/Portlets");

@@ -101,7 +101,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         }
         else
         {
-            redirectURL = "~/Redirect.aspx?DirectURL=" + previewFileURL;
+            redirectURL = ResolveUrl("~/Redirect.aspx?DirectURL=" + previewFileURL);
             jsContent = "function PostProtletProperty(retValue) {$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}};";
             string ajaxCont = jsContent;
 
