@@ -151,6 +151,7 @@ namespace Portal.Tests
         {
             File.WriteAllText(site.Path2("SampleContent/edit.css"), ".before{}");
             string edit = "EditTextFile.aspx&path=/SampleContent/edit.css";
+            Assert.Contains(".src='/Redirect.aspx?DirectURL=/SampleContent/edit_Preview.css'", Open("Portlets", edit));
             site.Post(Target("Portlets", edit), "RemoteSave=FileEdit&FileValue=" + Uri.EscapeDataString(".preview{}"), cookies, "/Default/Portlets");
             Assert.Equal(".preview{}", File2("SampleContent/edit_Preview.css"));
             site.Post(Target("Portlets", edit), "RemoteDelete=FileDelete", cookies, "/Default/Portlets");
@@ -158,12 +159,15 @@ namespace Portal.Tests
             Assert.Contains("File was saved successfully", Submit("Portlets", edit, "richeditor=" + Uri.EscapeDataString(".saved{}") + "&SaveButton=Save").Body);
             Assert.Equal(".saved{}", File2("SampleContent/edit.css"));
             Assert.Contains("server side code can not be used in template", Submit("Portlets", edit, "richeditor=" + Uri.EscapeDataString("<script runat=\"server\">x</script>") + "&SaveButton=Save").Body);
+            Assert.Contains("server side code can not be used in template", Submit("Portlets", edit, "richeditor=" + Uri.EscapeDataString("<%= DateTime.Now %>") + "&SaveButton=Save").Body);
             Assert.Equal(".saved{}", File2("SampleContent/edit.css"));
             Assert.Contains(".uploaded{}", Upload("Portlets", edit, "uploadedFile", "up.css", ".uploaded{}", "UploadButton=Upload").Body);
             Submit("Portlets", "EditTextFile.aspx&path=/SampleContent/made.css", "richeditor=.made%7B%7D&ButtonCreate=Create");
             Assert.Equal(".made{}", File2("SampleContent/made.css"));
             Assert.Contains("server side code can not be used in template", Submit("Portlets", "EditTextFile.aspx&path=/SampleContent/run.aspx", "richeditor=" + Uri.EscapeDataString("<script runat='server'>x</script>") + "&ButtonCreate=Create").Body);
             Assert.False(File.Exists(site.Path2("SampleContent/run.aspx")));
+            string layout = Open("Home", "EditTextFile.aspx&path=~/" + Preview + "LayoutTemplate/TwoColumn/TwoColumn.ascx");
+            Assert.Contains("/Default/Home?action=selectLayout&PreviewPageTemplateURL=~/" + Preview + "LayoutTemplate/TwoColumn/TwoColumn_Preview.ascx", layout);
         }
 
         [Fact]
