@@ -168,7 +168,7 @@ public partial class CommonControl_DesignControl_SiteLayoutBrowser : System.Web.
             if (Request["parentURL"] == null)
                 NaviNextPage = Request.RawUrl.Replace(os, ns);
             else
-                NaviNextPage = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", "Page=" + ns + "&aa=");
+                NaviNextPage = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", ns + "&aa=");
 
             NaviNextPage = NaviNextPage.Replace("&TabSelect=1", "");
             NaviNextPage = NaviNextPage.Replace("&TabSelect=2", "");

@@ -342,7 +342,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
             else
             {
                 //if current page is not top level.find their parent page, then go to their parent page with the new child page parameter!
-                pageUrl = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", "Page=" + selectedPageString + "&aa=");
+                pageUrl = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", selectedPageString + "&aa=");
             }
             pageUrl = pageUrl.Replace("&TabSelect=1", "");
             pageUrl = pageUrl.Replace("&TabSelect=2", "");
