@@ -234,6 +234,7 @@ namespace Portal.Tests
         public void CompileAnswersErrorsAsTextAndRefusesCallsWithoutASameHostReferer()
         {
             string siteConfig = File2(Preview + "SiteDefault.config");
+            string refList = File2("PortletConfig/AssemblyRefList.config");
             string broken = "class Broken { int count = \"none\"; }";
             try
             {
@@ -241,6 +242,9 @@ namespace Portal.Tests
                 Assert.Equal("", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies, "/Default/Home").Body);
                 Assert.Equal("cross domain is not allowed", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies, site.BaseUrl.Replace("127.0.0.1", "localhost") + "/Default/Home").Body);
                 Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies).Body);
+                File.Delete(site.Path2("PortletConfig/AssemblyRefList.config"));
+                Assert.Contains("<td>Exception</td>", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies, "/Default/Home").Body);
+                File.WriteAllText(site.Path2("PortletConfig/AssemblyRefList.config"), refList);
 
                 Directory.CreateDirectory(site.Path2(Preview + "Models"));
                 File.WriteAllText(site.Path2(Preview + "Models/Broken.cs"), "");
@@ -253,6 +257,7 @@ namespace Portal.Tests
             finally
             {
                 File.WriteAllText(site.Path2(Preview + "SiteDefault.config"), siteConfig);
+                File.WriteAllText(site.Path2("PortletConfig/AssemblyRefList.config"), refList);
                 Delete(Preview + "Models");
             }
         }

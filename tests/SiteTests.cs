@@ -222,6 +222,12 @@ namespace Portal.Tests
                 Assert.Contains("<loc>" + site.BaseUrl + "/Default/news</loc>", Text("Default/SiteMap.xml"));
                 Assert.False(File.Exists(site.Path2(Sites + "Default/PageCache/about.html")));
                 Assert.Contains("Hello from the Default site", site.Get("/Default/news").Body);
+
+                // A publish that fails on the way (here the shared portlet list is missing) is not answered as done.
+                site.Post("/Default/News?Target=~/Component/PortletListService.aspx&Preview=true&EditAdmin=true", "OrderList=" + Uri.EscapeDataString("0:Welcome#0|2:NewsText#1"), admin, "/Default/News");
+                dialog = site.Get(Publish, admin, "/Default/News");
+                File.Delete(site.Path2("PortletConfig/SharedPortletList.config"));
+                Assert.DoesNotContain("window.top.location", site.PostBack(dialog, Publish, "PublishButton=Publish", admin, "/Default/News").Body);
             }
         }
 

@@ -512,13 +512,12 @@ namespace PelsaTia
                 if (result != null)
                 {
                     Stream ReceiveStream = result.GetResponseStream();
-                    StreamReader sr = new StreamReader(ReceiveStream, Encoding.Default);
+                    MemoryStream ms = new MemoryStream();
+                    ReceiveStream.CopyTo(ms);
 
-                    fileContent = sr.ReadToEnd();
+                    fileContent = Encoding.Default.GetString(ms.ToArray());
                     string backupTo = this.Context.Server.MapPath(editorTempURL)+editorName + ".zip";
-                    StreamWriter sw = new StreamWriter(backupTo);
-                    sw.Write(fileContent);
-                    sw.Close();
+                    File.WriteAllBytes(backupTo, ms.ToArray());
                 }
 
             }

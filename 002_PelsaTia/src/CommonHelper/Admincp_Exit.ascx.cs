@@ -263,9 +263,8 @@ namespace PelsaTia.CommonHelper
 
         private NuGet.IPackage GetInstalledPackage(AlviLor.WebPages.Administration.PackageManager.WebProjectManager projectManager, string packageId)
         {
-            // The search term is fixed, so only packages matching "AutoUpdate.Web" are candidates.
-            // First throws when none has the requested id.
-            var packages = from p in projectManager.GetInstalledPackages("AutoUpdate.Web") where p.Id == packageId select p;
+            // The id narrows the search; First throws when none has the requested id.
+            var packages = from p in projectManager.GetInstalledPackages(packageId) where p.Id == packageId select p;
             var res = packages.ToList();
             return res.First();
         }
@@ -275,9 +274,9 @@ namespace PelsaTia.CommonHelper
             NuGet.IPackage nPackage = null;
             try
             {
-                // The id is passed as a search term, so Last returns the final match and not
-                // necessarily an exact id match. Any failure, including no match, returns null.
-                nPackage = this.manager.GetInstalledPackages(packageId).Last();
+                // The id is passed as a search term and then matched exactly (ignoring case). Any
+                // failure, including no match, returns null.
+                nPackage = this.manager.GetInstalledPackages(packageId).Where(p => string.Equals(p.Id, packageId, StringComparison.OrdinalIgnoreCase)).Last();
             }
             catch (Exception ex)
             {
@@ -287,19 +286,18 @@ namespace PelsaTia.CommonHelper
 
         private AlviLor.WebPages.Administration.PackageManager.WebProjectManager GetProjectManager()
         {
-            // feedUrl and siteRoot are never assigned in this class, so this manager is built from
-            // empty strings, unlike the one the constructors create.
-            return new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(feedUrl, siteRoot);
+            // Built on the same feed and site root as the manager the constructors create.
+            return new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(((NuGet.PackageSource)packageSource).Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
         }
 
         public void Upgrade(string packageId)
         {
             AlviLor.WebPages.Administration.PackageManager.WebProjectManager projectManager = this.GetProjectManager();
             NuGet.IPackage oldPackage = this.GetInstalledPackage(projectManager, packageId);
-            // GetUpdate may return null when no newer version exists; that null is passed straight
-            // to UpdatePackage.
+            // GetUpdate returns null when no newer version exists, and then nothing is updated.
             NuGet.IPackage newPackage = projectManager.GetUpdate(oldPackage);
-            projectManager.UpdatePackage(newPackage);
+            if (newPackage != null)
+                projectManager.UpdatePackage(newPackage);
         }
 
         public bool IsPackageInstalled(NuGet.IPackage package)
@@ -328,8 +326,7 @@ namespace PelsaTia.CommonHelper
         #region "utility method"
 
         /// <summary>
-        /// Returns true only when the feed offers a newer version than the installed
-        /// "AutoUpdate.Web" match.
+        /// Returns true only when the feed offers a newer version than the installed package.
         /// </summary>
         public bool Check(string packageId)
         {
@@ -538,7 +535,7 @@ namespace PelsaTia.CommonHelper
 
         /// <summary>
         /// Returns compiler errors as HTML table rows, or an empty string when compilation
-        /// succeeds. A failure outside compilation is swallowed and also yields an empty string.
+        /// succeeds. A failure outside compilation is returned as an Exception row.
         /// </summary>
         public static string CompileSourceCode(HttpContext context, string sourceCode, XmlNode assemblyReferNode)
         {
@@ -648,7 +645,10 @@ namespace PelsaTia.CommonHelper
             }
             catch (Exception ex)
             {
-
+                descriptionText += "<tr>";
+                descriptionText += "<td>Exception</td>";
+                descriptionText += "<td>" + ex.Message + "</td>";
+                descriptionText += "</tr>";
             }
 
             return descriptionText;

@@ -321,6 +321,8 @@ namespace PelsaTia.CommonHelper
                         if (siteNode.Attributes["SessionTimeout"] != null && int.Parse(siteNode.Attributes["SessionTimeout"].Value) > 0)
                         {
                             sessionTimeout = siteNode.Attributes["SessionTimeout"].Value;
+                            if (userNode == null)
+                                visitTime = siteNode.Attributes["VisitDateTime"].Value;
                             TimeSpan span =  System.DateTime.Now -System.DateTime.FromFileTime(long.Parse(visitTime));
 
                             if(span.TotalMinutes > int.Parse(sessionTimeout))

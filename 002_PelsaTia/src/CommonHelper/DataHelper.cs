@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
+using System.Web;
 
 namespace PelsaTia.CommonHelper
 {
@@ -21,7 +22,7 @@ namespace PelsaTia.CommonHelper
                     JsonBuilder.Append("\"");
                     JsonBuilder.Append(dt.Columns[j].ColumnName);
                     JsonBuilder.Append("\":\"");
-                    JsonBuilder.Append(dt.Rows[i][j].ToString());
+                    JsonBuilder.Append(HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()));
                     JsonBuilder.Append("\",");
                 }
                 JsonBuilder.Remove(JsonBuilder.Length - 1, 1);
@@ -37,14 +38,14 @@ namespace PelsaTia.CommonHelper
         public static string Dataset2Json(DataSet ds)
         {
             StringBuilder JsonBuilder = new StringBuilder();
+            JsonBuilder.Append("[");
             foreach (DataTable dt in ds.Tables)
             {
-                JsonBuilder.Append("{\"");
-                JsonBuilder.Append(dt.TableName);
-                JsonBuilder.Append("\":");
+                if (JsonBuilder.Length > 1)
+                    JsonBuilder.Append(",");
                 JsonBuilder.Append(DataTable2Json(dt));
-                JsonBuilder.Append("}");
             }
+            JsonBuilder.Append("]");
             return JsonBuilder.ToString();
         }
     }

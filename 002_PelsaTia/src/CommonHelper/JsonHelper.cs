@@ -1,5 +1,6 @@
 using System.Data;
 using System.Text;
+using System.Web;
 
 namespace PelsaTia.CommonHelper
 {
@@ -25,11 +26,11 @@ namespace PelsaTia.CommonHelper
                     {
                         if (j < dt.Columns.Count - 1)
                         {
-                            jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\",");
+                            jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\",");
                         }
                         else if (j == dt.Columns.Count - 1)
                         {
-                            jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\"");
+                            jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\"");
                         }
                     }
                     if (i == dt.Rows.Count - 1)
@@ -54,16 +55,19 @@ namespace PelsaTia.CommonHelper
         /// convert DataSet to Json format item
         /// </summary>
         /// <param name="ds"></param>
-        /// <returns>json string seperated by sets of []</returns>
+        /// <returns>json array of the non-empty tables' [] sets</returns>
         public static string CreateJsonParameters(DataSet ds)
         {
             StringBuilder jsonString = new StringBuilder();
             int j1 = 0;
+            jsonString.Append("[");
             foreach (DataTable dt in ds.Tables)
             {
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     //contructing json string
+                    if (j1 > 0)
+                        jsonString.Append(",");
                     jsonString.Append("[ ");
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
@@ -72,11 +76,11 @@ namespace PelsaTia.CommonHelper
                         {
                             if (j < dt.Columns.Count - 1)
                             {
-                                jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\",");
+                                jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\",");
                             }
                             else if (j == dt.Columns.Count - 1)
                             {
-                                jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + dt.Rows[i][j].ToString() + "\"");
+                                jsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\"");
                             }
                         }
                         if (i == dt.Rows.Count - 1)
@@ -88,10 +92,7 @@ namespace PelsaTia.CommonHelper
                             jsonString.Append("}, ");
                         }
                     }
-                    if (j1 == ds.Tables.Count - 1)
-                        jsonString.Append("]");
-                    else
-                        jsonString.Append("],");
+                    jsonString.Append("]");
                     j1++;
                 }
                 else
@@ -99,6 +100,7 @@ namespace PelsaTia.CommonHelper
                     jsonString.Append("");
                 }
             }
+            jsonString.Append("]");
             return jsonString.ToString();
         }
 

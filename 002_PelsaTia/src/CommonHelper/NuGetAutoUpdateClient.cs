@@ -55,7 +55,8 @@ namespace PelsaTia.CommonHelper
             IPackage installed = GetInstalledPackage(projectManager, packageId);
             IPackage update = projectManager.GetUpdate(installed);
 
-            projectManager.UpdatePackage(update);
+            if (update != null)
+                projectManager.UpdatePackage(update);
         }
 
         private IPackage NGetInstalledPackage(WebProjectManager projectManager, string packageId)
@@ -77,15 +78,16 @@ namespace PelsaTia.CommonHelper
         }
 
         /// <summary>
-        /// The package feed is a local folder mapped from SyririoGlobal.packageSourceURL, and the
-        /// project root is the site root.
+        /// The package feed is the registered source named packageSourceName (the first one in
+        /// SyririoGlobal.packageSourceURL when none is named), and the project root is the site root.
         /// </summary>
         public NuGetAutoUpdateClient(HttpRequest request)
         {
-            string mapFeedURL = request.MapPath(SyririoGlobal.packageSourceURL);
+            AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.InitPackageSourceFile();
+            feedUrl = ((PackageSource)AlviLor.WebPages.Administration.PackageManager.Utils.GetPackageSource(packageSourceName)).Source;
 
-            string projectRoot = request.MapPath("~/");
-            manager = new WebProjectManager(mapFeedURL, projectRoot);
+            siteRoot = request.MapPath("~/");
+            manager = new WebProjectManager(feedUrl, siteRoot);
         }
 
 
@@ -94,15 +96,14 @@ namespace PelsaTia.CommonHelper
             string message = "";
             try
             {
-                // A null version finds the latest; when no package is found "installed" is still
-                // reported.
+                // A null version finds the latest; when no package is found the message stays "".
                 IPackage package = manager.SourceRepository.FindPackage(packageId, input == null ? null : SemanticVersion.Parse(input));
                 if (package != null)
                 {
                     manager.InstallPackage(package);
                     GetPackageFileList(package);
+                    message = "installed";
                 }
-                message = "installed";
             }
             catch (Exception ex)
             {
@@ -181,9 +182,8 @@ namespace PelsaTia.CommonHelper
 
         private IPackage GetInstalledPackage(WebProjectManager projectManager, string packageId)
         {
-            // Only packages matching "AutoUpdate.Web" are searched, and First throws when none has
-            // this Id.
-            IEnumerable<IPackage> packages = projectManager.GetInstalledPackages("AutoUpdate.Web").Where(p => p.Id == packageId).ToList();
+            // The id narrows the search, and First throws when none has this Id.
+            IEnumerable<IPackage> packages = projectManager.GetInstalledPackages(packageId).Where(p => p.Id == packageId).ToList();
             
             var package = packages.First();
             return package;
@@ -195,7 +195,7 @@ namespace PelsaTia.CommonHelper
             try
             {
                 WebProjectManager projectManager = GetProjectManager();
-                package = (projectManager.GetInstalledPackages(packageId)).Last();
+                package = (projectManager.GetInstalledPackages(packageId)).Where(p => p.Id == packageId).Last();
             }
             catch (Exception ex)
             {
@@ -205,8 +205,7 @@ namespace PelsaTia.CommonHelper
         }
 
         /// <summary>
-        /// Built from feedUrl and siteRoot, which are "" in this class, unlike the manager made in
-        /// the constructor.
+        /// Built from the feedUrl and siteRoot that the constructor set.
         /// </summary>
         private WebProjectManager GetProjectManager()
         {
@@ -220,7 +219,8 @@ namespace PelsaTia.CommonHelper
             IPackage installed = GetInstalledPackage(projectManager, packageId);
             IPackage update = projectManager.GetUpdate(installed);
 
-            projectManager.UpdatePackage(update);
+            if (update != null)
+                projectManager.UpdatePackage(update);
         }
         public bool IsPackageInstalled (IPackage package)
         {
@@ -289,9 +289,8 @@ namespace PelsaTia.CommonHelper
             if (packages.DocumentElement == null)
                 packages.AppendChild(packages.CreateElement("packages"));
 
-            // The lookup lowercases the id while new nodes store it as given, so a mixed-case id
-            // never matches and adds a duplicate node every time.
-            XmlNode package = packages.SelectSingleNode("//package[@id=" + XPathLiteral(packageid.ToLower()) + "]");
+            // The id is matched case-insensitively; new nodes store it as given.
+            XmlNode package = packages.SelectSingleNode("//package[translate(@id,'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')=" + XPathLiteral(packageid.ToLower()) + "]");
 
             if (package == null)
             {

@@ -557,7 +557,7 @@ namespace PelsaTia.CommonHelper
             }
             catch (Exception ex)
             {
-               
+                throw;
             }
             
             //Set site cache clear 
