@@ -91,6 +91,10 @@ namespace Portal.Tests
             Assert.Contains("Name=\"Welcome\"", view);
             Assert.DoesNotContain("Welcome", File.ReadAllText(site.Path2(Live + "News.config")));
             Assert.Contains("Status=\"Edited\"", Regex.Match(File.ReadAllText(site.Path2(Preview + "SiteDefault.config")), "<Page Name=\"News\"[^>]*>").Value);
+            string list = site.Path2(Preview + "SiteDefault.config");
+            File.WriteAllText(list, File.ReadAllText(list).Replace("</Category>", "<Portlet Name=\"Team's note\" Instance=\"0\" Type=\"PelsaTia.PortletGeneralControl\" /></Category>"));
+            site.Post(service, "RemoveList=" + Uri.EscapeDataString("Team's note"), cookies, "/Default/News");
+            Assert.DoesNotContain("Team's note", File.ReadAllText(list));
 
             Response preview = site.Submit("/Default/News?Preview=true&EditAdmin=true&EditMode=layouttable&action=layouttable",
                 "ctl01%24PreviewButton.x=1&ctl01%24PreviewButton.y=1&PortletPositionList=" + Uri.EscapeDataString("NewsText#1~15px,25px|320px,120px"), cookies);

@@ -58,6 +58,15 @@ namespace Portal.Tests
             Assert.Contains("<li>Desk costs 99</li>", page);
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(page, "<li>Lamp costs 12</li><li>Chair costs 40</li>").Count);
             Assert.Contains("<tr><td>name</td><td>price</td></tr><tr><td wrap='wrap'>Lamp</td>", page);
+            using (new Restore(site, "SampleContent/products.xml", "PortletConfig/Sites/Default/Portlets.config"))
+            {
+                string xml = site.Path2("SampleContent/products.xml"), config = site.Path2("PortletConfig/Sites/Default/Portlets.config");
+                File.WriteAllText(xml, File.ReadAllText(xml).Replace("<name>Chair</name>", "<name>Chair &lt;oak&gt;</name>"));
+                File.WriteAllText(config, File.ReadAllText(config).Replace(" DefaultNameSpace=\"xmlns:none\"", ""));
+                string changed = site.Get(Gallery).Body;
+                Assert.Contains("<li>Chair &lt;oak&gt; costs 40</li>", changed);
+                Assert.Contains("<td wrap='wrap'>Chair &lt;oak&gt;</td>", changed);
+            }
         }
 
         [Fact]
@@ -65,6 +74,12 @@ namespace Portal.Tests
         {
             Assert.Contains("<h4>Portal news</h4>", page);
             Assert.Contains("Portal started</a>: The portal runs on Mono.", page);
+            using (new Restore(site, "SampleContent/feed.xml"))
+            {
+                string feed = site.Path2("SampleContent/feed.xml");
+                File.WriteAllText(feed, File.ReadAllText(feed).Replace("The portal runs on Mono.", "Pages keep their &lt;title&gt; tag."));
+                Assert.Contains("Portal started</a>: Pages keep their &lt;title&gt; tag.", site.Get(Gallery).Body);
+            }
         }
 
         [Fact]
@@ -156,6 +171,16 @@ namespace Portal.Tests
             Assert.Contains("A cached note", File.ReadAllText(cached));
             File.WriteAllText(cached, "<div>note from the portlet cache</div>");
             Assert.Contains("note from the portlet cache", site.Get(Gallery).Body);
+            using (new Restore(site, "PortletConfig/Sites/Default/Portlets.config", "PortletConfig/Sites/Default/Team.config"))
+            {
+                string gallery = site.Path2("PortletConfig/Sites/Default/Portlets.config"), team = site.Path2("PortletConfig/Sites/Default/Team.config");
+                File.WriteAllText(gallery, File.ReadAllText(gallery).Replace("AllowCache=\"file\"", "AllowCache=\"memory\""));
+                string note = System.Text.RegularExpressions.Regex.Match(File.ReadAllText(gallery), "<Portlet Name=\"CachedNote\"[^>]*>").Value;
+                File.WriteAllText(team, File.ReadAllText(team).Replace("</LayoutGroup>", note.Replace("A cached note", "A team note") + "</LayoutGroup>"));
+                Assert.Contains("note from the portlet cache", site.Get(Gallery).Body);
+                Assert.Contains("A team note", site.Get("/Default/team").Body);
+                Assert.Contains("A team note", site.Get("/Default/team").Body);
+            }
         }
     }
 }

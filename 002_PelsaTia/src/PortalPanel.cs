@@ -1766,7 +1766,7 @@ public string Text {
                      if (portletName.Trim() != "")
                      {
                          /*Remove this portlet in the orignal portlet configuration file */
-                         XmlNode tenantPortletToBeDeleted = tenantPortletConfiguration.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                         XmlNode tenantPortletToBeDeleted = tenantPortletConfiguration.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
 
                          if (tenantPortletToBeDeleted != null)
                          {
@@ -1778,7 +1778,7 @@ public string Text {
                          }
                          else
                          {
-                             XmlNode privatePortletToBeDeleted = privatePortletConfiguration.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                             XmlNode privatePortletToBeDeleted = privatePortletConfiguration.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                              if (privatePortletToBeDeleted.Attributes["AllowDelete"] == null || (privatePortletToBeDeleted.Attributes["AllowDelete"] != null && privatePortletToBeDeleted.Attributes["AllowDelete"].Value != "false"))
                              {
                                  privatePortletToBeDeleted.ParentNode.RemoveChild(privatePortletToBeDeleted);
@@ -2280,7 +2280,7 @@ public string Text {
                  }
                  path = currentPath + "?Target=" + path + "&path=" + tempProperityValue + "&browse=false" + urlCommand + "&ID=" + tempControl.ClientID + "&codeType=" + tempEditType;
                  path = this.ResolveUrl(path);
-                 editorImage.Attributes.Add("onclick", "openEditor('" + path + "','Edit')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(path) + "','Edit')");
 
                  tempCell4.Controls.Add(editorImage);
              }//editorImage
@@ -2313,7 +2313,7 @@ public string Text {
                      /*Site's system editor as default web application editor*/
                      path = currentPath + "?Target=" + path + "&path=" + tempProperityValue + "&browse=false" + urlCommand + "&ID=" + tempControl.ClientID + "&codeType=" + tempEditType;
                      path = this.ResolveUrl(path);
-                     editorImage.Attributes.Add("onclick", "openEditor('" + path + "','Edit')");
+                     editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(path) + "','Edit')");
 
                      tempCell4.Controls.Add(editorImage);
 
@@ -2346,7 +2346,7 @@ public string Text {
                  
                  String path = "~/Component/EditControlProperty.aspx?path=" + this.Page.Server.UrlEncode(tempProperityValue) + "&ViewConfig=" + page.Server.UrlEncode(page.Request["PreviewViewConfig"].ToString()) + "&PortletName=" + page.Request["PortletName"].ToString() + "&Instance=" + page.Request["Instance"].ToString() + "&SiteKey=" + page.Request["PreviewSiteKey"].ToString() + "&Page=" + page.Request["Page"].ToString();
                  path = this.ResolveUrl(path);
-                 editorImage.Attributes.Add("onclick", "openEditor('" + path + "','Object view')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(path) + "','Object view')");
 
                  tempCell4.Controls.Add(editorImage);
 
@@ -2372,7 +2372,7 @@ public string Text {
                  editorImage.Style.Add("cursor", "pointer");
 
                  String sourceCode = path + "&ID=" + tempControl.ClientID + "&codeType=" + tempEditType + urlCommand;
-                 editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','Text Edit')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','Text Edit')");
                  tempCell4.Controls.Add(editorImage);
              }
              else if (tempControlType.ToLower() == "savedataurl")//open up new windows
@@ -2393,7 +2393,7 @@ public string Text {
                  editorImage.Style.Add("cursor", "pointer");
 
                  String sourceCode = path + "&ID=" + tempControl.ClientID + "&codeType=" + tempEditType + urlCommand;
-                 editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','Text Edit')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','Text Edit')");
                  tempCell4.Controls.Add(editorImage);
              }
              else if (tempEditable == "true" && (tempControlType.ToLower() == "tinymceeditor"))
@@ -2402,7 +2402,7 @@ public string Text {
                  editorImage.ImageUrl = "~/Images/Edit.gif";
                  editorImage.Style.Add("cursor", "pointer");              
                  String sourceCode = currentPath + "?Target=/Component/TinyMCEEditor.aspx&ID=" + tempControl.ClientID;
-                 editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','HTML Editor')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','HTML Editor')");
                  tempCell4.Controls.Add(editorImage);
              }
              else if (tempEditable == "true" && tempControlType.ToLower() == "htmleditor")
@@ -2425,7 +2425,7 @@ public string Text {
                  editorImage.Style.Add("cursor", "pointer");
 
                  String sourceCode = path + "&ID=" + tempControl.ClientID + "&CodeType=html" + urlCommand;
-                 editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','HTML Editor')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','HTML Editor')");
 
                  tempCell4.Controls.Add(editorImage);
              }//Colorpicker
@@ -2443,7 +2443,7 @@ public string Text {
 
                  String sourceValue = ((TextBox)tempControl).Text;
                  String sourceCode = path + "&ID=" + tempControl.ClientID + "&Selected_Color=" + sourceValue.Substring(sourceValue.IndexOf("#") + 1) + urlCommand;
-                 editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','Color Picker')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','Color Picker')");
                  tempCell4.Controls.Add(editorImage);
              }//DatePicker
              else if (tempControlType.ToLower() == "datepicker")
@@ -2460,7 +2460,7 @@ public string Text {
 
                  String sourceValue = ((TextBox)tempControl).Text;
                  String sourceCode = path + "&ID=" + tempControl.ClientID + "&pickdate=" + sourceValue + urlCommand;
-                 editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','" + tooltip + "')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','" + tooltip + "')");
                  tempCell4.Controls.Add(editorImage);
              }//FileBrowser
              else if (tempControlType.ToLower() == "imagelist")
@@ -2479,7 +2479,7 @@ public string Text {
                  editorImage.Style.Add("cursor", "pointer");
 
                  String sourceCode = path + "&ID=" + tempControl.ClientID + urlCommand;
-                 editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','File Broswe')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','File Broswe')");
                  tempCell4.Controls.Add(editorImage);
              }//roleSelect
              else if ( tempControlType.ToLower() == "selectrole")
@@ -2490,7 +2490,7 @@ public string Text {
                 editorImage.ImageUrl = "~/Images/Lock.png";
                 editorImage.Style.Add("cursor", "pointer");
                 String sourceCode = path + "&RoleControlID=" + tempControl.ClientID + "&selectRoleList=" + tempProperityValue;
-                editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','Select Accessible Role ')");
+                editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','Select Accessible Role ')");
                 tempCell4.Controls.Clear();
                 tempCell4.Controls.Add(editorImage);
             }
@@ -2507,7 +2507,7 @@ public string Text {
                  editorImage.Style.Add("cursor", "pointer");
 
                  String sourceCode = path + "&ID=" + tempControl.ClientID + urlCommand;
-                 editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','File Broswe')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','File Broswe')");
                  tempCell4.Controls.Add(editorImage);
              }//PageBrowser
              else if (tempEditable == "true" && (tempControlType.ToLower() == "pagelink" || tempControlType.ToLower()=="hyperlink"))
@@ -2524,7 +2524,7 @@ public string Text {
                  editorImage.Style.Add("cursor", "pointer");
 
                  String sourceCode = path + "&ID=" + tempControl.ClientID + urlCommand;
-                 editorImage.Attributes.Add("onclick", "openEditor('" + sourceCode + "','File Broswe')");
+                 editorImage.Attributes.Add("onclick", "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode(sourceCode) + "','File Broswe')");
                  tempCell4.Controls.Add(editorImage);
              }
 

@@ -346,10 +346,16 @@ namespace PelsaTia
 
         protected string FilterHTMLString(string source)
         {
-            source = source.Substring(source.IndexOf("<body"));
-            source = source.Substring(source.IndexOf(">") + 1);
-            source = source.Substring(source.IndexOf("<form"));
-            source = source.Substring(source.IndexOf(">") + 1);
+            if (source.IndexOf("<body") != -1)
+            {
+                source = source.Substring(source.IndexOf("<body"));
+                source = source.Substring(source.IndexOf(">") + 1);
+            }
+            if (source.IndexOf("<form") != -1)
+            {
+                source = source.Substring(source.IndexOf("<form"));
+                source = source.Substring(source.IndexOf(">") + 1);
+            }
             source = source.Replace("</form>", "");
             source = source.Replace("</body>", "");
             source = source.Replace("</html>","");
@@ -382,7 +388,7 @@ namespace PelsaTia
 
                     sourcecpy = sourcecpy.Substring(sourcecpy.IndexOf("<" + aTag[0]));
                     sourcecpy2 = sourcecpy.Substring(sourcecpy.IndexOf("</" + aTag[1]));
-                    sourcecpy2 = sourcecpy.Substring(sourcecpy.IndexOf(">") + 1);
+                    sourcecpy2 = sourcecpy2.Substring(sourcecpy2.IndexOf(">") + 1);
                     sourcecpy = sourcecpy.Substring(0, sourcecpy.IndexOf("</" + aTag[1] + ">") + 3 + aTag[1].Length); ;
                     dest.Append(sourcecpy);
                     sourcecpy = sourcecpy2;

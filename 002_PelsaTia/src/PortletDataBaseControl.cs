@@ -129,14 +129,14 @@ namespace PelsaTia
 			{
 				if(scriptFileType!="true")	//save as iframe mode
 				{
-					string siteServerURLWithFileName=this.Context.Request["SiteRootURL"].ToString();
+					string siteServerURLWithFileName=this.Context.Request["SiteRootURL"] ?? "";
 					string scriptFilePath="";
 					string siteServerURL=""; 
 					try
 					{
 						siteServerURLWithFileName=siteServerURLWithFileName.Substring(0,siteServerURLWithFileName.LastIndexOf("/"));
 						siteServerURL=siteServerURLWithFileName+ tempSaveLocation;
-						scriptFilePath=this.Context.Server.MapPath(siteServerURLWithFileName + tempSaveLocation);
+						scriptFilePath=SecurityHelper.MapPathInside(siteServerURLWithFileName + tempSaveLocation, SyririoGlobal.sitesTopURL);
 						if(!Directory.Exists(scriptFilePath))
 						{
 							Directory.CreateDirectory(scriptFilePath);

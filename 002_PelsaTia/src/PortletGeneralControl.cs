@@ -226,7 +226,7 @@ namespace PelsaTia
                                 editorTarget = "~/" + this.Page.Request["SiteName"].ToString() + "/" + this.Page.Request["Page"].ToString() + "?Target=" + editorTarget;
                                 editorTarget = this.ResolveUrl(editorTarget);
 
-                                String target = "openEditor('" + editorTarget + "&EditMode=direct&ID=" + PortLetContentContainer.ClientID + "&PortletName=" + name + "&Instance=" + instance + "&Property=InnerHTML','Edit HTML');";
+                                String target = "openEditor('" + HttpUtility.JavaScriptStringEncode(editorTarget + "&EditMode=direct&ID=" + PortLetContentContainer.ClientID + "&PortletName=" + name + "&Instance=" + instance + "&Property=InnerHTML") + "','Edit HTML');";
                                 if (ContentPanel != null)
                                 {
                                     ContentPanel.Attributes.Add("title", "Double click to edit content");
@@ -371,12 +371,18 @@ namespace PelsaTia
         /// <returns>output HTML string</returns>
         protected string FilterHTMLString(string source)
         {
-            source = source.Substring(source.IndexOf("<body"));
-            source = source.Substring(source.IndexOf(">") + 1);
+            if (source.IndexOf("<body") != -1)
+            {
+                source = source.Substring(source.IndexOf("<body"));
+                source = source.Substring(source.IndexOf(">") + 1);
+            }
 
-            source = source.Substring(source.IndexOf("<form"));
+            if (source.IndexOf("<form") != -1)
+            {
+                source = source.Substring(source.IndexOf("<form"));
 
-            source = source.Substring(source.IndexOf(">") + 1);
+                source = source.Substring(source.IndexOf(">") + 1);
+            }
 
             source = source.Replace("</form>", "");
             source = source.Replace("</body>", "");

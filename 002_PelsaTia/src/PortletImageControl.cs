@@ -306,7 +306,7 @@ namespace PelsaTia
 
                         htmlEditor = "~/" + Page.Request["SiteName"].ToString() + "/" + Page.Request["Page"].ToString() + "?Target=" + htmlEditor;
                         htmlEditor = ResolveUrl(htmlEditor);
-                        jsLink = "openEditor('" + htmlEditor + "&EditMode=direct&ID=" + innerLabel.ClientID + "&PortletName=" + name + "&Instance=" + instance + "&Property=InnerHTML','Edit HTML');";
+                        jsLink = "openEditor('" + HttpUtility.JavaScriptStringEncode(htmlEditor + "&EditMode=direct&ID=" + innerLabel.ClientID + "&PortletName=" + name + "&Instance=" + instance + "&Property=InnerHTML") + "','Edit HTML');";
 
                         ContentPanel.Attributes.Add("title", "Double click to edit content");
                         ContentPanel.Attributes.Add("onmouseover", "document.getElementById('" + ContentPanel.ClientID + "').style.cursor='pointer';document.getElementById('" + ContentPanel.ClientID + "').style.border=\"1px solid #FF10CF\";");

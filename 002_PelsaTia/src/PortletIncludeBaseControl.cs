@@ -122,14 +122,14 @@ namespace PelsaTia
                 // set temp file
                 if (scriptFileType != "true")
                 {
-                    string siteRoot = Context.Request["SiteRootURL"].ToString();
+                    string siteRoot = Context.Request["SiteRootURL"] ?? "";
                     string tempPath = "";
                     string tempFolder="";
                     try
                     {
                         siteRoot = siteRoot.Substring(0, siteRoot.LastIndexOf("/"));                        
                         tempFolder = siteRoot + tempSaveLocation;
-                        tempPath = Context.Server.MapPath(siteRoot+ tempSaveLocation);
+                        tempPath = PelsaTia.CommonHelper.SecurityHelper.MapPathInside(siteRoot+ tempSaveLocation, SyririoGlobal.sitesTopURL);
                         if (!Directory.Exists(tempPath))
                         {
                             Directory.CreateDirectory(tempPath);

@@ -217,7 +217,7 @@ namespace PelsaTia
                 rssBuilder.Append("Coetent isn't available due to : <p>" + oException.Message + "</p>");
             }
 
-            return this.Page.Server.HtmlDecode(rssBuilder.ToString());
+            return rssBuilder.ToString();
         }
 
         protected string LoadXmlDocument(string xmlpath)

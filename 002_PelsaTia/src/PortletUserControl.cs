@@ -77,7 +77,7 @@ namespace PelsaTia
                      {
                             if (referPage == "")
                              {
-                                string Js = "openEditor('~/Component/EditControlProperty.aspx?path=" + userCtrUrl + "&ViewConfig=" + this.Context.Server.UrlEncode(this.Context.Request["ViewConfig"].ToString()) + "&PortletName=" + name + "&Instance=" + instance + "&SiteKey=" + this.Context.Request["SiteKey"].ToString() + "&Page="+pageKey+"','Edit Control');";
+                                string Js = "openEditor('" + System.Web.HttpUtility.JavaScriptStringEncode("~/Component/EditControlProperty.aspx?path=" + userCtrUrl + "&ViewConfig=" + this.Context.Server.UrlEncode(this.Context.Request["ViewConfig"].ToString()) + "&PortletName=" + name + "&Instance=" + instance + "&SiteKey=" + this.Context.Request["SiteKey"].ToString() + "&Page="+pageKey) + "','Edit Control');";
 
                                  Js += "DisplayPortletProperty('" + name + "','" + instance + "');return false;";
                             ContentPanel.Attributes.Add("title", "Double click to edit content");

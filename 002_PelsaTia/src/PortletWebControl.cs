@@ -1142,7 +1142,7 @@ namespace PelsaTia
             else if (Context.Items["SiteRootUrl"] != null) siteRootURL = Context.Items["SiteRootUrl"].ToString();
 
             string ConfigPath = siteRootURL + this.cacheLocation + pageKey + "/";
-            string MapConfigPath = this.Context.Server.MapPath(ConfigPath); 
+            string MapConfigPath = SecurityHelper.MapPathInside(ConfigPath, SyririoGlobal.sitesTopURL); 
 
             string deleteFile = ConfigPath + cacheName1;
             string deleteFileMap = MapConfigPath + cacheName1; 
@@ -1379,18 +1379,18 @@ namespace PelsaTia
             {
                 maxPage = "~/" + this.Page.Request["SiteName"].ToString() + "/" + pageKey + "?Page=" + pageKey + "&Target=~/Component/PortletServiceProcess.aspx&Mode=htm&SiteKey=" + siteKey + "&PortletName=" + name + "&Max=true&Instance=" + instance + "&Preview=true";
                 maxPage = ResolveUrl(maxPage); 
-                maxCMD = "openModalDialogue('" + title + "','" + maxPage + "','','')";
+                maxCMD = "openModalDialogue('" + title + "','" + HttpUtility.JavaScriptStringEncode(maxPage) + "','','')";
                 MaxImg.Attributes.Add("OnClick", maxCMD); 
             }
             else if (this.MaxInNewWindow == "true")
             { 
                 maxPage = this.siteURL + "?Page=" + pageKey + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&SiteKey=" + siteKey + "&PortletName=" + name + "&Max=true&Instance=" + instance ; 
-                MaxImg.Attributes.Add("OnClick", "window.open('" + maxPage + "','_new')");
+                MaxImg.Attributes.Add("OnClick", "window.open('" + HttpUtility.JavaScriptStringEncode(maxPage) + "','_new')");
             }
             else
             { 
                 maxPage = this.siteURL + "?Page=" + pageKey + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&SiteKey=" + siteKey + "&PortletName=" + name + "&Max=true&Instance=" + instance;
-                maxCMD = "openDialogue('" + title + "','" + maxPage + "')";   
+                maxCMD = "openDialogue('" + title + "','" + HttpUtility.JavaScriptStringEncode(maxPage) + "')";   
                 MaxImg.Attributes.Add("OnClick", maxCMD);
             }
            
@@ -1398,7 +1398,7 @@ namespace PelsaTia
 
 
             string helpPage = this.siteURL + "?Page=" + pageKey + "&Target=~/Component/PortletAbout.aspx&Mode=html&SiteKey=" + siteKey + "&PortletName=" + name + "&instance=" + instance;
-            string helpCMD = "openDialogue('" + title + "','" + helpPage + "')"; 
+            string helpCMD = "openDialogue('" + title + "','" + HttpUtility.JavaScriptStringEncode(helpPage) + "')"; 
             HelpImg.Attributes.Add("Onclick", helpCMD);
 
             string popCMD = "popContextMenu('" + contextMenuControl.ClientID + "')";

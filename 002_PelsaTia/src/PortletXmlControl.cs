@@ -219,7 +219,7 @@ namespace PelsaTia
 							{
 								XmlDocument doc=new XmlDocument();
 								doc.XmlResolver=null;
-								doc.LoadXml(LoadXmlDocument(rssPath).Replace(defaultNamespace,""));
+								doc.LoadXml(defaultNamespace!="" ? LoadXmlDocument(rssPath).Replace(defaultNamespace,"") : LoadXmlDocument(rssPath));
 								XmlNodeList nodes;
 								if(doc!=null)
 									nodes=doc.DocumentElement.SelectNodes("//" + autoBindKey);
@@ -243,7 +243,7 @@ namespace PelsaTia
 										renderStr+="<tr>";
 										for(int j=0;j<nodes[i].ChildNodes.Count;j++)
 										{
-											renderStr=renderStr + "<td wrap='wrap'>" + nodes[i].ChildNodes[j].InnerText + "</td>";
+											renderStr=renderStr + "<td wrap='wrap'>" + HttpUtility.HtmlEncode(nodes[i].ChildNodes[j].InnerText) + "</td>";
 										}
 										renderStr+="</tr>";
 									}
@@ -514,8 +514,8 @@ namespace PelsaTia
 						TextReader objtr=new StringReader(objTw.ToString());
 						XmlTextReader objXmlReader=new XmlTextReader(objtr);
 						objXmlReader.XmlResolver=null;
-						XsltSettings objXsltSettings=new XsltSettings(false,true); 
-						objXSLTran.Load(objXmlReader,objXsltSettings,new XmlUrlResolver()); 
+						XsltSettings objXsltSettings=new XsltSettings(false,false); 
+						objXSLTran.Load(objXmlReader,objXsltSettings,null); 
 					}
 					else
 					{
@@ -537,7 +537,7 @@ namespace PelsaTia
 			{
 				sb.Append("XML Parse failed due to : <p>" + ex.Message + "</p>");
 			}
-			return this.Context.Server.HtmlDecode(sb.ToString());
+			return sb.ToString();
 		}
 
 		protected string LoadXmlDocument(string xmlpath)
