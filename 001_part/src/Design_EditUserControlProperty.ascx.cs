@@ -72,13 +72,13 @@ public partial class Design_EditUserControlProperty : System.Web.UI.UserControl
 
 
         //1 click on portlet specific dependency
-        pagePortletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "' and @Instance='" + portletInstance + "']");
+        pagePortletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + " and @Instance=" + SiteUserHelper.XPathLiteral(portletInstance) + "]");
 
         //2 click on portlet default dependency. 2.1) click on node from portlet List; 2.2) click on node from ShareList 
         if (pagePortletNode == null)
         {
             //2.1) click on node from List
-            selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+            selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
             portletFrom = "site";
 
             //2.2) click on node from ShareList
@@ -92,7 +92,7 @@ public partial class Design_EditUserControlProperty : System.Web.UI.UserControl
                     portletDoc.RemoveAll();
                     configPath = Server.MapPath(sharedListLink);
                     portletDoc.Load(configPath);
-                    selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                    selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                     if (selectedPortletNode == null)
                         Response.End();
                 }

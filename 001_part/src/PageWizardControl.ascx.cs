@@ -987,7 +987,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         XmlDocument siteDoc = new XmlDocument();
         siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
 
-        XmlNode layoutTNode = siteDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@URL='" + LayoutTemplateList.SelectedValue + "']");
+        XmlNode layoutTNode = siteDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@URL=" + SiteUserHelper.XPathLiteral(LayoutTemplateList.SelectedValue) + "]");
         if (layoutTNode.Attributes["previewURL"] != null && layoutTNode.Attributes["previewURL"].Value.Trim() != "" && File.Exists(Server.MapPath(layoutTNode.Attributes["previewURL"].Value.Trim())))
         {
             layoutIcon.ImageUrl = layoutTNode.Attributes["previewURL"].Value;

@@ -279,7 +279,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
             XmlNode res = previewSite.SelectSingleNode("//Resource[@URL='AdminMenu.ascx']");
             if (res != null)
             {
-                XmlNode allowNode = res.SelectSingleNode("Allow[@Name='" + this.userRole + "']");
+                XmlNode allowNode = res.SelectSingleNode("Allow[@Name=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(this.userRole) + "]");
                 if (allowNode != null) result = true;
             }
         }
@@ -564,7 +564,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
                         String removedPortletName = removedPortletList[i];
                         if (removedPortletName.Trim() != "")
                         {
-                            XmlNode removedNode = siteDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + removedPortletName + "']");
+                            XmlNode removedNode = siteDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(removedPortletName) + "]");
                             if (removedNode != null)
                             {
                                 if (removedNode.Attributes["AllowDelete"] == null || (removedNode.Attributes["AllowDelete"] != null && removedNode.Attributes["AllowDelete"].Value != "false"))
@@ -617,7 +617,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
             portletname = partinfo[0].Split('#')[0].ToString();
             instance = partinfo[0].Split('#')[1].ToString();
 
-            XmlNode node = newDoc.SelectSingleNode("//Portlet[@Name='" + portletname + "' and @Instance='" + instance + "']");
+            XmlNode node = newDoc.SelectSingleNode("//Portlet[@Name=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(portletname) + " and @Instance=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(instance) + "]");
 
             if (node != null)
             {

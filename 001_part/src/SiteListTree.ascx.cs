@@ -260,7 +260,7 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
         {
             string roleName = node.ChildNodes[i].NodeValue;
 
-            XmlNode oldRoleNode = oldTop.SelectSingleNode("//Role[@Name='" + roleName + "']");
+            XmlNode oldRoleNode = oldTop.SelectSingleNode("//Role[@Name=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(roleName) + "]");
 
             if (oldRoleNode != null)
             {
@@ -268,7 +268,7 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
 
                 for (int j = 0; j < node.ChildNodes[i].ChildNodes.Count; j++)
                 {
-                    XmlNode userNode = oldTop.SelectSingleNode("//User[@Login='" + node.ChildNodes[i].ChildNodes[j].NodeValue + "']");
+                    XmlNode userNode = oldTop.SelectSingleNode("//User[@Login=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(node.ChildNodes[i].ChildNodes[j].NodeValue) + "]");
 
                     if (userNode != null)
                     {

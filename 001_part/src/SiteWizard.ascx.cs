@@ -304,7 +304,7 @@ public partial class DesignControl_SiteWizard : System.Web.UI.UserControl
                 siteDoc.Load(Server.MapPath(uSiteKey));
                 XmlDocument siteListDoc = new XmlDocument();
                 siteListDoc.Load(Server.MapPath(portalRoot + siteListName));
-                XmlNode listNode = siteListDoc.SelectSingleNode("//Site[@Name='" + siteDoc.DocumentElement.Attributes["Name"].Value + "']");
+                XmlNode listNode = siteListDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(siteDoc.DocumentElement.Attributes["Name"].Value) + "]");
                 if (listNode != null && (listNode.Attributes["AllowDelete"] == null || listNode.Attributes["AllowDelete"].Value.ToLower() != "false"))
                 {
                     PageHelper.CreateAttribute(siteListDoc, listNode, "Status", "Deleted");

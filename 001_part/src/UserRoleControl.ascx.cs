@@ -58,7 +58,7 @@ public partial class CommonControl_DesignControl_UserRoleControl: System.Web.UI.
 
         for (int i = 0; i < UserRoleList.Items.Count; i++)
         {
-            XmlNode tmpNode = selectNode.SelectSingleNode("Allow[@Name='" + UserRoleList.Items[i].Value + "']");
+            XmlNode tmpNode = selectNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleList.Items[i].Value) + "]");
             if (tmpNode != null)
             {
                 UserRoleList.Items[i].Selected = true;

@@ -487,7 +487,7 @@ public string Text {
             // check role is displayed in the page
             if (controlAttributes.GetNamedItem("AccessRole") != null && controlAttributes.GetNamedItem("AccessRole").Value.Trim() != "") //check dispaly role
             {
-                XmlNode roleNode = currentNode.SelectSingleNode("Allow[@Name='" + this.userRole + "']");
+                XmlNode roleNode = currentNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(this.userRole) + "]");
                 if (roleNode == null && this.userRole.ToLower() != "admin")
                 {
                     ctrlType.GetProperty("TitleBackColor").SetValue(ctrl, "#999999", null);
@@ -792,7 +792,7 @@ public string Text {
                  // see check role is displayed in the page
                  if (controlAttributes.GetNamedItem("AccessRole") != null && controlAttributes.GetNamedItem("AccessRole").Value.Trim() != "") //check dispaly role
                  {
-                     XmlNode roleNode = nodelist[i].SelectSingleNode("Allow[@Name='" + this.userRole + "']");
+                     XmlNode roleNode = nodelist[i].SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(this.userRole) + "]");
                      if (roleNode == null && this.userRole.ToLower() != "admin")
                      {
                          ctrlType.GetProperty("TitleBackColor").SetValue(ctrl, "#999999", null);
@@ -992,7 +992,7 @@ public string Text {
                         /****If found the defined role,  to disable the way for changing propertyies*/
                         if (portletAttributes.GetNamedItem("AccessRole") != null && portletAttributes.GetNamedItem("AccessRole").Value.Trim() != "")
                         {
-                            XmlNode roleNode = portletsWithinCategory[i].SelectSingleNode("Allow[@Name='" + this.userRole + "']");
+                            XmlNode roleNode = portletsWithinCategory[i].SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(this.userRole) + "]");
                             if (roleNode == null && this.userRole.ToLower() != "admin")
                             {
                                 portletCtrlType.GetProperty("TitleBackColor").SetValue(portletCtrl, "#999999", null);
@@ -1147,7 +1147,7 @@ public string Text {
              for (int j = 0; j < arrPortlets.Length; j++)
              {
                  string strPortlet = arrPortlets[j];
-                 XmlNode targetPortlet = userPortletLayoutDoc.DocumentElement.SelectSingleNode("//PortletList/Portlet[@Name='" + strPortlet + "']");  
+                 XmlNode targetPortlet = userPortletLayoutDoc.DocumentElement.SelectSingleNode("//PortletList/Portlet[@Name=" + SiteUserHelper.XPathLiteral(strPortlet) + "]");  
                  if (targetPortlet != null)
                  {
                      strSelectedPortletConfiguration = strSelectedPortletConfiguration + targetPortlet.OuterXml + "\n";
@@ -1197,7 +1197,7 @@ public string Text {
                  xmlColumns = layoutGroup[i].SelectNodes("./Portlet");
                  
                  /*Step 1.1 find out these portlet in user's portlet coufiguration file first*/
-                 XmlNode userSelectedPortletNode = UserPortletLayoutDoc.DocumentElement.SelectSingleNode("//PortletList/Portlet[@Name='" + portletName+"']");
+                 XmlNode userSelectedPortletNode = UserPortletLayoutDoc.DocumentElement.SelectSingleNode("//PortletList/Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                  
                  if(userSelectedPortletNode !=null) //judge protlet in user's layout
                  {
@@ -1293,14 +1293,14 @@ public string Text {
                                  uniqueNameTable[targetPortletName] = (int.Parse(uniqueNameTable[targetPortletName].ToString()) + 1);
                          }
                          /*Step 1.1  From user selected portlets list */
-                         XmlNode targetPortlet = userSelectedPortletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + targetPortletName + "' and @Instance='" + targetPortletInstance + "']");
+                         XmlNode targetPortlet = userSelectedPortletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(targetPortletName) + " and @Instance=" + SiteUserHelper.XPathLiteral(targetPortletInstance) + "]");
                          if (targetPortlet != null) //user selected portlets
                          {
                              tempAttrib = userSelectedPortletDoc.CreateAttribute("Instance");                 //intance of selected portlet  
                          }
                          else   // 1.2 tenant avaiable portlets
                          {
-                             targetPortlet = siteTenantPortletList.SelectSingleNode("//Portlet[@Name='" + targetPortletName + "']");
+                             targetPortlet = siteTenantPortletList.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(targetPortletName) + "]");
                              if (targetPortlet != null)
                              {
                                  tempAttrib = siteTenantPortletList.OwnerDocument.CreateAttribute("Instance"); 
@@ -1340,7 +1340,7 @@ public string Text {
              {
                  doc.Load(this.siteConfigPath);
                  string pageView = userLayoutPortletConfigurePath.Substring(userLayoutPortletConfigurePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
-                 XmlNode pageNode = doc.SelectSingleNode("//Page[@View='" + pageView + "']");
+                 XmlNode pageNode = doc.SelectSingleNode("//Page[@View=" + SiteUserHelper.XPathLiteral(pageView) + "]");
                  if (pageNode != null && pageNode.Attributes["Status"] != null)
                  {
                      pageNode.Attributes["Status"].Value = "Edited";
@@ -1404,7 +1404,7 @@ public string Text {
              /*Step 1. Load Setting Doc*/
              XmlDocument userPortletLayoutDoc = new XmlDocument();
              userPortletLayoutDoc.Load(this.ViewState["portletConfigurePath"].ToString());
-             XmlNode portletNode = userPortletLayoutDoc.DocumentElement.SelectSingleNode("//Portlet[@Alias='" + portletAlias + "']");
+             XmlNode portletNode = userPortletLayoutDoc.DocumentElement.SelectSingleNode("//Portlet[@Alias=" + SiteUserHelper.XPathLiteral(portletAlias) + "]");
              portletName = portletNode.Attributes["Name"].Value;
              portletInstance = portletNode.Attributes["Instance"].Value;
              output = RenderPortlettoXML(userPortletLayoutDoc,portletNode, container, portletName, portletInstance, renderType, hostFrom);     
@@ -1422,7 +1422,7 @@ public string Text {
 
          /*Step 1. Load Setting Doc*/         
          userPortletLayoutDoc.Load(this.ViewState["portletConfigurePath"].ToString());     
-         XmlNode portletNode = userPortletLayoutDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "' and @Instance='" + portletInstance + "']");
+         XmlNode portletNode = userPortletLayoutDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + " and @Instance=" + SiteUserHelper.XPathLiteral(portletInstance) + "]");
          /*Step 2. render peremtient portlet*/
          return RenderPortlettoXML(userPortletLayoutDoc, portletNode, container, portletName, portletInstance, renderType, hostFrom);           
 
@@ -1442,14 +1442,14 @@ public string Text {
                  /*Load Site configuration*/
                  this.SetPortletCinfiguration();
                  portletDoc.Load(this.sitePortletListURL);
-                 selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                 selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                  if (selectedPortletNode == null)
                  {
                      sharedXML = portletDoc.DocumentElement.SelectSingleNode("//PortletList").Attributes["ShareListLink"].Value;
                      if (sharedXML.Trim() != "")
                      {
                          portletDoc.Load(this.Context.Server.MapPath(sharedXML));
-                         selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+                         selectedPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
                      }
                      hostFrom = "shared";
                 
@@ -1686,7 +1686,7 @@ public string Text {
 
              if ((this.userRole != "") && (portletAttributes.GetNamedItem("AccessRole") != null && portletAttributes.GetNamedItem("AccessRole").Value.Trim() != "")) //check dispaly role
              {
-                XmlNode roleNode = selectedPortletNode.SelectSingleNode("Allow[@Name='" + this.userRole + "']");
+                XmlNode roleNode = selectedPortletNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(this.userRole) + "]");
                 if (roleNode == null && this.userRole.ToLower() != "admin")
                     return "permission to access";
              }
@@ -2569,7 +2569,7 @@ public string Text {
 
            XmlDocument doc = new XmlDocument();
            doc.Load(this.ViewState["portletConfigurePath"].ToString());
-           XmlNode entirePortletConfiguration = doc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + portletName + "']");
+           XmlNode entirePortletConfiguration = doc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
            if (entirePortletConfiguration == null)
            {
                entirePortletConfiguration = selectedPortletNode;
@@ -2925,7 +2925,7 @@ public string Text {
            /*Apply to all look & feel from template page*/
            if (templatePage!="")
            {
-               XmlNode templateNode = siteDoc.SelectSingleNode("//Page[@Name='"+templatePage+"']");
+               XmlNode templateNode = siteDoc.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(templatePage) + "]");
                if (templateNode != null && templateNode.Attributes["Template"]!=null)
                {
                    /*Load all look & feel style from designed page*/
@@ -2934,9 +2934,9 @@ public string Text {
                        /*Update all associated page*/
                        XmlNodeList associatePageNodes = null;
                        if (pageName == "")
-                           associatePageNodes = siteDoc.SelectNodes("//Page[@ReferPage='" + templatePage + "']");
+                           associatePageNodes = siteDoc.SelectNodes("//Page[@ReferPage=" + SiteUserHelper.XPathLiteral(templatePage) + "]");
                        else
-                           associatePageNodes = siteDoc.SelectNodes("//Page[@Name='" + pageName + "' and @ReferPage='" + templatePage + "']");
+                           associatePageNodes = siteDoc.SelectNodes("//Page[@Name=" + SiteUserHelper.XPathLiteral(pageName) + " and @ReferPage=" + SiteUserHelper.XPathLiteral(templatePage) + "]");
                        
                        /*Update Layout*/
                        if(templateNode.Attributes["LayoutTemplateURL"] !=null)
@@ -3040,7 +3040,7 @@ public string Text {
            XmlDocument doc = new XmlDocument();
            string userLayoutPortletConfigurePath = this.ViewState["portletConfigurePath"].ToString();
            doc.Load(userLayoutPortletConfigurePath);
-           XmlNode updatedNode= doc.SelectSingleNode("//Portlet[@Name='" + portletName.Trim() + "' and @Instance='"+portletInstance.Trim()+"']");
+           XmlNode updatedNode= doc.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName.Trim()) + " and @Instance=" + SiteUserHelper.XPathLiteral(portletInstance.Trim()) + "]");
            /*update the attribute of portlet configuration file*/
            if (updatedNode != null)
            {
@@ -3076,12 +3076,12 @@ public string Text {
                    string scopeURL = userLayoutPortletConfigurePath.Substring(0, userLayoutPortletConfigurePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1) + privatePortletListURL;
                    siteDoc.Load(scopeURL);
                    /*updated edited marked*/
-                   XmlNode pageNode = siteDoc.SelectSingleNode("//Page[@Name='" + pageName + "']");
+                   XmlNode pageNode = siteDoc.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(pageName) + "]");
                    PelsaTia.CommonHelper.PageHelper.CreateAttribute(siteDoc, pageNode, "Status", "Edited");
                    /*To facilitate client-side personalized query, image or other studff should be registered at first*/
                    if((propertyValue.Contains("/Images/")|| propertyValue.Contains("/UserConrol/")) && propertyValue.Contains("."))
                    {
-                       XmlNode pageToPublishNode = pageNode.SelectSingleNode("ToPublish[@Name='" + propertyName + "']");
+                       XmlNode pageToPublishNode = pageNode.SelectSingleNode("ToPublish[@Name=" + SiteUserHelper.XPathLiteral(propertyName) + "]");
                        if (null == pageToPublishNode)
                        {
                            pageToPublishNode = siteDoc.CreateNode(XmlNodeType.Element, "ToPublish", "");

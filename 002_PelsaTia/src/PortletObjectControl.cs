@@ -62,7 +62,7 @@ namespace PelsaTia
             string filePath = pageConfigPath;
             XmlDocument doc = new XmlDocument();
             doc.Load(filePath);
-            XmlNode node = doc.DocumentElement.SelectSingleNode("//Portlet" + "[@Name='" + name + "' and @Instance='" + instance + "']");
+            XmlNode node = doc.DocumentElement.SelectSingleNode("//Portlet" + "[@Name=" + CommonHelper.SiteUserHelper.XPathLiteral(name) + " and @Instance=" + CommonHelper.SiteUserHelper.XPathLiteral(instance) + "]");
             if (objTypeName != "")
             {
                 Type propType = System.Type.GetType(objTypeName);

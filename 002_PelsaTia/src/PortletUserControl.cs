@@ -171,13 +171,13 @@ namespace PelsaTia
                             xDoc.Load(pageConfig);
                             XmlElement rootNode = xDoc.DocumentElement;
 
-                            XmlNode ctlNode = rootNode.SelectSingleNode("//Portlet[@Name='" + name + "' and @Instance='" + instance + "']");
+                            XmlNode ctlNode = rootNode.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(name) + " and @Instance=" + SiteUserHelper.XPathLiteral(instance) + "]");
 
                             if (ctlNode == null)//if not in page, go to site portlet list searching it
                             {
                                 XmlDocument siteDoc = new XmlDocument();
                                 siteDoc.Load(this.Context.Server.MapPath(this.Context.Request["SiteKey"].ToString()));
-                                ctlNode = siteDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + name + "']");
+                                ctlNode = siteDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(name) + "]");
 
                                 //if not in site portlet list, go to share portlet list searching it
                                 if (ctlNode == null)
@@ -187,7 +187,7 @@ namespace PelsaTia
                                     if (shareList.Trim() != "")
                                     {
                                         siteDoc.Load(this.Context.Server.MapPath(shareList));
-                                        ctlNode = siteDoc.DocumentElement.SelectSingleNode("//Portlet[@Name='" + name + "']");
+                                        ctlNode = siteDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(name) + "]");
                                     }
                                 }
                             }

@@ -157,7 +157,7 @@ namespace PelsaTia
                 }
 
                 // process page node
-                XmlNode pageNode = doc.SelectSingleNode("//Page[@Name='" + pageName + "']");
+                XmlNode pageNode = doc.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(pageName) + "]");
                 if (null != pageNode)
                 {
                     if (pageNode.Attributes["Status"] != null)

@@ -362,7 +362,7 @@ using System.Web.Services;
 						
 						
 					//handdle the whole page edit function.
-					XmlNode targetPageNode = buffDoc.SelectSingleNode("//Page[@Name='" + this.pageName + "']");
+					XmlNode targetPageNode = buffDoc.SelectSingleNode("//Page[@Name=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(this.pageName) + "]");
 					
 					
 					

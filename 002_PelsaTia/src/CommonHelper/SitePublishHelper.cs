@@ -183,7 +183,7 @@ namespace PelsaTia.CommonHelper
                 XmlDocument siteListDoc = new XmlDocument();
                 siteListDoc.XmlResolver = null;
                 siteListDoc.Load(siteListPath);
-                XmlNode siteNode = siteListDoc.SelectSingleNode("//Site[@Name='" + sitekey + "']");
+                XmlNode siteNode = siteListDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(sitekey) + "]");
                 if (siteNode != null)
                 {
                     configuration = siteNode.Attributes["Configuration"].Value;
@@ -677,7 +677,7 @@ namespace PelsaTia.CommonHelper
         {
             bool rtn = true;
             // collect page that current page is templatePage
-            XmlNodeList templatedPageNodeList = siteDoc.SelectNodes("//*/Page[@ReferPage='" + templateName + "']");
+            XmlNodeList templatedPageNodeList = siteDoc.SelectNodes("//*/Page[@ReferPage=" + SiteUserHelper.XPathLiteral(templateName) + "]");
             for (int i = 0; i < templatedPageNodeList.Count; i++)
             {               
                 string filepath = templatedPageNodeList[i].Attributes["View"].Value; 
