@@ -235,6 +235,7 @@ namespace Portal.Tests
                 Assert.Equal("<p>Saved text</p>", File2("SampleContent/saved.html"));
                 Assert.Matches("<Page Name=\"Home\"[^>]*>\\s*<ToPublish Name=\"InnerHTMLFile\" URL=\"/SampleContent/saved.html\"", File.ReadAllText(config));
                 Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home?Mode=saveeditortext", "fileURL=/SampleContent/saved.html&sourceCode=x", cookies).Body);
+                Assert.Equal(302, site.Post("/Default/Home?Mode=saveeditortext&EditAdmin=true", "fileURL=/SampleContent/saved.html&propertyName=InnerHTMLFile&sourceCode=x", null, "/Default/Home").Status);
             }
             finally
             {

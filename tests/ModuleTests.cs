@@ -112,6 +112,7 @@ namespace Portal.Tests
             {
                 Assert.Equal("", Mode("packagedownload&PackageName=NoSuchModule&Version=1.0.0&Source=Local"));
                 Assert.NotEqual("uninstall", Mode("packageuninstall&PackageName=SampleModule&Version=1.0.0&Source=Local"));
+                Assert.Equal(302, site.Get("/Default/Home?Mode=packagedownload&PackageName=SampleModule&Version=1.0.0&Source=Local").Status);
                 Assert.Equal(log, File2(Log));
 
                 File.Delete(site.Path2(Log));
@@ -241,6 +242,7 @@ namespace Portal.Tests
                 Assert.Equal("", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies, "/Default/Home").Body);
                 Assert.Equal("cross domain is not allowed", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies, site.BaseUrl.Replace("127.0.0.1", "localhost") + "/Default/Home").Body);
                 Assert.Equal("direct web service call is not allowed", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies).Body);
+                Assert.Equal(302, site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), null, "/Default/Home").Status);
 
                 Directory.CreateDirectory(site.Path2(Preview + "Models"));
                 File.WriteAllText(site.Path2(Preview + "Models/Broken.cs"), "");

@@ -117,11 +117,7 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
         }
 
         //Start userlogin and admin control
-        string sUserLogin = "";
-        if (Request.Cookies["UserLogin"] != null)
-            sUserLogin = Request.Cookies["UserLogin"].Value;
-        else if (Session["UserLogin"] != null)
-            sUserLogin = Session["UserLogin"].ToString();
+        string sUserLogin = SiteUserHelper.GetUserID(Context);
 
         if (!IsPostBack)
         {

@@ -120,7 +120,7 @@ public partial class CommonControl_NavigationControl_UserLogin : System.Web.UI.U
                 else
                     this.postBackURL = this.redirectPage;
             }
-             String javaScript ="window.parent.document.location.href='"+postBackURL+"';";
+             String javaScript ="window.parent.document.location.href='"+HttpUtility.JavaScriptStringEncode(postBackURL)+"';";
              this.Page.ClientScript.RegisterStartupScript(this.GetType(), "mylogin", javaScript, true);
 
             PreparePreviewSite();
@@ -145,7 +145,7 @@ public partial class CommonControl_NavigationControl_UserLogin : System.Web.UI.U
         siteDoc.Load(Server.MapPath(previewSiteURL));
         XmlNode userNode;
         if (userAuth == "integrated")
-            userNode = siteDoc.SelectSingleNode("//User[@Login=" + XPathLiteral(UserID.Text.Trim()) + "]");
+            userNode = siteDoc.SelectSingleNode("//User[@Login=" + XPathLiteral(UserID.Text.Trim().ToLower()) + " or @Login=" + XPathLiteral(UserID.Text.Trim().ToUpper()) + " ]");
         else
             userNode = siteDoc.SelectSingleNode("//User[@Login=" + XPathLiteral(UserID.Text.Trim()) + " and @Password=" + XPathLiteral(SecurityHelper.GenerateHash(Password.Text.Trim())) + "]");
 
@@ -176,21 +176,22 @@ public partial class CommonControl_NavigationControl_UserLogin : System.Web.UI.U
             siteDoc.Save(Server.MapPath(previewSiteURL));
             if (Request.Browser.Cookies && (this.loginMethod == "" || this.loginMethod =="cookie" ))
             {
+                // login and role are kept signed and encrypted with the machine key, so a client cannot change them
                 HttpCookie cookie = new HttpCookie("UserLogin");
-                cookie.Value = UserID.Text.Trim();
+                cookie.Value = HttpServerUtility.UrlTokenEncode(MachineKey.Protect(System.Text.Encoding.UTF8.GetBytes(userNode.Attributes["Login"].Value), "UserLogin"));
                 Response.Cookies.Add(cookie);
 
                 if (userNode.Attributes["Role"] != null)
                 {
                     HttpCookie cookieRole = new HttpCookie("UserRole");
-                    cookieRole.Value = userNode.Attributes["Role"].Value;
+                    cookieRole.Value = HttpServerUtility.UrlTokenEncode(MachineKey.Protect(System.Text.Encoding.UTF8.GetBytes(userNode.Attributes["Role"].Value), "UserRole"));
                     Response.Cookies.Add(cookieRole);
                 }
 
             }
             else
             {
-                Session["UserLogin"] = UserID.Text.Trim();
+                Session["UserLogin"] = userNode.Attributes["Login"].Value;
                 if (userNode.Attributes["Role"] != null)
                 {
                     Session["UserRole"] = userNode.Attributes["Role"].Value;

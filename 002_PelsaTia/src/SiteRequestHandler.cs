@@ -89,7 +89,7 @@ namespace PelsaTia
                 }
                 if (pageURL != "")
                     viewConfigURL = fileRoot + GetViewFromPageURL(context.Server.MapPath(strSitePath), pageURL, ref pageName);
-                if (viewConfigURL == "")
+                if (viewConfigURL == "" || viewConfigURL == fileRoot)
                     viewConfigURL = fileRoot + GetViewConfigURL(context.Server.MapPath(strSitePath), ref pageName);
                 
                 preViewViewConfig = GetPreviewView(fileRoot,pageName);
@@ -156,7 +156,7 @@ namespace PelsaTia
             }
             catch (Exception e)
             {
-                context.Response.Write(e.Message + "|" + strNewURL);
+                context.Response.Write(HttpUtility.HtmlEncode(e.Message + "|" + strNewURL));
             }
         }
         public string GetPortletConfig(string site_configur_path ,ref string pageName)
@@ -171,7 +171,7 @@ namespace PelsaTia
                 XmlNode configNode;
                 if (pageName != null && pageName !="")
                 {
-                    configNode = elementDoc.DocumentElement.SelectSingleNode("//Page[@Name='"+pageName+"']");                
+                    configNode = elementDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + CommonHelper.SiteUserHelper.XPathLiteral(pageName) + "]");                
                 }
                 else
                 {
@@ -214,7 +214,7 @@ namespace PelsaTia
                 XmlNode configNode;
                 if (pageName != null && pageName != "")
                 {
-                    configNode = elementDoc.DocumentElement.SelectSingleNode("//Page[@Name='" + pageName + "']");
+                    configNode = elementDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + CommonHelper.SiteUserHelper.XPathLiteral(pageName) + "]");
                 }
                 else
                 {
@@ -272,7 +272,7 @@ namespace PelsaTia
             {
                 XmlDocument elementDoc = new XmlDocument();
                 elementDoc.Load(siteConfigurePath);
-                XmlNode configNode = elementDoc.SelectSingleNode("//Page[@PageURL='" + pageURL + "']");
+                XmlNode configNode = elementDoc.SelectSingleNode("//Page[@PageURL=" + CommonHelper.SiteUserHelper.XPathLiteral(pageURL) + "]");
                 if (configNode != null )
                 {
                     fileURL = configNode.Attributes["View"].Value;

@@ -41,8 +41,10 @@ namespace PelsaTia
                 if (ConfigurationManager.AppSettings["SitesListURL"] != null)
                     siteListURL = ConfigurationManager.AppSettings["SitesListURL"];              
                 siteListPath = context.Server.MapPath(siteListURL);
-                siteConfigDoc = new XmlDocument();
-                siteConfigDoc.Load(siteListPath);
+                // loaded aside and then swapped in, so readers never see an empty or half-loaded list
+                XmlDocument loadedDoc = new XmlDocument();
+                loadedDoc.Load(siteListPath);
+                siteConfigDoc = loadedDoc;
              }
              catch (Exception e)
              {

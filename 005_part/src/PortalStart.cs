@@ -381,14 +381,7 @@ public void ProcessContextRequest()
 
     siteDoc.Load(CurrentRequestSiteKey);
 
-    if (Request.Cookies["UserLogin"] != null)
-    {
-        userID = Request.Cookies["UserLogin"].Value;
-    }
-    else if (Session["UserLogin"] != null)
-    {
-        userID = Session["UserLogin"].ToString();
-    }
+    userID = PelsaTia.CommonHelper.SiteUserHelper.GetUserID(this.Context);
 
 
 
@@ -588,7 +581,9 @@ public void ProcessContextRequest()
 
     if (Request["Mode"] != null && Request["Mode"].ToString().ToLower() == "htm")
     {        
-        
+        // a transfer target is the control container or a component page, as the site's own links name them
+        if (Server.MapPath(Request["Target"].ToString()) != Server.MapPath("~/ControlContainer.aspx"))
+            PelsaTia.CommonHelper.SecurityHelper.MapPathInside(Request["Target"].ToString(), "~/Component/");
         Server.Transfer(Request["Target"].ToString() + "?" + para, false);
         return;
     }
@@ -634,6 +629,14 @@ public void ProcessContextRequest()
 
         Response.End();
 
+        return;
+    }
+
+    // package, editor text and compile modes change the server: only a role that the site lets use the admin menu may call them
+    if (Request["Mode"] != null && (Request["Mode"].ToString().ToLower() == "packagedownload" || Request["Mode"].ToString().ToLower() == "packageuninstall" || Request["Mode"].ToString().ToLower() == "packageupdate" || Request["Mode"].ToString().ToLower() == "saveeditortext" || Request["Mode"].ToString().ToLower() == "compilecode") && !PelsaTia.CommonHelper.SiteUserHelper.AllowSiteEditMode(siteDoc, userRole))
+    {
+        targetUrl = "~/Redirect.aspx?SiteKey=" + sitekey;
+        Response.Redirect(targetUrl);
         return;
     }
 
@@ -783,6 +786,8 @@ public void ProcessContextRequest()
 
     if (Request["Target"] != null && Request["Target"].ToString() != "")
     {
+        if (Server.MapPath(Request["Target"].ToString()) != Server.MapPath("~/ControlContainer.aspx"))
+            PelsaTia.CommonHelper.SecurityHelper.MapPathInside(Request["Target"].ToString(), "~/Component/");
         Server.Transfer(Request["Target"].ToString() + "?" + para, true);
     }
     else
@@ -878,7 +883,7 @@ protected override void Render(HtmlTextWriter writer)
     // pass-through to memory cache
     if (allowPageCache == "memory" && PelsaTia.CommonHelper.CacheHelper.GetFileCache(filename, pageCahceTime) && defaultTarget && loginValid != "true")
     {
-        String key = sitekey + pageName;
+        String key = filename;
 
         if (Cache[key] == null)
         {

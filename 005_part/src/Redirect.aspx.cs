@@ -24,14 +24,15 @@ public partial class Redirect : System.Web.UI.Page
         }
         else if (Request["SiteKey"] != null)
         {
-            string url = "/" + Request["SiteKey"].ToString();
+            // both addresses stay paths on this host: leading slashes are dropped and the rest path-encoded
+            string url = "/" + HttpUtility.UrlPathEncode(Request["SiteKey"].ToString().TrimStart('/', '\\'));
             string setValueJS = "window.top.location='" + HttpUtility.JavaScriptStringEncode(url) + "'";
 
             ClientScript.RegisterStartupScript(this.GetType(), "myredirect", setValueJS,true);
         }
         else
         {
-            string url = Request["DirectURL"].ToString();
+            string url = "/" + HttpUtility.UrlPathEncode(Request["DirectURL"].ToString().TrimStart('/', '\\'));
             Random rnd = new Random();
             string setValueJS = "window.location.href='" + HttpUtility.JavaScriptStringEncode(url) + (url.Contains("?") ? "&" : "?") + "seed=" + rnd.Next().ToString() + "'";
 

@@ -110,6 +110,14 @@ public partial class ControlContainerPage : System.Web.UI.Page
 
             Control ctl=null;
 
+            // only a control that the portlet's configuration names as its dependency is loaded
+            string dependURL = Request.ApplicationPath != "/" ? controlURL.Replace(Request.ApplicationPath, "~") : (controlURL.StartsWith("~") ? controlURL : "~" + controlURL);
+            if (selectedPortletNode.SelectSingleNode("Dependency[@Name=" + XPathLiteral(dependURL) + " and @Type='Attribute']") == null)
+            {
+                Response.Write("Configuration cannot be found :" + HttpUtility.HtmlEncode(dependURL));
+                return;
+            }
+
             if (controlURL.EndsWith(".ascx"))
                 ctl = LoadControl(controlURL);
             else

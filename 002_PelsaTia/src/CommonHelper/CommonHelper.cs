@@ -192,8 +192,9 @@ namespace PelsaTia.CommonHelper
             string userID = "";
             try
             {
+                // the cookie holds the login protected by UserLogin.ascx; a changed value fails to unprotect
                 if(context.Request.Cookies["UserLogin"] != null)
-                    userID = context.Request.Cookies["UserLogin"].Value;
+                    userID = Encoding.UTF8.GetString(System.Web.Security.MachineKey.Unprotect(HttpServerUtility.UrlTokenDecode(context.Request.Cookies["UserLogin"].Value), "UserLogin"));
                 else if (context.Session["UserLogin"] != null)
                     userID = context.Session["UserLogin"].ToString();
             }
@@ -213,7 +214,7 @@ namespace PelsaTia.CommonHelper
             try
             {
                 if (context.Request.Cookies["UserRole"] != null)
-                    userRole = context.Request.Cookies["UserRole"].Value;
+                    userRole = Encoding.UTF8.GetString(System.Web.Security.MachineKey.Unprotect(HttpServerUtility.UrlTokenDecode(context.Request.Cookies["UserRole"].Value), "UserRole"));
                 else if (context.Session["UserRole"] != null)
                     userRole = context.Session["UserRole"].ToString();
             }

@@ -70,7 +70,7 @@ namespace PelsaTia.CommonHelper
                     // can match by name.
                     pageNode = xd.DocumentElement.SelectSingleNode("//Page[@Name=" + XPathLiteral(pageName) + "]");
                 }
-                else
+                else if (pageURL.Trim() == "")
                 {
                     //for home page
                      pageNode = xd.DocumentElement.SelectSingleNode("//Page");
