@@ -209,6 +209,8 @@ namespace Portal.Tests
                 Assert.Contains("\"Default_Preview/{controller}/{action}/{id}\"", File2(Preview + "Controllers/Default_PreviewAreaRegistration.cs"));
                 Assert.True(File.Exists(site.Path2("bin/DefaultSite_Controllers.dll")));
 
+                // Mono's browser data reports no cookie support, so the sign-in lives in the session, which the restart drops
+                site.SignIn("admin", "admin123", cookies);
                 site.Post("/Default/Home", "Mode=saveeditortext&propertyName=ModelCode&fileURL=" + Uri.EscapeDataString(modelURL) + "&sourceCode=" + Uri.EscapeDataString(model), cookies, "/Default/Members");
                 WaitForRestart();
                 Assert.Equal(model, File2(Preview + "Models/HelloModel.cs"));
