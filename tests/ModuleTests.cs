@@ -112,6 +112,7 @@ namespace Portal.Tests
             {
                 Assert.Equal("", Mode("packagedownload&PackageName=NoSuchModule&Version=1.0.0&Source=Local"));
                 Assert.NotEqual("uninstall", Mode("packageuninstall&PackageName=SampleModule&Version=1.0.0&Source=Local"));
+                Assert.Equal(302, site.Get("/Default/Home?Mode=packagedownload&PackageName=SampleModule&Version=1.0.0&Source=Local").Status);
                 Assert.Equal(log, File2(Log));
 
                 File.Delete(site.Path2(Log));
@@ -208,6 +209,8 @@ namespace Portal.Tests
                 Assert.Contains("\"Default_Preview/{controller}/{action}/{id}\"", File2(Preview + "Controllers/Default_PreviewAreaRegistration.cs"));
                 Assert.True(File.Exists(site.Path2("bin/DefaultSite_Controllers.dll")));
 
+                // Mono's browser data reports no cookie support, so the sign-in lives in the session, which the restart drops
+                site.SignIn("admin", "admin123", cookies);
                 site.Post("/Default/Home", "Mode=saveeditortext&propertyName=ModelCode&fileURL=" + Uri.EscapeDataString(modelURL) + "&sourceCode=" + Uri.EscapeDataString(model), cookies, "/Default/Members");
                 WaitForRestart();
                 Assert.Equal(model, File2(Preview + "Models/HelloModel.cs"));
@@ -245,6 +248,7 @@ namespace Portal.Tests
                 File.Delete(site.Path2("PortletConfig/AssemblyRefList.config"));
                 Assert.Contains("<td>Exception</td>", site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), cookies, "/Default/Home").Body);
                 File.WriteAllText(site.Path2("PortletConfig/AssemblyRefList.config"), refList);
+                Assert.Equal(302, site.Post("/Default/Home", "Mode=compilecode&sourceCode=" + Uri.EscapeDataString("class Fine { }"), null, "/Default/Home").Status);
 
                 Directory.CreateDirectory(site.Path2(Preview + "Models"));
                 File.WriteAllText(site.Path2(Preview + "Models/Broken.cs"), "");
