@@ -84,7 +84,7 @@ public partial class Component_SiteListService : System.Web.UI.Page
             {
                 destURL = "";
             }
-            PageResult = "<div><![CDATA[" + destURL + "]]></div>";
+            PageResult = "<div><![CDATA[" + destURL.Replace("]]>", "]]]]><![CDATA[>") + "]]></div>";
         }
         else if (action == "paste")
         {
@@ -107,7 +107,7 @@ public partial class Component_SiteListService : System.Web.UI.Page
             {
                 destURL = "";
             }
-            PageResult = "<div><![CDATA[" + destURL + "]]></div>";
+            PageResult = "<div><![CDATA[" + destURL.Replace("]]>", "]]]]><![CDATA[>") + "]]></div>";
         }
 
         if (Request["Mode"] != null && Request["Mode"].ToString().ToLower() == "xml")

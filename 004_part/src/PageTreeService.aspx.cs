@@ -39,13 +39,13 @@ public partial class Component_PageTreeService : PropertyEditorPage
 		{
 			site = Request["PreviewSiteKey"].ToString();
 			view = this.Server.MapPath(Request["PreviewViewConfig"].ToString());
-			siteRootPath = this.Server.MapPath(Request["PreviewSiteRootURL"].ToString());
+			siteRootPath = SecurityHelper.MapPathInside(Request["PreviewSiteRootURL"].ToString(), SyririoGlobal.sitesTopURL);
 		}
 		else if (Request["SiteKey"] != null && Request["SiteKey"].ToString() != "")
 		{
 			site = Request["SiteKey"].ToString();
 			view = this.Server.MapPath(Request["ViewConfig"].ToString());
-			siteRootPath = this.Server.MapPath(Request["SiteRootURL"].ToString());
+			siteRootPath = SecurityHelper.MapPathInside(Request["SiteRootURL"].ToString(), SyririoGlobal.sitesTopURL);
 		}
 		if (Request["SiteName"] != null && Request["SiteName"].ToString() != null)
 		{
@@ -171,8 +171,8 @@ public partial class Component_PageTreeService : PropertyEditorPage
 			//  retrieved Page view file location
 			String viewFileUrl = node.Attributes["View"].Value;
 			// physical file paths for revert
-			String sourceFilePath = Page.Server.MapPath(previewPath + viewFileUrl); // Preview
-			String targetFilePath = Page.Server.MapPath(formalPath + viewFileUrl); // formal
+			String sourceFilePath = SecurityHelper.MapPathInside(previewPath + viewFileUrl, SyririoGlobal.sitesTopURL); // Preview
+			String targetFilePath = SecurityHelper.MapPathInside(formalPath + viewFileUrl, SyririoGlobal.sitesTopURL); // formal
 
 			// Set the original status
 			node.Attributes["Status"].Value = "Published";

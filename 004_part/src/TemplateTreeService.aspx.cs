@@ -35,13 +35,13 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 		{
 			site = Request["PreviewSiteKey"].ToString();
 			view = this.Server.MapPath(Request["PreviewViewConfig"].ToString());
-			siteRootPath = this.Server.MapPath(Request["PreviewSiteRootURL"].ToString());
+			siteRootPath = SecurityHelper.MapPathInside(Request["PreviewSiteRootURL"].ToString(), SyririoGlobal.sitesTopURL);
 		}
 		else if (Request["SiteKey"] != null && Request["SiteKey"].ToString() != "")
 		{
 			site = Request["SiteKey"].ToString();
 			view = this.Server.MapPath(Request["ViewConfig"].ToString());
-			siteRootPath = this.Server.MapPath(Request["SiteRootURL"].ToString());
+			siteRootPath = SecurityHelper.MapPathInside(Request["SiteRootURL"].ToString(), SyririoGlobal.sitesTopURL);
 		}
 		if (Request["ActionMode"] != null)
 		{
