@@ -169,7 +169,7 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
                         if (Request.ApplicationPath != "/")
                             formatURL += Request.ApplicationPath;
 
-                        formatURL = Request["siteURL"].ToString() + "?Page=" + Request["Page"].ToString() + "&Target=" + sScriptEditor + "&path=" + Server.HtmlEncode(xn[i].Attributes["URL"].Value) + "&SiteURL=" + Request["SiteURL"].ToString() + "&browse=false";
+                        formatURL = Request["siteURL"].ToString() + "?Page=" + Request["Page"].ToString() + "&Target=" + sScriptEditor + "&path=" + Server.UrlEncode(xn[i].Attributes["URL"].Value) + "&SiteURL=" + Request["SiteURL"].ToString() + "&browse=false";
                         sOnclickScript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(formatURL) + "','Template Edit');";
                         node.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", sOnclickScript));
 
