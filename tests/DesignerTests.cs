@@ -94,6 +94,8 @@ namespace Portal.Tests
             Assert.Contains("Status=\"Edited\"", Regex.Match(File.ReadAllText(site.Path2(Preview + "SiteDefault.config")), "<Page Name=\"News\"[^>]*>").Value);
             string list = site.Path2(Preview + "SiteDefault.config");
             File.WriteAllText(list, File.ReadAllText(list).Replace("</Category>", "<Portlet Name=\"Team's note\" Instance=\"0\" Type=\"PelsaTia.PortletGeneralControl\" /></Category>"));
+            Assert.Contains("the result have been saved", site.Post(service, "OrderList=" + Uri.EscapeDataString("2:NewsText#1|0:Welcome#0^Team's note#0"), cookies, "/Default/News").Body);
+            Assert.Contains("Name=\"Team's note\"", File.ReadAllText(site.Path2(Preview + "News.config")));
             site.Post(service, "RemoveList=" + Uri.EscapeDataString("Team's note"), cookies, "/Default/News");
             Assert.DoesNotContain("Team's note", File.ReadAllText(list));
 
