@@ -52,6 +52,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
         {
             uSiteKey=Request["siteKey"].ToString(); 
         }
+        SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL); // the site key stays inside the sites folder
 
         siteURL=uSiteKey.ToString().Substring(0,uSiteKey.LastIndexOf("/")+1);
         themeTopURL = siteURL + "LayoutTemplate/";
@@ -74,7 +75,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
     private void BindForm()
     {
         XmlDocument layoutDoc = new XmlDocument();
-        layoutDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+        layoutDoc.Load(Server.MapPath(uSiteKey));
 
         string layoutName="";
         if (Request["LayoutName"] != null)
@@ -127,7 +128,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
     private void EditTemplate()
     {
         XmlDocument xmlDoc = new XmlDocument();
-        xmlDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+        xmlDoc.Load(Server.MapPath(uSiteKey));
 
         XmlNode layoutNode=xmlDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(LayoutName.Text.Trim()) + "]"); if (layoutNode!= null)
         {
@@ -146,7 +147,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
                
             }
 
-            xmlDoc.Save(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+            xmlDoc.Save(Server.MapPath(uSiteKey));
 
             string redirctPageURL=redirectURL.Substring(0,redirectURL.LastIndexOf("?")) + "?Page=" + uPageName + "&action=customize&TabSelect=1"; 
 
@@ -164,7 +165,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
     private void DeleteTemplate()
     {
         XmlDocument xmlDoc = new XmlDocument();
-        xmlDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+        xmlDoc.Load(Server.MapPath(uSiteKey));
 
         XmlNode layoutNode=xmlDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(LayoutName.Text.Trim()) + "]"); if (layoutNode!= null)
         {
@@ -182,7 +183,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
                
             }
 
-            xmlDoc.Save(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+            xmlDoc.Save(Server.MapPath(uSiteKey));
             //delete the control file 
             File.Delete(Server.MapPath(layoutNode.Attributes["URL"].Value));
 
@@ -217,7 +218,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
             try
             {
 
-                xmlDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                xmlDoc.Load(Server.MapPath(uSiteKey));
 
                XmlNode themeNode=xmlDoc.DocumentElement.SelectSingleNode("//LayoutTemplate");
 
@@ -272,7 +273,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
 
 
                     File.Copy(Server.MapPath(themeNode.Attributes["URL"].Value), targetKey);
-                    xmlDoc.Save(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                    xmlDoc.Save(Server.MapPath(uSiteKey));
 
                     string redirctPageURL=redirectURL.Substring(0,redirectURL.LastIndexOf("?")) + "?Page=" + uPageName + "&Preview=true&EditAdmin=true&EditMode=customize&action=customize";  
 

@@ -85,6 +85,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         if (Request["PreviewSiteKey"] != null && Request["PreviewSiteKey"].ToString() != "")
         {
             uSiteKey = Request["PreviewSiteKey"].ToString();
+            SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL); // the site key stays inside the sites folder
             siteURL = uSiteKey.ToString().Substring(0, uSiteKey.LastIndexOf("/") + 1);
         }
 
@@ -109,7 +110,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 try
                 {
                     XmlDocument siteDoc = new XmlDocument();
-                    siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                    siteDoc.Load(Server.MapPath(uSiteKey));
                     XmlNode pageNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(uPageName) + "]");
                     Title.Text = pageNode.Attributes["Title"].Value;
                     PageKey.Text = pageNode.Attributes["Name"].Value;
@@ -141,7 +142,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 try
                 {
                     XmlDocument siteDoc = new XmlDocument();
-                    siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                    siteDoc.Load(Server.MapPath(uSiteKey));
                     XmlNode pageNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(uPageName) + "]");
                     BindPageProperty(siteDoc, pageNode);
                     BindLayoutTemplateList();
@@ -286,7 +287,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         PageTemplateList.Items.Add(templateItem);
 
         XmlDocument siteDoc = new XmlDocument();
-        siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+        siteDoc.Load(Server.MapPath(uSiteKey));
         XmlNodeList pageList = siteDoc.DocumentElement.SelectNodes("//Page[@Template='True']");
         if (pageList != null)
         {
@@ -318,7 +319,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         ListItem templateItem = new ListItem();
 
         XmlDocument siteDoc = new XmlDocument();
-        siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+        siteDoc.Load(Server.MapPath(uSiteKey));
         XmlNodeList layoutList = siteDoc.DocumentElement.SelectNodes("//LayoutTemplate");
         if (layoutList != null)
         {
@@ -392,7 +393,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 pageConfigURL = uPageKey + ".config";
 
                 XmlDocument siteDoc = new XmlDocument();
-                siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                siteDoc.Load(Server.MapPath(uSiteKey));
                 XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//PageList");
 
                 XmlNode newNode = null;
@@ -553,7 +554,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             {
 
                 XmlDocument siteDoc = new XmlDocument();
-                siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                siteDoc.Load(Server.MapPath(uSiteKey));
                 XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//PageList");
                 XmlNodeList pageNodeList = siteNode.SelectNodes("Page");
                 XmlNode refNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(uPageName) + "]");
@@ -926,7 +927,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 PreviewLinkImage.Visible = true;
 
                 XmlDocument siteDoc = new XmlDocument();
-                siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+                siteDoc.Load(Server.MapPath(uSiteKey));
                 XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(PageTemplateList.SelectedValue) + "]");
                 if (siteNode != null && siteNode.Attributes["LayoutTemplateURL"].Value != "")
                 {
@@ -985,7 +986,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             layoutIcon.Attributes.Add("onclick", str_script);
         }
         XmlDocument siteDoc = new XmlDocument();
-        siteDoc.Load(SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL));
+        siteDoc.Load(Server.MapPath(uSiteKey));
 
         XmlNode layoutTNode = siteDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@URL=" + SiteUserHelper.XPathLiteral(LayoutTemplateList.SelectedValue) + "]");
         if (layoutTNode.Attributes["previewURL"] != null && layoutTNode.Attributes["previewURL"].Value.Trim() != "" && File.Exists(Server.MapPath(layoutTNode.Attributes["previewURL"].Value.Trim())))

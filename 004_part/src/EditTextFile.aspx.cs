@@ -51,6 +51,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         if ((Request["PreviewSiteKey"] != null) && (Request["PreviewSiteKey"].ToString() != null))
         {
             previewSiteURL = Request["PreviewSiteKey"].ToString();
+            SecurityHelper.MapPathInside(previewSiteURL, PelsaTia.SyririoGlobal.sitesTopURL); // the site key stays inside the sites folder
         }
 
         if ((Request["SiteKey"] != null) && (Request["SiteKey"].ToString() != null))
@@ -68,6 +69,8 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         {
             requestFilePath = Request["path"].ToString();
             previewFileURL = requestFilePath.Replace(".", "_Preview.");
+            SecurityHelper.MapPathInside(requestFilePath, "~/"); // the file and its preview stay inside the application
+            SecurityHelper.MapPathInside(previewFileURL, "~/");
         }
 
         if ((Request["RemoteSave"] != null) && (Request["FileValue"] != null))
@@ -189,9 +192,9 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         if (requestFilePath.Trim() != "")
         {
             requestFilePath = ResolveUrl(requestFilePath);
-            if (System.IO.File.Exists(SecurityHelper.MapPathInside(requestFilePath, "~/")))
+            if (System.IO.File.Exists(Server.MapPath(requestFilePath)))
             {
-                this.richeditor.Value = System.IO.File.ReadAllText(SecurityHelper.MapPathInside(requestFilePath, "~/"));
+                this.richeditor.Value = System.IO.File.ReadAllText(Server.MapPath(requestFilePath));
             }
         }
     }
@@ -202,7 +205,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         {
             try
             {
-                if (System.IO.File.Exists(SecurityHelper.MapPathInside(requestFilePath, "~/")))
+                if (System.IO.File.Exists(Server.MapPath(requestFilePath)))
                 {
                     //#Add Validation For Server side code
                     if (HasServerScript())
@@ -211,7 +214,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
                         return;
                     }
 
-                    System.IO.File.WriteAllText(SecurityHelper.MapPathInside(requestFilePath, "~/"), richeditor.Value);
+                    System.IO.File.WriteAllText(Server.MapPath(requestFilePath), richeditor.Value);
                     this.Errormsg.Text = "File was saved successfully";
 
                     //if file is cs
@@ -264,7 +267,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
     {
         if (requestFilePath.Trim() != "")
         {
-            FileStream fs = new FileStream(SecurityHelper.MapPathInside(previewFileURL, "~/"), FileMode.Create);
+            FileStream fs = new FileStream(Server.MapPath(previewFileURL), FileMode.Create);
             StreamWriter sw = new StreamWriter(fs);
 
             try
@@ -299,7 +302,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         XmlDocument myconfigxml = new XmlDocument();
         try
         {
-            myconfigxml.Load(SecurityHelper.MapPathInside(previewSiteURL, PelsaTia.SyririoGlobal.sitesTopURL));
+            myconfigxml.Load(Server.MapPath(previewSiteURL));
             //Find LayoutTemplate
             XmlNode selectedNode = myconfigxml.SelectSingleNode("//LayoutTemplate[@URL=" + SiteUserHelper.XPathLiteral("~" + requestFilePath) + "]");
             if (selectedNode != null)
@@ -420,10 +423,10 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
                     ToPublish.Attributes["UpdateDate"].Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
                 }
 
-                myconfigxml.Save(SecurityHelper.MapPathInside(previewSiteURL, PelsaTia.SyririoGlobal.sitesTopURL));
+                myconfigxml.Save(Server.MapPath(previewSiteURL));
             }
             else if (selectedNode != null)
-                myconfigxml.Save(SecurityHelper.MapPathInside(previewSiteURL, PelsaTia.SyririoGlobal.sitesTopURL));
+                myconfigxml.Save(Server.MapPath(previewSiteURL));
         }
         catch (Exception ex)
         { }
@@ -437,9 +440,9 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
 
     protected void Remove_PreviewFile()
     {
-        if (System.IO.File.Exists(SecurityHelper.MapPathInside(previewFileURL, "~/")))
+        if (System.IO.File.Exists(Server.MapPath(previewFileURL)))
         {
-            System.IO.File.Delete(SecurityHelper.MapPathInside(previewFileURL, "~/"));
+            System.IO.File.Delete(Server.MapPath(previewFileURL));
         }
     }
 
@@ -488,9 +491,9 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
     {
         if (HasServerScript())
             this.Errormsg.Text = "server side code can not be used in template ~";
-        else if (requestFilePath.Trim() != "" && !System.IO.File.Exists(SecurityHelper.MapPathInside(requestFilePath, "~/")))
+        else if (requestFilePath.Trim() != "" && !System.IO.File.Exists(Server.MapPath(requestFilePath)))
         {
-            System.IO.File.WriteAllText(SecurityHelper.MapPathInside(requestFilePath, "~/"), richeditor.Value);
+            System.IO.File.WriteAllText(Server.MapPath(requestFilePath), richeditor.Value);
             this.Errormsg.Text = "File was created successfully";
         }
     }

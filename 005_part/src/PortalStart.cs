@@ -581,9 +581,7 @@ public void ProcessContextRequest()
 
     if (Request["Mode"] != null && Request["Mode"].ToString().ToLower() == "htm")
     {        
-        // a transfer target is the control container or a component page, as the site's own links name them
-        if (Server.MapPath(Request["Target"].ToString()) != Server.MapPath("~/ControlContainer.aspx"))
-            PelsaTia.CommonHelper.SecurityHelper.MapPathInside(Request["Target"].ToString(), "~/Component/");
+        CheckTransferTarget(Request["Target"].ToString());
         Server.Transfer(Request["Target"].ToString() + "?" + para, false);
         return;
     }
@@ -633,7 +631,7 @@ public void ProcessContextRequest()
     }
 
     // package, editor text and compile modes change the server: only a role that the site lets use the admin menu may call them
-    if (Request["Mode"] != null && (Request["Mode"].ToString().ToLower() == "packagedownload" || Request["Mode"].ToString().ToLower() == "packageuninstall" || Request["Mode"].ToString().ToLower() == "packageupdate" || Request["Mode"].ToString().ToLower() == "saveeditortext" || Request["Mode"].ToString().ToLower() == "compilecode") && !PelsaTia.CommonHelper.SiteUserHelper.AllowSiteEditMode(siteDoc, userRole))
+    if (Request["Mode"] != null && Array.IndexOf(new string[] { "packagedownload", "packageuninstall", "packageupdate", "saveeditortext", "compilecode" }, Request["Mode"].ToString().ToLower()) != -1 && !PelsaTia.CommonHelper.SiteUserHelper.AllowSiteEditMode(siteDoc, userRole))
     {
         targetUrl = "~/Redirect.aspx?SiteKey=" + sitekey;
         Response.Redirect(targetUrl);
@@ -786,8 +784,7 @@ public void ProcessContextRequest()
 
     if (Request["Target"] != null && Request["Target"].ToString() != "")
     {
-        if (Server.MapPath(Request["Target"].ToString()) != Server.MapPath("~/ControlContainer.aspx"))
-            PelsaTia.CommonHelper.SecurityHelper.MapPathInside(Request["Target"].ToString(), "~/Component/");
+        CheckTransferTarget(Request["Target"].ToString());
         Server.Transfer(Request["Target"].ToString() + "?" + para, true);
     }
     else
@@ -914,6 +911,13 @@ protected override void Render(HtmlTextWriter writer)
     }
 }
 
+
+// a transfer target is the control container or a component page, as the site's own links name them
+private void CheckTransferTarget(string target)
+{
+    if (Server.MapPath(target) != Server.MapPath("~/ControlContainer.aspx"))
+        PelsaTia.CommonHelper.SecurityHelper.MapPathInside(target, "~/Component/");
+}
 
 // process when session expired and admin resubmiting command
 private void AdminSessionTimeOut()
