@@ -309,8 +309,6 @@ public string Text {
             //extract defined properties from configuration file
             for (int i = 0; i < controlAttributes.Count; i++)
              {
-                 string tempName = controlAttributes[i].Name;
-                 string tempValue = controlAttributes[i].Value;
                  try
                  {
                      ctrlType.GetProperty(controlAttributes[i].Name, typeof(string)).SetValue(ctrl, controlAttributes[i].Value, null);
@@ -612,8 +610,6 @@ public string Text {
                  //extract defined properties from configuration file
                  for (int j = 0; j < controlAttributes.Count; j++)
                  {
-                     String tempName = controlAttributes[j].Name;
-                     String tempValue = controlAttributes[j].Value;
                      try
                      {
                          ctrlType.GetProperty(controlAttributes[j].Name, typeof(string)).SetValue(ctrl, controlAttributes[j].Value, null);
@@ -1137,9 +1133,7 @@ public string Text {
          string strSelectedPortletLayoutSetting = "";
      
          
-         string strOrderList = OrderList;         
-         
-         string[] layoutGroups = strOrderList.Split('^');
+         string[] layoutGroups = OrderList.Split('^');
          for (int i = 0; i < layoutGroups.Length; i++)//cell count
          {
              string tagPortlets = layoutGroups[i];
@@ -1248,8 +1242,7 @@ public string Text {
              /*declare a table to moniter instance id*/
              Hashtable uniqueNameTable = new Hashtable();
 
-             string strOrderList = orderList;
-             string[] arrLayoutGroup = strOrderList.Split('|');
+             string[] arrLayoutGroup = orderList.Split('|');
              for (int i = 0; i < arrLayoutGroup.Length; i++)
              {
 
@@ -1267,8 +1260,8 @@ public string Text {
                          XmlAttribute tempAttrib=null;
                          try
                          {
-                             targetPortletName = arrPortletName[k].Split('#')[0].ToString();
-                             targetPortletInstance = arrPortletName[k].Split('#')[1].ToString();
+                             targetPortletName = arrPortletName[k].Split('#')[0];
+                             targetPortletInstance = arrPortletName[k].Split('#')[1];
 
                          }
                          catch (Exception exp)
@@ -1416,7 +1409,6 @@ public string Text {
      public string RenderPortlettoXML(WebControl container, string portletName, string portletInstance, string renderType)
      {
          string hostFrom = "page"; //Portlet Window host at inside the page
-         string sharedXML = "";
          
          XmlDocument userPortletLayoutDoc = new XmlDocument();
 
@@ -1491,8 +1483,6 @@ public string Text {
              {
                  try
                  {
-                     String tempName = portletAttributes[i].Name;
-                     String tempValue = portletAttributes[i].Value;
                      portletCtrlType.GetProperty(portletAttributes[i].Name, typeof(string)).SetValue(portletCtrl, portletAttributes[i].Value, null);
                  }
                  catch (Exception exp)
@@ -1551,8 +1541,8 @@ public string Text {
              
                  if (instance == null || instance.Trim() == "")
                  {
-                     Random aa = new Random();
-                     int iRandomNumber = aa.Next();
+                     Random random = new Random();
+                     int iRandomNumber = random.Next();
                      portletCtrlType.GetProperty("Instance").SetValue(portletCtrl, iRandomNumber.ToString(), null); //add instance inforamtion
                      portletCtrlType.GetProperty("HostedFrom").SetValue(portletCtrl, "page", null);  
 
@@ -1589,8 +1579,8 @@ public string Text {
                  /*If this portlet have't instance, that means portlet is picked up from --addportlet*/
                  if (instance == null || instance.Trim() == "")
                  {
-                     Random aa = new Random();
-                     int randomNumber = aa.Next();
+                     Random random = new Random();
+                     int randomNumber = random.Next();
                      String strDate = DateTime.Now.ToString("yyyymmddhhmmss");
                      
                      /*set instance*/
@@ -1646,8 +1636,8 @@ public string Text {
                      portletCtrlType.GetProperty("AllowMove").SetValue(portletCtrl, "false", null);
                  }
              
-                 Random aa = new Random();
-                 int randomNumber = aa.Next();
+                 Random random = new Random();
+                 int randomNumber = random.Next();
                  String strDate = DateTime.Now.ToString("yyyymmddhhmmss");
                  String instanceName = randomNumber.ToString() + strDate;
 
@@ -1694,8 +1684,8 @@ public string Text {
              /*If its a single type portlet and it has not been instanced, create instance name for it.*/
              if (instance == null || instance.Trim() == "" || this.windowstate.ToLower() =="clone")
              {
-                 Random aa = new Random();
-                 int iRandomNumber = aa.Next();
+                 Random random = new Random();
+                 int iRandomNumber = random.Next();
                  portletCtrl.ID = portletName+"_"+iRandomNumber;
              }
           
@@ -1735,7 +1725,7 @@ public string Text {
 
 
      /*this function belongings categoryXML -for each user, xml deal with portlet categories maintaining*/
-     public void RemovePortletFromConfiguration(string orderList)
+     public void RemovePortletFromConfiguration(string removeList)
      {
          string portletShareListURL = "";
 
@@ -1743,23 +1733,23 @@ public string Text {
          try
          {
              Boolean tenantIsChanged = false;
-             Boolean privateIsChanged = false;
+             Boolean sharedIsChanged = false;
 
              XmlDocument tenantPortletConfiguration = new XmlDocument();
-             XmlDocument privatePortletConfiguration = new XmlDocument();
+             XmlDocument sharedPortletConfiguration = new XmlDocument();
              
              tenantPortletConfiguration.Load(this.sitePortletListURL);
              portletShareListURL = tenantPortletConfiguration.DocumentElement.SelectSingleNode("//PortletList").Attributes["ShareListLink"].Value;
              if (portletShareListURL.Trim() != "")
              {
-                 privatePortletConfiguration.Load(this.page.Server.MapPath(portletShareListURL));
+                 sharedPortletConfiguration.Load(this.page.Server.MapPath(portletShareListURL));
              }
 
              /*remove designated portlet*/
-             if (orderList.Trim() != "")
+             if (removeList.Trim() != "")
              {
 
-                 string[] portletsToBeDeleted = orderList.Split('|');
+                 string[] portletsToBeDeleted = removeList.Split('|');
                  for (int i = 0; i < portletsToBeDeleted.Length; i++)
                  {
                      String portletName = portletsToBeDeleted[i];
@@ -1778,11 +1768,11 @@ public string Text {
                          }
                          else
                          {
-                             XmlNode privatePortletToBeDeleted = privatePortletConfiguration.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
-                             if (privatePortletToBeDeleted.Attributes["AllowDelete"] == null || (privatePortletToBeDeleted.Attributes["AllowDelete"] != null && privatePortletToBeDeleted.Attributes["AllowDelete"].Value != "false"))
+                             XmlNode sharedPortletToBeDeleted = sharedPortletConfiguration.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
+                             if (sharedPortletToBeDeleted.Attributes["AllowDelete"] == null || (sharedPortletToBeDeleted.Attributes["AllowDelete"] != null && sharedPortletToBeDeleted.Attributes["AllowDelete"].Value != "false"))
                              {
-                                 privatePortletToBeDeleted.ParentNode.RemoveChild(privatePortletToBeDeleted);
-                                 privateIsChanged = true;
+                                 sharedPortletToBeDeleted.ParentNode.RemoveChild(sharedPortletToBeDeleted);
+                                 sharedIsChanged = true;
                              }
                          }
   
@@ -1795,9 +1785,9 @@ public string Text {
                      tenantPortletConfiguration.Save(this.sitePortletListURL);
 
                  }
-                 if (privateIsChanged)
+                 if (sharedIsChanged)
                  {
-                     privatePortletConfiguration.Save(this.page.Server.MapPath(portletShareListURL));
+                     sharedPortletConfiguration.Save(this.page.Server.MapPath(portletShareListURL));
                  }
              }
 
@@ -1851,10 +1841,10 @@ public string Text {
          Type portletCtrlType = null;
          PropertyInfo[] properties;
 
-         string assmbleName = portletAttributes.GetNamedItem("Type").Value;
+         string portletTypeName = portletAttributes.GetNamedItem("Type").Value;
          portletCtrlType = portletCtrl.GetType();
 
-         if (page.Cache[assmbleName] == null)
+         if (page.Cache[portletTypeName] == null)
          {
              properties = portletCtrlType.GetProperties();
 
@@ -1862,11 +1852,11 @@ public string Text {
              try
              {
                  /*acquisition url of assencny id path*/
-                 String parentDIr = assmbleName.Split(',')[1];
-                 String path = "/Bin/" + parentDIr + ".dll";
+                 String assemblyName = portletTypeName.Split(',')[1];
+                 String path = "/Bin/" + assemblyName + ".dll";
                  string fullPath = page.Server.MapPath(path);
                  System.Web.Caching.CacheDependency cacheDependencies = new System.Web.Caching.CacheDependency(fullPath);
-                 page.Cache.Insert(assmbleName, properties, cacheDependencies);
+                 page.Cache.Insert(portletTypeName, properties, cacheDependencies);
              }
              catch (Exception exp)
              {
@@ -1874,7 +1864,7 @@ public string Text {
          }
          else
          {
-             properties = (PropertyInfo[])page.Cache[assmbleName];
+             properties = (PropertyInfo[])page.Cache[portletTypeName];
 
          }
           
@@ -1925,11 +1915,11 @@ public string Text {
              /*Add description inforamtion*/
              try
              {
-                 object[] descAttributes = property.GetCustomAttributes(typeof(PortletEditableAttribute), true);
-                 if (descAttributes != null && descAttributes.Length > 0)
+                 object[] editableAttributes = property.GetCustomAttributes(typeof(PortletEditableAttribute), true);
+                 if (editableAttributes != null && editableAttributes.Length > 0)
                  {
-                     tempCategory = ((PortletEditableAttribute)descAttributes[0]).Category;
-                     tempEditable = ((PortletEditableAttribute)descAttributes[0]).Editable;
+                     tempCategory = ((PortletEditableAttribute)editableAttributes[0]).Category;
+                     tempEditable = ((PortletEditableAttribute)editableAttributes[0]).Editable;
                  }
                  else
                  {
@@ -1940,26 +1930,26 @@ public string Text {
                  {
                      continue;
                  }
-                 object[] descAttributes2 = property.GetCustomAttributes(typeof(PropertyDescription), false);
-                 if (descAttributes2 != null && descAttributes2.Length > 0)
+                 object[] descriptionAttributes = property.GetCustomAttributes(typeof(PropertyDescription), false);
+                 if (descriptionAttributes != null && descriptionAttributes.Length > 0)
                  {
-                     tempDescription = ((PropertyDescription)descAttributes2[0]).Description;
+                     tempDescription = ((PropertyDescription)descriptionAttributes[0]).Description;
                  }
                                  
-                 object[] descAttributes3 = property.GetCustomAttributes(typeof(PropertyDescription), true);
-                 if (descAttributes3 != null && descAttributes3.Length > 0)
+                 object[] inheritedDescriptionAttributes = property.GetCustomAttributes(typeof(PropertyDescription), true);
+                 if (inheritedDescriptionAttributes != null && inheritedDescriptionAttributes.Length > 0)
                  {
-                     tempBasicEvent = ((PropertyDescription)descAttributes3[0]).Description;
+                     tempBasicEvent = ((PropertyDescription)inheritedDescriptionAttributes[0]).Description;
                  }
 
                  
                  /*Get portlet's setting*/
-                 object[] descAttributes4 = property.GetCustomAttributes(typeof(PortletControlType), true);
-                 if (descAttributes4 != null && descAttributes4.Length > 0)
+                 object[] controlTypeAttributes = property.GetCustomAttributes(typeof(PortletControlType), true);
+                 if (controlTypeAttributes != null && controlTypeAttributes.Length > 0)
                  {
-                     tempControlType = ((PortletControlType)descAttributes4[0]).ControlType;
-                     tempControlValue = ((PortletControlType)descAttributes4[0]).ControlValue;
-                     tempControlFrom = ((PortletControlType)descAttributes4[0]).ControlFrom;
+                     tempControlType = ((PortletControlType)controlTypeAttributes[0]).ControlType;
+                     tempControlValue = ((PortletControlType)controlTypeAttributes[0]).ControlValue;
+                     tempControlFrom = ((PortletControlType)controlTypeAttributes[0]).ControlFrom;
                      if(portletAttributes.GetNamedItem("Instance").Value!="" && tempProperityValue.Trim()=="" && tempControlFrom!=null && tempControlFrom!="" && this.Page.Request[tempControlFrom] !=null)
                      {
                          tempProperityValue = this.Page.Request[tempControlFrom].ToString();
@@ -1987,22 +1977,22 @@ public string Text {
                  }
 
 
-                 object[] descAttributes5 = property.GetCustomAttributes(typeof(AllowMultiDependencyAttribute), true);
-                 if (descAttributes5 != null && descAttributes5.Length > 0)
+                 object[] multiDependencyAttributes = property.GetCustomAttributes(typeof(AllowMultiDependencyAttribute), true);
+                 if (multiDependencyAttributes != null && multiDependencyAttributes.Length > 0)
                  {
-                     tempAllowMultiDependency = ((AllowMultiDependencyAttribute)descAttributes5[0]).AllowMultiDependency.ToLower();
+                     tempAllowMultiDependency = ((AllowMultiDependencyAttribute)multiDependencyAttributes[0]).AllowMultiDependency.ToLower();
                  }
 
-                 object[] descAttributes6 = property.GetCustomAttributes(typeof(EditContentType), true);
-                 if (descAttributes6 != null && descAttributes6.Length > 0)
+                 object[] editTypeAttributes = property.GetCustomAttributes(typeof(EditContentType), true);
+                 if (editTypeAttributes != null && editTypeAttributes.Length > 0)
                  {
-                     tempEditType = ((EditContentType)descAttributes6[0]).EditType;
+                     tempEditType = ((EditContentType)editTypeAttributes[0]).EditType;
                  }
 
-                 object[] descAttributes7 = property.GetCustomAttributes(typeof(PortletValueRequired), true);
-                 if (descAttributes7 != null && descAttributes7.Length > 0)
+                 object[] valueRequiredAttributes = property.GetCustomAttributes(typeof(PortletValueRequired), true);
+                 if (valueRequiredAttributes != null && valueRequiredAttributes.Length > 0)
                  {
-                     tempDependency = ((PortletValueRequired)descAttributes7[0]).Dependency;
+                     tempDependency = ((PortletValueRequired)valueRequiredAttributes[0]).Dependency;
                  }
              }
              catch (Exception exp)
@@ -2601,11 +2591,11 @@ public string Text {
                string tempCategory = "";
                string tempEditable = "";
                /*Add description inforamtion*/
-               object[] descAttributes = property.GetCustomAttributes(typeof(PortletEditableAttribute), true);
-               if (descAttributes != null && descAttributes.Length > 0)
+               object[] editableAttributes = property.GetCustomAttributes(typeof(PortletEditableAttribute), true);
+               if (editableAttributes != null && editableAttributes.Length > 0)
                {
-                   tempCategory = ((PortletEditableAttribute)descAttributes[0]).Category;
-                   tempEditable = ((PortletEditableAttribute)descAttributes[0]).Editable;
+                   tempCategory = ((PortletEditableAttribute)editableAttributes[0]).Category;
+                   tempEditable = ((PortletEditableAttribute)editableAttributes[0]).Editable;
                }
 
                if (tempCategory != "")
@@ -2642,9 +2632,7 @@ public string Text {
            Type portletCtrlType = null;
            if (controlType.EndsWith(".ascx"))
            {
-               Control tempControl;
-               tempControl = this.page.LoadControl(controlType);
-               portletCtrlType = tempControl.GetType();
+               portletCtrlType = this.page.LoadControl(controlType).GetType();
            }
            else
            {
@@ -2706,10 +2694,10 @@ public string Text {
                string tempControlValue = "";
                try
                {
-                   object[] descAttributes7 = property.GetCustomAttributes(typeof(PortletValueRequired), true);
-                   if (descAttributes7 != null && descAttributes7.Length > 0)
+                   object[] valueRequiredAttributes = property.GetCustomAttributes(typeof(PortletValueRequired), true);
+                   if (valueRequiredAttributes != null && valueRequiredAttributes.Length > 0)
                    {
-                       tempDependency = ((PortletValueRequired)descAttributes7[0]).Dependency;
+                       tempDependency = ((PortletValueRequired)valueRequiredAttributes[0]).Dependency;
                    }
                }
                catch (Exception exp)
@@ -2719,11 +2707,11 @@ public string Text {
                try
                {
                    /*Get portlet's setting*/
-                   object[] descAttributes4 = property.GetCustomAttributes(typeof(PortletControlType), true);
-                   if (descAttributes4 != null && descAttributes4.Length > 0)
+                   object[] controlTypeAttributes = property.GetCustomAttributes(typeof(PortletControlType), true);
+                   if (controlTypeAttributes != null && controlTypeAttributes.Length > 0)
                    {
-                       tempControlType = ((PortletControlType)descAttributes4[0]).ControlType;
-                       tempControlValue = ((PortletControlType)descAttributes4[0]).ControlValue;
+                       tempControlType = ((PortletControlType)controlTypeAttributes[0]).ControlType;
+                       tempControlValue = ((PortletControlType)controlTypeAttributes[0]).ControlValue;
 
                    }
                    else
@@ -2827,9 +2815,7 @@ public string Text {
            Type portletCtrlType = null;
            if (controlType.EndsWith(".ascx"))
            {
-               Control tempControl;
-               tempControl = this.page.LoadControl(controlType);
-               portletCtrlType = tempControl.GetType();
+               portletCtrlType = this.page.LoadControl(controlType).GetType();
            }
            else
            {
@@ -2860,10 +2846,10 @@ public string Text {
                /*Get custom attribute from property of portlet*/
                try
                {
-                   object[] descAttributes7 = evt.GetCustomAttributes(typeof(PortletValueRequired), true);
-                   if (descAttributes7 != null && descAttributes7.Length > 0)
+                   object[] valueRequiredAttributes = evt.GetCustomAttributes(typeof(PortletValueRequired), true);
+                   if (valueRequiredAttributes != null && valueRequiredAttributes.Length > 0)
                    {
-                       tempDependency = ((PortletValueRequired)descAttributes7[0]).Dependency;
+                       tempDependency = ((PortletValueRequired)valueRequiredAttributes[0]).Dependency;
                    }
                }catch(Exception exp)
                {}
@@ -2889,13 +2875,13 @@ public string Text {
                tempLabelCell.Controls.Add(tempLabel);
                tempLabelCell.Width = new Unit("20%");
 
-               TableCell tempLabelType = new TableCell();
-               tempRow.Cells.Add(tempLabelType);
+               TableCell tempTypeCell = new TableCell();
+               tempRow.Cells.Add(tempTypeCell);
 
                Label labelType = new Label();
                labelType.Text = "Event";
-               tempLabelType.Controls.Add(labelType);
-               tempLabelType.Width = new Unit("10%");
+               tempTypeCell.Controls.Add(labelType);
+               tempTypeCell.Width = new Unit("10%");
 
                Control tempControl =new TextBox();
                ((TextBox)tempControl).TextMode = TextBoxMode.MultiLine;
@@ -2949,21 +2935,21 @@ public string Text {
                        }
 
                        XmlDocument designPageDoc = new XmlDocument();
-                       XmlDocument associatePageDoc = new XmlDocument();
+                       XmlDocument templatePageDoc = new XmlDocument();
 
                        /*Remove the 'htmldesign' remaining tag for top page to facilitate client-side personalized queried*/
                        XmlDocument associatePageXmlDoc = new XmlDocument();            
                        string styleTemplatePageName = siteURL.Substring(0, siteURL.LastIndexOf("/") + 1) + templateNode.Attributes["View"].Value;
-                       associatePageDoc.Load(this.Page.Server.MapPath(styleTemplatePageName));
-                       Random aa = new Random();
-                       XmlNodeList portletLayoutGroup = associatePageDoc.SelectNodes("//Portlet[@Name!='']");
-                       for (int index = 0; index < portletLayoutGroup.Count; index++)
+                       templatePageDoc.Load(this.Page.Server.MapPath(styleTemplatePageName));
+                       Random random = new Random();
+                       XmlNodeList templatePortlets = templatePageDoc.SelectNodes("//Portlet[@Name!='']");
+                       for (int index = 0; index < templatePortlets.Count; index++)
                        {
-                           XmlAttribute tempAttrib = associatePageDoc.CreateAttribute("ReferPage");
+                           XmlAttribute tempAttrib = templatePageDoc.CreateAttribute("ReferPage");
                            tempAttrib.Value = templatePage;
-                           portletLayoutGroup[index].Attributes.Append(tempAttrib);
+                           templatePortlets[index].Attributes.Append(tempAttrib);
                            String strDate = DateTime.Now.ToString("yyyymmddhhmmss");
-                           portletLayoutGroup[index].Attributes["Instance"].Value = aa.Next().ToString() + strDate;
+                           templatePortlets[index].Attributes["Instance"].Value = random.Next().ToString() + strDate;
                        }
                        
                        for (int associatePageIndex = 0; associatePageIndex < associatePageNodes.Count; associatePageIndex++)
@@ -2971,7 +2957,7 @@ public string Text {
                            try
                            {
                                /*Load the designed page*/
-                               designPageDoc.LoadXml(associatePageDoc.InnerXml);
+                               designPageDoc.LoadXml(templatePageDoc.InnerXml);
                                
                                String associatePageView = associatePageNodes[associatePageIndex].Attributes["View"].Value;
                                string associatePageFullPath = "";
@@ -2980,21 +2966,21 @@ public string Text {
                                {
                                    associatePageFullPath = styleTemplatePageName.Substring(0, indexDir + 1) + associatePageView;
                                    associatePageXmlDoc.Load(this.Page.Server.MapPath(associatePageFullPath));
-                                   XmlNodeList designedPageList = associatePageXmlDoc.SelectNodes("//DefaultLayoutList");
-                                   XmlNodeList associatedPageList = designPageDoc.SelectNodes("//DefaultLayoutList");
+                                   XmlNodeList associatePageLayoutList = associatePageXmlDoc.SelectNodes("//DefaultLayoutList");
+                                   XmlNodeList designPageLayoutList = designPageDoc.SelectNodes("//DefaultLayoutList");
 
                                    /*Remove Placement Portlet*/
-                                   if (associatePageXmlDoc.SelectNodes("//Portlet").Count != 0 &&  designedPageList.Count ==associatedPageList.Count)
+                                   if (associatePageXmlDoc.SelectNodes("//Portlet").Count != 0 &&  associatePageLayoutList.Count ==designPageLayoutList.Count)
                                    {                              
-                                       for (int designIndex = 0; designIndex < associatedPageList.Count; designIndex++)
+                                       for (int designIndex = 0; designIndex < designPageLayoutList.Count; designIndex++)
                                        {
 
-                                           XmlNodeList associateLayoutGroup = associatedPageList[designIndex].SelectNodes("./LayoutGroup");
-                                           XmlNodeList designedLayoutGroup = designedPageList[designIndex].SelectNodes("./LayoutGroup");
+                                           XmlNodeList designPageLayoutGroup = designPageLayoutList[designIndex].SelectNodes("./LayoutGroup");
+                                           XmlNodeList associatePageLayoutGroup = associatePageLayoutList[designIndex].SelectNodes("./LayoutGroup");
 
-                                           for (int associateLayoutGroupCount = 0; associateLayoutGroupCount < associateLayoutGroup.Count; associateLayoutGroupCount++)
+                                           for (int layoutGroupIndex = 0; layoutGroupIndex < designPageLayoutGroup.Count; layoutGroupIndex++)
                                            {
-                                               XmlNodeList associatedPortets = designedLayoutGroup[associateLayoutGroupCount].SelectNodes("./Portlet[@Name!='']");
+                                               XmlNodeList associatedPortets = associatePageLayoutGroup[layoutGroupIndex].SelectNodes("./Portlet[@Name!='']");
                                                string associatedPageInner = "";
                                                for (int associateInnerIndex = 0; associateInnerIndex < associatedPortets.Count; associateInnerIndex++)
                                                {
@@ -3002,7 +2988,7 @@ public string Text {
                                                            associatedPageInner = associatedPageInner + associatedPortets[associateInnerIndex].OuterXml;
                                            
                                                }
-                                               associateLayoutGroup[associateLayoutGroupCount].InnerXml = associatedPageInner + associateLayoutGroup[associateLayoutGroupCount].InnerXml;
+                                               designPageLayoutGroup[layoutGroupIndex].InnerXml = associatedPageInner + designPageLayoutGroup[layoutGroupIndex].InnerXml;
                                            }//each portlet group          
                                        }
                                    
