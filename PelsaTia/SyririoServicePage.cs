@@ -61,13 +61,12 @@ namespace PelsaTia
                 return "cross domain is not allowed";
             }
 
-            string newContent = sourceContent;
             string absoluteFilePath = Server.MapPath(fileURL);
             if (File.Exists(absoluteFilePath))
             {
                 try
                 {
-                    File.WriteAllText(absoluteFilePath, newContent);
+                    File.WriteAllText(absoluteFilePath, sourceContent);
                     RecordFileChange(pageName, propertyName, previewSiteConfig, fileURL);
                     result = "File saved succefssfully !";
                     if (fileURL.EndsWith(".cs") || (fileURL.EndsWith(".vb")))
@@ -85,17 +84,17 @@ namespace PelsaTia
 
         public static string UnEscape(string str)
         {
-            System.Text.StringBuilder b = new System.Text.StringBuilder();
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
             int len = str.Length;
             int pos = 0;
             while (pos != len)
             {
                 if (Uri.IsHexEncoding(str, pos))
-                    b.Append(Uri.HexUnescape(str, ref pos));
+                    builder.Append(Uri.HexUnescape(str, ref pos));
                 else
-                    b.Append(str[pos++]);
+                    builder.Append(str[pos++]);
             }
-            return b.ToString();
+            return builder.ToString();
         }
 
         private void RecordFileChange(string pageName, string propertyName, string previewSiteURL, string requestFilePath)
@@ -297,44 +296,44 @@ namespace PelsaTia
 
                     // find exactly dir of the installer file
                     string updatedInstallerFolder = "";
-                    DirectoryInfo di = new DirectoryInfo(downloadedFolder);
-                    DirectoryInfo[] arr = di.GetDirectories("*" + editorName + "*", SearchOption.TopDirectoryOnly);
-                    if (arr.Length == 1)
+                    DirectoryInfo downloadedDir = new DirectoryInfo(downloadedFolder);
+                    DirectoryInfo[] editorDirs = downloadedDir.GetDirectories("*" + editorName + "*", SearchOption.TopDirectoryOnly);
+                    if (editorDirs.Length == 1)
                     {
-                        updatedInstallerFolder = arr[0].FullName + @"\";
+                        updatedInstallerFolder = editorDirs[0].FullName + @"\";
                     }
                     else
                         updatedInstallerFolder = downloadedFolder;
 
                     // remove .htaccess dummy file
-                    string downloadedZipFile = updatedInstallerFolder + ".htaccess";
-                    if (File.Exists(downloadedZipFile))
-                        File.Delete(downloadedZipFile);
+                    string htaccessFile = updatedInstallerFolder + ".htaccess";
+                    if (File.Exists(htaccessFile))
+                        File.Delete(htaccessFile);
 
                     // remove sample and documents directories
-                    DirectoryInfo di2 = new DirectoryInfo(updatedInstallerFolder);
-                    DirectoryInfo[] arr2 = di2.GetDirectories("*sample*");
-                    foreach (var item in arr2)
+                    DirectoryInfo installerDir = new DirectoryInfo(updatedInstallerFolder);
+                    DirectoryInfo[] removableDirs = installerDir.GetDirectories("*sample*");
+                    foreach (var item in removableDirs)
                     {
                         Directory.Delete(item.FullName, true);
                     }
-                    arr2 = di2.GetDirectories("*example*");
-                    foreach (var item in arr2)
+                    removableDirs = installerDir.GetDirectories("*example*");
+                    foreach (var item in removableDirs)
                     {
                         Directory.Delete(item.FullName, true);
                     }
-                    arr2 = di2.GetDirectories("*doc*");
-                    foreach (var item in arr2)
+                    removableDirs = installerDir.GetDirectories("*doc*");
+                    foreach (var item in removableDirs)
                     {
                         Directory.Delete(item.FullName, true);
                     }
-                    arr2 = di2.GetDirectories("*source*");
-                    foreach (var item in arr2)
+                    removableDirs = installerDir.GetDirectories("*source*");
+                    foreach (var item in removableDirs)
                     {
                         Directory.Delete(item.FullName, true);
                     }
-                    arr2 = di2.GetDirectories("*demo*");
-                    foreach (var item in arr2)
+                    removableDirs = installerDir.GetDirectories("*demo*");
+                    foreach (var item in removableDirs)
                     {
                         Directory.Delete(item.FullName, true);
                     }
@@ -436,7 +435,7 @@ namespace PelsaTia
                 string proxyAddress = ConfigurationManager.AppSettings["ProxyAddress"] ?? "";
                 if (proxyAddress.Trim() != "")
                     wcDownLoad.Proxy = new WebProxy(proxyAddress);
-                byte[] pageData = wcDownLoad.DownloadData(url);
+                byte[] fileData = wcDownLoad.DownloadData(url);
 
                 string tempPath = this.Context.Server.MapPath(editorTempURL);
                 if (!Directory.Exists(tempPath))
@@ -448,29 +447,29 @@ namespace PelsaTia
                 string zipPath = tempPath + editorName+fileExt;
                 StreamWriter sw = new StreamWriter(zipPath);
                 BinaryWriter sm = new BinaryWriter(sw.BaseStream);
-                sm.Write(pageData);
+                sm.Write(fileData);
                 sm.Close();
 
                 // zip file has to unzip to different place to compare it to target dir
-                string startPath = this.Context.Server.MapPath(editorTempURL + editorName + "/");
-                if (Directory.Exists(startPath))
+                string unzipFolder = this.Context.Server.MapPath(editorTempURL + editorName + "/");
+                if (Directory.Exists(unzipFolder))
                 {
                     // delete update folder
-                    Directory.Delete(startPath, true);
+                    Directory.Delete(unzipFolder, true);
                 }
                 else
                 {
                     // create directory
-                    Directory.CreateDirectory(startPath);
+                    Directory.CreateDirectory(unzipFolder);
                 }
 
                 // unzip to dir
                 if (fileExt == ".zip")
                 {
-                    UnZipFile.UnZip(zipPath, startPath);
+                    UnZipFile.UnZip(zipPath, unzipFolder);
                 }
 
-                filePath = startPath;
+                filePath = unzipFolder;
 
             }
             catch (Exception)
@@ -508,16 +507,16 @@ namespace PelsaTia
                 req.Timeout = 10 * 60 * 1000; //設置Timeout時間
                 req.AllowAutoRedirect = true;
 
-                System.Net.HttpWebResponse result = (HttpWebResponse)req.GetResponse();
-                if (result != null)
+                System.Net.HttpWebResponse webResponse = (HttpWebResponse)req.GetResponse();
+                if (webResponse != null)
                 {
-                    Stream ReceiveStream = result.GetResponseStream();
+                    Stream ReceiveStream = webResponse.GetResponseStream();
                     MemoryStream ms = new MemoryStream();
                     ReceiveStream.CopyTo(ms);
 
                     fileContent = Encoding.Default.GetString(ms.ToArray());
-                    string backupTo = this.Context.Server.MapPath(editorTempURL)+editorName + ".zip";
-                    File.WriteAllBytes(backupTo, ms.ToArray());
+                    string downloadZipPath = this.Context.Server.MapPath(editorTempURL)+editorName + ".zip";
+                    File.WriteAllBytes(downloadZipPath, ms.ToArray());
                 }
 
             }
@@ -559,7 +558,7 @@ namespace PelsaTia
         /// deletes all files below the folder, keeping the folders themselves
         /// </summary>
         /// <param name="sourceFolder"></param>
-        public void DeleteDirectory(string sourceFolder)
+        public void DeleteFilesInFolder(string sourceFolder)
         {
             if (!Directory.Exists(sourceFolder))
                 return;
@@ -573,7 +572,7 @@ namespace PelsaTia
             string[] sourceFolders = Directory.GetDirectories(sourceFolder);
             foreach (string sFolder in sourceFolders)
             {
-                DeleteDirectory(sFolder);
+                DeleteFilesInFolder(sFolder);
             }
         }
 

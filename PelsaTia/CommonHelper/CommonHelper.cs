@@ -111,8 +111,7 @@ namespace PelsaTia.CommonHelper
             MyMail.To.Add(mailTo);
             MyMail.IsBodyHtml = true;
 
-            string sDisplayEmail = mailFrom;
-            MailAddress MyAddress = new MailAddress(sDisplayEmail);
+            MailAddress MyAddress = new MailAddress(mailFrom);
             MyMail.From = MyAddress;
 
             //Title
@@ -139,8 +138,7 @@ namespace PelsaTia.CommonHelper
             MyMail.To.Add(mailTo);
             MyMail.IsBodyHtml = true;
 
-            string sDisplayEmail = mailFrom;
-            MailAddress MyAddress = new MailAddress(sDisplayEmail);
+            MailAddress MyAddress = new MailAddress(mailFrom);
             MyMail.From = MyAddress;
 
             //Title
@@ -236,8 +234,8 @@ namespace PelsaTia.CommonHelper
             XmlNode resuleNode = null;
             if (siteDoc != null)
             {
-                XmlNode usersNode = siteDoc.SelectSingleNode("//Site");
-                if (usersNode.Attributes["Valid"].Value != clientIP)
+                XmlNode siteNode = siteDoc.SelectSingleNode("//Site");
+                if (siteNode.Attributes["Valid"].Value != clientIP)
                 {
                     XmlNode userNode = siteDoc.SelectSingleNode("//User[@Login=" + XPathLiteral(userID) + "]/Valid[@IP=" + XPathLiteral(clientIP) + " and @Browser=" + XPathLiteral(browserName) + "]");
                     if (userNode != null)
@@ -247,7 +245,7 @@ namespace PelsaTia.CommonHelper
                 }
                 else
                 {
-                    resuleNode = usersNode;
+                    resuleNode = siteNode;
                 }
             }
             return resuleNode;
@@ -438,7 +436,7 @@ namespace PelsaTia.CommonHelper
 
        
 
-        public static void Userlogout( string siteConfig, string previewSitePath, string hostName, string broswerName)
+        public static void Userlogout( string siteConfig, string previewSitePath, string clientIP, string broswerName)
         {
             try
             {
@@ -449,7 +447,7 @@ namespace PelsaTia.CommonHelper
                 {
                     siteNode.Attributes["Valid"].Value = "";
 
-                    XmlNodeList userNodes = siteDoc.SelectNodes("//User/Valid[@IP=" + XPathLiteral(hostName) + " and @Browser=" + XPathLiteral(broswerName) + "]");
+                    XmlNodeList userNodes = siteDoc.SelectNodes("//User/Valid[@IP=" + XPathLiteral(clientIP) + " and @Browser=" + XPathLiteral(broswerName) + "]");
 
 
                     for (int i = 0; i < userNodes.Count; i++)
@@ -461,17 +459,17 @@ namespace PelsaTia.CommonHelper
                     siteDoc.Save(siteConfig);
                 }
 
-                string defaultTarget = Path.GetFileName(siteConfig);
-                siteDoc.Load(Path.Combine(previewSitePath, defaultTarget));
-                foreach (XmlNode previewValid in siteDoc.SelectNodes("//User/Valid[@IP=" + XPathLiteral(hostName) + " and @Browser=" + XPathLiteral(broswerName) + "]"))
+                string siteConfigFileName = Path.GetFileName(siteConfig);
+                siteDoc.Load(Path.Combine(previewSitePath, siteConfigFileName));
+                foreach (XmlNode previewValid in siteDoc.SelectNodes("//User/Valid[@IP=" + XPathLiteral(clientIP) + " and @Browser=" + XPathLiteral(broswerName) + "]"))
                     previewValid.ParentNode.RemoveChild(previewValid);
-                siteDoc.Save(Path.Combine(previewSitePath, defaultTarget));
+                siteDoc.Save(Path.Combine(previewSitePath, siteConfigFileName));
                 DirectoryInfo directorInfo = new DirectoryInfo(previewSitePath);
                 FileInfo[] files = directorInfo.GetFiles();
                 foreach (FileInfo file in files)
                 {
                     XmlNode pageNode = siteDoc.SelectSingleNode("//*/Page[@View=" + XPathLiteral(file.Name) + "]");
-                    if (pageNode == null && defaultTarget != file.Name)
+                    if (pageNode == null && siteConfigFileName != file.Name)
                     {
                         file.Delete();
                     }

@@ -59,14 +59,14 @@ namespace PelsaTia.CommonHelper
         public static string CreateJsonParameters(DataSet ds)
         {
             StringBuilder jsonString = new StringBuilder();
-            int j1 = 0;
+            int writtenTableCount = 0;
             jsonString.Append("[");
             foreach (DataTable dt in ds.Tables)
             {
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     //contructing json string
-                    if (j1 > 0)
+                    if (writtenTableCount > 0)
                         jsonString.Append(",");
                     jsonString.Append("[ ");
                     for (int i = 0; i < dt.Rows.Count; i++)
@@ -93,7 +93,7 @@ namespace PelsaTia.CommonHelper
                         }
                     }
                     jsonString.Append("]");
-                    j1++;
+                    writtenTableCount++;
                 }
                 else
                 {

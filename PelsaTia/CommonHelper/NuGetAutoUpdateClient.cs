@@ -84,20 +84,20 @@ namespace PelsaTia.CommonHelper
         public NuGetAutoUpdateClient(HttpRequest request)
         {
             AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.InitPackageSourceFile();
-            feedUrl = ((PackageSource)AlviLor.WebPages.Administration.PackageManager.Utils.GetPackageSource(packageSourceName)).Source;
+            feedUrl = AlviLor.WebPages.Administration.PackageManager.Utils.GetPackageSource(packageSourceName).Source;
 
             siteRoot = request.MapPath("~/");
             manager = new WebProjectManager(feedUrl, siteRoot);
         }
 
 
-        public string InstallPackage(string packageId, string input)
+        public string InstallPackage(string packageId, string version)
         {
             string message = "";
             try
             {
                 // A null version finds the latest; when no package is found the message stays "".
-                IPackage package = manager.SourceRepository.FindPackage(packageId, input == null ? null : SemanticVersion.Parse(input));
+                IPackage package = manager.SourceRepository.FindPackage(packageId, version == null ? null : SemanticVersion.Parse(version));
                 if (package != null)
                 {
                     manager.InstallPackage(package);
@@ -115,7 +115,7 @@ namespace PelsaTia.CommonHelper
             return message;
         }
 
-        public string UnInstallPackage(string packageId, string input)
+        public string UnInstallPackage(string packageId, string version)
         {
             string message = "";
 
@@ -123,7 +123,7 @@ namespace PelsaTia.CommonHelper
             {
                 // A package not installed gives null here, and the uninstall call's exception
                 // becomes the returned message.
-                IPackage package = manager.LocalRepository.FindPackage(packageId, input == null ? null : SemanticVersion.Parse(input));
+                IPackage package = manager.LocalRepository.FindPackage(packageId, version == null ? null : SemanticVersion.Parse(version));
                 manager.UninstallPackage(package, true);
                 GetPackageFileList(package);
                 message = "uninstalled";
@@ -134,13 +134,13 @@ namespace PelsaTia.CommonHelper
             }
             return message;
         }
-        public string UpdatePackage(string packageId, string input)
+        public string UpdatePackage(string packageId, string version)
         {
             string message = "";
 
             try
             {
-                IPackage package = manager.SourceRepository.FindPackage(packageId, input == null ? null : SemanticVersion.Parse(input));
+                IPackage package = manager.SourceRepository.FindPackage(packageId, version == null ? null : SemanticVersion.Parse(version));
 
                 // Installs when absent so one action covers both first install and upgrade.
                 if (manager.IsPackageInstalled(package))
@@ -185,8 +185,7 @@ namespace PelsaTia.CommonHelper
             // The id narrows the search, and First throws when none has this Id.
             IEnumerable<IPackage> packages = projectManager.GetInstalledPackages(packageId).Where(p => p.Id == packageId).ToList();
             
-            var package = packages.First();
-            return package;
+            return packages.First();
         }
 
         public IPackage GetInstalledPackage (string packageId)
@@ -294,15 +293,15 @@ namespace PelsaTia.CommonHelper
 
             if (package == null)
             {
-                XmlNode pacageNode = packages.CreateNode(XmlNodeType.Element, "package", "");
-                packages.SelectSingleNode("//packages").AppendChild(pacageNode);
-                XmlAttribute newAttribute0 = packages.CreateAttribute("id", "");
-                newAttribute0.Value = packageid;
-                 XmlAttribute newAttribute1 = packages.CreateAttribute("version", "");
-                 newAttribute1.Value = packageversion;
-                 pacageNode.Attributes.Append(newAttribute0);
-                pacageNode.Attributes.Append(newAttribute1);
-                package = pacageNode;
+                XmlNode newPackageNode = packages.CreateNode(XmlNodeType.Element, "package", "");
+                packages.SelectSingleNode("//packages").AppendChild(newPackageNode);
+                XmlAttribute idAttribute = packages.CreateAttribute("id", "");
+                idAttribute.Value = packageid;
+                 XmlAttribute versionAttribute = packages.CreateAttribute("version", "");
+                 versionAttribute.Value = packageversion;
+                 newPackageNode.Attributes.Append(idAttribute);
+                newPackageNode.Attributes.Append(versionAttribute);
+                package = newPackageNode;
                  }
             
             if (package != null)
@@ -311,21 +310,21 @@ namespace PelsaTia.CommonHelper
 
                     try
                     {
-                        XmlNode pacageNode = packages.CreateNode(XmlNodeType.Element, action, "");
-                        package.AppendChild(pacageNode);
-                        XmlAttribute newAttribute0 = packages.CreateAttribute("version");
-                        newAttribute0.Value = packageversion;
-                        XmlAttribute newAttribute1 = packages.CreateAttribute("updatedate");
-                        newAttribute1.Value = DateTime.Now.ToShortDateString();
-                        XmlAttribute newAttribute2 = packages.CreateAttribute("updateby");
-                        newAttribute2.Value = user;
-                        XmlAttribute newAttribute3 = packages.CreateAttribute("source");
-                        newAttribute3.Value = packagesource;
+                        XmlNode actionNode = packages.CreateNode(XmlNodeType.Element, action, "");
+                        package.AppendChild(actionNode);
+                        XmlAttribute versionAttribute = packages.CreateAttribute("version");
+                        versionAttribute.Value = packageversion;
+                        XmlAttribute dateAttribute = packages.CreateAttribute("updatedate");
+                        dateAttribute.Value = DateTime.Now.ToShortDateString();
+                        XmlAttribute updatedByAttribute = packages.CreateAttribute("updateby");
+                        updatedByAttribute.Value = user;
+                        XmlAttribute sourceAttribute = packages.CreateAttribute("source");
+                        sourceAttribute.Value = packagesource;
 
-                        pacageNode.Attributes.Append(newAttribute0);
-                        pacageNode.Attributes.Append(newAttribute1);
-                        pacageNode.Attributes.Append(newAttribute2);
-                        pacageNode.Attributes.Append(newAttribute3);
+                        actionNode.Attributes.Append(versionAttribute);
+                        actionNode.Attributes.Append(dateAttribute);
+                        actionNode.Attributes.Append(updatedByAttribute);
+                        actionNode.Attributes.Append(sourceAttribute);
                         // Save failures are swallowed, so a log write can be lost without any
                         // notice.
                         packages.Save(packageConfigFile);

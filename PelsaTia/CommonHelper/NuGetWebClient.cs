@@ -62,7 +62,7 @@ namespace PelsaTia.CommonHelper
             // The source is looked up by the name GetPackageSource just set, which is the Source
             // value of the last registered source.
             packageSource = AlviLor.WebPages.Administration.PackageManager.Utils.GetPackageSource(packageSourceName);
-            manager = new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(((NuGet.PackageSource)packageSource).Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
+            manager = new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(packageSource.Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
         }
 
         public NuGetWebClient(string name)
@@ -72,7 +72,7 @@ namespace PelsaTia.CommonHelper
             foreach (AlviLor.WebPages.Administration.PackageManager.WebPackageSource Item in AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.PackageSources)
                 AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.AddPackageSource(Item);
             packageSource = AlviLor.WebPages.Administration.PackageManager.Utils.GetPackageSource(name);
-            manager = new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(((NuGet.PackageSource)packageSource).Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
+            manager = new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(packageSource.Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace PelsaTia.CommonHelper
             AlviLor.WebPages.Administration.PackageManager.WebPackageSource Item = new AlviLor.WebPages.Administration.PackageManager.WebPackageSource(sourceURL, name);
             AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.AddPackageSource(Item);
             packageSource = Item;
-            manager = new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(((NuGet.PackageSource)packageSource).Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
+            manager = new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(packageSource.Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
         }
 
         #endregion
@@ -98,7 +98,7 @@ namespace PelsaTia.CommonHelper
             {
                 // Each pass overwrites the name, so after the loop it holds the Source of the last
                 // registered package source, or stays unchanged when there are none.
-                packageSourceName= ((NuGet.PackageSource)packageSourceModel).Source;
+                packageSourceName= packageSourceModel.Source;
 
             }
         }
@@ -108,7 +108,7 @@ namespace PelsaTia.CommonHelper
         }
 
 
-        public string InstallPackage(string packageId, string input)
+        public string InstallPackage(string packageId, string version)
         {
             string status = "";
             try
@@ -116,7 +116,7 @@ namespace PelsaTia.CommonHelper
                 // A null version string asks the repository for a package by id alone; a version
                 // string that does not parse as a semantic version throws and its message is
                 // returned as the status.
-                NuGet.IPackage package = manager.SourceRepository.FindPackage(packageId, input != null ? NuGet.SemanticVersion.Parse(input) : null);
+                NuGet.IPackage package = manager.SourceRepository.FindPackage(packageId, version != null ? NuGet.SemanticVersion.Parse(version) : null);
                 if (package!=null)
                 {
                     manager.InstallPackage(package);
@@ -134,12 +134,12 @@ namespace PelsaTia.CommonHelper
             return status;
         }
 
-        public string UnInstallPackage(string packageId, string input)
+        public string UnInstallPackage(string packageId, string version)
         {
             string status = "";
             try
             {
-                NuGet.IPackage package = manager.LocalRepository.FindPackage(packageId, input != null ? NuGet.SemanticVersion.Parse(input) : null);
+                NuGet.IPackage package = manager.LocalRepository.FindPackage(packageId, version != null ? NuGet.SemanticVersion.Parse(version) : null);
                 // A package id that is not installed leaves package null, and the exception that
                 // follows is returned as the status text.
                 manager.UninstallPackage(package, true);
@@ -154,12 +154,12 @@ namespace PelsaTia.CommonHelper
             return status;
         }
 
-        public string UpdatePackage(string packageId, string input)
+        public string UpdatePackage(string packageId, string version)
         {
             string status = "";
             try
             {
-                NuGet.IPackage package = manager.SourceRepository.FindPackage(packageId, input != null ? NuGet.SemanticVersion.Parse(input) : null);
+                NuGet.IPackage package = manager.SourceRepository.FindPackage(packageId, version != null ? NuGet.SemanticVersion.Parse(version) : null);
                 // Whichever branch runs, the log records the action as "updated".
                 if (manager.IsPackageInstalled(package))
                     manager.UpdatePackage(package);
@@ -265,8 +265,7 @@ namespace PelsaTia.CommonHelper
         {
             // The id narrows the search; First throws when none has the requested id.
             var packages = from p in projectManager.GetInstalledPackages(packageId) where p.Id == packageId select p;
-            var res = packages.ToList();
-            return res.First();
+            return packages.ToList().First();
         }
 
         public NuGet.IPackage GetInstalledPackage(string packageId)
@@ -287,7 +286,7 @@ namespace PelsaTia.CommonHelper
         private AlviLor.WebPages.Administration.PackageManager.WebProjectManager GetProjectManager()
         {
             // Built on the same feed and site root as the manager the constructors create.
-            return new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(((NuGet.PackageSource)packageSource).Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
+            return new AlviLor.WebPages.Administration.PackageManager.WebProjectManager(packageSource.Source, AlviLor.WebPages.Administration.PackageManager.PackageManagerModule.SiteRoot);
         }
 
         public void Upgrade(string packageId)
@@ -330,17 +329,17 @@ namespace PelsaTia.CommonHelper
         /// </summary>
         public bool Check(string packageId)
         {
-            bool isUpgraded = false;
+            bool updateAvailable = false;
             string latestVersionNum = "";
             AlviLor.WebPages.Administration.PackageManager.WebProjectManager projectManager = this.GetProjectManager();
             NuGet.IPackage oldPackage = this.GetInstalledPackage(projectManager, packageId);
             NuGet.IPackage newPackage = projectManager.GetUpdate(oldPackage);
             if (newPackage != null && newPackage.Version.ToString()!="")
             {
-                isUpgraded = true;
+                updateAvailable = true;
                 latestVersionNum = newPackage.Version.ToString();
             }
-            return isUpgraded;
+            return updateAvailable;
         }
 
         /// <summary>
@@ -370,12 +369,12 @@ namespace PelsaTia.CommonHelper
                     System.Xml.XmlNode newNode = xDoc.CreateNode(System.Xml.XmlNodeType.Element, "package", "");
                     xDoc.SelectSingleNode("//packages").AppendChild(newNode);
 
-                    System.Xml.XmlAttribute packageId = xDoc.CreateAttribute("id", "");
-                    packageId.Value = packageid;
-                    System.Xml.XmlAttribute versionId = xDoc.CreateAttribute("version", "");
-                    versionId.Value = packageversion;
-                    newNode.Attributes.Append(packageId);
-                    newNode.Attributes.Append(versionId);
+                    System.Xml.XmlAttribute idAttribute = xDoc.CreateAttribute("id", "");
+                    idAttribute.Value = packageid;
+                    System.Xml.XmlAttribute versionAttribute = xDoc.CreateAttribute("version", "");
+                    versionAttribute.Value = packageversion;
+                    newNode.Attributes.Append(idAttribute);
+                    newNode.Attributes.Append(versionAttribute);
 
                     node = newNode;
                 }
@@ -389,26 +388,26 @@ namespace PelsaTia.CommonHelper
                     {
                         if (action != "uninstall")
                         {
-                            System.Xml.XmlNode History = xDoc.CreateNode(System.Xml.XmlNodeType.Element, action, "");
-                            node.AppendChild(History);
+                            System.Xml.XmlNode historyNode = xDoc.CreateNode(System.Xml.XmlNodeType.Element, action, "");
+                            node.AppendChild(historyNode);
 
-                            System.Xml.XmlAttribute versionId = xDoc.CreateAttribute("version");
-                            versionId.Value = packageversion;
-                            History.Attributes.Append(versionId);
+                            System.Xml.XmlAttribute versionAttribute = xDoc.CreateAttribute("version");
+                            versionAttribute.Value = packageversion;
+                            historyNode.Attributes.Append(versionAttribute);
 
-                            System.Xml.XmlAttribute dateId = xDoc.CreateAttribute("updatedate");
+                            System.Xml.XmlAttribute dateAttribute = xDoc.CreateAttribute("updatedate");
                             // The short date format follows the server's current culture, so
                             // stored dates differ between machines.
-                            dateId.Value = System.DateTime.Now.ToShortDateString();
-                            History.Attributes.Append(dateId);
+                            dateAttribute.Value = System.DateTime.Now.ToShortDateString();
+                            historyNode.Attributes.Append(dateAttribute);
 
-                            System.Xml.XmlAttribute byId = xDoc.CreateAttribute("updateby");
-                            byId.Value = user;
-                            History.Attributes.Append(byId);
+                            System.Xml.XmlAttribute updatedByAttribute = xDoc.CreateAttribute("updateby");
+                            updatedByAttribute.Value = user;
+                            historyNode.Attributes.Append(updatedByAttribute);
 
-                            System.Xml.XmlAttribute sourceId = xDoc.CreateAttribute("source");
-                            sourceId.Value = packagesource;
-                            History.Attributes.Append(sourceId);
+                            System.Xml.XmlAttribute sourceAttribute = xDoc.CreateAttribute("source");
+                            sourceAttribute.Value = packagesource;
+                            historyNode.Attributes.Append(sourceAttribute);
                         }
                         else
                         {
@@ -505,16 +504,16 @@ namespace PelsaTia.CommonHelper
         public static Boolean CopyAssembly(HttpContext context, Boolean compileOk, string sourceName, string siteName)
         {
             Boolean retVal = true;
-            string registerResourceFilesURL = "";
+            string appCodeSiteFolder = "";
 
             FileInfo sourceInfo = new FileInfo(sourceName);
 
             // Copies into App_Code/<siteName>/ under the application root. When compileOk is
             // false, nothing is copied and the method still returns true.
-            registerResourceFilesURL = context.Server.MapPath("/App_Code/" + siteName);
-            if (!Directory.Exists(registerResourceFilesURL)) Directory.CreateDirectory(registerResourceFilesURL);
+            appCodeSiteFolder = context.Server.MapPath("/App_Code/" + siteName);
+            if (!Directory.Exists(appCodeSiteFolder)) Directory.CreateDirectory(appCodeSiteFolder);
 
-            string siteNameSourceFile = registerResourceFilesURL + "\\" + sourceInfo.Name;
+            string targetSourceFile = appCodeSiteFolder + "\\" + sourceInfo.Name;
 
 
             //Copy Web pages site model file 
@@ -522,7 +521,7 @@ namespace PelsaTia.CommonHelper
             {
                 try
                 {
-                    File.Copy(sourceName, siteNameSourceFile, true);
+                    File.Copy(sourceName, targetSourceFile, true);
                 }
                 catch (Exception ex)
                 {
@@ -582,9 +581,9 @@ namespace PelsaTia.CommonHelper
                                 if (compareNode == null)
                                 {
                                     compareNode = referXML.CreateNode(XmlNodeType.Element, "AssemblyName", "");
-                                    XmlAttribute typeId = referXML.CreateAttribute("Name");
-                                    typeId.Value = "~/bin/" + nextFile.Name;
-                                    compareNode.Attributes.Append(typeId);
+                                    XmlAttribute nameAttribute = referXML.CreateAttribute("Name");
+                                    nameAttribute.Value = "~/bin/" + nextFile.Name;
+                                    compareNode.Attributes.Append(nameAttribute);
                                     assemblyReferNode.AppendChild(compareNode);
                                 }
                             }
@@ -662,7 +661,7 @@ namespace PelsaTia.CommonHelper
         {
             Boolean retVal = true;
 
-            Boolean compileSingleFile = true;
+            Boolean compileSingleAssembly = true;
 
             string descriptionText = "";
 
@@ -671,7 +670,7 @@ namespace PelsaTia.CommonHelper
             string binAssemblyURL = context.Server.MapPath("/bin/");
 
             string sourceFilesURL = context.Server.MapPath(sourceRootURL);
-            string backupDllFilesURL = context.Server.MapPath("/bin/") + dllName;
+            string oldBinDllPath = context.Server.MapPath("/bin/") + dllName;
             string outFilesURL = sourceFilesURL + dllName;
 
             // Temporary files go in a Temp folder beside the source folder, and its files are
@@ -690,8 +689,7 @@ namespace PelsaTia.CommonHelper
             int j = 0;
             foreach (FileInfo nextFile in Files)
             {
-                var File = nextFile;
-                ArrSource[j] = File.FullName;
+                ArrSource[j] = nextFile.FullName;
                 j++;
             }
 
@@ -729,16 +727,15 @@ namespace PelsaTia.CommonHelper
                     FileInfo[] binFiles = directoryInfo.GetFiles("*.dll");
                     foreach (FileInfo nextFile in binFiles)
                     {
-                        var File = nextFile;
-                        if (!File.Name.Contains("System."))
+                        if (!nextFile.Name.Contains("System."))
                         {
-                            XmlNode compareNode = assemblyReferNode.SelectSingleNode("//AssemblyName[@Name='" + File.Name + "']");
+                            XmlNode compareNode = assemblyReferNode.SelectSingleNode("//AssemblyName[@Name='" + nextFile.Name + "']");
                             if (compareNode == null)
                             {
                                 compareNode = referXML.CreateNode(XmlNodeType.Element, "AssemblyName", "");
-                                XmlAttribute typeId = referXML.CreateAttribute("Name");
-                                typeId.Value = "~/bin/" + File.Name;
-                                compareNode.Attributes.Append(typeId);
+                                XmlAttribute nameAttribute = referXML.CreateAttribute("Name");
+                                nameAttribute.Value = "~/bin/" + nextFile.Name;
+                                compareNode.Attributes.Append(nameAttribute);
                                 assemblyReferNode.AppendChild(compareNode);
                             }
                         }
@@ -753,11 +750,11 @@ namespace PelsaTia.CommonHelper
                 // missing or different value gives a single assembly.
                 if (assemblyReferNode.Attributes["CompileSingleAssembly"] != null && assemblyReferNode.Attributes["CompileSingleAssembly"].Value.ToLower() == "false")
                 {
-                    compileSingleFile = false;
+                    compileSingleAssembly = false;
                 }
                 else
                 {
-                    compileSingleFile = true;
+                    compileSingleAssembly = true;
                 }
 
                 #endregion
@@ -780,7 +777,7 @@ namespace PelsaTia.CommonHelper
                 cp.IncludeDebugInformation = false;
 
                 CompilerResults cr = null;
-                if (compileSingleFile)
+                if (compileSingleAssembly)
                 {
                     cr = provider.CompileAssemblyFromFile(cp, ArrSource);
 
@@ -805,11 +802,10 @@ namespace PelsaTia.CommonHelper
                 {
                     foreach (FileInfo nextFile in Files)
                     {
-                        var File = nextFile;
                         // cp is shared across files, so OutputAssembly is reset for each file. For
                         // Foo.cs the output is Foo.dll in the source folder.
-                        cp.OutputAssembly = sourceFilesURL + File.Name.Replace(".cs", ".dll");
-                        cr = provider.CompileAssemblyFromFile(cp, new[] { File.FullName });
+                        cp.OutputAssembly = sourceFilesURL + nextFile.Name.Replace(".cs", ".dll");
+                        cr = provider.CompileAssemblyFromFile(cp, new[] { nextFile.FullName });
 
                         if (cr.Errors.Count > 0)
                         {
@@ -839,30 +835,28 @@ namespace PelsaTia.CommonHelper
                 {
                     try
                     {
-                        if (System.IO.File.Exists(backupDllFilesURL))
-                            System.IO.File.Delete(backupDllFilesURL);
+                        if (System.IO.File.Exists(oldBinDllPath))
+                            System.IO.File.Delete(oldBinDllPath);
 
                         foreach (FileInfo nextFile in Files)
                         {
-                            var File = nextFile;
                             // Old per-file dlls in Bin are removed in both modes, so switching
                             // from per-file to single output does not leave stale assemblies.
-                            string createSourcePath = context.Server.MapPath("/bin/") + File.Name.Replace(".cs", ".dll");
-                            if (System.IO.File.Exists(createSourcePath))
-                                System.IO.File.Delete(createSourcePath);
+                            string staleDllPath = context.Server.MapPath("/bin/") + nextFile.Name.Replace(".cs", ".dll");
+                            if (System.IO.File.Exists(staleDllPath))
+                                System.IO.File.Delete(staleDllPath);
                         }
 
                         // Every dll in the source folder is moved to Bin, including any placed
                         // there by other means.
                         var dllFiles = directory.GetFiles("*.dll");
 
-                        string sourceDLLFiles = "";
+                        string targetDllPath = "";
                         foreach (FileInfo nextFileInfo in dllFiles)
                         {
-                            var File = nextFileInfo;
-                            sourceDLLFiles = context.Server.MapPath("/bin/") + File.Name;
-                            System.IO.File.Copy(File.FullName, sourceDLLFiles, true);
-                            System.IO.File.Delete(File.FullName);
+                            targetDllPath = context.Server.MapPath("/bin/") + nextFileInfo.Name;
+                            System.IO.File.Copy(nextFileInfo.FullName, targetDllPath, true);
+                            System.IO.File.Delete(nextFileInfo.FullName);
                         }
                     }
 

@@ -56,7 +56,7 @@ namespace PelsaTia.CommonHelper
         /// applies cache, resource, date, redirect and role rules, and writes results back through
         /// the ref parameters.
         /// </summary>
-        public static string GetViewConfigURL(XmlDocument xd, string siteKey,string targetUrl, HttpContext  currentPage,ref bool isAuthedUser, ref bool pageAvailable, ref string userRole,ref string pagelayoutTemplate,ref string allowPageCache,ref string pageCahceTime,ref string pageName, ref string pageURL)
+        public static string GetViewConfigURL(XmlDocument xd, string siteKey,string targetUrl, HttpContext  context,ref bool isAuthedUser, ref bool pageAvailable, ref string userRole,ref string pagelayoutTemplate,ref string allowPageCache,ref string pageCahceTime,ref string pageName, ref string pageURL)
         {
             string pageView = "";
             try
@@ -86,7 +86,7 @@ namespace PelsaTia.CommonHelper
                     {
                         // Preview and EditAdmin requests skip the 404 fallback so an unpublished
                         // URL can still be opened for editing.
-                        if ( (currentPage.Request["Preview"] == null) && (currentPage.Request["EditAdmin"] == null))
+                        if ( (context.Request["Preview"] == null) && (context.Request["EditAdmin"] == null))
                         {
                             pageNode = xd.DocumentElement.SelectSingleNode("//Page[@Name='404']");
                             if (pageNode != null)
@@ -128,7 +128,7 @@ namespace PelsaTia.CommonHelper
                     foreach (XmlNode resourceNode in allResourcesNode)
                     {
                         if (targetUrl.Contains(resourceNode.Attributes["URL"].Value) ||
-                       currentPage.Request.RawUrl.Contains(resourceNode.Attributes["URL"].Value)
+                       context.Request.RawUrl.Contains(resourceNode.Attributes["URL"].Value)
                        )
                         {
                             allowNode = resourceNode.SelectSingleNode("Allow[@Name=" + XPathLiteral(userRole) + "]");
@@ -184,7 +184,7 @@ namespace PelsaTia.CommonHelper
                         }
                         // Response.Redirect ends the response by throwing, which the catch below
                         // absorbs, so the method returns "".
-                        currentPage.Response.Redirect(targetUrl);
+                        context.Response.Redirect(targetUrl);
                     }
 
                     // page role check
@@ -289,8 +289,7 @@ namespace PelsaTia.CommonHelper
         /// </summary>
         public static string GetPreviewView(HttpContext _context,string viewURL, string pageName)
         {
-            string designCacheFolder = "";
-                    string designCachePageName = designCacheFolder + viewURL + pageName + "_Preview.config";
+                    string designCachePageName = viewURL + pageName + "_Preview.config";
                     string cachePagePath = viewURL + pageName + ".config";
                     string designCachePagePath = _context.Server.MapPath(designCachePageName);
                    
@@ -302,8 +301,7 @@ namespace PelsaTia.CommonHelper
                             File.Copy(_context.Server.MapPath(cachePagePath), designCachePagePath, true);
                         }
                     }
-                    viewURL = designCachePageName;
-                    return viewURL;
+                    return designCachePageName;
         }
 
         /// <summary>

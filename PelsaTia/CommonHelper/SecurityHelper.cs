@@ -15,10 +15,7 @@ namespace PelsaTia.CommonHelper
         /// <returns>Generated HashCode </returns>
         public static string GenerateHash(string strPlain)
         {
-            string HashData = "";
-            HashData = EncryptBySHA256(strPlain);
-
-            return HashData;
+            return EncryptBySHA256(strPlain);
         }
         /// <summary>
         /// generate Hash code 
@@ -58,9 +55,7 @@ namespace PelsaTia.CommonHelper
 
         public static bool CheckHash(string OriginalString, string HashString, HashType hshType)
         {
-            string HashdData = GenerateHash(OriginalString, hshType);
-
-            return HashdData == HashString;
+            return GenerateHash(OriginalString, hshType) == HashString;
         }
 
         /// <summary>

@@ -37,11 +37,11 @@ namespace PelsaTia.CommonHelper
 
 
             DirectoryInfo SiteDir = new DirectoryInfo(SiteFromPath);
-            DirectoryInfo PortalDir = new DirectoryInfo(SiteToPath);
+            DirectoryInfo SiteToDir = new DirectoryInfo(SiteToPath);
 
             foreach (FileInfo file in SiteDir.GetFiles())
             {
-                string toFile = Path.Combine(PortalDir.ToString(), file.Name);
+                string toFile = Path.Combine(SiteToDir.ToString(), file.Name);
                 if (File.Exists(toFile))
                 {
                     FileInfo aimFileInfo = new FileInfo(toFile);
@@ -248,15 +248,15 @@ namespace PelsaTia.CommonHelper
         /// <param name="previewSiteURL"></param>
         public static void PublishSiteConfig(System.Web.UI.Page currentPage, string prodSiteURL, string previewSiteURL, string siteName, string previewSiteName, string selectedPageList, string selectedLayoutList, bool copyPageFromTemplate)
         {
-            string realSiteName = currentPage.Request["SiteRootURL"].ToString();
-            string realPreviewSiteName = currentPage.Request["PreviewSiteRootURL"].ToString();
+            string siteRootURL = currentPage.Request["SiteRootURL"].ToString();
+            string previewSiteRootURL = currentPage.Request["PreviewSiteRootURL"].ToString();
             string pageContextKey = currentPage.Request["Page"].ToString();
 
 
-            string prodSiteRootPath = currentPage.Server.MapPath(realSiteName);
-            string previewSiteRootPath = currentPage.Server.MapPath(realPreviewSiteName);
+            string prodSiteRootPath = currentPage.Server.MapPath(siteRootURL);
+            string previewSiteRootPath = currentPage.Server.MapPath(previewSiteRootURL);
 
-            string prodSitePageCacheURL = realSiteName + "/PageCache/";
+            string prodSitePageCacheURL = siteRootURL + "/PageCache/";
             string pageCacheClean = "";
 
             bool IsSiteChanged = false;
@@ -365,14 +365,14 @@ namespace PelsaTia.CommonHelper
 
                         string previewFilepath = cNode.Attributes["View"].Value;
                         //backup
-                        string previewFile = realPreviewSiteName + previewFilepath;
-                        string prodFile =realSiteName+ previewFilepath;
+                        string previewFile = previewSiteRootURL + previewFilepath;
+                        string prodFile =siteRootURL+ previewFilepath;
                         try
                         {
                            //Archive html first
                             if (archivePageWhenCopymainPage)
                             {
-                                string archivePageFolder = currentPage.Server.MapPath(realSiteName + "/Archive/");
+                                string archivePageFolder = currentPage.Server.MapPath(siteRootURL + "/Archive/");
                                 if (!Directory.Exists(archivePageFolder)) Directory.CreateDirectory(archivePageFolder);
                                
                                 string archivePageFile = archivePageFolder + previewFilepath;
@@ -423,8 +423,8 @@ namespace PelsaTia.CommonHelper
                     }
 
                     string filepath = pageToPublish[i].Attributes["View"].Value;
-                    string fromFile = currentPage.Server.MapPath(realPreviewSiteName + filepath);
-                    string toFile = realSiteName + filepath;
+                    string fromFile = currentPage.Server.MapPath(previewSiteRootURL + filepath);
+                    string toFile = siteRootURL + filepath;
                     try
                     {
                         if(null == pageToPublish[i].Attributes["Template"] || pageToPublish[i].Attributes["Template"].Value.ToLower()!="true")
@@ -497,9 +497,9 @@ namespace PelsaTia.CommonHelper
                             if (System.IO.File.Exists(dataFileRealPath))
                                 System.IO.File.Delete(dataFileRealPath);
 
-                            //Set page2 cache clear 
-                            string page2FolderPath = currentPage.Server.MapPath(prodSitePageCacheURL + pageToPublish[i].Attributes["Name"].Value);
-                            SitePublishHelper.CleanupPageCache(page2FolderPath);
+                            //Set page cache folder clear 
+                            string pageCacheFolderPath = currentPage.Server.MapPath(prodSitePageCacheURL + pageToPublish[i].Attributes["Name"].Value);
+                            SitePublishHelper.CleanupPageCache(pageCacheFolderPath);
                         }
                     }
                     catch (Exception ex)
@@ -508,14 +508,14 @@ namespace PelsaTia.CommonHelper
                     }
                 }
 
-                bool containsPublishedItem = false;
-                XmlNodeList publishedItemlist = previewSiteDoc.SelectNodes("//Category/Portlet[@Status!='Published']");
-                if (publishedItemlist.Count > 0)
+                bool containsUnpublishedPortlet = false;
+                XmlNodeList unpublishedPortlets = previewSiteDoc.SelectNodes("//Category/Portlet[@Status!='Published']");
+                if (unpublishedPortlets.Count > 0)
                 {
-                    containsPublishedItem = true;
+                    containsUnpublishedPortlet = true;
                 }
                 
-                if (IsSiteChanged || IsPageChanged || IsLayoutChanged || isTemplatePageChanged || containsPublishedItem)
+                if (IsSiteChanged || IsPageChanged || IsLayoutChanged || isTemplatePageChanged || containsUnpublishedPortlet)
                 {
                     previewSiteDoc.Save(currentPage.Server.MapPath(previewSiteURL));
                     //Copy config to prod
@@ -610,10 +610,10 @@ namespace PelsaTia.CommonHelper
 
             //copy page information
             XmlNodeList pages = pageListNode.SelectNodes("//*/Page[@Visible='True' and @Template='False']");
-            XmlNodeList fromPages = siteMap.SelectNodes("//*/Page[@Visible='True' and @Template='False']");
+            XmlNodeList siteMapPages = siteMap.SelectNodes("//*/Page[@Visible='True' and @Template='False']");
             for (int i = 0; i < pages.Count; i++)
             {
-                fromPages[i].Attributes.RemoveAll();
+                siteMapPages[i].Attributes.RemoveAll();
                 XmlAttributeCollection pageAttributes = pages[i].Attributes;
                 string pageFullURL = "";
 
@@ -630,7 +630,7 @@ namespace PelsaTia.CommonHelper
                 else
                     pageFullURL = currentPage.Request.Url.Scheme + "://" + currentPage.Request.Url.Host + ":" + currentPage.Request.Url.Port + pageFullURL;
                 urlNode.InnerText = pageFullURL;
-                fromPages[i].AppendChild(urlNode);
+                siteMapPages[i].AppendChild(urlNode);
 
                 //add lastmod
                 XmlNode lastmodNode = siteMap.CreateNode(XmlNodeType.Element, "lastmod", "");
@@ -638,19 +638,19 @@ namespace PelsaTia.CommonHelper
                 lastmod = lastmod.Substring(0, lastmod.IndexOf(" "));
                 lastmod = lastmod.Replace("/", "-");
                 lastmodNode.InnerText = lastmod;
-                fromPages[i].AppendChild(lastmodNode);
+                siteMapPages[i].AppendChild(lastmodNode);
 
                 //add CustomTitle
                 XmlNode customTitleNode = siteMap.CreateNode(XmlNodeType.Element, "title", "");
                 customTitleNode.InnerText = pageAttributes["Title"].Value;
-                fromPages[i].AppendChild(customTitleNode);
+                siteMapPages[i].AppendChild(customTitleNode);
 
             }
             //remove invisible pages
-            fromPages = siteMap.SelectNodes("//*/Page[@Visible='False']");
-            for (int i = 0; i < fromPages.Count; i++)
+            siteMapPages = siteMap.SelectNodes("//*/Page[@Visible='False']");
+            for (int i = 0; i < siteMapPages.Count; i++)
             {
-                fromPages[i].ParentNode.RemoveChild(fromPages[i]);
+                siteMapPages[i].ParentNode.RemoveChild(siteMapPages[i]);
             }
 
             string sitemapXml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><urlset xmlns=\"http://www.sitemaps.org/schemas/sitemap/0.9\">"
@@ -705,8 +705,8 @@ namespace PelsaTia.CommonHelper
 
         public static void RevertSiteConfig(System.Web.UI.Page currentPage, string prodSiteURL, string previewSiteURL, string siteName, string previewSiteName, string selectedPageList, string selectedLayoutList)
         {
-            string realSiteName = currentPage.Request["SiteRootURL"].ToString();
-            string realPreviewSiteName = currentPage.Request["PreviewSiteRootURL"].ToString();
+            string siteRootURL = currentPage.Request["SiteRootURL"].ToString();
+            string previewSiteRootURL = currentPage.Request["PreviewSiteRootURL"].ToString();
             string pageContextKey = currentPage.Request["Page"].ToString();
 
             bool IsPageChanged = false;
@@ -738,8 +738,8 @@ namespace PelsaTia.CommonHelper
                 for (int i = 0; i < restorePageList.Count; i++)
                 {
                     string filepath = restorePageList[i].Attributes["View"].Value;
-                    string previewFile = currentPage.Server.MapPath(realPreviewSiteName + filepath);
-                    string prodFile = currentPage.Server.MapPath(realSiteName + filepath);
+                    string previewFile = currentPage.Server.MapPath(previewSiteRootURL + filepath);
+                    string prodFile = currentPage.Server.MapPath(siteRootURL + filepath);
 
                     if ((selectedPageList != "") && (selectedPageList.IndexOf(restorePageList[i].Attributes["Name"].Value) != -1))
                     {

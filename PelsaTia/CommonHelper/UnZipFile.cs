@@ -71,9 +71,9 @@ namespace PelsaTia.CommonHelper
 
 		public static void UnZip(string zipfilepath, string unzippath)
 		{
-			ZipInputStream s=new ZipInputStream(File.OpenRead(zipfilepath));
+			ZipInputStream zipStream=new ZipInputStream(File.OpenRead(zipfilepath));
 			ZipEntry theEntry;
-			while ((theEntry=s.GetNextEntry())!=null)
+			while ((theEntry=zipStream.GetNextEntry())!=null)
 			{
 				string directoryName=Path.GetDirectoryName(unzippath);
 				string fileName=Path.GetFileName(theEntry.Name);
@@ -99,26 +99,26 @@ namespace PelsaTia.CommonHelper
 					directoryName = Path.GetDirectoryName(entryPath);
 					Directory.CreateDirectory(directoryName);
 
-					FileStream  streamWriter = File.Create(entryPath);
+					FileStream  entryStream = File.Create(entryPath);
 					int size = 2048;
 					byte[] data = new byte[2048];
 					while(true)
 					{
-						size=s.Read(data, 0, data.Length);
+						size=zipStream.Read(data, 0, data.Length);
 						if (size > 0)
 						{
-							streamWriter.Write(data,0,size);
+							entryStream.Write(data,0,size);
 						}
 						else
 						{
 							break;
 						}
 					}
-					streamWriter.Close();				
+					entryStream.Close();				
 					
 				}
 			}
-			s.Close();
+			zipStream.Close();
 		}
 
 		private static string GetEntryPath(string unzippath, string entryName)
@@ -157,24 +157,24 @@ namespace PelsaTia.CommonHelper
         /// <summary>
         /// Compress the file
         /// </summary>
-        /// <param name="fileNames">The file need to compress</param>
-        /// <param name="gzipFileName">The destnation path and file name</param>
+        /// <param name="files">The file need to compress</param>
+        /// <param name="zipFileName">The destnation path and file name</param>
         /// <param name="CompressionLevel">The Compress level</param>
-        public static void Compress(List<System.IO.FileInfo> fileNames, string GzipFileName, int CompressionLevel)
+        public static void Compress(List<System.IO.FileInfo> files, string zipFileName, int CompressionLevel)
         {
             //Create a new instance of the ZipOutputStream class
             ZipOutputStream outPutStream =
-                new ZipOutputStream(File.Create(GzipFileName));
+                new ZipOutputStream(File.Create(zipFileName));
             try
             {
                 //Set the compress level
                 outPutStream.SetLevel(CompressionLevel);
-                foreach (System.IO.FileInfo fileName in fileNames)
+                foreach (System.IO.FileInfo file in files)
                 {
                     System.IO.FileStream fileStream = null;
                     try
                     {
-                        fileStream = fileName.Open(System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+                        fileStream = file.Open(System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
                     }
                     catch
                     {
@@ -184,8 +184,8 @@ namespace PelsaTia.CommonHelper
                     byte[] buffer = new byte[2048];
                     int read = 2048;   //A block 2048B
                     //Create a zip entry
-                    ZipEntry zipEntry = new ZipEntry(System.IO.Path.GetFileName(fileName.Name));
-                    zipEntry.DateTime = fileName.CreationTime > fileName.LastWriteTime ? fileName.LastWriteTime : fileName.CreationTime;
+                    ZipEntry zipEntry = new ZipEntry(System.IO.Path.GetFileName(file.Name));
+                    zipEntry.DateTime = file.CreationTime > file.LastWriteTime ? file.LastWriteTime : file.CreationTime;
                     //Add the file to zip.
                     outPutStream.PutNextEntry(zipEntry);
 
@@ -201,7 +201,7 @@ namespace PelsaTia.CommonHelper
 
                     }
                     fileStream.Close();
-                    fileName.Delete();
+                    file.Delete();
                 }
             }
 
