@@ -122,7 +122,7 @@ namespace PelsaTia
                 /* javascript iner block is active when find a js file refer to scriptPath value
                  * else it will be content parameter to merge dom document.
                  */
-                if (clientScriptBlock.Trim() != "" && scriptFileType.ToLower() =="true")
+                if (clientScriptBlock.Trim() != "" && saveToFile.ToLower() =="true")
                 {
                     try
                     {
@@ -134,8 +134,8 @@ namespace PelsaTia
                         }
                         HtmlGenericControl jstagControl = new HtmlGenericControl("script");
                         jstagControl.Attributes["type"] = "text/javascript";
-                        string serverClientScript = this.ResolveUrl(clientScriptBlock);
-                        jstagControl.Attributes["src"] = serverClientScript + version;
+                        string scriptFileURL = this.ResolveUrl(clientScriptBlock);
+                        jstagControl.Attributes["src"] = scriptFileURL + version;
                         if (scriptLocation == "" || scriptLocation == "body head")
                         {
                             this.Page.Header.Controls.Add(jstagControl);
@@ -149,7 +149,7 @@ namespace PelsaTia
                     {
                     }
                 }
-                else if (clientScriptBlock.Trim() != "" && scriptFileType.ToLower() != "true")
+                else if (clientScriptBlock.Trim() != "" && saveToFile.ToLower() != "true")
                 {
                     
                     if (allowCompress != "true")
@@ -182,9 +182,9 @@ namespace PelsaTia
                         else clientScriptBlockHolder.Controls.Add(jstagControl);
                     }
                 }
-                else if (clientStyleFile.Trim() != "")
+                else if (fileBlockURL.Trim() != "")
                 {
-                    if (System.IO.File.Exists(this.Context.Server.MapPath(clientStyleFile)))
+                    if (System.IO.File.Exists(this.Context.Server.MapPath(fileBlockURL)))
                     {
                         String version = "";
                         if (allowScriptCache == "false")
@@ -194,7 +194,7 @@ namespace PelsaTia
                         }
                         HtmlGenericControl jstagControl = new HtmlGenericControl("script");
                         jstagControl.Attributes["type"] = "text/javascript";
-                        jstagControl.Attributes["src"] = clientStyleFile + version;
+                        jstagControl.Attributes["src"] = fileBlockURL + version;
                         if (scriptLocation == "" || scriptLocation == "body head")
                             this.Page.Header.Controls.Add(jstagControl);
                         else clientScriptBlockHolder.Controls.Add(jstagControl);

@@ -296,17 +296,17 @@ namespace PelsaTia
         public abstract void RenderControl();
 
         protected string getFileStream(string filePath){
-            string fileStream = "";
+            string fileText = "";
             try
             {
                 StreamReader myStream = new StreamReader(Server.MapPath(filePath));
-                fileStream = myStream.ReadToEnd();
+                fileText = myStream.ReadToEnd();
                 myStream.Close();
             }
             catch (Exception ex) {
-                fileStream = "Content isn't available due to : <br>" + ex.Message;
+                fileText = "Content isn't available due to : <br>" + ex.Message;
             }
-            return fileStream;
+            return fileText;
 
         }
 
@@ -324,7 +324,7 @@ namespace PelsaTia
             {
                 HttpWebRequest myReq =
                      (HttpWebRequest)HttpWebRequest.Create(outURI);
-                myReq.Proxy = (IWebProxy)proxy;
+                myReq.Proxy = proxy;
                 myReq.ContentType = "html/text";
 
                 myReq.KeepAlive = false;
@@ -376,22 +376,22 @@ namespace PelsaTia
         {
             StringBuilder dest = new StringBuilder();
             string sourcecpy = source;
-            string sourcecpy2 = "";
+            string rest = "";
             try
             {
-                string[] removeTags = tagList.Split('|');
-                string[] aTag;
-                for (int j = 0; j < removeTags.Length; j++)
+                string[] tagPairs = tagList.Split('|');
+                string[] tagNames;
+                for (int j = 0; j < tagPairs.Length; j++)
                 {
-                    string removeTag = removeTags[j];
-                    aTag = removeTag.Split(',');
+                    string tagPair = tagPairs[j];
+                    tagNames = tagPair.Split(',');
 
-                    sourcecpy = sourcecpy.Substring(sourcecpy.IndexOf("<" + aTag[0]));
-                    sourcecpy2 = sourcecpy.Substring(sourcecpy.IndexOf("</" + aTag[1]));
-                    sourcecpy2 = sourcecpy2.Substring(sourcecpy2.IndexOf(">") + 1);
-                    sourcecpy = sourcecpy.Substring(0, sourcecpy.IndexOf("</" + aTag[1] + ">") + 3 + aTag[1].Length); ;
+                    sourcecpy = sourcecpy.Substring(sourcecpy.IndexOf("<" + tagNames[0]));
+                    rest = sourcecpy.Substring(sourcecpy.IndexOf("</" + tagNames[1]));
+                    rest = rest.Substring(rest.IndexOf(">") + 1);
+                    sourcecpy = sourcecpy.Substring(0, sourcecpy.IndexOf("</" + tagNames[1] + ">") + 3 + tagNames[1].Length); ;
                     dest.Append(sourcecpy);
-                    sourcecpy = sourcecpy2;
+                    sourcecpy = rest;
                 }
             }
             catch (Exception ex)

@@ -38,7 +38,7 @@ namespace PelsaTia
         protected string scriptFileBlockLocation = "";
 		protected string tempSaveLocation="/Temp/";
         protected string acrossDomainAccess = "false";
-        protected string scriptFileType = "false";
+        protected string saveToFile = "false";
         private string scriptTimeStamp="";
 
         /// <summary>
@@ -48,8 +48,8 @@ namespace PelsaTia
         PropertyDescription("save property as include file ")]
 		public virtual string SaveToFile
 		{
-			get{return scriptFileType;}
-			set{scriptFileType=value;}
+			get{return saveToFile;}
+			set{saveToFile=value;}
 		}
 
 		[PropertyDescription("automatic generated file datetime")]
@@ -101,7 +101,7 @@ namespace PelsaTia
 			base.Dispose();
 			try
 			{
-				if(scriptFileType!="true"&&allowFrame!="true")
+				if(saveToFile!="true"&&allowFrame!="true")
 				{
 					string path=this.Context.Server.MapPath(scriptFileBlockLocation);
 					if(File.Exists(path))
@@ -127,21 +127,21 @@ namespace PelsaTia
 			//The URL leads to a tmp file to hold returned XML string
 			if(designMode!="true")
 			{
-				if(scriptFileType!="true")	//save as iframe mode
+				if(saveToFile!="true")	//save as iframe mode
 				{
 					string siteServerURLWithFileName=this.Context.Request["SiteRootURL"] ?? "";
-					string scriptFilePath="";
-					string siteServerURL=""; 
+					string tempFolderPath="";
+					string tempFolderURL=""; 
 					try
 					{
 						siteServerURLWithFileName=siteServerURLWithFileName.Substring(0,siteServerURLWithFileName.LastIndexOf("/"));
-						siteServerURL=siteServerURLWithFileName+ tempSaveLocation;
-						scriptFilePath=SecurityHelper.MapPathInside(siteServerURLWithFileName + tempSaveLocation, SyririoGlobal.sitesTopURL);
-						if(!Directory.Exists(scriptFilePath))
+						tempFolderURL=siteServerURLWithFileName+ tempSaveLocation;
+						tempFolderPath=SecurityHelper.MapPathInside(siteServerURLWithFileName + tempSaveLocation, SyririoGlobal.sitesTopURL);
+						if(!Directory.Exists(tempFolderPath))
 						{
-							Directory.CreateDirectory(scriptFilePath);
+							Directory.CreateDirectory(tempFolderPath);
 						}			
-						tempSaveLocation=siteServerURL;
+						tempSaveLocation=tempFolderURL;
 					}
 					catch(Exception ex)
 					{
@@ -154,9 +154,7 @@ namespace PelsaTia
 		
 		protected virtual DataSet GetDataFromDB()
 		{
-			DataSet returnedDS=null;
-
-			return returnedDS;
+			return null;
 		}
 
 		/// <summary>
@@ -165,17 +163,17 @@ namespace PelsaTia
 		/// <returns></returns>
 		public override string GetServiceData()
 		{
-			string returnJsonStr = "";
+			string serviceData = "";
             // 判断是否跨域数据  Referrer
             if (acrossDomainAccess != "true")
             {
                 if (this.Context.Request.UrlReferrer == null)
                 {
-                    return returnJsonStr;
+                    return serviceData;
                 }
                 if (this.Context.Request.UrlReferrer.Host != this.Context.Request.Url.Host && acrossDomainAccess == "false")
                 {
-                    return returnJsonStr;
+                    return serviceData;
                 }
             }
 			
@@ -183,30 +181,30 @@ namespace PelsaTia
             if (ds == null) return "";
             if (this.resultDataType == "json")
             {
-                returnJsonStr = GetJsonData(ds);
+                serviceData = GetJsonData(ds);
             }
             else if (this.resultDataType == "xml")
             {
-                returnJsonStr = GetXMLData(ds);
+                serviceData = GetXMLData(ds);
             }
             else
-                returnJsonStr = GetXMLData(ds);
+                serviceData = GetXMLData(ds);
 
-            return returnJsonStr;
+            return serviceData;
 		}
 
         protected string GenerateJsonData(DataTable dt)
         {
-            string returnedURL = "";
+            string jsonStr = "";
 
-            HtmlGenericControl temProp = new HtmlGenericControl("data");
-            this.ContentPanel.Controls.Add(temProp);
+            HtmlGenericControl dataElement = new HtmlGenericControl("data");
+            this.ContentPanel.Controls.Add(dataElement);
 
-            returnedURL = JsonHelper.CreateJsonParameters(dt);
+            jsonStr = JsonHelper.CreateJsonParameters(dt);
 
             if (allowFrame != "true")
             {
-                temProp.InnerHtml = returnedURL;
+                dataElement.InnerHtml = jsonStr;
                 ContentIFrame.Visible = false;
             }
             else
@@ -216,28 +214,28 @@ namespace PelsaTia
                 CreateTmpFile(ref tempLocation, ref path);
 
                 StreamWriter sw = File.CreateText(path);
-                sw.Write(returnedURL);
+                sw.Write(jsonStr);
                 sw.Close();
 
                 ContentIFrame.Visible = true;
                 ContentIFrame.Attributes.Add("src", tempLocation);
             }
 
-            return returnedURL;
+            return jsonStr;
         }
 
         protected string GenerateJsonData(DataSet ds)
         {
-            string returnedURL = "";
+            string jsonStr = "";
 
-            HtmlGenericControl temProp = new HtmlGenericControl("data");
-            this.ContentPanel.Controls.Add(temProp);
+            HtmlGenericControl dataElement = new HtmlGenericControl("data");
+            this.ContentPanel.Controls.Add(dataElement);
             
-            returnedURL = JsonHelper.CreateJsonParameters(ds);
+            jsonStr = JsonHelper.CreateJsonParameters(ds);
 
             if (allowFrame != "true")
             {
-                temProp.InnerHtml = returnedURL;
+                dataElement.InnerHtml = jsonStr;
                 ContentIFrame.Visible = false;
             }
             else
@@ -247,27 +245,27 @@ namespace PelsaTia
                 CreateTmpFile(ref tempLocation, ref path);
 
                 StreamWriter sw = File.CreateText(path);
-                sw.Write(returnedURL);
+                sw.Write(jsonStr);
                 sw.Close();
 
                 ContentIFrame.Visible = true;
                 ContentIFrame.Attributes.Add("src", tempLocation);
             }
 
-            return returnedURL;
+            return jsonStr;
         }
 
         protected string GenerateXMLData(string xmlStr)
         {
-            HtmlGenericControl temProp = new HtmlGenericControl("data");
-            this.ContentPanel.Controls.Add(temProp);
+            HtmlGenericControl dataElement = new HtmlGenericControl("data");
+            this.ContentPanel.Controls.Add(dataElement);
 
             if (allowFrame != "true")
             {
-                string encodingChar = contentEncoding;
-                if (encodingChar == "") encodingChar = "utf-8";
-                string temString = "<?xml version=\"1.0\" encoding=\"" + encodingChar + "\"?>";
-                temProp.InnerHtml = temString+"\r\n"+xmlStr;
+                string encodingName = contentEncoding;
+                if (encodingName == "") encodingName = "utf-8";
+                string xmlDeclaration = "<?xml version=\"1.0\" encoding=\"" + encodingName + "\"?>";
+                dataElement.InnerHtml = xmlDeclaration+"\r\n"+xmlStr;
                 ContentIFrame.Visible = false;
             }
             else
@@ -291,8 +289,8 @@ namespace PelsaTia
 		{
 			string returnedXMLStr = "";
 
-			HtmlGenericControl temProp = new HtmlGenericControl("data");
-			this.ContentPanel.Controls.Add(temProp);
+			HtmlGenericControl dataElement = new HtmlGenericControl("data");
+			this.ContentPanel.Controls.Add(dataElement);
 
 			StringBuilder sb = new System.Text.StringBuilder();
 			System.IO.StringWriter sw = new System.IO.StringWriter(sb);
@@ -301,10 +299,10 @@ namespace PelsaTia
 
 			if (allowFrame != "true")
 			{
-				string encodingChar = contentEncoding;
-				if (encodingChar == "") encodingChar = "utf-8";
-				string temString = "<?xml version=\"1.0\" encoding=\"" + encodingChar + "\"?>";
-				temProp.InnerHtml = temString+"\r\n"+returnedXMLStr;
+				string encodingName = contentEncoding;
+				if (encodingName == "") encodingName = "utf-8";
+				string xmlDeclaration = "<?xml version=\"1.0\" encoding=\"" + encodingName + "\"?>";
+				dataElement.InnerHtml = xmlDeclaration+"\r\n"+returnedXMLStr;
 				ContentIFrame.Visible = false;
 			}
 			else
@@ -329,8 +327,8 @@ namespace PelsaTia
         {
             string returnedXMLStr = "";
 
-			HtmlGenericControl temProp = new HtmlGenericControl("data");
-			this.ContentPanel.Controls.Add(temProp);
+			HtmlGenericControl dataElement = new HtmlGenericControl("data");
+			this.ContentPanel.Controls.Add(dataElement);
 
 			StringBuilder sb = new System.Text.StringBuilder();
 			System.IO.StringWriter sw = new System.IO.StringWriter(sb);
@@ -339,10 +337,10 @@ namespace PelsaTia
 
             if (allowFrame != "true")
             {
-                string encodingChar = contentEncoding;
-                if (encodingChar == "") encodingChar = "utf-8";
-                string temString = "<?xml version=\"1.0\" encoding=\"" + encodingChar + "\"?>";
-                temProp.InnerHtml = temString+"\r\n" + returnedXMLStr;
+                string encodingName = contentEncoding;
+                if (encodingName == "") encodingName = "utf-8";
+                string xmlDeclaration = "<?xml version=\"1.0\" encoding=\"" + encodingName + "\"?>";
+                dataElement.InnerHtml = xmlDeclaration+"\r\n" + returnedXMLStr;
                 ContentIFrame.Visible = false;
             }
             else
@@ -372,10 +370,10 @@ namespace PelsaTia
             dt.WriteXml(sw);
             returnedXMLStr = sb.ToString();
 
-            string encodingChar = contentEncoding;
-            if (encodingChar == "") encodingChar = "utf-8";
-            string temString = "<?xml version=\"1.0\" encoding=\"" + encodingChar + "\"?>";
-            returnedXMLStr = temString + "\r\n" + returnedXMLStr;
+            string encodingName = contentEncoding;
+            if (encodingName == "") encodingName = "utf-8";
+            string xmlDeclaration = "<?xml version=\"1.0\" encoding=\"" + encodingName + "\"?>";
+            returnedXMLStr = xmlDeclaration + "\r\n" + returnedXMLStr;
 
             return returnedXMLStr;
         }
@@ -389,10 +387,10 @@ namespace PelsaTia
             ds.WriteXml(sw);
             returnedXMLStr = sb.ToString();
 
-            string encodingChar = contentEncoding;
-            if (encodingChar == "") encodingChar = "utf-8";
-            string temString = "<?xml version=\"1.0\" encoding=\"" + encodingChar + "\"?>";
-            returnedXMLStr = temString + "\r\n" + returnedXMLStr;
+            string encodingName = contentEncoding;
+            if (encodingName == "") encodingName = "utf-8";
+            string xmlDeclaration = "<?xml version=\"1.0\" encoding=\"" + encodingName + "\"?>";
+            returnedXMLStr = xmlDeclaration + "\r\n" + returnedXMLStr;
 
 
             return returnedXMLStr;
@@ -400,16 +398,12 @@ namespace PelsaTia
 
         protected string GetJsonData(DataTable dt)
         {
-            string returnedJsonStr = "";
-            returnedJsonStr = JsonHelper.CreateJsonParameters(dt);
-            return returnedJsonStr;
+            return JsonHelper.CreateJsonParameters(dt);
         }
 
         protected string GetJsonData(DataSet ds)
         {
-            string returnedJsonStr = "";
-            returnedJsonStr = JsonHelper.CreateJsonParameters(ds);
-            return returnedJsonStr;
+            return JsonHelper.CreateJsonParameters(ds);
         }
         
     }

@@ -81,7 +81,7 @@ namespace PelsaTia
             base.Render(writer);
         }
 
-        #region IDispose implementation
+        #region IDisposable implementation
         /// <summary>
         /// Public Dispose method for clean up resource usage
         /// </summary>

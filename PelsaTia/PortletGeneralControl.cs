@@ -226,13 +226,13 @@ namespace PelsaTia
                                 editorTarget = "~/" + this.Page.Request["SiteName"].ToString() + "/" + this.Page.Request["Page"].ToString() + "?Target=" + editorTarget;
                                 editorTarget = this.ResolveUrl(editorTarget);
 
-                                String target = "openEditor('" + HttpUtility.JavaScriptStringEncode(editorTarget + "&EditMode=direct&ID=" + PortLetContentContainer.ClientID + "&PortletName=" + name + "&Instance=" + instance + "&Property=InnerHTML") + "','Edit HTML');";
+                                String editScript = "openEditor('" + HttpUtility.JavaScriptStringEncode(editorTarget + "&EditMode=direct&ID=" + PortLetContentContainer.ClientID + "&PortletName=" + name + "&Instance=" + instance + "&Property=InnerHTML") + "','Edit HTML');";
                                 if (ContentPanel != null)
                                 {
                                     ContentPanel.Attributes.Add("title", "Double click to edit content");
                                     ContentPanel.Attributes.Add("onmouseover", "document.getElementById('" + ContentPanel.ClientID + "').style.cursor='pointer';document.getElementById('" + ContentPanel.ClientID + "').style.border=\"1px solid #FF10CF\";");
                                     ContentPanel.Attributes.Add("onmouseout", "document.getElementById('" + ContentPanel.ClientID + "').style.border=\"1px solid #B5BEC6\";");
-                                    ContentPanel.Attributes.Add("ondblclick", target);
+                                    ContentPanel.Attributes.Add("ondblclick", editScript);
                                 }
                             }
                         }
@@ -294,28 +294,28 @@ namespace PelsaTia
                         //capture contenturl on the container page
                         System.IO.StringWriter contentContainer;
 
-                        string contentPath = "";
+                        string content = "";
 
                         if (!contentURL.StartsWith("http"))
                         {
                             contentContainer = new System.IO.StringWriter();
                             containerPage.Server.Execute(contentURL, contentContainer);
-                            contentPath = contentContainer.ToString();
+                            content = contentContainer.ToString();
                         }
                         else
                         {
-                            contentPath = GetInternetFile(contentURL);
+                            content = GetInternetFile(contentURL);
                         }
 
                         if (contentFilter.Trim() != "")
                         {
-                            contentPath = FilterByTag(contentPath, contentFilter);
+                            content = FilterByTag(content, contentFilter);
                         }
 
                         if (allowRawOutput != "true" || designMode == "true")
-                            PortLetContentContainer.InnerHtml = contentPath;
+                            PortLetContentContainer.InnerHtml = content;
                         else
-                            plainContentContainer.Text = contentPath;
+                            plainContentContainer.Text = content;
                     }
                     catch (Exception le)
                     {
@@ -396,24 +396,24 @@ namespace PelsaTia
         {
             StringBuilder sbResult = new StringBuilder();
             string src = source;
-            string tmp = "";
+            string rest = "";
             sbResult.Append("<table><tr>");
             try
             {
                 string[] tagArr = tagList.Split('|');
                 foreach (string tag in tagArr)
                 {
-                    string[] tItem = tag.Split(',');
+                    string[] tagPair = tag.Split(',');
 
-                    src = src.Substring(src.IndexOf(tItem[0]));
+                    src = src.Substring(src.IndexOf(tagPair[0]));
 
-                    tmp = src.Substring(src.IndexOf(tItem[1]) + tItem[1].Length);
+                    rest = src.Substring(src.IndexOf(tagPair[1]) + tagPair[1].Length);
 
-                    src = src.Substring(0, src.IndexOf(tItem[1]) + tItem[1].Length);
+                    src = src.Substring(0, src.IndexOf(tagPair[1]) + tagPair[1].Length);
 
                     sbResult.Append(src);
 
-                    src = tmp;
+                    src = rest;
                 }
             }
 

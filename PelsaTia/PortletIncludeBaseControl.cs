@@ -20,8 +20,8 @@ namespace PelsaTia
         #region property
         protected string scriptFileBlockLocation = "";        
         protected string tempSaveLocation = "/Temp/";
-        protected string scriptFileType = "true";
-        protected string clientStyleFile = "";        
+        protected string saveToFile = "true";
+        protected string fileBlockURL = "";        
         private string scriptTimeStamp = "";
         protected string allowScriptHeader = "";
         protected string allowCompress = "";
@@ -31,14 +31,14 @@ namespace PelsaTia
         [PropertyDescription("save property as include file ")]
         public virtual string SaveToFile
         {
-            get { return scriptFileType; }
-            set { scriptFileType = value; }
+            get { return saveToFile; }
+            set { saveToFile = value; }
         }
         [PropertyDescription("automatic generated file url")]
         public virtual string FileBlockURL
         {
-            get { return clientStyleFile; }
-            set { clientStyleFile = value; }
+            get { return fileBlockURL; }
+            set { fileBlockURL = value; }
         }
         [PropertyDescription("automatic generated file datetime")]
         [PortletEditable("Content", "false")]
@@ -96,7 +96,7 @@ namespace PelsaTia
             #region clean witched file
             try
             {
-                if (scriptFileType != "true" && allowFrame !="true")
+                if (saveToFile != "true" && allowFrame !="true")
                 {
                     #region destroy created js script include file
                     string physicPath = Context.Server.MapPath ( scriptFileBlockLocation);
@@ -120,7 +120,7 @@ namespace PelsaTia
             if (designMode != "true")
             {
                 // set temp file
-                if (scriptFileType != "true")
+                if (saveToFile != "true")
                 {
                     string siteRoot = Context.Request["SiteRootURL"] ?? "";
                     string tempPath = "";

@@ -59,63 +59,62 @@ namespace PelsaTia
             {
                 objectInstance = Activator.CreateInstance(System.Type.GetType(objTypeName));
             }
-            string filePath = pageConfigPath;
             XmlDocument doc = new XmlDocument();
-            doc.Load(filePath);
-            XmlNode node = doc.DocumentElement.SelectSingleNode("//Portlet" + "[@Name=" + CommonHelper.SiteUserHelper.XPathLiteral(name) + " and @Instance=" + CommonHelper.SiteUserHelper.XPathLiteral(instance) + "]");
+            doc.Load(pageConfigPath);
+            XmlNode portletNode = doc.DocumentElement.SelectSingleNode("//Portlet" + "[@Name=" + CommonHelper.SiteUserHelper.XPathLiteral(name) + " and @Instance=" + CommonHelper.SiteUserHelper.XPathLiteral(instance) + "]");
             if (objTypeName != "")
             {
-                Type propType = System.Type.GetType(objTypeName);
-                XmlNodeList list = node.SelectNodes("Dependency" + "[@Name='" + objTypeName + "' and @Type='Attribute']");
-                for (int j = 0; j < list.Count; j++)
+                Type objectType = System.Type.GetType(objTypeName);
+                XmlNodeList dependencyNodes = portletNode.SelectNodes("Dependency" + "[@Name='" + objTypeName + "' and @Type='Attribute']");
+                for (int j = 0; j < dependencyNodes.Count; j++)
                 {
-                    XmlNode node2 = list[j];
-                    for (int i = 0; i < (node2.Attributes.Count); i++)
+                    XmlNode dependencyNode = dependencyNodes[j];
+                    for (int i = 0; i < (dependencyNode.Attributes.Count); i++)
                         try
                         {
-                            if (node2.Attributes[i].Name != "Name" && node2.Attributes[i].Name != "Type")
+                            if (dependencyNode.Attributes[i].Name != "Name" && dependencyNode.Attributes[i].Name != "Type")
                             {
-                                PropertyInfo prop = propType.GetProperty(node2.Attributes[i].Name);
+                                PropertyInfo prop = objectType.GetProperty(dependencyNode.Attributes[i].Name);
                                 switch (prop.PropertyType .Name )
                                 {
                                     case "String":
-                                        propType.GetProperty(node2.Attributes[i].Name).SetValue(objectInstance, node2.Attributes[i].Value, null);
+                                        objectType.GetProperty(dependencyNode.Attributes[i].Name).SetValue(objectInstance, dependencyNode.Attributes[i].Value, null);
                                         break;
                                     case "Unit":
-                                        propType.GetProperty(node2.Attributes[i].Name).SetValue(objectInstance, new Unit(node2.Attributes[i].Value), null);
+                                        objectType.GetProperty(dependencyNode.Attributes[i].Name).SetValue(objectInstance, new Unit(dependencyNode.Attributes[i].Value), null);
                                         break;
                                     case "Int32":
-                                        propType.GetProperty(node2.Attributes[i].Name).SetValue(objectInstance, Int32.Parse(node2.Attributes[i].Value), null);
+                                        objectType.GetProperty(dependencyNode.Attributes[i].Name).SetValue(objectInstance, Int32.Parse(dependencyNode.Attributes[i].Value), null);
                                         break;
                                     case "Int16":
-                                        propType.GetProperty(node2.Attributes[i].Name).SetValue(objectInstance, Int16.Parse(node2.Attributes[i].Value), null);
+                                        objectType.GetProperty(dependencyNode.Attributes[i].Name).SetValue(objectInstance, Int16.Parse(dependencyNode.Attributes[i].Value), null);
                                         break;
                                     case "DateTime":
-                                        propType.GetProperty(node2.Attributes[i].Name).SetValue(objectInstance, DateTime.Parse(node2.Attributes[i].Value), null);
+                                        objectType.GetProperty(dependencyNode.Attributes[i].Name).SetValue(objectInstance, DateTime.Parse(dependencyNode.Attributes[i].Value), null);
                                         break;
                                     case "Boolean":
-                                        if (node2.Attributes[i].Value.ToLower() == "true")
-                                            propType.GetProperty(node2.Attributes[i].Name).SetValue(objectInstance, true, null);
+                                        if (dependencyNode.Attributes[i].Value.ToLower() == "true")
+                                            objectType.GetProperty(dependencyNode.Attributes[i].Name).SetValue(objectInstance, true, null);
                                         else
-                                            propType.GetProperty(node2.Attributes[i].Name).SetValue(objectInstance, false, null);
+                                            objectType.GetProperty(dependencyNode.Attributes[i].Name).SetValue(objectInstance, false, null);
                                         break;
                                     case "Color":
-                                        propType.GetProperty(node2.Attributes[i].Name).SetValue(objectInstance, System.Drawing.Color.FromName(node2.Attributes[i].Value), null);
+                                        objectType.GetProperty(dependencyNode.Attributes[i].Name).SetValue(objectInstance, System.Drawing.Color.FromName(dependencyNode.Attributes[i].Value), null);
                                         break;
                                     case "ListItemCollection":
                                         ListItemCollection itemCollection = new ListItemCollection();
-                                        string[] strs = node2.Attributes[i].Value.Split('|');
-                                        for (int k = 0; k < strs.Length; k++)
+                                        string[] textValuePairs = dependencyNode.Attributes[i].Value.Split('|');
+                                        for (int k = 0; k < textValuePairs.Length; k++)
                                         {
-                                            string str = strs[k];
+                                            string textValuePair = textValuePairs[k];
                                             ListItem item = new ListItem();
-                                            item.Text = str.Split(',')[0];
-                                            item.Value = str.Split(',')[1];
+                                            item.Text = textValuePair.Split(',')[0];
+                                            item.Value = textValuePair.Split(',')[1];
                                             itemCollection.Add(item);
                                         }
                                         if (itemCollection != null)
                                         {
-                                            propType.GetProperty("DataSource").SetValue(objectInstance, itemCollection, null);
+                                            objectType.GetProperty("DataSource").SetValue(objectInstance, itemCollection, null);
                                             ((Control)objectInstance).DataBind();
                                         }
                                         break;

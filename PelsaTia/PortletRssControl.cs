@@ -140,8 +140,8 @@ namespace PelsaTia
 
         protected string ParseRss(string rsspath, string rssparser)
         {
-            bool blankRss = false;
-            bool blankParser = false;
+            bool xmlAsContent = false;
+            bool xslAsContent = false;
             StringBuilder rssBuilder = new StringBuilder();
             StringWriter rssWriter = new StringWriter(rssBuilder);
             try
@@ -153,7 +153,7 @@ namespace PelsaTia
                     xmlPath = containerPage.MapPath(rsspath);
                 else if ((!rsspath.StartsWith("http")) && (!rsspath.EndsWith(".xml")))
                 {
-                    blankRss = true;
+                    xmlAsContent = true;
                 }
                 else
                 {
@@ -162,7 +162,7 @@ namespace PelsaTia
 
                 try
                 {
-                    if (blankRss)
+                    if (xmlAsContent)
                         xml.LoadXml(rsspath);
                     else
                         xml.Load(xmlPath);
@@ -179,7 +179,7 @@ namespace PelsaTia
                     xslPath = containerPage.MapPath(rssparser);
                 else if ((!rssparser.StartsWith("http")) && (!rssparser.EndsWith(".xsl")))
                 {
-                    blankParser = true;
+                    xslAsContent = true;
                 }
                 else
                 {
@@ -187,7 +187,7 @@ namespace PelsaTia
                 }
                 try
                 {
-                    if (blankParser)
+                    if (xslAsContent)
                     {
                         TextWriter tw = new StringWriter();
                         tw.Write(rssparser);
@@ -222,7 +222,7 @@ namespace PelsaTia
 
         protected string LoadXmlDocument(string xmlpath)
         {
-            bool blankXML = false;
+            bool xmlAsContent = false;
             StringBuilder sb = new StringBuilder();
             StringWriter xmlWriter = new StringWriter(sb);
             string xmlData = "";
@@ -235,7 +235,7 @@ namespace PelsaTia
             }
             else if ((!xmlpath.StartsWith("http")) && (!xmlpath.EndsWith(".xml")) && (!xmlpath.EndsWith(".xsl")))
             {
-                blankXML = true;
+                xmlAsContent = true;
             }
             else
             {
@@ -245,7 +245,7 @@ namespace PelsaTia
 
             try
             {
-                if (!blankXML)
+                if (!xmlAsContent)
                     xml.Load(fullpath);
                 else
                     xml.LoadXml(xmlpath);

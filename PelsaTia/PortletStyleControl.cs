@@ -53,18 +53,18 @@ namespace PelsaTia
                 if (clientStyleSrc.Trim() != "")
                 {
                     //remote css file
-                    string strs = null;
+                    string line = null;
                     StringReader sr = new StringReader(clientStyleSrc);
                     while (true)
                     {                        
-                        strs = sr.ReadLine();
-                        if (strs != null)
+                        line = sr.ReadLine();
+                        if (line != null)
                         {
                             HtmlLink css = new HtmlLink();
                             css.Attributes["rel"] = "stylesheet";
                             css.Attributes["type"] = "text/css";
                             css.Attributes["media"] = "all";
-                            css.Href = strs;
+                            css.Href = line;
                             this.Page.Header.Controls.Add(css);
                         }
                         else
@@ -73,7 +73,7 @@ namespace PelsaTia
                         }
                     }                   
                 }
-                if (clientStyleBlock.Trim() != "" && scriptFileType.ToLower() != "true")
+                if (clientStyleBlock.Trim() != "" && saveToFile.ToLower() != "true")
                 {
                     if (allowCompress != "true")
                         scriptText = clientStyleBlock;
@@ -95,7 +95,7 @@ namespace PelsaTia
                         Page.Header.Controls.Add(litera);
                     }
                 }
-                else if (clientStyleBlock.Trim() != "" && scriptFileType.ToLower() == "true")
+                else if (clientStyleBlock.Trim() != "" && saveToFile.ToLower() == "true")
                 {
                     try
                     {
@@ -120,14 +120,14 @@ namespace PelsaTia
                     catch( Exception e)
                     { }
                 }
-                else if (clientStyleFile.Trim() != "")
+                else if (fileBlockURL.Trim() != "")
                 {
                     #region build load script path
                     try
                     {
-                        if (File.Exists(Context.Server.MapPath(clientStyleFile)))
+                        if (File.Exists(Context.Server.MapPath(fileBlockURL)))
                         {                            
-                            string requestURL = this.ResolveUrl(clientStyleFile);
+                            string requestURL = this.ResolveUrl(fileBlockURL);
                             string version = "";
                             if (allowScriptCache == "false")
                             {

@@ -166,9 +166,8 @@ namespace PelsaTia
 
                             ContentPanel.Controls.Remove(ContentIFrame);
                             //get user control parameters ;
-                            string pageConfig = pageConfigPath;
                             XmlDocument xDoc = new XmlDocument();
-                            xDoc.Load(pageConfig);
+                            xDoc.Load(pageConfigPath);
                             XmlElement rootNode = xDoc.DocumentElement;
 
                             XmlNode ctlNode = rootNode.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(name) + " and @Instance=" + SiteUserHelper.XPathLiteral(instance) + "]");
@@ -246,18 +245,18 @@ namespace PelsaTia
                                                             userCtrType.GetProperty(dependencyNode.Attributes[i].Name).SetValue(userControl, System.Drawing.Color.FromName(dependencyNode.Attributes[i].Value), null);
                                                             break;
                                                         case "ListItemCollection":
-                                                            ListItemCollection lists = new ListItemCollection();
+                                                            ListItemCollection listItems = new ListItemCollection();
                                                             string[] items = dependencyNode.Attributes[i].Value.Split('|');
                                                             foreach (string item in items)
                                                             {
-                                                                ListItem ltem = new ListItem();
-                                                                ltem.Text = item.Split(',')[0];
-                                                                ltem.Value = item.Split(',')[1];
-                                                                lists.Add(ltem);
+                                                                ListItem listItem = new ListItem();
+                                                                listItem.Text = item.Split(',')[0];
+                                                                listItem.Value = item.Split(',')[1];
+                                                                listItems.Add(listItem);
                                                             }
-                                                            if (lists != null)
+                                                            if (listItems != null)
                                                             {
-                                                                userCtrType.GetProperty("DataSource").SetValue(userControl, lists, null);
+                                                                userCtrType.GetProperty("DataSource").SetValue(userControl, listItems, null);
                                                                 userControl.DataBind();
                                                             }
                                                             break;
@@ -297,10 +296,10 @@ namespace PelsaTia
             }
                  if (ErrorMessgae.Trim() != "")
                  {
-                     Label pickUpInstructionsLabel = new Label();                   
-                     pickUpInstructionsLabel.Text = "User control error :" + ErrorMessgae;
+                     Label errorLabel = new Label();                   
+                     errorLabel.Text = "User control error :" + ErrorMessgae;
                      ContentPanel.Controls.Clear();
-                     ContentPanel.Controls.Add(pickUpInstructionsLabel);
+                     ContentPanel.Controls.Add(errorLabel);
                  }
 
 

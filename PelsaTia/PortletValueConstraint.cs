@@ -79,31 +79,31 @@ namespace PelsaTia
 
     public class PropertyDescription : Attribute
     {
-        string dependable = "";
+        string description = "";
         public PropertyDescription(string helpText)
         {
-            dependable = helpText;
+            description = helpText;
         }
         public string Description
         {
-            get { return dependable; }
-            set { dependable = value; }
+            get { return description; }
+            set { description = value; }
         }
     }
 
     public class AllowMultiDependencyAttribute : Attribute
     {
-        string allowMultiInstance = "";
+        string allowMultiDependency = "";
 
         ///the value is true/false
         public AllowMultiDependencyAttribute(string allowed)
         {
-            allowMultiInstance = allowed;
+            allowMultiDependency = allowed;
         }
         public string AllowMultiDependency
         {
-            get { return allowMultiInstance; }
-            set { allowMultiInstance = value; }
+            get { return allowMultiDependency; }
+            set { allowMultiDependency = value; }
         }
 
     }

@@ -91,7 +91,7 @@ namespace PelsaTia
         private string contentFoneSize = "";
         private string allowhelp = "false";
         protected string allowDelete = "true";
-        protected string accessAllow = "";
+        protected string accessRole = "";
         protected string contact = "";
         protected string updateFrom = "";
         protected string cacheLocation = "PageCache/PortletCache/";
@@ -568,8 +568,8 @@ namespace PelsaTia
         [PropertyDescription("select role that can access this portlet")]
         public string AccessRole
         {
-            set { accessAllow = value; }
-            get { return accessAllow; }
+            set { accessRole = value; }
+            get { return accessRole; }
         }
        
        [PortletEditable("Publish","true")]
@@ -883,8 +883,7 @@ namespace PelsaTia
 
        public virtual string GetServiceData()
        {
-           string r = "";
-           return r;
+           return "";
        }
 
        protected string getFileStream(string filePath)
@@ -936,8 +935,7 @@ namespace PelsaTia
                 }
                 request.Timeout = 10 * 60 * 1000;
                 request.AllowAutoRedirect = true;
-                CookieContainer cookies = new CookieContainer();
-                request.CookieContainer = cookies;
+                request.CookieContainer = new CookieContainer();
 
                 request.AuthenticationLevel = System.Net.Security.AuthenticationLevel.MutualAuthRequested;
                 request.Credentials = CredentialCache.DefaultNetworkCredentials;
@@ -947,14 +945,14 @@ namespace PelsaTia
                 if (response != null)
                 {
                     System.IO.Stream resStream = response.GetResponseStream();
-                    System.IO.StreamReader r = null;
+                    System.IO.StreamReader reader = null;
 
                     if (this.contentEncoding.Trim() != "")
-                        r = new System.IO.StreamReader(resStream, System.Text.Encoding.GetEncoding(this.contentEncoding));
+                        reader = new System.IO.StreamReader(resStream, System.Text.Encoding.GetEncoding(this.contentEncoding));
                     else
-                        r = new System.IO.StreamReader(resStream);
+                        reader = new System.IO.StreamReader(resStream);
 
-                    fileContent = r.ReadToEnd();
+                    fileContent = reader.ReadToEnd();
                     response.Close();
                 }
 
@@ -1054,21 +1052,20 @@ namespace PelsaTia
             PortletIconImg.ImageAlign = ImageAlign.AbsMiddle;
             PortletIconImg.ImageUrl = "~/Images/popup.gif";
 
-            string cMenu = "";
             PortletIconImg.CssClass = "PortletContextMenu";
 
             contextMenuControl = new HtmlGenericControl();
-            contextMenuControl.InnerHtml = cMenu;
+            contextMenuControl.InnerHtml = "";
             contextMenuControl.Style.Add("display", "none");
 
             ResizeControl = new Table();
             ResizeControl.CssClass = "ResizePortlet";
             ResizeControl.CellSpacing = 0;
             ResizeControl.CellSpacing = 0;
-            TableRow tr2 = new TableRow();
-            TableCell TableCell3 = new TableCell();
-            tr2.Cells.Add(TableCell3);
-            ResizeControl.Rows.Add(tr2);
+            TableRow resizeRow = new TableRow();
+            TableCell resizeCell = new TableCell();
+            resizeRow.Cells.Add(resizeCell);
+            ResizeControl.Rows.Add(resizeRow);
 
             PortLetNameControl = new HtmlGenericControl();
             PortLetNameControl.ID = "PortLetNameControl"; 
@@ -1109,11 +1106,11 @@ namespace PelsaTia
             TitlePanel.Rows[0].Cells[3].Controls.Add(HelpImg);
             TitlePanel.Rows[0].Cells[4].Controls.Add(MaxImg);
             TitlePanel.Rows[0].Cells[5].Controls.Add(PropertyImg);
-            HtmlGenericControl TitleLink = new HtmlGenericControl("a");
-            TitleLink.Attributes.Add("href", "javascript:void(0);");
-            TitleLink.Attributes.Add("class", "LinkImageButton"); 
-            TitleLink.Controls.Add(EditImg);
-            TitlePanel.Rows[0].Cells[6].Controls.Add(TitleLink);
+            HtmlGenericControl removeLink = new HtmlGenericControl("a");
+            removeLink.Attributes.Add("href", "javascript:void(0);");
+            removeLink.Attributes.Add("class", "LinkImageButton"); 
+            removeLink.Controls.Add(EditImg);
+            TitlePanel.Rows[0].Cells[6].Controls.Add(removeLink);
             EditImg.Visible = false;
 
             this.Controls.Add(TitlePanel);
@@ -1134,35 +1131,35 @@ namespace PelsaTia
         protected override void Render(HtmlTextWriter writer)
         {
             string cacheName = name + instance + "_CachedContent";
-            string cacheName1 = name + instance + "_CachedContent.html";
+            string cacheFileName = name + instance + "_CachedContent.html";
             string htmlContent = "";
 
             string siteRootURL = "";
             if (Context.Request["SiteRootUrl"] != null) siteRootURL = Context.Request["SiteRootUrl"].ToString();
             else if (Context.Items["SiteRootUrl"] != null) siteRootURL = Context.Items["SiteRootUrl"].ToString();
 
-            string ConfigPath = siteRootURL + this.cacheLocation + pageKey + "/";
-            string MapConfigPath = SecurityHelper.MapPathInside(ConfigPath, SyririoGlobal.sitesTopURL); 
+            string cacheFolderURL = siteRootURL + this.cacheLocation + pageKey + "/";
+            string cacheFolderPath = SecurityHelper.MapPathInside(cacheFolderURL, SyririoGlobal.sitesTopURL); 
 
-            string deleteFile = ConfigPath + cacheName1;
-            string deleteFileMap = MapConfigPath + cacheName1; 
+            string cacheFileURL = cacheFolderURL + cacheFileName;
+            string cacheFilePath = cacheFolderPath + cacheFileName; 
 
-            if (this.userID == "" && this.windowState == "" && this.allowCache == "memory" && CacheHelper.GetFileCache(deleteFileMap, this.cacheTime))
+            if (this.userID == "" && this.windowState == "" && this.allowCache == "memory" && CacheHelper.GetFileCache(cacheFilePath, this.cacheTime))
             {
-                if (Context.Cache[deleteFileMap] == null)
+                if (Context.Cache[cacheFilePath] == null)
                 {
-                    htmlContent = System.IO.File.ReadAllText(deleteFileMap);
-                    CacheDependency fileDependency = new CacheDependency(deleteFileMap);
+                    htmlContent = System.IO.File.ReadAllText(cacheFilePath);
+                    CacheDependency fileDependency = new CacheDependency(cacheFilePath);
                      
-                    Context.Cache.Insert(deleteFileMap, htmlContent, fileDependency);
+                    Context.Cache.Insert(cacheFilePath, htmlContent, fileDependency);
                 }
-                writer.Write(Context.Cache[deleteFileMap].ToString());
+                writer.Write(Context.Cache[cacheFilePath].ToString());
             }
-            else if (this.userID == "" && this.windowState == "" && this.allowCache == "file" && CacheHelper.GetFileCache(deleteFileMap, this.cacheTime))
+            else if (this.userID == "" && this.windowState == "" && this.allowCache == "file" && CacheHelper.GetFileCache(cacheFilePath, this.cacheTime))
             {
-                writer.Write(System.IO.File.ReadAllText(deleteFileMap));
+                writer.Write(System.IO.File.ReadAllText(cacheFilePath));
             }
-            else if (this.userID == "" && this.windowState == "" && allowCache.Trim() != "" && windowState.ToLower() != "max" && !CacheHelper.GetFileCache(deleteFileMap, this.cacheTime))
+            else if (this.userID == "" && this.windowState == "" && allowCache.Trim() != "" && windowState.ToLower() != "max" && !CacheHelper.GetFileCache(cacheFilePath, this.cacheTime))
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 System.IO.StringWriter sw = new System.IO.StringWriter(sb);
@@ -1172,12 +1169,12 @@ namespace PelsaTia
                 base.Render(htw); 
                 htmlContent = sb.ToString();    
 
-                if (!System.IO.Directory.Exists(MapConfigPath))
+                if (!System.IO.Directory.Exists(cacheFolderPath))
                 {
-                    System.IO.Directory.CreateDirectory(MapConfigPath);
+                    System.IO.Directory.CreateDirectory(cacheFolderPath);
                 }
 
-                CacheHelper.GeneratePageCache(deleteFileMap, htmlContent, true, "");
+                CacheHelper.GeneratePageCache(cacheFilePath, htmlContent, true, "");
 
                 writer.Write(htmlContent);
             }
@@ -1349,18 +1346,18 @@ namespace PelsaTia
                 this.Attributes["class"] = this.runTimeClass.Trim();
             }
 
-            string openEditor;
+            string titleOnClick;
             if (this.titleLink.Trim() != "")
             {
                 if (titleLinkWindow == "Editorframe")
                 {
-                    openEditor = "openEditor('" + titleLink + "','" + title + "');";
-                    TitlePanel.Rows[0].Cells[1].Text = "&nbsp;<a href='javascript:void(0);' onclick=\"" + openEditor + "\">" + title + "</a>";
+                    titleOnClick = "openEditor('" + titleLink + "','" + title + "');";
+                    TitlePanel.Rows[0].Cells[1].Text = "&nbsp;<a href='javascript:void(0);' onclick=\"" + titleOnClick + "\">" + title + "</a>";
                 }
                 else if (titleLinkWindow == "Dialogue")
                 {
-                    openEditor = "openDialogue('" + title + "','" + titleLink + "');";
-                    TitlePanel.Rows[0].Cells[1].Text = "&nbsp;<a href='javascript:void(0);' onclick=\"" + openEditor + "\">" + title + "</a>";
+                    titleOnClick = "openDialogue('" + title + "','" + titleLink + "');";
+                    TitlePanel.Rows[0].Cells[1].Text = "&nbsp;<a href='javascript:void(0);' onclick=\"" + titleOnClick + "\">" + title + "</a>";
                 }
                 else
                 {

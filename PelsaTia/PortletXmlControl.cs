@@ -32,8 +32,8 @@ namespace PelsaTia
 		
 		# region "General"
 
-		protected string rssPath = "";
-		protected string rssParser = "";
+		protected string xmlURL = "";
+		protected string xslURL = "";
 		protected string allowRawOutput = "";
 		private string innerXML = "";
 
@@ -65,8 +65,8 @@ namespace PelsaTia
 		[PortletControlType("multitext","1"),PropertyDescription("xml url internal or external ")]
 		public string XmlURL
 		{
-			get{return rssPath;}
-			set{rssPath=value;}
+			get{return xmlURL;}
+			set{xmlURL=value;}
 		}
 
         /// <summary>
@@ -75,8 +75,8 @@ namespace PelsaTia
 		[PortletControlType("multitext","1"),PropertyDescription("internal xsl url")]
 		public string XslURL
 		{
-			get{return rssParser;}
-			set{rssParser=value;}
+			get{return xslURL;}
+			set{xslURL=value;}
 		}
 
         /// <summary>
@@ -191,15 +191,15 @@ namespace PelsaTia
 		{
 			if(designMode!="true")
 			{
-				if(allowIcon.ToLower()!="true"&&rssPath.Trim()!=""&&(innerXSL.Trim()!=""||rssParser.Trim()!=""))
+				if(allowIcon.ToLower()!="true"&&xmlURL.Trim()!=""&&(innerXSL.Trim()!=""||xslURL.Trim()!=""))
 				{
 					#region "Double click edition"
-					if(WindowState.ToLower()!="max" & WindowState!="" && rssPath.Trim()!="")
+					if(WindowState.ToLower()!="max" & WindowState!="" && xmlURL.Trim()!="")
 					{
 						if(referPage=="")
 						{
-							string action="openEditor('~/Component/EditTextFile.aspx?path=" + rssParser + "');";
-							action="openEditor('~/Component/EditTextFile.aspx?path=" + rssParser + "');" +
+							string action="openEditor('~/Component/EditTextFile.aspx?path=" + xslURL + "');";
+							action="openEditor('~/Component/EditTextFile.aspx?path=" + xslURL + "');" +
 								"DisplayPortletProperty('" + name + "','" +
 								instance + "');";
                             ContentPanel.Attributes.Add("title", "Double click to edit content");
@@ -219,7 +219,7 @@ namespace PelsaTia
 							{
 								XmlDocument doc=new XmlDocument();
 								doc.XmlResolver=null;
-								doc.LoadXml(defaultNamespace!="" ? LoadXmlDocument(rssPath).Replace(defaultNamespace,"") : LoadXmlDocument(rssPath));
+								doc.LoadXml(defaultNamespace!="" ? LoadXmlDocument(xmlURL).Replace(defaultNamespace,"") : LoadXmlDocument(xmlURL));
 								XmlNodeList nodes;
 								if(doc!=null)
 									nodes=doc.DocumentElement.SelectNodes("//" + autoBindKey);
@@ -264,9 +264,9 @@ namespace PelsaTia
 							if(allowFrame != "true")
 							{
 								if(innerXSL!="")
-									PortLetContentContainer.InnerHtml=ParseXML(rssPath.Trim(),innerXSL.Trim());
+									PortLetContentContainer.InnerHtml=ParseXML(xmlURL.Trim(),innerXSL.Trim());
 								else
-									PortLetContentContainer.InnerHtml=ParseXML(rssPath.Trim(),rssParser.Trim());
+									PortLetContentContainer.InnerHtml=ParseXML(xmlURL.Trim(),xslURL.Trim());
 								ContentIFrame.Visible=false;
 							}
 							else
@@ -291,9 +291,9 @@ namespace PelsaTia
 								
 								sw.Write("<link rel=\"stylesheet\" type=\"text/css\" media=\"all\" href=\"" + defaultCssUrl + "\" />");
 								if(innerXSL.Trim()=="")
-									sw.Write(ParseXML(rssPath.Trim(),rssParser.Trim()));
+									sw.Write(ParseXML(xmlURL.Trim(),xslURL.Trim()));
 								else
-									sw.Write(ParseXML(rssPath.Trim(),innerXSL.Trim()));
+									sw.Write(ParseXML(xmlURL.Trim(),innerXSL.Trim()));
 								sw.Close();
 								ContentIFrame.Attributes.Add("src",temURL);
 							}
@@ -308,12 +308,12 @@ namespace PelsaTia
 				else if(designMode!="true"&&allowIcon.ToLower()!="true"&&innerXML.Trim()!=""&&innerXSL.Trim()!="")
 				{
 					#region "Double click edition"
-					if(WindowState.ToLower()!="max" & WindowState!="" && rssPath.Trim()!="")
+					if(WindowState.ToLower()!="max" & WindowState!="" && xmlURL.Trim()!="")
 					{
 						if(referPage=="")
 						{
-							string action="openEditor('~/Component/EditTextFile.aspx?path=" + rssParser + "');";
-							action="openEditor('~/Component/EditTextFile.aspx?path=" + rssParser + "');" +
+							string action="openEditor('~/Component/EditTextFile.aspx?path=" + xslURL + "');";
+							action="openEditor('~/Component/EditTextFile.aspx?path=" + xslURL + "');" +
 								"DisplayPortletProperty('" + name + "','" +
 								instance + "');";
                             ContentPanel.Attributes.Add("title", "Double click to edit content");
@@ -393,9 +393,9 @@ namespace PelsaTia
 		public override string GetServiceData()
 		{
 			string returnedStr = "";
-            string encodingChar = contentEncoding;
-            if (encodingChar == "") encodingChar = "utf-8";
-            string temString = "<?xml version=\"1.0\" encoding=\"" + encodingChar + "\"?>";
+            string encodingName = contentEncoding;
+            if (encodingName == "") encodingName = "utf-8";
+            string xmlDeclaration = "<?xml version=\"1.0\" encoding=\"" + encodingName + "\"?>";
 			// 判断是否跨域数据  Referrer
             if (acrossDomainAccess != "true")
             {
@@ -446,7 +446,7 @@ namespace PelsaTia
 			return returnedStr;
 		}
 
-		protected string ParseXML(string rsspath,string rssparser)
+		protected string ParseXML(string xmlSource,string xslSource)
 		{
 			bool xmlAsContent=false;
 			bool xslAsContent=false;
@@ -459,29 +459,29 @@ namespace PelsaTia
                 XmlDocument objXmlDoc = new XmlDocument();
                 objXmlDoc.XmlResolver = null;
 				string newXMLPath="";
-                if (rsspath.EndsWith(".xml") && !rsspath.StartsWith("http"))
+                if (xmlSource.EndsWith(".xml") && !xmlSource.StartsWith("http"))
 				{
-					newXMLPath= this.Context.Server.MapPath(rsspath);
+					newXMLPath= this.Context.Server.MapPath(xmlSource);
 				}
-                else if (rsspath.StartsWith("/") || rsspath.StartsWith("http"))
+                else if (xmlSource.StartsWith("/") || xmlSource.StartsWith("http"))
 				{
-					rsspath=GetInternetFile(rsspath);
+					xmlSource=GetInternetFile(xmlSource);
 					xmlAsContent=true;
 				}
-                else if (!rsspath.StartsWith("http") && !rsspath.EndsWith(".xml"))
+                else if (!xmlSource.StartsWith("http") && !xmlSource.EndsWith(".xml"))
 				{
 					xmlAsContent=true;
 				}
 				else
 				{
-					newXMLPath=rsspath;
+					newXMLPath=xmlSource;
 				}
 
 				try
 				{
 					if(xmlAsContent)
 					{
-						objXmlDoc.LoadXml(rsspath);
+						objXmlDoc.LoadXml(xmlSource);
 					}
 					else
 					{
@@ -495,22 +495,22 @@ namespace PelsaTia
               
 				XslCompiledTransform objXSLTran = new XslCompiledTransform();
 				string newXSLPath="";
-				if(rssparser.EndsWith(".xsl") && !rssparser.StartsWith("http")) 
-					newXSLPath=this.Context.Server.MapPath(rssparser);
-                else if (!rssparser.StartsWith("http") && !rssparser.EndsWith(".xsl"))
+				if(xslSource.EndsWith(".xsl") && !xslSource.StartsWith("http")) 
+					newXSLPath=this.Context.Server.MapPath(xslSource);
+                else if (!xslSource.StartsWith("http") && !xslSource.EndsWith(".xsl"))
 				{
 					xslAsContent=true;
 				}
 				else 
 				{
-					newXSLPath=rssparser;
+					newXSLPath=xslSource;
 				}
 				try
 				{
 					if(xslAsContent)
 					{
 						TextWriter objTw=new StringWriter();
-						objTw.Write(rssparser );
+						objTw.Write(xslSource );
 						TextReader objtr=new StringReader(objTw.ToString());
 						XmlTextReader objXmlReader=new XmlTextReader(objtr);
 						objXmlReader.XmlResolver=null;
@@ -550,10 +550,10 @@ namespace PelsaTia
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-			string rssFile="";
+			string xmlFile="";
             if (!xmlpath.StartsWith("http") && (xmlpath.EndsWith(".xml") || xmlpath.EndsWith(".xsl")))
 			{
-				rssFile= this.Context.Server.MapPath(xmlpath);
+				xmlFile= this.Context.Server.MapPath(xmlpath);
 			}
             else if (!xmlpath.StartsWith("http") && !xmlpath.EndsWith(".xml") && !xmlpath.EndsWith(".xsl"))
             {
@@ -561,20 +561,20 @@ namespace PelsaTia
             }
 			else
 			{
-				rssFile=xmlpath;
+				xmlFile=xmlpath;
 			}
 
 			try
 			{
 				if(!xmlAsContent)
-					doc.Load(rssFile);
+					doc.Load(xmlFile);
 				else
 					doc.LoadXml(xmlpath);
 				returnedStr=doc.InnerXml;
 			}
 			catch(Exception ex)
 			{
-				returnedStr=GetInternetFile(rssFile); 
+				returnedStr=GetInternetFile(xmlFile); 
 			}
 			return returnedStr;
 		}

@@ -20,7 +20,7 @@ namespace PelsaTia
             string siteRequestURL = "";
             string strSitePath,siteName;
             string targetPage = "";
-            string strNewURL="";
+            string newQueryString="";
             string preViewViewConfig = "";
             string viewConfigURL = "";
             string pageName="";
@@ -61,16 +61,16 @@ namespace PelsaTia
                 }
                 else
                     targetPage = "PortalStart.aspx";
-                strNewURL = "SiteKey=" + strSitePath+"&SiteRootURL="+fileRoot;
-                strNewURL = strNewURL + "&SiteName=" + siteName.Replace(".site", "");
+                newQueryString = "SiteKey=" + strSitePath+"&SiteRootURL="+fileRoot;
+                newQueryString = newQueryString + "&SiteName=" + siteName.Replace(".site", "");
                 if (context.Request["SiteURL"] != null && context.Request["SiteURL"].ToString() !="")
-                    strNewURL = strNewURL + "&SiteURL=" + context.Request["SiteURL"];
+                    newQueryString = newQueryString + "&SiteURL=" + context.Request["SiteURL"];
                 else {
                     if (rawUrl.IndexOf("?") >= 0)
                         siteRequestURL = rawUrl.Substring(0, rawUrl.IndexOf("?"));
                     else
                         siteRequestURL = rawUrl;
-                    strNewURL = strNewURL + "&SiteURL=" + siteRequestURL;
+                    newQueryString = newQueryString + "&SiteURL=" + siteRequestURL;
                 }
                 //parameter passDown
                 if (context.Request["Page"] != null && context.Request["Page"].ToString() != "")
@@ -93,46 +93,44 @@ namespace PelsaTia
                     viewConfigURL = fileRoot + GetViewConfigURL(context.Server.MapPath(strSitePath), ref pageName);
                 
                 preViewViewConfig = GetPreviewView(fileRoot,pageName);
-                string saveConfigureURL="";
+                string activeConfigURL="";
                 if (context.Request["PageConfigURL"] == null)
                 {
-                    saveConfigureURL = viewConfigURL;
+                    activeConfigURL = viewConfigURL;
                 }
                 else
                     if (context.Request["PageConfigURL"] != null && context.Request["PageConfigURL"].ToString() != "")
                     {
-                        saveConfigureURL = preViewViewConfig;
+                        activeConfigURL = preViewViewConfig;
                     }
-                strNewURL = strNewURL + "&Page="+pageName;
-                strNewURL = strNewURL + "&ViewConfig=" + context.Server.UrlEncode(saveConfigureURL);
-                strNewURL = strNewURL + "&SaveConfigureURL=" + context.Server.UrlEncode(viewConfigURL);
-                strNewURL = strNewURL + "&PreviewViewConfig=" + context.Server.UrlEncode(preViewViewConfig);               
+                newQueryString = newQueryString + "&Page="+pageName;
+                newQueryString = newQueryString + "&ViewConfig=" + context.Server.UrlEncode(activeConfigURL);
+                newQueryString = newQueryString + "&SaveConfigureURL=" + context.Server.UrlEncode(viewConfigURL);
+                newQueryString = newQueryString + "&PreviewViewConfig=" + context.Server.UrlEncode(preViewViewConfig);               
                 if (context.Request["menu"] != null)
-                    strNewURL = strNewURL + "&Menu=" + context.Request["menu"].ToString();
+                    newQueryString = newQueryString + "&Menu=" + context.Request["menu"].ToString();
                 else
-                    strNewURL = strNewURL + "&Menu=";
+                    newQueryString = newQueryString + "&Menu=";
                 if (context.Request["Action"] != null)
-                    strNewURL = strNewURL + "&Action=" + context.Request["Action"].ToString();
+                    newQueryString = newQueryString + "&Action=" + context.Request["Action"].ToString();
                 else
-                    strNewURL = strNewURL + "&Action=";                
+                    newQueryString = newQueryString + "&Action=";                
                 if (context.Request["PortletName"] != null)
-                    strNewURL = strNewURL + "&PortletName=" + context.Request["PortletName"];
+                    newQueryString = newQueryString + "&PortletName=" + context.Request["PortletName"];
                 else
-                    strNewURL = strNewURL + "&PortletName=";
+                    newQueryString = newQueryString + "&PortletName=";
                 if (context.Request["Instance"] != null && context.Request["Instance"].ToString()!="")
-                    strNewURL = strNewURL + "&Instance=" + context.Request["Instance"];
+                    newQueryString = newQueryString + "&Instance=" + context.Request["Instance"];
                 else
                 {
-                    strNewURL = strNewURL + "&Instance=";
+                    newQueryString = newQueryString + "&Instance=";
                 }
                 if(pagelayoutTemplate!="")
-                    strNewURL = strNewURL + "&PageTemplateURL=" + pagelayoutTemplate;                
+                    newQueryString = newQueryString + "&PageTemplateURL=" + pagelayoutTemplate;                
                 //pass other redirect parameter
                 System.Collections.Specialized.NameValueCollection nameValue =context.Request.QueryString;
-                string key;
-                foreach (string param in nameValue.AllKeys)
+                foreach (string key in nameValue.AllKeys)
                 {
-                    key = param;
                     switch (key.ToLower())
                     {
                         case "sitekey":
@@ -145,28 +143,28 @@ namespace PelsaTia
                         case "instance":
                             break;
                         default:
-                            strNewURL = strNewURL + "&" + key + "=" + nameValue[key];
+                            newQueryString = newQueryString + "&" + key + "=" + nameValue[key];
                             break;
                     }
                 }
                 //first 
-                context.RewritePath(targetPage, "", strNewURL);
+                context.RewritePath(targetPage, "", newQueryString);
                 //second
                 context.Server.Execute(targetPage, true);                
             }
             catch (Exception e)
             {
-                context.Response.Write(HttpUtility.HtmlEncode(e.Message + "|" + strNewURL));
+                context.Response.Write(HttpUtility.HtmlEncode(e.Message + "|" + newQueryString));
             }
         }
-        public string GetPortletConfig(string site_configur_path ,ref string pageName)
+        public string GetPortletConfig(string siteConfigurePath ,ref string pageName)
         {
             string fileURL = "";
             XmlDocument elementDoc;
             try
             {
                 elementDoc = new XmlDocument();
-                elementDoc.Load(site_configur_path);
+                elementDoc.Load(siteConfigurePath);
                 XmlNodeList listNode= elementDoc.SelectNodes("//PageList/Page");
                 XmlNode configNode;
                 if (pageName != null && pageName !="")
@@ -200,7 +198,7 @@ namespace PelsaTia
             {
                 return "";
             }
-            string relativeRoot=site_configur_path.Substring (0,site_configur_path.LastIndexOf("\\")+1 );
+            string relativeRoot=siteConfigurePath.Substring (0,siteConfigurePath.LastIndexOf("\\")+1 );
             return relativeRoot+fileURL;
         }
         public string GetViewConfigURL(string siteConfigurePath,ref string pageName)
@@ -245,7 +243,7 @@ namespace PelsaTia
             }
             return fileURL;
         }
-        protected string GetPreviewViews(string sourceConfigure)
+        protected string CopyToPreviewPageConfig(string sourceConfigure)
         {
             string savedConfigure="";
             try
@@ -289,10 +287,7 @@ namespace PelsaTia
         }
         protected string GetPreviewView(string viewURL, string pageName)
         {
-            string previewViewConfig = "";
-            string prefixStr = "";
-            previewViewConfig = viewURL + prefixStr + pageName + "_Preview.config";
-            return previewViewConfig;
+            return viewURL + pageName + "_Preview.config";
             
         }
         #endregion      

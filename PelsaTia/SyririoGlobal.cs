@@ -22,7 +22,7 @@ namespace PelsaTia
             get { return siteListPath; }
             set { siteListPath = value; }
         }
-        public static XmlDocument SiteLiteConfigDoc
+        public static XmlDocument SiteListConfigDoc
         {
             get{ return siteConfigDoc; }
             set{ siteConfigDoc= value; }

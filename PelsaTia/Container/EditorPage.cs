@@ -25,25 +25,25 @@ namespace PelsaTia.Container
                 ajaxURL = this.ResolveUrl(ajaxURL);
                 
                 string editorID = "";
-                HtmlGenericControl js = new HtmlGenericControl("script");
-                js.Attributes["type"] = "text/javascript";
-                js.Attributes["src"] = "../Component/js/MainScript.js";
-                this.Page.Header.Controls.Add(js);
+                HtmlGenericControl mainScript = new HtmlGenericControl("script");
+                mainScript.Attributes["type"] = "text/javascript";
+                mainScript.Attributes["src"] = "../Component/js/MainScript.js";
+                this.Page.Header.Controls.Add(mainScript);
 
-                HtmlGenericControl js2 = new HtmlGenericControl("script");
-                js2.Attributes["type"] = "text/javascript";
-                js2.Attributes["src"] = "../TypeLibrary/JSLibrary/JQuery/js/new-jquery.min.js";
-                this.Page.Header.Controls.Add(js2);
+                HtmlGenericControl jqueryScript = new HtmlGenericControl("script");
+                jqueryScript.Attributes["type"] = "text/javascript";
+                jqueryScript.Attributes["src"] = "../TypeLibrary/JSLibrary/JQuery/js/new-jquery.min.js";
+                this.Page.Header.Controls.Add(jqueryScript);
 
-                HtmlGenericControl js3 = new HtmlGenericControl("script");
-                js3.Attributes["type"] = "text/javascript";
-                js3.Attributes["src"] = "../TypeLibrary/JSLibrary/JQuery/js/new-jquery-ui.custom.min.js";
-                this.Page.Header.Controls.Add(js3);
+                HtmlGenericControl jqueryUiScript = new HtmlGenericControl("script");
+                jqueryUiScript.Attributes["type"] = "text/javascript";
+                jqueryUiScript.Attributes["src"] = "../TypeLibrary/JSLibrary/JQuery/js/new-jquery-ui.custom.min.js";
+                this.Page.Header.Controls.Add(jqueryUiScript);
 
-                HtmlGenericControl js4 = new HtmlGenericControl("script");
-                js4.Attributes["type"] = "text/javascript";
-                js4.Attributes["src"] = "../TypeLibrary/JSLibrary/JQuery/plugin/prettyPhoto/js/jquery.prettyPhoto.js";
-                this.Page.Header.Controls.Add(js4);
+                HtmlGenericControl prettyPhotoScript = new HtmlGenericControl("script");
+                prettyPhotoScript.Attributes["type"] = "text/javascript";
+                prettyPhotoScript.Attributes["src"] = "../TypeLibrary/JSLibrary/JQuery/plugin/prettyPhoto/js/jquery.prettyPhoto.js";
+                this.Page.Header.Controls.Add(prettyPhotoScript);
 
                 if (Request["editorID"] != null)
                     editorID = Request["editorID"].ToString();
