@@ -346,7 +346,7 @@ namespace PelsaTia
 							File.Delete(path);
 						}	
 						StreamWriter sw=File.CreateText(path);
-						sw.Write("<link rel=\"stylesheet\" type=\"text/cs\" media=\"all\" href=\"" + defaultCssUrl + "\" />");
+						sw.Write("<link rel=\"stylesheet\" type=\"text/css\" media=\"all\" href=\"" + defaultCssUrl + "\" />");
 						sw.Write(ParseXML(innerXML,innerXSL));
 						sw.Close();
 						ContentIFrame.Attributes.Add("src",temURL);
