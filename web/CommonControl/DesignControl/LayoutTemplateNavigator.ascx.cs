@@ -58,8 +58,8 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
     {
         get
         {
-            object obj = Session[ORIGINAL_TREE_NODES_SESSION_KEY];
-            return obj == null ? new Hashtable() : (Hashtable)obj;
+            object originalNodes = Session[ORIGINAL_TREE_NODES_SESSION_KEY];
+            return originalNodes == null ? new Hashtable() : (Hashtable)originalNodes;
         }
 
         set
@@ -122,11 +122,11 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
         if (!IsPostBack)
         {
 
-            string tempStr = "";
+            string baseURL = "";
             if (Request.RawUrl.IndexOf("?") != -1)
-                tempStr = Request.RawUrl.Substring(0, Request.RawUrl.IndexOf("?"));
+                baseURL = Request.RawUrl.Substring(0, Request.RawUrl.IndexOf("?"));
             else
-                tempStr = Request.RawUrl;
+                baseURL = Request.RawUrl;
 
             try
             {
@@ -135,7 +135,7 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
                     XmlDocument xdoc = new XmlDocument();
                     xdoc.Load(Server.MapPath(siteURL));
 
-                    XmlNodeList xn = xdoc.DocumentElement.SelectNodes("//LayoutTemplate");
+                    XmlNodeList templateNodes = xdoc.DocumentElement.SelectNodes("//LayoutTemplate");
 
                     /// Get the original script editor definition from global site definition
                     XmlNode siteNode = xdoc.SelectSingleNode("//Site");
@@ -155,34 +155,34 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
 
                     ASTreeViewLinkNode top = new ASTreeViewLinkNode("Layout List", "Layout List");
 
-                    top.NavigateUrl = tempStr;
+                    top.NavigateUrl = baseURL;
                     top.NodeIcon = "~/Images/Server.gif";
 
                     string formatURL = "";
                     /// Add child TreeNodes
                     string sOnclickScript = "";
-                    for (int i = 0; i < xn.Count; i++)
+                    for (int i = 0; i < templateNodes.Count; i++)
                     {
-                        ASTreeViewLinkNode node = new ASTreeViewLinkNode(xn[i].Attributes["Title"].Value, xn[i].Attributes["Name"].Value);
+                        ASTreeViewLinkNode node = new ASTreeViewLinkNode(templateNodes[i].Attributes["Title"].Value, templateNodes[i].Attributes["Name"].Value);
 
                         formatURL = "";
                         if (Request.ApplicationPath != "/")
                             formatURL += Request.ApplicationPath;
 
-                        formatURL = Request["siteURL"].ToString() + "?Page=" + Request["Page"].ToString() + "&Target=" + sScriptEditor + "&path=" + Server.UrlEncode(xn[i].Attributes["URL"].Value) + "&SiteURL=" + Request["SiteURL"].ToString() + "&browse=false";
+                        formatURL = Request["siteURL"].ToString() + "?Page=" + Request["Page"].ToString() + "&Target=" + sScriptEditor + "&path=" + Server.UrlEncode(templateNodes[i].Attributes["URL"].Value) + "&SiteURL=" + Request["SiteURL"].ToString() + "&browse=false";
                         sOnclickScript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(formatURL) + "','Template Edit');";
                         node.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", sOnclickScript));
 
-                        node.Tooltip = xn[i].Attributes["Description"].Value;
+                        node.Tooltip = templateNodes[i].Attributes["Description"].Value;
                         node.NodeIcon = "~/Images/html.png";
 
-                        if (xn[i].Attributes["Status"] != null && xn[i].Attributes["Status"].Value == "Deleted")
+                        if (templateNodes[i].Attributes["Status"] != null && templateNodes[i].Attributes["Status"].Value == "Deleted")
                         {
-                            string knownStyle = "background:#dddddd;";
-                            node.AdditionalAttributes.Add(new KeyValuePair<string, string>("style", knownStyle));
+                            string deletedStyle = "background:#dddddd;";
+                            node.AdditionalAttributes.Add(new KeyValuePair<string, string>("style", deletedStyle));
                             node.NodeIcon = "~/Images/Delete.gif";
                         }
-                        else if (xn[i].Attributes["Status"] != null && (xn[i].Attributes["Status"].Value == "Added" || xn[i].Attributes["Status"].Value == "Edited"))
+                        else if (templateNodes[i].Attributes["Status"] != null && (templateNodes[i].Attributes["Status"].Value == "Added" || templateNodes[i].Attributes["Status"].Value == "Edited"))
                         {
                             node.NodeIcon = "~/Images/Pencil.png";
                         }
@@ -273,25 +273,25 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
 
         XmlDocument xd = new XmlDocument();
         xd.Load(Server.MapPath(siteURL));
-        XmlNode refNodee = xd.SelectSingleNode("//LayoutTemplateList");
+        XmlNode templateListNode = xd.SelectSingleNode("//LayoutTemplateList");
         foreach (string originalNodesKey in originalNodesKeys)
         {
             sb.Append(string.Format("[NODE DELETED]Original Node: {0}<br />", originalNodesKey));
 
-            XmlNode pageNode = refNodee.SelectSingleNode("LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(originalNodesKey) + "]");
-            if (pageNode != null)
+            XmlNode templateNode = templateListNode.SelectSingleNode("LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(originalNodesKey) + "]");
+            if (templateNode != null)
             {
                 try
                 {
-                    if (pageNode.Attributes["Status"] != null)
+                    if (templateNode.Attributes["Status"] != null)
                     {
-                        pageNode.Attributes["Status"].Value = "Deleted";
+                        templateNode.Attributes["Status"].Value = "Deleted";
                     }
                     else
                     {
                         XmlAttribute xa = xd.CreateAttribute("Status");
                         xa.Value = "Deleted";
-                        pageNode.Attributes.Append(xa);
+                        templateNode.Attributes.Append(xa);
                     }
                 }
                 catch (Exception ex)
@@ -322,13 +322,13 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
 
         doc.Load(Server.MapPath(siteURL));
         XmlNode top = doc.SelectSingleNode("//LayoutTemplateList");
-        XmlNode backup = top.CloneNode(false);
-        XmlNode n = SaveTreeMap(SiteTreeView.RootNode.ChildNodes[0],
-            top, backup);
+        XmlNode newTop = top.CloneNode(false);
+        XmlNode savedTop = SaveTreeMap(SiteTreeView.RootNode.ChildNodes[0],
+            top, newTop);
         foreach (XmlNode deleted in top.SelectNodes("LayoutTemplate[@Status='Deleted']"))
-            if (n.SelectSingleNode("LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(deleted.Attributes["Name"].Value) + "]") == null) n.AppendChild(deleted.CloneNode(false));
+            if (savedTop.SelectSingleNode("LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(deleted.Attributes["Name"].Value) + "]") == null) savedTop.AppendChild(deleted.CloneNode(false));
 
-        top.InnerXml = n.InnerXml;
+        top.InnerXml = savedTop.InnerXml;
 
         doc.Save(Server.MapPath(siteURL));
 
@@ -347,24 +347,24 @@ public class CommonControl_DesignControl_LayoutTemplateNavigator
     {
         for (int i = 0; i < node.ChildNodes.Count; i++)
         {
-            string tagID = node.ChildNodes[i].NodeValue;
-            string tagName = node.ChildNodes[i].NodeText;
-            XmlNode oldNode = oldTop.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(tagID) + "]");
+            string templateName = node.ChildNodes[i].NodeValue;
+            string templateTitle = node.ChildNodes[i].NodeText;
+            XmlNode oldNode = oldTop.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(templateName) + "]");
 
             if (oldNode != null)
             {
-                if (oldNode.Attributes["Title"].Value != tagName)
+                if (oldNode.Attributes["Title"].Value != templateTitle)
                 {
                     if (oldNode.Attributes["Status"] != null)
                     {
                         oldNode.Attributes["Status"].Value = "Edited";
                     }
 
-                    oldNode.Attributes["Title"].Value = tagName;
+                    oldNode.Attributes["Title"].Value = templateTitle;
 
-                    if (oldNode.Attributes["Name"].Value.Contains("Clone") && oldTop.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(tagName) + "]") == null)
+                    if (oldNode.Attributes["Name"].Value.Contains("Clone") && oldTop.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(templateTitle) + "]") == null)
                     {
-                        oldNode.Attributes["Name"].Value = tagName;
+                        oldNode.Attributes["Name"].Value = templateTitle;
                     }
                 }
 

@@ -157,11 +157,11 @@ public partial class CommonControl_DesignControl_PortletLayoutMaster : System.We
         ControlCollection ctrlControls = currentControl.Controls;
         for( int i =0; i < ctrlControls.Count; i++ )
         {
-          Control ctrl1 = ctrlControls[i];
-          if (ctrl1.Controls.Count != 0)
-             RenderPortletControl(ctrl1, container);
+          Control childControl = ctrlControls[i];
+          if (childControl.Controls.Count != 0)
+             RenderPortletControl(childControl, container);
         
-          if (ctrl1.GetType().Name == "commoncontrol_designcontrol_portletlayout_ascx")
+          if (childControl.GetType().Name == "commoncontrol_designcontrol_portletlayout_ascx")
           {
            
              if (designMode != "" )

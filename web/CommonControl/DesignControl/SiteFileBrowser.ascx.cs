@@ -93,22 +93,22 @@ public partial class CommonControl_DesignControl_SiteFileBrowser : System.Web.UI
             try
             {
                 //top folder
-                ASTreeViewLinkNode parentNode1 = new ASTreeViewLinkNode("Top folder", "Top folder");
-                parentNode1.NavigateUrl = "javascript:void(0);";
-                parentNode1.NodeIcon = "~/Images/Server.gif";
+                ASTreeViewLinkNode topFolderNode = new ASTreeViewLinkNode("Top folder", "Top folder");
+                topFolderNode.NavigateUrl = "javascript:void(0);";
+                topFolderNode.NodeIcon = "~/Images/Server.gif";
 
-                DirectoryInfo dir1 = new DirectoryInfo(fileRootPath);
-                treeNode = BindFolderList(dir1, parentNode1, fileRootURL);
+                DirectoryInfo rootFolder = new DirectoryInfo(fileRootPath);
+                treeNode = BindFolderList(rootFolder, topFolderNode, fileRootURL);
                 SiteFileView.RootNode.AppendChild(treeNode);
 
                 string deleteCMD = "";
-                string setAsFrontPageCMD = "";
+                string editCMD = "";
 
                 deleteCMD = "return PageDeleteCommand('" + SiteFileView.ContextMenuClientID + "');";
-                setAsFrontPageCMD = "return PageEditCommand(elem);";
+                editCMD = "return PageEditCommand(elem);";
 
                 SiteFileView.ContextMenu.MenuItems.Add(new ASContextMenuItem("New foler", deleteCMD, "text"));
-                SiteFileView.OnNodeEditedScript = setAsFrontPageCMD;
+                SiteFileView.OnNodeEditedScript = editCMD;
 
             }
             catch (Exception ex)
@@ -287,7 +287,7 @@ public partial class CommonControl_DesignControl_SiteFileBrowser : System.Web.UI
     private string CheckUpload(FileUpload uploadedFile)
     {
         string currentFolderURL = "";
-        string existFileName = "";
+        string targetFolderURL = "";
         string physicalPath = "";
 
         int fileSize = uploadedFile.PostedFile.ContentLength;
@@ -313,14 +313,14 @@ public partial class CommonControl_DesignControl_SiteFileBrowser : System.Web.UI
         
         if (currentFolderURL.Contains("."))
         {
-            existFileName = currentFolderURL.Substring(0, currentFolderURL.LastIndexOf("/")) + "/";
-            currentFolderURL = existFileName + fileName;
+            targetFolderURL = currentFolderURL.Substring(0, currentFolderURL.LastIndexOf("/")) + "/";
+            currentFolderURL = targetFolderURL + fileName;
             isFolderSelect = false;
         }
         else
         {
-            existFileName = currentFolderURL;
-            currentFolderURL = existFileName + "/" + fileName; 
+            targetFolderURL = currentFolderURL;
+            currentFolderURL = targetFolderURL + "/" + fileName; 
             isFolderSelect = true;
         }
 
@@ -333,28 +333,28 @@ public partial class CommonControl_DesignControl_SiteFileBrowser : System.Web.UI
         {
             fileName = fileName.Substring(fileName.LastIndexOf("\\") + 1);
 
-            bool boolUpload = true;
-            string backList = "asp|aspx|ashx|asmx|config|php|perl|jsp";
+            bool allowUpload = true;
+            string blackList = "asp|aspx|ashx|asmx|config|php|perl|jsp";
 
             if ((uploadedFile.Attributes)["ExtType"] != "")
             {
-                string[] arrFile = backList.Split('|');
+                string[] blockedExtensions = blackList.Split('|');
 
-                for (int i = 0; i < arrFile.Length; i++)
+                for (int i = 0; i < blockedExtensions.Length; i++)
                 {
-                    string s = arrFile[i];
+                    string extension = blockedExtensions[i];
 
-                    if (fileName.ToLower().EndsWith(s.ToLower()) && s.Trim() != "")
+                    if (fileName.ToLower().EndsWith(extension.ToLower()) && extension.Trim() != "")
                     {
-                        boolUpload = false;
+                        allowUpload = false;
                         break;
                     }
                 }
             }
             else
-                boolUpload = true;
+                allowUpload = true;
 
-            if (boolUpload)
+            if (allowUpload)
             {
                uploadedFile.SaveAs(physicalPath);
 

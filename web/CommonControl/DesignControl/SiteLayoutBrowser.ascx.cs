@@ -23,7 +23,7 @@ public partial class CommonControl_DesignControl_SiteLayoutBrowser : System.Web.
 
     private ASTreeViewLinkNode treeNode = new ASTreeViewLinkNode("", "");
     private string selectedURL = "";
-    private string allowPreview = "";
+    private string previewConfig = "";
     private string allowTemplate = "";
     private string selectKey = "";
 
@@ -34,7 +34,7 @@ public partial class CommonControl_DesignControl_SiteLayoutBrowser : System.Web.
 
     protected string view;
 
-    private XmlDocument portletDoc;
+    private XmlDocument siteDoc;
 
     protected System.Web.Profile.DefaultProfile Profile
     {
@@ -57,8 +57,8 @@ public partial class CommonControl_DesignControl_SiteLayoutBrowser : System.Web.
 
     public string PreviwConfig
     {
-        get { return allowPreview; }
-        set { allowPreview = value; }
+        get { return previewConfig; }
+        set { previewConfig = value; }
     }
 
     public string AllowTemplate
@@ -96,9 +96,9 @@ public partial class CommonControl_DesignControl_SiteLayoutBrowser : System.Web.
             siteURL = Request["siteKey"].ToString();
         }
 
-        if (allowPreview.Trim() != "")
+        if (previewConfig.Trim() != "")
         {
-            siteURL = allowPreview;
+            siteURL = previewConfig;
         }
 
         if (Request["SiteRootURL"] != null && Request["SiteRootURL"].ToString() != null)
@@ -118,16 +118,16 @@ public partial class CommonControl_DesignControl_SiteLayoutBrowser : System.Web.
 
             try
             {
-                portletDoc = new System.Xml.XmlDocument();
-                portletDoc.Load(Server.MapPath(siteURL));
-                XmlNodeList xLayouts = portletDoc.DocumentElement.SelectNodes("//LayoutTemplate");
+                siteDoc = new System.Xml.XmlDocument();
+                siteDoc.Load(Server.MapPath(siteURL));
+                XmlNodeList xLayouts = siteDoc.DocumentElement.SelectNodes("//LayoutTemplate");
                 ASTreeViewLinkNode parentNode = new ASTreeViewLinkNode("Layout Top", "");
                 parentNode.NavigateUrl = "javascript:void(0);";
                 parentNode.NodeIcon = "~/Images/Server.gif";
                 parentNode.EnableCheckbox = false;
                 for (int i = 0; i < xLayouts.Count; i++)
                 {
-                    treeNode = BindPageList(xLayouts[i], parentNode);
+                    treeNode = BindLayoutNode(xLayouts[i], parentNode);
                     parentNode.AppendChild(treeNode);
 
                 }
@@ -156,19 +156,19 @@ public partial class CommonControl_DesignControl_SiteLayoutBrowser : System.Web.
         }
     }
 
-    private ASTreeViewLinkNode BindPageList(XmlNode currentNode,ASTreeViewLinkNode parentNode)
+    private ASTreeViewLinkNode BindLayoutNode(XmlNode currentNode,ASTreeViewLinkNode parentNode)
     {
 
         string NaviNextPage = "";
         if (Request["Page"] != null)
         {
-            string os = "Page=" + Request["Page"].ToString();
-            string ns = "Page=" + currentNode.Attributes["Name"].Value;
+            string currentPageString = "Page=" + Request["Page"].ToString();
+            string selectedPageString = "Page=" + currentNode.Attributes["Name"].Value;
 
             if (Request["parentURL"] == null)
-                NaviNextPage = Request.RawUrl.Replace(os, ns);
+                NaviNextPage = Request.RawUrl.Replace(currentPageString, selectedPageString);
             else
-                NaviNextPage = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", ns + "&aa=");
+                NaviNextPage = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", selectedPageString + "&aa=");
 
             NaviNextPage = NaviNextPage.Replace("&TabSelect=1", "");
             NaviNextPage = NaviNextPage.Replace("&TabSelect=2", "");

@@ -97,7 +97,7 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
 
                     XmlDocument xmlDoc = new XmlDocument();
                     xmlDoc.Load(Server.MapPath(siteListURL));
-                    XmlNodeList xml_Node = xmlDoc.DocumentElement.SelectNodes("//Site");
+                    XmlNodeList siteNodes = xmlDoc.DocumentElement.SelectNodes("//Site");
 
                     //top folder
                     ASTreeViewLinkNode siteListRootNode = new ASTreeViewLinkNode("Site List", "Site List");
@@ -119,7 +119,7 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
 
                     string operationURL = "";
 
-                    string strFileName;
+                    string listedSiteName;
                     string configPath;
                     string onclickCMD = "";
                     string previewQueryString = Request.RawUrl;
@@ -131,44 +131,44 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
                         previewQueryString = previewQueryString.Replace("Page=", "Previous=");
                     }
 
-                    for (int i = 0; i < xml_Node.Count; i++)
+                    for (int i = 0; i < siteNodes.Count; i++)
                     {
-                        strFileName = xml_Node[i].Attributes["Name"].Value;
-                        configPath = xml_Node[i].Attributes["Configuration"].Value;
+                        listedSiteName = siteNodes[i].Attributes["Name"].Value;
+                        configPath = siteNodes[i].Attributes["Configuration"].Value;
 
                         if (!File.Exists(Server.MapPath(configPath)))
                         {
                             continue;
                         }
 
-                        ASTreeViewLinkNode tn = new ASTreeViewLinkNode(strFileName, strFileName);
+                        ASTreeViewLinkNode tn = new ASTreeViewLinkNode(listedSiteName, listedSiteName);
 
-                        string assignSiteRedirectURL = "~/" + strFileName + previewQueryString;
+                        string assignSiteRedirectURL = "~/" + listedSiteName + previewQueryString;
 
-                        operationURL = "~/" + xml_Node[i].Attributes["Name"].Value + "?Page=Home&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true&action=editsite";
+                        operationURL = "~/" + siteNodes[i].Attributes["Name"].Value + "?Page=Home&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true&action=editsite";
                         operationURL = ResolveUrl(operationURL);
 
-                        deleteSiteURL = strTreeRoot + "&action=editrole&RoleName=" + strFileName;
+                        deleteSiteURL = strTreeRoot + "&action=editrole&RoleName=" + listedSiteName;
 
                         onclickCMD = "return openEditor('" + HttpUtility.JavaScriptStringEncode(operationURL) + "','Edit Site');";
 
                         tn.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", onclickCMD));
-                        tn.Tooltip = xml_Node[i].Attributes["Description"].Value;
+                        tn.Tooltip = siteNodes[i].Attributes["Description"].Value;
                         tn.NodeIcon = "~/Images/Site.png";
 
                         tn.EnableDragDrop = false;
-                        if (strFileName == siteName)
+                        if (listedSiteName == siteName)
                             tn.Selected = true;
 
                        siteListRootNode.AppendChild(tn);
 
-                       if (xml_Node[i].Attributes["Status"] != null && xml_Node[i].Attributes["Status"].Value == "Deleted")
+                       if (siteNodes[i].Attributes["Status"] != null && siteNodes[i].Attributes["Status"].Value == "Deleted")
                        {
                            string deleteSiteStyle = "background:#dddddd;";
                            tn.AdditionalAttributes.Add(new KeyValuePair<string, string>("style", deleteSiteStyle));
                            tn.NodeIcon = "~/Images/Delete.gif";
                        }
-                       else if (xml_Node[i].Attributes["Status"] != null && (xml_Node[i].Attributes["Status"].Value == "Edited" || xml_Node[i].Attributes["Status"].Value == "Added"))
+                       else if (siteNodes[i].Attributes["Status"] != null && (siteNodes[i].Attributes["Status"].Value == "Edited" || siteNodes[i].Attributes["Status"].Value == "Added"))
                        {
                            tn.NodeIcon = "~/Images/Pencil.png";
                        }
@@ -185,18 +185,18 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
 
                     SaveOriginalTreeNodes();
 
-                    string cutCmd = "";
+                    string copyCmd = "";
                     string pasteCmd = "";
                     string deleteCmd = "";
                     string editCmd = "";
 
-                    cutCmd = "return SiteCopyCommand('" + SiteListTree.ContextMenuClientID + "');";
+                    copyCmd = "return SiteCopyCommand('" + SiteListTree.ContextMenuClientID + "');";
                     pasteCmd = "return SitePasteCommand('" + SiteListTree.ContextMenuClientID + "');";
                     deleteCmd = "return SiteDeleteCommand('" + SiteListTree.ContextMenuClientID + "');";
                     editCmd = "return SiteEditCommand(elem);";
 
                     SiteListTree.ContextMenu.MenuItems.Add(new ASContextMenuItem("Cut", deleteCmd, "text"));
-                    SiteListTree.ContextMenu.MenuItems.Add(new ASContextMenuItem("Copy", cutCmd, "text"));
+                    SiteListTree.ContextMenu.MenuItems.Add(new ASContextMenuItem("Copy", copyCmd, "text"));
                     SiteListTree.ContextMenu.MenuItems.Add(new ASContextMenuItem("Paste", pasteCmd, "text"));
                     SiteListTree.OnNodeEditedScript = editCmd;
                 }
@@ -215,16 +215,16 @@ public partial class CommonControl_DesignControl_SiteListTree : System.Web.UI.Us
         {
             if (node.Equals(SiteListTree.RootNode))
                 return;
-            object o = OriginalTreeNodes[node.NodeValue];
-            if (o == null)
+            object oriNode = OriginalTreeNodes[node.NodeValue];
+            if (oriNode == null)
                 sb.Append(string.Format("[NEW] Node: {0} <br />", node.NodeText));
             else
             {
-                ASTreeViewNode neo = (ASTreeViewNode)o;
-                if (node.NodeText != neo.NodeText)
-                    sb.Append(string.Format("[TEXT CHANGED]NodeText changed! Original Text:{0}, New Text: {1} <br />", neo.NodeText, node.NodeText));
-                if (node.ParentNode.NodeValue != neo.ParentNode.NodeValue)
-                    sb.Append(string.Format("[PARENT CHANGED]Node's parent changed! Original Parent: {0}, New Parent: {1} <br />", neo.NodeText + "|" + neo.ParentNode.NodeText, node.ParentNode.NodeText));
+                ASTreeViewNode oriTreeNode = (ASTreeViewNode)oriNode;
+                if (node.NodeText != oriTreeNode.NodeText)
+                    sb.Append(string.Format("[TEXT CHANGED]NodeText changed! Original Text:{0}, New Text: {1} <br />", oriTreeNode.NodeText, node.NodeText));
+                if (node.ParentNode.NodeValue != oriTreeNode.ParentNode.NodeValue)
+                    sb.Append(string.Format("[PARENT CHANGED]Node's parent changed! Original Parent: {0}, New Parent: {1} <br />", oriTreeNode.NodeText + "|" + oriTreeNode.ParentNode.NodeText, node.ParentNode.NodeText));
             }
         });
 

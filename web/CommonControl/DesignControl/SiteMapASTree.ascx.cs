@@ -52,8 +52,8 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
     {
         get
         {
-            object obj = Session[ORIGINAL_TREE_NODES_SESSION_KEY];
-            return (obj == null) ? new Hashtable() : (Hashtable)obj;
+            object originalNodes = Session[ORIGINAL_TREE_NODES_SESSION_KEY];
+            return (originalNodes == null) ? new Hashtable() : (Hashtable)originalNodes;
         }
         set
         {
@@ -113,11 +113,11 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
         doc.Load(Server.MapPath(siteURL));
         XmlNode listNode = doc.SelectSingleNode("//PageList");
         
-        foreach (string d in originalNodesKeys)
+        foreach (string originalNodesKey in originalNodesKeys)
         {
-            sb.Append(string.Format("[NODE DELETED]Original Node: {0}<br />", d));
+            sb.Append(string.Format("[NODE DELETED]Original Node: {0}<br />", originalNodesKey));
 
-            XmlNode node = listNode.SelectSingleNode(".//Page[@Name=" + SiteUserHelper.XPathLiteral(d) + "]");
+            XmlNode node = listNode.SelectSingleNode(".//Page[@Name=" + SiteUserHelper.XPathLiteral(originalNodesKey) + "]");
             if (node != null)
             {
                 try
@@ -172,9 +172,9 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
 
         if (!IsPostBack)
         {
-            string delimt = "";
-            delimt = "~/" + siteName;
-            delimt = ResolveUrl(delimt);
+            string siteBaseURL = "";
+            siteBaseURL = "~/" + siteName;
+            siteBaseURL = ResolveUrl(siteBaseURL);
 
             try
             {
@@ -187,7 +187,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
 
                 //root node
                 ASTreeViewLinkNode top = new ASTreeViewLinkNode("Site Top", "Site Top");
-                top.NavigateUrl = delimt;
+                top.NavigateUrl = siteBaseURL;
                 top.Target = "_top";
                 top.NodeIcon = "~/Images/Server.gif";
                 for (int i = 0; i < nodeList.Count; i++)
@@ -199,7 +199,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
 
                 SiteTreeView.RootNode.AppendChild(top);
 
-                string pageEditUrl = delimt + "?Page="+ Request["Page"] + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=CreatePageWizard&Instance=0&Design=true";
+                string pageEditUrl = siteBaseURL + "?Page="+ Request["Page"] + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=CreatePageWizard&Instance=0&Design=true";
                
                 string modeStr = "&action=addpage&EditAdmin=true&EditMode=" + Request["action"].ToString();
                 string completePageEditUrl = pageEditUrl + modeStr;
@@ -213,7 +213,7 @@ public partial class CommonControl_DesignControl_SiteMapASTree : System.Web.UI.U
                 completePageEditUrl = pageEditUrl + modeStr;
                 EditPageButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(completePageEditUrl) + "','Edit Page')");
 
-                pageEditUrl = delimt + "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true";
+                pageEditUrl = siteBaseURL + "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true";
 
                 modeStr = "&action=editsite";
                 completePageEditUrl = pageEditUrl + modeStr;

@@ -75,11 +75,11 @@ public class CommonControl_DesignControl_SiteMapNavigator
         if (!IsPostBack)
         {
 
-            string tempStr = "";
+            string baseURL = "";
             if (Request.RawUrl.IndexOf("?") != -1)
-                tempStr = Request.RawUrl.Substring(0, Request.RawUrl.IndexOf("?"));
+                baseURL = Request.RawUrl.Substring(0, Request.RawUrl.IndexOf("?"));
             else
-                tempStr = Request.RawUrl;
+                baseURL = Request.RawUrl;
 
 
             
@@ -91,38 +91,38 @@ public class CommonControl_DesignControl_SiteMapNavigator
                     xdoc.XmlResolver = null;
                     xdoc.Load(PelsaTia.CommonHelper.SecurityHelper.MapPathInside(siteURL, PelsaTia.SyririoGlobal.sitesTopURL));
 
-                    XmlNodeList xn = xdoc.DocumentElement.SelectNodes("//PageList/Page");
+                    XmlNodeList pageNodes = xdoc.DocumentElement.SelectNodes("//PageList/Page");
 
                     TreeNode top = new TreeNode("SiteTop", "SiteTop");
-                    top.NavigateUrl = tempStr;
+                    top.NavigateUrl = baseURL;
                     top.Target = "_top";
 
-                    for (int i = 0; i < xn.Count; i++)
+                    for (int i = 0; i < pageNodes.Count; i++)
                     {
-                        treeNode = BindPageList(xn[i], top);
+                        treeNode = BindPageList(pageNodes[i], top);
                         top.ChildNodes.Add(treeNode);
                     }
                     SiteTreeView.Nodes.Add(top);
                     string formatURL = "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&SiteKey=" + HttpUtility.JavaScriptStringEncode(siteURL) + "&Max=true&PortletName=CreatePageWizard&Page=" + (SiteTreeView.SelectedNode != null ? SiteTreeView.SelectedNode.Value : "") + "&Instance=0&Design=true";
                     this.AddPageButton.PostBackUrl = null;
-                    string frameURL = "var targetLayout=window.parent.document.getElementById('LayoutDIV');targetLayout.style.display='none';";
-                    frameURL += "var targetFrame=window.parent.document.getElementById('Editorframe');targetFrame.style.display='block';targetFrame.setAttribute('src','";
+                    string showEditorFrameScript = "var targetLayout=window.parent.document.getElementById('LayoutDIV');targetLayout.style.display='none';";
+                    showEditorFrameScript += "var targetFrame=window.parent.document.getElementById('Editorframe');targetFrame.style.display='block';targetFrame.setAttribute('src','";
                     string goAction = "&action=addpage";
-                    string onClick = frameURL + formatURL + goAction + "');return false;";
+                    string onClick = showEditorFrameScript + formatURL + goAction + "');return false;";
                     this.AddPageButton.Attributes.Add("onclick", onClick);
                     this.DeletePageButton.PostBackUrl = null;
                     goAction = "&action=deletepage";
-                    onClick = frameURL + formatURL + goAction + "');return false;";
+                    onClick = showEditorFrameScript + formatURL + goAction + "');return false;";
                     this.DeletePageButton.Attributes.Add("onclick", onClick);
                     this.EditPageButton.PostBackUrl = null;
                     goAction = "&action=editpage";
-                    onClick = frameURL + formatURL + goAction + "');return false;";
+                    onClick = showEditorFrameScript + formatURL + goAction + "');return false;";
                     this.EditPageButton.Attributes.Add("onclick", onClick);
 
                     this.SiteButton.PostBackUrl = null;
                     formatURL = "?Target=~/Component/PortletServiceProcess.aspx&Mode=html&SiteKey=" + HttpUtility.JavaScriptStringEncode(siteURL) + "&Max=true&PortletName=sitewizard&Page=Home&Instance=0&Design=true";
                     goAction = "&action=editsite";
-                    onClick = frameURL + formatURL + goAction + "');return false;";
+                    onClick = showEditorFrameScript + formatURL + goAction + "');return false;";
                     this.SiteButton.Attributes.Add("onclick", onClick);
                 }
             }
@@ -140,17 +140,17 @@ public class CommonControl_DesignControl_SiteMapNavigator
 
         if (Request["Page"] != null)
         {    
-            string oldID = "Page=" + Request["Page"].ToString();
-            string newID = "Page=" + currentNode.Attributes["Name"].Value;
+            string currentPageString = "Page=" + Request["Page"].ToString();
+            string selectedPageString = "Page=" + currentNode.Attributes["Name"].Value;
             String topStr= "";
 
             if (Request["parentURL"] == null)
             {
-                url = Request.RawUrl.Replace(oldID, newID);
+                url = Request.RawUrl.Replace(currentPageString, selectedPageString);
             }
             else
             {
-                url = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", newID + "&aa=");
+                url = Server.UrlDecode(Request["parentURL"].ToString()).Replace("Page=", selectedPageString + "&aa=");
             }
         }
 
@@ -176,11 +176,11 @@ public class CommonControl_DesignControl_SiteMapNavigator
 
         try
         {
-            XmlNodeList xn = currentNode.SelectNodes("Page");
+            XmlNodeList childList = currentNode.SelectNodes("Page");
 
-            for (int i = 0; i < xn.Count; i++)
+            for (int i = 0; i < childList.Count; i++)
             {
-                TreeNode newChild = BindPageList(xn[i], child);
+                TreeNode newChild = BindPageList(childList[i], child);
                 child.ChildNodes.Add(newChild);
             }
         }

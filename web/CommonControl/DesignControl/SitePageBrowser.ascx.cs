@@ -18,11 +18,11 @@ public partial class CommonControl_DesignControl_SitePageBrowser: System.Web.UI.
     protected string width = "";
     protected string siteRootURL = "";
     protected XmlNode resultNode = null;
-    private XmlDocument portletDoc;
+    private XmlDocument siteDoc;
     
     private ASTreeViewLinkNode treeNode = new ASTreeViewLinkNode("", "");
     private string selectedURL="";
-    private string allowPreview = "";
+    private string previewConfig = "";
     private string allowTemplate = "";
     private string selectKey = "";
 
@@ -62,11 +62,11 @@ public partial class CommonControl_DesignControl_SitePageBrowser: System.Web.UI.
     {
         get
         {
-            return allowPreview;
+            return previewConfig;
         }
         set
         {
-            allowPreview = value;
+            previewConfig = value;
         }
 
     }
@@ -135,9 +135,9 @@ public partial class CommonControl_DesignControl_SitePageBrowser: System.Web.UI.
             siteURL = Request["siteKey"].ToString();
         }
 
-        if (allowPreview.Trim() != "")
+        if (previewConfig.Trim() != "")
         {
-            siteURL = allowPreview;
+            siteURL = previewConfig;
         }
 
         if (Request["SiteRootURL"] != null && Request["SiteRootURL"].ToString() != null)
@@ -159,30 +159,30 @@ public partial class CommonControl_DesignControl_SitePageBrowser: System.Web.UI.
             try
             {
                 //Load site template
-                portletDoc= new XmlDocument();
-                portletDoc.XmlResolver = null;
-                portletDoc.Load(Server.MapPath(siteURL));
+                siteDoc= new XmlDocument();
+                siteDoc.XmlResolver = null;
+                siteDoc.Load(Server.MapPath(siteURL));
 
                 //Load page list node
                 XmlNodeList nodeList ;
                 if(allowTemplate.ToLower()!="true")
-                    nodeList = portletDoc.DocumentElement.SelectNodes("//PageList/Page[@Template='False']");
+                    nodeList = siteDoc.DocumentElement.SelectNodes("//PageList/Page[@Template='False']");
                 else
-                    nodeList = portletDoc.DocumentElement.SelectNodes("//PageList/Page");
+                    nodeList = siteDoc.DocumentElement.SelectNodes("//PageList/Page");
 
                 //root node
-                ASTreeViewLinkNode all = new ASTreeViewLinkNode("Site Top", "");
-                all.NavigateUrl="javascript:void(0);";
-                all.NodeIcon = "~/Images/Server.gif";
-                all.EnableCheckbox = false;
+                ASTreeViewLinkNode topNode = new ASTreeViewLinkNode("Site Top", "");
+                topNode.NavigateUrl="javascript:void(0);";
+                topNode.NodeIcon = "~/Images/Server.gif";
+                topNode.EnableCheckbox = false;
                 for (int i = 0; i < nodeList.Count; i++)
                 {
                     
-                    treeNode = this.BindPageList(nodeList[i],all);
-                    all.AppendChild(treeNode);
+                    treeNode = this.BindPageList(nodeList[i],topNode);
+                    topNode.AppendChild(treeNode);
                 }
 
-                SitePageView.RootNode.AppendChild(all);
+                SitePageView.RootNode.AppendChild(topNode);
 
                 if(allowCheckbox.ToLower()=="true")
                     SitePageView.EnableCheckbox = true;
@@ -190,8 +190,7 @@ public partial class CommonControl_DesignControl_SitePageBrowser: System.Web.UI.
                     SitePageView.EnableCheckbox = false;
 
                 //Get site changed
-                XmlNodeList sitechangeList = portletDoc.DocumentElement.SelectNodes("//Category/Portlet[@Status!='Published']");
-                siteNodeChangeList = sitechangeList;
+                siteNodeChangeList = siteDoc.DocumentElement.SelectNodes("//Category/Portlet[@Status!='Published']");
             }
             catch (Exception ex)
             {

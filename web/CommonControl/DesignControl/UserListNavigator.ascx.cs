@@ -60,12 +60,12 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
     {
         Hashtable ht = new Hashtable();
         // Save the orginal tree nodes and their parent.
-        ASTreeView.ASTreeNodeHandlerDelegate dele = delegate(Geekees.Common.Controls.ASTreeViewNode node)
+        ASTreeView.ASTreeNodeHandlerDelegate nodeHandler = delegate(Geekees.Common.Controls.ASTreeViewNode node)
         {
             if (node.Equals(SiteTreeView.RootNode)) return;
             ht.Add(node.NodeValue, node);
         };
-        SiteTreeView.TraverseTreeNode(SiteTreeView.RootNode, dele);
+        SiteTreeView.TraverseTreeNode(SiteTreeView.RootNode, nodeHandler);
 
         OriginalTreeNodes = ht;
     }
@@ -129,9 +129,9 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
                     ASTreeViewLinkNode SiteRootNode = new ASTreeViewLinkNode("User List", "User List");
                     SiteRootNode.NavigateUrl = url;
                     SiteRootNode.NodeIcon = "~/Images/Server.gif";
-                    string urlIn = "";
+                    string userEditorURL = "";
                     string jscript = "";
-                    string projFoler = "";
+                    string editorURL = "";
                     string projFolerPreview = "";
 
 
@@ -147,43 +147,43 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
                     // add newly created page
                     for (int j = 0; j < roles.Count; j++)
                     {
-                        ASTreeViewLinkNode treeNode1 = new ASTreeViewLinkNode(roles[j].Attributes["Name"].Value, roles[j].Attributes["Name"].Value);
+                        ASTreeViewLinkNode roleNode = new ASTreeViewLinkNode(roles[j].Attributes["Name"].Value, roles[j].Attributes["Name"].Value);
                         //project 
-                        projFoler = portletListManagerPreview + "&action=editrole&RoleName=" + roles[j].Attributes["Name"].Value;
-                        jscript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(projFoler) + "','Edit Role');";
-                        treeNode1.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", jscript));
-                        treeNode1.Tooltip = roles[j].Attributes["Description"].Value;
-                        treeNode1.NodeIcon = "~/Images/lock.png";
-                        treeNode1.EnableDragDrop = false;
+                        editorURL = portletListManagerPreview + "&action=editrole&RoleName=" + roles[j].Attributes["Name"].Value;
+                        jscript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(editorURL) + "','Edit Role');";
+                        roleNode.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", jscript));
+                        roleNode.Tooltip = roles[j].Attributes["Description"].Value;
+                        roleNode.NodeIcon = "~/Images/lock.png";
+                        roleNode.EnableDragDrop = false;
                         if (roles[j].Attributes["AllowDelete"] != null && roles[j].Attributes["AllowDelete"].Value.ToLower() == "false")
-                            treeNode1.EnableDeleteContextMenu = false;
+                            roleNode.EnableDeleteContextMenu = false;
                         // add users
                         XmlNodeList users = roles[j].SelectNodes("User");
                         for (int i = 0; i < users.Count; i++)
                         {
-                            ASTreeViewLinkNode treeNode2 = new ASTreeViewLinkNode(users[i].Attributes["Login"].Value, users[i].Attributes["Login"].Value);
-                            urlIn = portletListManagerSite + "&action=edituser&login=" + users[i].Attributes["Login"].Value;
-                            jscript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(urlIn) + "','Edit User');";
+                            ASTreeViewLinkNode userNode = new ASTreeViewLinkNode(users[i].Attributes["Login"].Value, users[i].Attributes["Login"].Value);
+                            userEditorURL = portletListManagerSite + "&action=edituser&login=" + users[i].Attributes["Login"].Value;
+                            jscript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(userEditorURL) + "','Edit User');";
                             if (users[i].Attributes["AllowDelete"] != null && users[i].Attributes["AllowDelete"].Value.ToLower() == "false")
-                                treeNode2.EnableDeleteContextMenu = false;
-                            treeNode2.EnableChildren = false;
-                            treeNode2.Tooltip = users[i].Attributes["Role"].Value;
-                            treeNode2.NodeIcon = "~/Images/Users.png";
-                            treeNode2.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", jscript));
-                            treeNode1.AppendChild(treeNode2);
+                                userNode.EnableDeleteContextMenu = false;
+                            userNode.EnableChildren = false;
+                            userNode.Tooltip = users[i].Attributes["Role"].Value;
+                            userNode.NodeIcon = "~/Images/Users.png";
+                            userNode.AdditionalAttributes.Add(new KeyValuePair<string, string>("onclick", jscript));
+                            roleNode.AppendChild(userNode);
                         }
-                        SiteRootNode.AppendChild(treeNode1);
+                        SiteRootNode.AppendChild(roleNode);
                     }
 
                     SiteTreeView.RootNode.AppendChild(SiteRootNode);
                     //project 
-                    projFoler = portletListManagerSite + "&action=adduser";
-                    AddUserButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(projFoler) + "','Add user')");
+                    editorURL = portletListManagerSite + "&action=adduser";
+                    AddUserButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(editorURL) + "','Add user')");
                     //project 
                     portletListManagerSite = Request["siteURL"].ToString() +
                                 "?Page=" + Request["Page"].ToString() + "&Target=~/Component/PortletServiceProcess.aspx&Mode=html&Max=true&PortletName=4df32344-33f3-4a42-b677-a2c0033c84ac&Instance=0&Design=true";
-                    projFoler = portletListManagerSite + "&action=addrole";
-                    AddGroupButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(projFoler) + "','Add group')");
+                    editorURL = portletListManagerSite + "&action=addrole";
+                    AddGroupButton.Attributes.Add("onclick", "openEditor('" + HttpUtility.JavaScriptStringEncode(editorURL) + "','Add group')");
 
                     SaveOriginalTreeNodes();
                     #endregion
@@ -203,7 +203,7 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
         StringBuilder sb = new StringBuilder();
         /// List the all new node
         /// List the delete node
-        ASTreeView.ASTreeNodeHandlerDelegate dele = delegate(Geekees.Common.Controls.ASTreeViewNode node)
+        ASTreeView.ASTreeNodeHandlerDelegate checkModifiedNodesHandler = delegate(Geekees.Common.Controls.ASTreeViewNode node)
         {
             if (node.Equals(SiteTreeView.RootNode)) return;
             /// find the node equal to current node first.
@@ -215,18 +215,18 @@ public partial class CommonControl_DesignControl_UserListNavigator : System.Web.
                 if (node.ParentNode.NodeValue != found.ParentNode.NodeValue) sb.Append(string.Format("[PARENT CHANGED]Node's parent changed! Original Parent: {0}, New Parent: {1} <br />", found.NodeText + "|" + found.ParentNode.NodeText, node.ParentNode.NodeText));
             }
         };
-        SiteTreeView.TraverseTreeNode(SiteTreeView.RootNode, dele);
+        SiteTreeView.TraverseTreeNode(SiteTreeView.RootNode, checkModifiedNodesHandler);
 
         List<string> originalNodesKeys = new List<string>();
         foreach (string key in OriginalTreeNodes.Keys) originalNodesKeys.Add(key);
 
-        ASTreeView.ASTreeNodeHandlerDelegate dele2 = delegate(Geekees.Common.Controls.ASTreeViewNode node)
+        ASTreeView.ASTreeNodeHandlerDelegate checkDeletedNodesHandler = delegate(Geekees.Common.Controls.ASTreeViewNode node)
         {
             if (node.Equals(SiteTreeView.RootNode)) return;
             if (originalNodesKeys.Contains(node.NodeValue))
                 originalNodesKeys.Remove(node.NodeValue);
         };
-        SiteTreeView.TraverseTreeNode(SiteTreeView.RootNode, dele2);
+        SiteTreeView.TraverseTreeNode(SiteTreeView.RootNode, checkDeletedNodesHandler);
     }
 
     protected void SaveUserMap_Click(object sender, ImageClickEventArgs e)

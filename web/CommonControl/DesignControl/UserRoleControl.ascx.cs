@@ -44,7 +44,7 @@ public partial class CommonControl_DesignControl_UserRoleControl: System.Web.UI.
             uSiteKey = Request["siteKey"].ToString();
         }
 
-        siteURL = uSiteKey.ToString().Substring(0, uSiteKey.LastIndexOf("/") + 1);
+        siteURL = uSiteKey.Substring(0, uSiteKey.LastIndexOf("/") + 1);
         if (!IsPostBack)
         {
             BindRoleList();
@@ -58,8 +58,8 @@ public partial class CommonControl_DesignControl_UserRoleControl: System.Web.UI.
 
         for (int i = 0; i < UserRoleList.Items.Count; i++)
         {
-            XmlNode tmpNode = selectNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleList.Items[i].Value) + "]");
-            if (tmpNode != null)
+            XmlNode allowNode = selectNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleList.Items[i].Value) + "]");
+            if (allowNode != null)
             {
                 UserRoleList.Items[i].Selected = true;
             }
