@@ -128,7 +128,7 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
                     {
                         continue;
                     }
-                    System.Xml.XmlNode xn = packageDoc.SelectSingleNode("//package[@id='" + package.Id + "' and @version='" + package.Version.ToString() + "']");
+                    System.Xml.XmlNode packageConfigNode = packageDoc.SelectSingleNode("//package[@id='" + package.Id + "' and @version='" + package.Version.ToString() + "']");
 
 
                     tableString += "<tr style='border-bottom:1px solid #999999;'>";
@@ -142,7 +142,7 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
                     string buttonClass = "Install";
                     string buttonValue = "Install";
                     #region check status
-                    if (webClient.IsPackageInstalled(package) || xn != null)
+                    if (webClient.IsPackageInstalled(package) || packageConfigNode != null)
                     {
                         packageStatus = "Installed";
                         buttonClass = "RollbackEditor";
@@ -151,8 +151,8 @@ public partial class DesignControl_NuGetAdmin : System.Web.UI.UserControl
                     else
                     {
                         var local = webClient.GetInstalledPackage(package.Id);
-                        xn = packageDoc.SelectSingleNode("//package[@id='" + package.Id + "']");
-                        if ((local != null && package.Version != local.Version) || (xn != null && xn.Attributes["version"].Value != package.Version.ToString()))
+                        packageConfigNode = packageDoc.SelectSingleNode("//package[@id='" + package.Id + "']");
+                        if ((local != null && package.Version != local.Version) || (packageConfigNode != null && packageConfigNode.Attributes["version"].Value != package.Version.ToString()))
                         {
                             packageStatus = "New version";
                             buttonClass = "UpdateEditor";

@@ -17,7 +17,7 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
 {
 	private string _tabIndex="0";
 	private DataSet panelDS;
-	private string siteKey;
+	private string siteConfigPath;
     private string pageName;
 	public System.Web.UI.WebControls.Label SelectPanel;
     private HtmlGenericControl subMenu;
@@ -61,7 +61,7 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
 
         if (this.Page.Request["SiteKey"] != null && this.Page.Request["SiteKey"].ToString()!="")
         {
-            siteKey = Server.MapPath(this.Page.Request["SiteKey"].ToString());
+            siteConfigPath = Server.MapPath(this.Page.Request["SiteKey"].ToString());
         }
 
         if (this.Page.Request["SiteName"] != null && this.Page.Request["SiteName"].ToString() != "")
@@ -77,7 +77,7 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
         {
 
 
-            siteDoc.Load(siteKey); 
+            siteDoc.Load(siteConfigPath); 
 
             XmlNodeList menuNodeList=siteDoc.SelectNodes("//PageList/Page");
 
@@ -103,11 +103,11 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
 
             for (int i = 0; i < menuNodeList.Count; i++)
             {
-                HtmlGenericControl menuList= new HtmlGenericControl("li"); 
+                HtmlGenericControl menuItem= new HtmlGenericControl("li"); 
 
                 HyperLink uTab=new HyperLink(); 
 
-                menuList.Attributes.Add("class", "menuItem"); 
+                menuItem.Attributes.Add("class", "menuItem"); 
 
                 if (menuNodeList[i].Attributes.GetNamedItem("Visible").Value.ToString().ToLower() != "false" && menuNodeList[i].Attributes.GetNamedItem("Template").Value.ToString().ToLower() != "true")
                 {
@@ -137,16 +137,16 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
                     }
 
 
-                    menuList.Controls.Add(uTab);
-                    MenuContainer.Controls.Add(menuList);
+                    menuItem.Controls.Add(uTab);
+                    MenuContainer.Controls.Add(menuItem);
 
                     if (menuNodeList[i].Attributes.GetNamedItem("Name").Value == Request["Page"])
                     {                        
-                        menuList.Attributes.Add("class", "selectedItem"); 
+                        menuItem.Attributes.Add("class", "selectedItem"); 
                     }
                     else
                     {
-                        menuList.Attributes.Add("class", "menuItem"); 
+                        menuItem.Attributes.Add("class", "menuItem"); 
                     }
 
 
@@ -161,25 +161,25 @@ public class Navigation_MenuNavigation : System.Web.UI.UserControl
                         for (int j = 0; j < subNodeList.Count; j++)
                         {
                                                  
-                            string inputFullPath=siteKey;
+                            string inputFullPath=siteConfigPath;
 
-                            string strTarget=""; 
+                            string subMenuLink=""; 
 
                             if (subNodeList[j].Attributes.GetNamedItem("PageURL") == null
                                 || subNodeList[j].Attributes.GetNamedItem("PageURL").Value == "")
-                                strTarget = "<a href='" + HttpUtility.HtmlEncode(this.ResolveUrl("~/" + siteName + "/" + subNodeList[j].Attributes.GetNamedItem("Name").Value.ToString())) + "'";
+                                subMenuLink = "<a href='" + HttpUtility.HtmlEncode(this.ResolveUrl("~/" + siteName + "/" + subNodeList[j].Attributes.GetNamedItem("Name").Value.ToString())) + "'";
                             else
-                                strTarget = "<a href='" + HttpUtility.HtmlEncode(this.ResolveUrl("~/" + siteName + "/" + subNodeList[j].Attributes.GetNamedItem("PageURL").Value.ToString())) + "'";
+                                subMenuLink = "<a href='" + HttpUtility.HtmlEncode(this.ResolveUrl("~/" + siteName + "/" + subNodeList[j].Attributes.GetNamedItem("PageURL").Value.ToString())) + "'";
                             
                             if (Request["Page"] != null)
                                 pageName = Request["Page"].ToString();
 
                             if (pageName == subNodeList[j].Attributes.GetNamedItem("Name").Value.ToString())
-                                strTarget = strTarget + " class='TabSelected'>" + subNodeList[j].Attributes.GetNamedItem("Title").Value.ToString() + "</a>";
+                                subMenuLink = subMenuLink + " class='TabSelected'>" + subNodeList[j].Attributes.GetNamedItem("Title").Value.ToString() + "</a>";
                             else
-                                strTarget = strTarget + " class='TabA'>" + subNodeList[j].Attributes.GetNamedItem("Title").Value.ToString() + "</a>"; 
+                                subMenuLink = subMenuLink + " class='TabA'>" + subNodeList[j].Attributes.GetNamedItem("Title").Value.ToString() + "</a>"; 
 
-                            targetMenuList=targetMenuList + strTarget ;
+                            targetMenuList=targetMenuList + subMenuLink ;
                             if (j != (subNodeList.Count - 1))
                                 targetMenuList = targetMenuList + " &nbsp;&nbsp;| &nbsp;&nbsp;";
                             

@@ -120,8 +120,8 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                 portletFrom = "page";
 
                 if (UpdateCheckBox.Checked) {
-                    XmlNode tmp = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
-                    if(tmp==null){
+                    XmlNode sitePortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
+                    if(sitePortletNode==null){
                         XmlNode root = portletDoc.DocumentElement.SelectSingleNode("//PortletList");
                         string shareSiteConfigPath = root.Attributes["ShareListLink"].Value;
                         if (shareSiteConfigPath != "") {
@@ -143,9 +143,9 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
             if (saveResult.Text == okMsg)                
                 updatePortletPanel = true;            
           
-            XmlNode nnode = portletDoc.DocumentElement.SelectSingleNode("//Portlet");
-            if (nnode != null)
-                selectedPortletNode = nnode.CloneNode(false);
+            XmlNode firstPortletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet");
+            if (firstPortletNode != null)
+                selectedPortletNode = firstPortletNode.CloneNode(false);
             else {
                 selectedPortletNode = portletDoc.CreateNode(XmlNodeType.Element, "Portlet", "");
                 XmlAttribute xa = portletDoc.CreateAttribute("Type");
@@ -221,7 +221,7 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
     {
         bool save = true;
         try {
-            XmlNode note = selectedPortletNode;
+            XmlNode portletNode = selectedPortletNode;
             for (int i = 0; i < container.Rows.Count; i++) {    
                 string value = "";
                 string name = "";
@@ -247,16 +247,16 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                                 saveKey = ((TextBox)container.Rows[i].Cells[2].Controls[0]).Attributes["PropertyName"].ToString();
                             if (textAction == "saveText") {
                                 string baseLocationURL = "";
-                                if (SaveToFile(ref value, note, saveKey, fileType, ref baseLocationURL, ""))
+                                if (SaveToFile(ref value, portletNode, saveKey, fileType, ref baseLocationURL, ""))
                                     continue;
                             } else if (textAction == "saveMVCController") {
                                 PelsaTia.CommonHelper.AssemblyHelper.GenerateMVCArea(Context,siteName);
                                 string baseLocationURL = "";
                                 string controllerName = "";
-                                if (note.Attributes["ControllerName"] != null)
-                                    controllerName = note.Attributes["ControllerName"].Value;
-                                if (SaveToFile(ref value, note, saveKey, fileType, ref baseLocationURL, controllerName)) {
-                                    string cs_url = note.Attributes[saveKey].Value;
+                                if (portletNode.Attributes["ControllerName"] != null)
+                                    controllerName = portletNode.Attributes["ControllerName"].Value;
+                                if (SaveToFile(ref value, portletNode, saveKey, fileType, ref baseLocationURL, controllerName)) {
+                                    string cs_url = portletNode.Attributes[saveKey].Value;
                                     cs_url = cs_url.Substring(0, cs_url.LastIndexOf("/") + 1);
                                     string assemblyName = siteName + "Site_Controllers.dll";
                                     saveResult.Text = PelsaTia.CommonHelper.AssemblyHelper.GenerateBinAssembly(Context, cs_url, null, assemblyName);
@@ -266,14 +266,14 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                                 string baseLocationURL = "";
                                 string controllerName = "";
                                 string modelName = "";
-                                if (note.Attributes["ControllerName"] != null)
-                                    controllerName = note.Attributes["ControllerName"].Value;
+                                if (portletNode.Attributes["ControllerName"] != null)
+                                    controllerName = portletNode.Attributes["ControllerName"].Value;
                                 modelName = controllerName + "Model";
                                 string cs_url = Request["PreviewSiteKey"].ToString();
                                 baseLocationURL = cs_url.Substring(0, cs_url.LastIndexOf("/")) + "/Models/";
 
-                                if (SaveToFile(ref value, note, saveKey, fileType, ref baseLocationURL, modelName)) {
-                                    cs_url = note.Attributes[saveKey].Value;
+                                if (SaveToFile(ref value, portletNode, saveKey, fileType, ref baseLocationURL, modelName)) {
+                                    cs_url = portletNode.Attributes[saveKey].Value;
                                     cs_url = cs_url.Substring(0, cs_url.LastIndexOf("/") + 1);
                                     string assemblyName = siteName + "Site_Model.dll";
                                     saveResult.Text = PelsaTia.CommonHelper.AssemblyHelper.GenerateBinAssembly(Context, cs_url, null, assemblyName);
@@ -282,19 +282,19 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                             } else if (textAction == "saveMVCView") {
                                 string baseLocationURL = "";
                                 string controllerName = "";
-                                if (note.Attributes["ControllerName"] != null)
-                                    controllerName = note.Attributes["ControllerName"].Value;
+                                if (portletNode.Attributes["ControllerName"] != null)
+                                    controllerName = portletNode.Attributes["ControllerName"].Value;
 
                                 string cs_url = Request["PreviewSiteKey"].ToString();
                                 mvcViewLocation = cs_url.Substring(0, cs_url.LastIndexOf("/")) + "/Views/" + controllerName + "/";
-                                if (SaveToFile(ref value, note, saveKey, fileType, ref mvcViewLocation, mvcActionName))
+                                if (SaveToFile(ref value, portletNode, saveKey, fileType, ref mvcViewLocation, mvcActionName))
                                     continue;
                             } else if (textAction == "saveDataURL") {
-                                string dataURL = "/" + siteName + "/" + pageName + "/" + note.Attributes["Name"].Value + "/" + note.Attributes["Instance"].Value + "?Mode=data&Max=true";
-                                if (note.Attributes["Alias"] != null && note.Attributes["Alias"].Value != "")
-                                    dataURL = "/" + siteName + "/" + pageName + "/" + note.Attributes["Alias"].Value + "?Mode=data&Max=true";
-                                if (note.Attributes["DataType"] != null && note.Attributes["DataType"].Value != "") {
-                                    dataURL = dataURL + "&format=" + note.Attributes["DataType"].Value;
+                                string dataURL = "/" + siteName + "/" + pageName + "/" + portletNode.Attributes["Name"].Value + "/" + portletNode.Attributes["Instance"].Value + "?Mode=data&Max=true";
+                                if (portletNode.Attributes["Alias"] != null && portletNode.Attributes["Alias"].Value != "")
+                                    dataURL = "/" + siteName + "/" + pageName + "/" + portletNode.Attributes["Alias"].Value + "?Mode=data&Max=true";
+                                if (portletNode.Attributes["DataType"] != null && portletNode.Attributes["DataType"].Value != "") {
+                                    dataURL = dataURL + "&format=" + portletNode.Attributes["DataType"].Value;
                                 }
                                 value = dataURL;
                             }
@@ -324,55 +324,55 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                     saveResult.Text += "Please input value for " + name + "<br>";
                     save = false;
                 }
-                if (note.Attributes[propertyName] != null) {
-                    note.Attributes[propertyName].Value = value;
+                if (portletNode.Attributes[propertyName] != null) {
+                    portletNode.Attributes[propertyName].Value = value;
                 } else {
                     if (value.Trim() != "") {
-                        XmlAttribute xa = note.OwnerDocument.CreateAttribute(propertyName);
+                        XmlAttribute xa = portletNode.OwnerDocument.CreateAttribute(propertyName);
                         xa.Value = value;
-                        note.Attributes.Append(xa);
+                        portletNode.Attributes.Append(xa);
                     }
                 }
             }
             if (portletName == "_new") {
-                if (note.Attributes["Name"] == null || note.Attributes["Name"].Value.Trim() == "") {
+                if (portletNode.Attributes["Name"] == null || portletNode.Attributes["Name"].Value.Trim() == "") {
                     saveResult.Text = "Error:Please input portlet unique name ! ";
                     return;
-                } else if (portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(note.Attributes["Name"].Value) + "]") != null) {
+                } else if (portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletNode.Attributes["Name"].Value) + "]") != null) {
                     saveResult.Text = "Error:Please define unique name ! ";
                     save = false;
                 }
-                if (note.Attributes["Title"] == null || note.Attributes["Title"].Value.Trim() == "") {
+                if (portletNode.Attributes["Title"] == null || portletNode.Attributes["Title"].Value.Trim() == "") {
                     saveResult.Text = "Error:Please input portlet title ! ";
                     save = false;
                 }
-                if (note.Attributes["AllowDelete"] == null) {
-                    XmlAttribute xa = note.OwnerDocument.CreateAttribute("AllowDelete");
+                if (portletNode.Attributes["AllowDelete"] == null) {
+                    XmlAttribute xa = portletNode.OwnerDocument.CreateAttribute("AllowDelete");
                     xa.Value = "false";
-                    note.Attributes.Append(xa);
+                    portletNode.Attributes.Append(xa);
                 } else {
-                    note.Attributes["AllowDelete"].Value = "false";
+                    portletNode.Attributes["AllowDelete"].Value = "false";
                 }
-                if (note.Attributes["Category"] != null && note.Attributes["Category"].Value != "") {
+                if (portletNode.Attributes["Category"] != null && portletNode.Attributes["Category"].Value != "") {
                     
                         XmlNode oldNode=null;
                         XmlNodeList categoryList= portletDoc.DocumentElement.SelectNodes("//PortletList/Category");
                         for (int i = 0; i < categoryList.Count; i++)
                         {
-                            if (categoryList[i].Attributes["Name"].Value.ToLower() == note.Attributes["Category"].Value.ToLower())
+                            if (categoryList[i].Attributes["Name"].Value.ToLower() == portletNode.Attributes["Category"].Value.ToLower())
                             {
                                 oldNode = categoryList[i];
                                 break;
                             }
                         }
-                        if (oldNode != null) oldNode.AppendChild(note);
+                        if (oldNode != null) oldNode.AppendChild(portletNode);
                         else
                         {
-                            XmlNode cNode = portletDoc.DocumentElement.SelectSingleNode("//PortletList/Category");
-                            XmlNode dNode = cNode.CloneNode(false);
-                            dNode.Attributes["Name"].Value = note.Attributes["Category"].Value;
-                            dNode.AppendChild(note);
-                            portletDoc.DocumentElement.SelectSingleNode("//PortletList").AppendChild(dNode);
+                            XmlNode firstCategoryNode = portletDoc.DocumentElement.SelectSingleNode("//PortletList/Category");
+                            XmlNode newCategoryNode = firstCategoryNode.CloneNode(false);
+                            newCategoryNode.Attributes["Name"].Value = portletNode.Attributes["Category"].Value;
+                            newCategoryNode.AppendChild(portletNode);
+                            portletDoc.DocumentElement.SelectSingleNode("//PortletList").AppendChild(newCategoryNode);
                         }
                    
                     updatePortletPanel = true;
@@ -380,55 +380,55 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                     saveResult.Text = "Error:Please define category " ;
                     return;
                 }
-                if (note.Attributes["CreateDate"] == null) {
-                    XmlAttribute xa = note.OwnerDocument.CreateAttribute("CreateDate");
+                if (portletNode.Attributes["CreateDate"] == null) {
+                    XmlAttribute xa = portletNode.OwnerDocument.CreateAttribute("CreateDate");
                     xa.Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
-                    note.Attributes.Append(xa);
+                    portletNode.Attributes.Append(xa);
                 } else {
-                    note.Attributes["CreateDate"].Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+                    portletNode.Attributes["CreateDate"].Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
                 }
 
             } else {
-                if (pagePortletNode == null && note.Attributes["Category"] != null && note.Attributes["Category"].Value != "") {
-                    XmlNode oldNode = portletDoc.DocumentElement.SelectSingleNode("//PortletList/Category[@Name=" + SiteUserHelper.XPathLiteral(note.Attributes["Category"].Value) + "]");
-                    if (oldNode != null && note.Attributes["Category"].Value == oldNode.Attributes["Name"].Value)
+                if (pagePortletNode == null && portletNode.Attributes["Category"] != null && portletNode.Attributes["Category"].Value != "") {
+                    XmlNode oldNode = portletDoc.DocumentElement.SelectSingleNode("//PortletList/Category[@Name=" + SiteUserHelper.XPathLiteral(portletNode.Attributes["Category"].Value) + "]");
+                    if (oldNode != null && portletNode.Attributes["Category"].Value == oldNode.Attributes["Name"].Value)
                     {
-                        oldNode.AppendChild(note);
+                        oldNode.AppendChild(portletNode);
                     }
                     else
                     {
-                        XmlNode cNode = portletDoc.DocumentElement.SelectSingleNode("//PortletList");
-                        XmlNode dNode = cNode.SelectSingleNode("Category").CloneNode(false);
-                        dNode.Attributes["Name"].Value = note.Attributes["Category"].Value;
-                        dNode.AppendChild(note);
-                        cNode.AppendChild(dNode);
+                        XmlNode portletListNode = portletDoc.DocumentElement.SelectSingleNode("//PortletList");
+                        XmlNode newCategoryNode = portletListNode.SelectSingleNode("Category").CloneNode(false);
+                        newCategoryNode.Attributes["Name"].Value = portletNode.Attributes["Category"].Value;
+                        newCategoryNode.AppendChild(portletNode);
+                        portletListNode.AppendChild(newCategoryNode);
                     }
                 }
-                if (note.Attributes["UpdateDate"] == null) {
-                    XmlAttribute xa = note.OwnerDocument.CreateAttribute("UpdateDate");
+                if (portletNode.Attributes["UpdateDate"] == null) {
+                    XmlAttribute xa = portletNode.OwnerDocument.CreateAttribute("UpdateDate");
                     xa.Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
-                    note.Attributes.Append(xa);
+                    portletNode.Attributes.Append(xa);
                 } else {
-                    note.Attributes["UpdateDate"].Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+                    portletNode.Attributes["UpdateDate"].Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
                 }
                 updatePortletPanel = true;
             }
             if (!save)
                 return;
-            string OldIconURL = note.Attributes["IconURL"] != null ? note.Attributes["IconURL"].Value : "";
+            string OldIconURL = portletNode.Attributes["IconURL"] != null ? portletNode.Attributes["IconURL"].Value : "";
             if (portletFrom == "site") {
-                PageHelper.CreateAttribute(portletDoc, note, "BKIconURL", OldIconURL);
-                PageHelper.CreateAttribute(portletDoc, note, "Status", "Edited");
-                PageHelper.CreateAttribute(portletDoc, note, "IconURL", "~/Images/Pencil.png");
+                PageHelper.CreateAttribute(portletDoc, portletNode, "BKIconURL", OldIconURL);
+                PageHelper.CreateAttribute(portletDoc, portletNode, "Status", "Edited");
+                PageHelper.CreateAttribute(portletDoc, portletNode, "IconURL", "~/Images/Pencil.png");
 
                 if (Request["PortletFrom"] != null) {
                     portletFrom = Request["PortletFrom"].ToString();
                 }
                 portletDoc.Save(configPath);
             } else {
-                PageHelper.CreateAttribute(pageDoc, note, "BKIconURL", OldIconURL);
-                PageHelper.CreateAttribute(pageDoc, note, "Status", "Edited");
-                PageHelper.CreateAttribute(pageDoc, note, "IconURL", "~/Images/Pencil.png");
+                PageHelper.CreateAttribute(pageDoc, portletNode, "BKIconURL", OldIconURL);
+                PageHelper.CreateAttribute(pageDoc, portletNode, "Status", "Edited");
+                PageHelper.CreateAttribute(pageDoc, portletNode, "IconURL", "~/Images/Pencil.png");
 
                 pageDoc.Save(pagePath);
 
@@ -445,12 +445,12 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
 
                 if (UpdateCheckBox.Checked) {
                     XmlNode updateNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
-                    for (int i = 0; i < note.Attributes.Count; i++) {
-                        if (updateNode.Attributes[note.Attributes[i].Name] != null)
-                            updateNode.Attributes[note.Attributes[i].Name].Value = note.Attributes[i].Value;
+                    for (int i = 0; i < portletNode.Attributes.Count; i++) {
+                        if (updateNode.Attributes[portletNode.Attributes[i].Name] != null)
+                            updateNode.Attributes[portletNode.Attributes[i].Name].Value = portletNode.Attributes[i].Value;
                         else {
-                            XmlAttribute xa = portletDoc.CreateAttribute(note.Attributes[i].Name);
-                            xa.Value = note.Attributes[i].Value;
+                            XmlAttribute xa = portletDoc.CreateAttribute(portletNode.Attributes[i].Name);
+                            xa.Value = portletNode.Attributes[i].Value;
                             updateNode.Attributes.Append(xa);
                         }
 
@@ -480,13 +480,13 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
         try {
             Random random = new Random();
             string locationToSave = "";
-            string saveURL = "";
+            string baseFileName = "";
             string saveLocationURL = "";
-            string savedFileURL = "";
+            string savedFileName = "";
 
             string siteConfigPath = Request["PreviewSiteKey"].ToString();
 
-            string ToPublishNodeURL = "FileBlockURL";
+            string fileAttributeName = "FileBlockURL";
             //folder location in this application
             if (baseLocationURL.Trim() == "") {
                 saveLocationURL = siteConfigPath.Substring(0, siteConfigPath.LastIndexOf("/")) + defaultLocation;
@@ -499,54 +499,54 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
             if (saveLocationURL.Substring(0, 1) == "/")
                 saveLocationURL = "~" + saveLocationURL;
             if (defaultFileName == "" && selectedPortletNode.Attributes["ActionName"] != null && selectedPortletNode.Attributes["ActionName"].Value != "") {
-                saveURL = selectedPortletNode.Attributes["ActionName"].Value;
+                baseFileName = selectedPortletNode.Attributes["ActionName"].Value;
             } else if (defaultFileName == "" && selectedPortletNode.Attributes["Instance"] != null && selectedPortletNode.Attributes["Instance"].Value != "") {
-                saveURL = pageName+"_"+propertyName+"_"+selectedPortletNode.Attributes["Instance"].Value;
+                baseFileName = pageName+"_"+propertyName+"_"+selectedPortletNode.Attributes["Instance"].Value;
             } else if (defaultFileName.Trim() != "") {
-                saveURL = defaultFileName;
+                baseFileName = defaultFileName;
             } else {
                 locationToSave = siteConfigPath.Substring(0, siteConfigPath.LastIndexOf("/")) + defaultLocation;
-                saveURL = "Common_" + propertyName + "_"+random.Next();
+                baseFileName = "Common_" + propertyName + "_"+random.Next();
             }
 
-            string userSetFileType = "";
+            string rowPropertyName = "";
             string saveContentToFileValue = "";
 
             for (int n = 0; n < container.Rows.Count; n++) {
-                userSetFileType = container.Rows[n].Cells[0].Attributes["PropertyName"];
-                if (userSetFileType.ToLower() == "savetofile") {
+                rowPropertyName = container.Rows[n].Cells[0].Attributes["PropertyName"];
+                if (rowPropertyName.ToLower() == "savetofile") {
                     saveContentToFileValue = ((DropDownList)container.Rows[n].Cells[2].Controls[0]).SelectedValue;
                     if (saveContentToFileValue == "true") {
                         saveContentToFile = true;
                         if (!content.StartsWith("http") && !content.StartsWith("/") && !content.StartsWith("~/")) {
                             if (!fileType.Contains(".") && !fileType.StartsWith("=")) {
-                                savedFileURL = saveURL + "." + fileType;
+                                savedFileName = baseFileName + "." + fileType;
                             } else if (!fileType.Contains(".") && fileType.StartsWith("=")) {
                                 string refFileType = fileType.Substring(1);
                                 if (selectedPortletNode.Attributes[refFileType] != null && selectedPortletNode.Attributes[refFileType].Value != "") {
                                     fileType = selectedPortletNode.Attributes[refFileType].Value;
-                                    savedFileURL = saveURL + fileType;
+                                    savedFileName = baseFileName + fileType;
                                 } else {
                                     saveResult.Text += "Please select value for " + refFileType + "<br>";
                                     return false;
                                 }
                             } else if (fileType.Contains(".")) {
-                                savedFileURL = saveURL + fileType;
+                                savedFileName = baseFileName + fileType;
                             }
                             break;
                         } else {
-                            savedFileURL = content.Substring(content.LastIndexOf("/") + 1);
+                            savedFileName = content.Substring(content.LastIndexOf("/") + 1);
                         }
                     }else {
                         saveContentToFile = false;
                         try{
                         if (content.Contains("PortletConfig")) {
-                            string CSPath = SecurityHelper.MapPathInside(content, siteConfigPath.Substring(0, siteConfigPath.LastIndexOf("/") + 1));
-                            if (System.IO.File.Exists(CSPath))
+                            string contentFilePath = SecurityHelper.MapPathInside(content, siteConfigPath.Substring(0, siteConfigPath.LastIndexOf("/") + 1));
+                            if (System.IO.File.Exists(contentFilePath))
                             {
-                                content = System.IO.File.ReadAllText(CSPath);
+                                content = System.IO.File.ReadAllText(contentFilePath);
                             }
-                            System.IO.File.Delete(CSPath);
+                            System.IO.File.Delete(contentFilePath);
                         }
                         }catch(Exception ex){
                         }
@@ -556,22 +556,22 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
 
             }
 
-            if (savedFileURL.Trim() == "") {
+            if (savedFileName.Trim() == "") {
                 saveResult.Text += "filename can not be empty<br>";
                 return false;
             }
 
-            saveLocationURL = GetContentDirectory(saveLocationURL, savedFileURL) + savedFileURL;
-            string saveToURL = Server.MapPath(saveLocationURL);
+            saveLocationURL = GetContentDirectory(saveLocationURL, savedFileName) + savedFileName;
+            string saveToPath = Server.MapPath(saveLocationURL);
 
-            bool locationPropertyValue = false;
+            bool propertyFileExists = false;
             if (selectedPortletNode.Attributes[propertyName] != null
                 && (selectedPortletNode.Attributes[propertyName].Value.Trim() != "")) {
                 try {
                     string fullURL = selectedPortletNode.Attributes[propertyName].Value;
                     if (System.IO.File.Exists(Server.MapPath(fullURL))) {
-                        saveToURL = Server.MapPath(fullURL);
-                        locationPropertyValue = true;
+                        saveToPath = Server.MapPath(fullURL);
+                        propertyFileExists = true;
                     }
                 } catch (Exception ex) {
                 }
@@ -580,9 +580,9 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
             //save content to local file and set content=offset; in xml file
             if (content.Trim() != "") {
 
-                if (!locationPropertyValue && !content.StartsWith("http") && !content.EndsWith(saveURL)) {
+                if (!propertyFileExists && !content.StartsWith("http") && !content.EndsWith(baseFileName)) {
 
-                    System.IO.FileStream fs = new System.IO.FileStream(saveToURL, System.IO.FileMode.Create);
+                    System.IO.FileStream fs = new System.IO.FileStream(saveToPath, System.IO.FileMode.Create);
                     System.IO.StreamWriter writer = new System.IO.StreamWriter(fs);
                     writer.Write(content);
                     writer.Close();
@@ -595,15 +595,15 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                         portletNode.Attributes.Append(xa);
                     }
 
-                    ToPublishNodeURL = "FileTimeStamp";
-                    if (portletNode.Attributes[ToPublishNodeURL] != null) {
-                        portletNode.Attributes[ToPublishNodeURL].Value = System.DateTime.Now.ToShortDateString() + " " + System.DateTime.Now.ToShortTimeString();
+                    fileAttributeName = "FileTimeStamp";
+                    if (portletNode.Attributes[fileAttributeName] != null) {
+                        portletNode.Attributes[fileAttributeName].Value = System.DateTime.Now.ToShortDateString() + " " + System.DateTime.Now.ToShortTimeString();
                     } else {
-                        XmlAttribute xa = portletNode.OwnerDocument.CreateAttribute(ToPublishNodeURL);
+                        XmlAttribute xa = portletNode.OwnerDocument.CreateAttribute(fileAttributeName);
                         xa.Value = System.DateTime.Now.ToShortDateString() + " " + System.DateTime.Now.ToShortTimeString();
                         portletNode.Attributes.Append(xa);
                     }
-                    baseLocationURL = saveToURL;
+                    baseLocationURL = saveToPath;
                     RecordFileChange(saveLocationURL);
                 } else {
                     return false;
@@ -611,14 +611,14 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
             } else {
                 //remove saved file
 
-                if (System.IO.File.Exists(saveToURL))
-                    System.IO.File.Delete(saveToURL);
+                if (System.IO.File.Exists(saveToPath))
+                    System.IO.File.Delete(saveToPath);
 
                 if (portletNode.Attributes[propertyName] != null) {
                     portletNode.Attributes[propertyName].Value = "";
                 }
-                if (portletNode.Attributes[ToPublishNodeURL] != null) {
-                    portletNode.Attributes[ToPublishNodeURL].Value = "";
+                if (portletNode.Attributes[fileAttributeName] != null) {
+                    portletNode.Attributes[fileAttributeName].Value = "";
                 }
             }
 
@@ -648,39 +648,39 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
         string saveLocation = configPath.Substring(0, configPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
         string SaveToURL = siteConfigPath.Substring(0, siteConfigPath.LastIndexOf("/")) + defaultLocation;
-        string tmpDirLocation = "";
-        string tmpDir = "";
+        string uploadDirPath = "";
+        string uploadDirURL = "";
 
         try {
             fileName = fileName.Substring(fileName.LastIndexOf("\\") + 1);
             //check uploaded file type
-            bool typeLimitation = false;
+            bool typeAllowed = false;
             if (uploadedFile.Attributes["ExtType"] != "") {
                 string[] fileType = uploadedFile.Attributes["ExtType"].Split(new char[] { '|' });
                 for (int i = 0; i < fileType.Length; i++) {
                     string type = fileType[i];
                     if (fileName.ToLower().EndsWith(type.ToLower()) && type.Trim() != "") {
-                        typeLimitation = true;
-                        tmpDir = GetContentDirectory(SaveToURL, fileName);
-                        tmpDirLocation = Server.MapPath(tmpDir);
-                        if (tmpDirLocation == "") return fileLocation;
+                        typeAllowed = true;
+                        uploadDirURL = GetContentDirectory(SaveToURL, fileName);
+                        uploadDirPath = Server.MapPath(uploadDirURL);
+                        if (uploadDirPath == "") return fileLocation;
                         break;
                     }
                 }
             } else {
-                typeLimitation = true;
-                tmpDir = GetContentDirectory(SaveToURL, fileName);
-                tmpDirLocation = Server.MapPath(tmpDir);
+                typeAllowed = true;
+                uploadDirURL = GetContentDirectory(SaveToURL, fileName);
+                uploadDirPath = Server.MapPath(uploadDirURL);
             }
 
-            if (uploadedFile.FileName != null && uploadedFile.FileName != "" && !typeLimitation) {
+            if (uploadedFile.FileName != null && uploadedFile.FileName != "" && !typeAllowed) {
                 okMsg = "Error:file type are not supported for this attribute!";
                 return fileLocation;
             }
             if (uploadedFile.FileName == null || uploadedFile.FileName == "")
                 return fileLocation;
-            uploadedFile.SaveAs(tmpDirLocation + fileName);
-            fileLocation = tmpDir + fileName;
+            uploadedFile.SaveAs(uploadDirPath + fileName);
+            fileLocation = uploadDirURL + fileName;
 
         } catch (Exception ex) {
             saveResult.Text = "Error:" + ex.Message;
@@ -720,9 +720,9 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
                 toPublishNode.Attributes["Name"].Value = propertyName;
 
             if (toPublishNode.Attributes["URL"] == null) {
-                XmlAttribute Name = portletDoc.CreateAttribute("URL");
-                Name.Value = URLValue;
-                toPublishNode.Attributes.Append(Name);
+                XmlAttribute urlAttribute = portletDoc.CreateAttribute("URL");
+                urlAttribute.Value = URLValue;
+                toPublishNode.Attributes.Append(urlAttribute);
             } else {
                 toPublishNode.Attributes["URL"].Value = URLValue;
             }
@@ -751,14 +751,14 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
     protected void RemoveButton_Click(object sender, System.EventArgs e)
     {
         try {
-            XmlNode note = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
-            if (note != null) {
-                note.ParentNode.RemoveChild(note);
+            XmlNode portletNode = portletDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
+            if (portletNode != null) {
+                portletNode.ParentNode.RemoveChild(portletNode);
                 portletDoc.Save(configPath);
             } else {
-                note = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
-                if (note != null) {
-                    note.ParentNode.RemoveChild(note);
+                portletNode = pageDoc.DocumentElement.SelectSingleNode("//Portlet[@Name=" + SiteUserHelper.XPathLiteral(portletName) + "]");
+                if (portletNode != null) {
+                    portletNode.ParentNode.RemoveChild(portletNode);
                 }
                 pageDoc.Save(pagePath);
             }
@@ -819,14 +819,14 @@ public class Design_EditPortletAttributes : System.Web.UI.UserControl
         } else {
             folderLocationURL = defaultURL;
         }
-        string savedFileURL = Server.MapPath(folderLocationURL);
+        string folderPath = Server.MapPath(folderLocationURL);
 
-        if (!System.IO.Directory.Exists(savedFileURL)) {
+        if (!System.IO.Directory.Exists(folderPath)) {
             try {
-                System.IO.Directory.CreateDirectory(savedFileURL);
+                System.IO.Directory.CreateDirectory(folderPath);
             } catch (Exception ex) {
                 this.saveResult.Text = "Error:" + ex.Message + "<br>" + configPath;
-                savedFileURL = "";
+                folderPath = "";
             }
         }
         return folderLocationURL;

@@ -276,10 +276,10 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
         {
             XmlDocument previewSite = new XmlDocument();
             previewSite.Load(CommonHelper.SecurityHelper.MapPathInside(this.previewSiteURL, SyririoGlobal.sitesTopURL));
-            XmlNode res = previewSite.SelectSingleNode("//Resource[@URL='AdminMenu.ascx']");
-            if (res != null)
+            XmlNode resourceNode = previewSite.SelectSingleNode("//Resource[@URL='AdminMenu.ascx']");
+            if (resourceNode != null)
             {
-                XmlNode allowNode = res.SelectSingleNode("Allow[@Name=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(this.userRole) + "]");
+                XmlNode allowNode = resourceNode.SelectSingleNode("Allow[@Name=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(this.userRole) + "]");
                 if (allowNode != null) result = true;
             }
         }
@@ -343,15 +343,15 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
 
         String UserID = CommonHelper.SiteUserHelper.GetUserID(this.Context);
 
-        string kSiteConfigPathAndFile = CommonHelper.SecurityHelper.MapPathInside(previewSiteURL, SyririoGlobal.sitesTopURL);
+        string previewSiteConfigPathAndFile = CommonHelper.SecurityHelper.MapPathInside(previewSiteURL, SyririoGlobal.sitesTopURL);
         string prodSiteConfigPathAndFile = Server.MapPath(prodSiteURL);
 
 
         try
         {
-            if (!System.IO.File.Exists(kSiteConfigPathAndFile))
+            if (!System.IO.File.Exists(previewSiteConfigPathAndFile))
             {
-                CommonHelper.SitePublishHelper.CopyPortletFile(prodSiteConfigPathAndFile, kSiteConfigPathAndFile, siteName, previewSiteName);
+                CommonHelper.SitePublishHelper.CopyPortletFile(prodSiteConfigPathAndFile, previewSiteConfigPathAndFile, siteName, previewSiteName);
             }
 
         }
@@ -362,7 +362,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
         try
         {
             XmlDocument siteDoc = new XmlDocument();
-            siteDoc.Load(kSiteConfigPathAndFile);
+            siteDoc.Load(previewSiteConfigPathAndFile);
 
             XmlNode siteNode = siteDoc.SelectSingleNode("//Site");
 
@@ -370,18 +370,18 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
             if (user == null) return;
 
             //find default login mode
-            XmlAttribute loginAttr = user.Attributes["DefaultEditorMode"];
+            XmlAttribute defaultEditModeAttr = user.Attributes["DefaultEditorMode"];
 
-            if (loginAttr != null && loginAttr.Value.Trim() != "")
+            if (defaultEditModeAttr != null && defaultEditModeAttr.Value.Trim() != "")
             {
                 ListItem defaultItem = EditMode.Items[0];
                 String defaultTextValue = "";
 
-                //get text based on loginAttr
+                //get text based on defaultEditModeAttr
 
                 for (int i = 1; i < EditMode.Items.Count; i++)
                 {
-                    if (EditMode.Items[i].Value == loginAttr.Value) defaultTextValue = EditMode.Items[i].Text;
+                    if (EditMode.Items[i].Value == defaultEditModeAttr.Value) defaultTextValue = EditMode.Items[i].Text;
                 }
 
                 //clear all and add only default item
@@ -391,7 +391,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
 
                 ListItem adminItem = new ListItem();
                 adminItem.Text = defaultTextValue;
-                adminItem.Value = loginAttr.Value;
+                adminItem.Value = defaultEditModeAttr.Value;
 
                 EditMode.Items.Add(adminItem);
             }
@@ -418,23 +418,23 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
             {
                 if (user.Attributes["Active"].Value.ToLower() == "true")
                 {
-                    String xmlProcess = "";
+                    String userAdminURL = "";
                     if (Request.ApplicationPath != "/")
                     {
-                        xmlProcess = "" + Request.ApplicationPath + "/" + siteName + "?Page=" + Request["Page"].ToString() +
+                        userAdminURL = "" + Request.ApplicationPath + "/" + siteName + "?Page=" + Request["Page"].ToString() +
                                                                         "&Target=~/Component/PortletServiceProcess.aspx" +
                                                                         "&Mode=html&Max=true&PortletName=5842ec35-6f01-4083-aa8c-66bff5ea8462" +
                                                                         "&Instance=0&Design=true";
                     }
                     else
                     {
-                        xmlProcess = @"/" + siteName + "?Page=" + Request["Page"].ToString() +
+                        userAdminURL = @"/" + siteName + "?Page=" + Request["Page"].ToString() +
                                                                         "&Target=~/Component/PortletServiceProcess.aspx" +
                                                                         "&Mode=html&Max=true&PortletName=5842ec35-6f01-4083-aa8c-66bff5ea8462" +
                                                                         "&Instance=0&Design=true";
                     }
 
-                    String newURL = xmlProcess + "&action=edituser&login=" + user.Attributes["Login"].Value;
+                    String newURL = userAdminURL + "&action=edituser&login=" + user.Attributes["Login"].Value;
                     javascript = "return openEditor('" + HttpUtility.JavaScriptStringEncode(newURL) + "','Edit User');return false;";
                     ProfileButton.Attributes.Add("onclick", javascript);
                 }
@@ -466,8 +466,8 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
                     actionURL = "~/" + Request["SiteName"].ToString() + "/" + pagekey + "?Preview=true&EditAdmin=true&EditMode=" + Request["action"].ToString() + "&action=" + Request["action"].ToString();
                 }
                 actionURL = this.ResolveUrl(actionURL);
-                String newURL = "window.location.href='" + HttpUtility.JavaScriptStringEncode(actionURL) + "';return false;";
-                EditButton.OnClientClick = newURL;
+                String editScript = "window.location.href='" + HttpUtility.JavaScriptStringEncode(actionURL) + "';return false;";
+                EditButton.OnClientClick = editScript;
 
 
                 //decide to enbled or disable button
@@ -505,14 +505,14 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
     {
         if (Request["OrderList"] != null)
         {
-            String xmlstring = Request["OrderList"].ToString();
-            if (xmlstring.Trim() != "")
+            String orderList = Request["OrderList"].ToString();
+            if (orderList.Trim() != "")
             {
                 this.PortalControlPanel.WebPage = this.Page;
                 this.PortalControlPanel.SiteConfigurePath = Server.MapPath(Request["PreviewSiteKey"].ToString());
                 this.PortalControlPanel.PortletConfigurePath = Server.MapPath(Request["PreviewViewConfig"].ToString());
 
-                this.PortalControlPanel.SavePortletLayout(xmlstring);
+                this.PortalControlPanel.SavePortletLayout(orderList);
             }
         }
     }
@@ -594,30 +594,30 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
     private void SavePortletPosition()
     {
 
-        String xmlstring = "";
+        String positionList = "";
         if (Request["PortletPositionList"] != null && Request["PortletPositionList"].ToString() != "")
-            xmlstring = Request["PortletPositionList"].ToString();
+            positionList = Request["PortletPositionList"].ToString();
         else return;
 
 
-        XmlDocument newDoc = new XmlDocument();
+        XmlDocument previewPageDoc = new XmlDocument();
 
-        newDoc.Load(CommonHelper.SecurityHelper.MapPathInside(previewURL, SyririoGlobal.sitesTopURL));
+        previewPageDoc.Load(CommonHelper.SecurityHelper.MapPathInside(previewURL, SyririoGlobal.sitesTopURL));
 
         //split by '^'
-        String[] listportlet = xmlstring.Split('^');
+        String[] portletPositions = positionList.Split('^');
 
-        for (int i = 0; i < listportlet.Length; i++)
+        for (int i = 0; i < portletPositions.Length; i++)
         {
-            String partxml = listportlet[i];
+            String portletPosition = portletPositions[i];
             String portletname = "";
             String instance = "";
 
-            String[] partinfo = partxml.Split('~');
-            portletname = partinfo[0].Split('#')[0].ToString();
-            instance = partinfo[0].Split('#')[1].ToString();
+            String[] partinfo = portletPosition.Split('~');
+            portletname = partinfo[0].Split('#')[0];
+            instance = partinfo[0].Split('#')[1];
 
-            XmlNode node = newDoc.SelectSingleNode("//Portlet[@Name=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(portletname) + " and @Instance=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(instance) + "]");
+            XmlNode node = previewPageDoc.SelectSingleNode("//Portlet[@Name=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(portletname) + " and @Instance=" + PelsaTia.CommonHelper.SiteUserHelper.XPathLiteral(instance) + "]");
 
             if (node != null)
             {
@@ -646,7 +646,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
                     }
                     else
                     {
-                        XmlAttribute attr = newDoc.CreateAttribute("Left");
+                        XmlAttribute attr = previewPageDoc.CreateAttribute("Left");
                         attr.Value = posLeft;
                         node.Attributes.Append(attr);
                     }
@@ -667,7 +667,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
                     }
                     else
                     {
-                        XmlAttribute attr = newDoc.CreateAttribute("Top");
+                        XmlAttribute attr = previewPageDoc.CreateAttribute("Top");
                         attr.Value = posTop;
                         node.Attributes.Append(attr);
                     }
@@ -689,7 +689,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
                         if (node.Attributes["Width"] != null) node.Attributes["Width"].Value = posWidth;
                         else
                         {
-                            XmlAttribute attr = newDoc.CreateAttribute("Width");
+                            XmlAttribute attr = previewPageDoc.CreateAttribute("Width");
                             attr.Value = posWidth;
                             node.Attributes.Append(attr);
                         }
@@ -712,7 +712,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
                         if (node.Attributes["Height"] != null) node.Attributes["Height"].Value = posHeight;
                         else
                         {
-                            XmlAttribute attr = newDoc.CreateAttribute("Height");
+                            XmlAttribute attr = previewPageDoc.CreateAttribute("Height");
                             attr.Value = posHeight;
                             node.Attributes.Append(attr);
                         }
@@ -723,7 +723,7 @@ public partial class SiteAdminMenu : System.Web.UI.UserControl
 
         }
 
-        newDoc.Save(CommonHelper.SecurityHelper.MapPathInside(previewURL, SyririoGlobal.sitesTopURL));
+        previewPageDoc.Save(CommonHelper.SecurityHelper.MapPathInside(previewURL, SyririoGlobal.sitesTopURL));
     }
 
     private void LoadSharedPortletList(XmlDocument portletDoc)

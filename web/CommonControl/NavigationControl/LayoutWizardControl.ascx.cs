@@ -54,7 +54,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
         }
         SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL); // the site key stays inside the sites folder
 
-        siteURL=uSiteKey.ToString().Substring(0,uSiteKey.LastIndexOf("/")+1);
+        siteURL=uSiteKey.Substring(0,uSiteKey.LastIndexOf("/")+1);
         themeTopURL = siteURL + "LayoutTemplate/";
 
         //page jus load first 
@@ -74,8 +74,8 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
 
     private void BindForm()
     {
-        XmlDocument layoutDoc = new XmlDocument();
-        layoutDoc.Load(Server.MapPath(uSiteKey));
+        XmlDocument siteDoc = new XmlDocument();
+        siteDoc.Load(Server.MapPath(uSiteKey));
 
         string layoutName="";
         if (Request["LayoutName"] != null)
@@ -83,7 +83,7 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
         else
             return; 
 
-        XmlNode LayoutNode = layoutDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(layoutName) + "]");
+        XmlNode LayoutNode = siteDoc.DocumentElement.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(layoutName) + "]");
 
         if (LayoutNode != null)
         {
@@ -239,10 +239,10 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
                    string layoutURL = ""; 
 
                     string layoutDirURL=themeTopURL+ LayoutName.Text.Trim() + "/" ;
-                    string layoutDirKey=SecurityHelper.MapPathInside(layoutDirURL, themeTopURL);
-                    if (!Directory.Exists(layoutDirKey))
+                    string layoutDirPath=SecurityHelper.MapPathInside(layoutDirURL, themeTopURL);
+                    if (!Directory.Exists(layoutDirPath))
                     {
-                        Directory.CreateDirectory(layoutDirKey);
+                        Directory.CreateDirectory(layoutDirPath);
                     }
 
                     layoutURL = layoutDirURL + LayoutName.Text.Trim() + ".ascx";
@@ -269,10 +269,10 @@ public class CommonControl_NavigationControl_LayoutWizardControl : System.Web.UI
                     themeNode.ParentNode.AppendChild(layoutNode);
 
 
-                    string targetKey = SecurityHelper.MapPathInside(layoutURL, themeTopURL);
+                    string targetPath = SecurityHelper.MapPathInside(layoutURL, themeTopURL);
 
 
-                    File.Copy(Server.MapPath(themeNode.Attributes["URL"].Value), targetKey);
+                    File.Copy(Server.MapPath(themeNode.Attributes["URL"].Value), targetPath);
                     xmlDoc.Save(Server.MapPath(uSiteKey));
 
                     string redirctPageURL=redirectURL.Substring(0,redirectURL.LastIndexOf("?")) + "?Page=" + uPageName + "&Preview=true&EditAdmin=true&EditMode=customize&action=customize";  

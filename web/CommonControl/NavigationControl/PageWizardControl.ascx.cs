@@ -66,7 +66,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
     public string portalRoot = ConfigurationManager.AppSettings["SitesRootURL"].ToString();
     public string defaultLayoutConfig = "";
     private string pageTemplateURL = "PageTemplate/";
-    private string siteTemplateURL = "~/PageTemplate/";
+    private string sharedTemplateURL = "~/PageTemplate/";
 
     protected DefaultProfile Profile
     {
@@ -86,7 +86,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         {
             uSiteKey = Request["PreviewSiteKey"].ToString();
             SecurityHelper.MapPathInside(uSiteKey, SyririoGlobal.sitesTopURL); // the site key stays inside the sites folder
-            siteURL = uSiteKey.ToString().Substring(0, uSiteKey.LastIndexOf("/") + 1);
+            siteURL = uSiteKey.Substring(0, uSiteKey.LastIndexOf("/") + 1);
         }
 
         if (Request["TargetPage"] != null && Request["TargetPage"].ToString() != "")
@@ -178,11 +178,11 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
 
                 string redirectPage;
                 redirectURL = redirectPage = "~/" + Request["SiteName"].ToString() + "/" + uPageName;
-                string timeNow = redirectPage;
-                timeNow = this.ResolveUrl(timeNow);
-                string str_url1 = Request["SiteURL"].ToString() + "?Target=/Component/SelectFromPage.aspx&SiteTopURL=" + this.Page.Request["SiteRootURL"].ToString() + "&SelectedPropertyValue=" + timeNow + "&Browser=&ID=" + copyPageFrom.ClientID + "&Opener=Editorframe";
-                string str_script1 = "openFrameDialogue('Select Page','" + HttpUtility.JavaScriptStringEncode(str_url1) + "','','');";
-                CopyImage.Attributes.Add("onclick", str_script1);
+                string newPageURL = redirectPage;
+                newPageURL = this.ResolveUrl(newPageURL);
+                string selectPageURL = Request["SiteURL"].ToString() + "?Target=/Component/SelectFromPage.aspx&SiteTopURL=" + this.Page.Request["SiteRootURL"].ToString() + "&SelectedPropertyValue=" + newPageURL + "&Browser=&ID=" + copyPageFrom.ClientID + "&Opener=Editorframe";
+                string selectPageScript = "openFrameDialogue('Select Page','" + HttpUtility.JavaScriptStringEncode(selectPageURL) + "','','');";
+                CopyImage.Attributes.Add("onclick", selectPageScript);
 
 
             }
@@ -191,7 +191,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         ErrorMsg.Text = "";
     }
 
-    private void BindPageProperty(XmlDocument portletDoc, XmlNode pageNode)
+    private void BindPageProperty(XmlDocument siteDoc, XmlNode pageNode)
     {
 
 
@@ -343,9 +343,9 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         try
         {
             ShareTemplateList.Items.Clear();
-            if (Directory.Exists(Server.MapPath(siteTemplateURL)))
+            if (Directory.Exists(Server.MapPath(sharedTemplateURL)))
             {
-                DirectoryInfo dirInfo = new DirectoryInfo(Server.MapPath(siteTemplateURL));
+                DirectoryInfo dirInfo = new DirectoryInfo(Server.MapPath(sharedTemplateURL));
                 ListItem itemValue = new ListItem();
                 itemValue.Text = "";
                 itemValue.Value = "";
@@ -358,7 +358,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                 {
                     itemValue = new ListItem();
                     itemValue.Text = file.Name;
-                    itemValue.Value = siteTemplateURL + file.Name;
+                    itemValue.Value = sharedTemplateURL + file.Name;
                     ShareTemplateList.Items.Add(itemValue);
                 }
             }
@@ -394,11 +394,11 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
 
                 XmlDocument siteDoc = new XmlDocument();
                 siteDoc.Load(Server.MapPath(uSiteKey));
-                XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//PageList");
+                XmlNode pageListNode = siteDoc.DocumentElement.SelectSingleNode("//PageList");
 
                 XmlNode newNode = null;
                 XmlNode refNode = null;
-                if (siteNode != null)
+                if (pageListNode != null)
                 {
                     refNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(uPageName) + "]");
                     if (refNode == null) refNode = siteDoc.DocumentElement.SelectSingleNode("//Page");
@@ -555,8 +555,8 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
 
                 XmlDocument siteDoc = new XmlDocument();
                 siteDoc.Load(Server.MapPath(uSiteKey));
-                XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//PageList");
-                XmlNodeList pageNodeList = siteNode.SelectNodes("Page");
+                XmlNode pageListNode = siteDoc.DocumentElement.SelectSingleNode("//PageList");
+                XmlNodeList pageNodeList = pageListNode.SelectNodes("Page");
                 XmlNode refNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(uPageName) + "]");
                 if (Request["action"].ToString() == "deletepage")
                 {
@@ -577,18 +577,18 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
                             {
                                 pageNodeList[i].Attributes["ReferPage"].Value = "";
                                 string referPageURL = Request["SiteRootURL"].ToString() + pageNodeList[i].Attributes["View"].Value;
-                                string deletedFilePath = Server.MapPath(referPageURL);
+                                string referPagePath = Server.MapPath(referPageURL);
                                 XmlDocument pageDoc = new XmlDocument();
 
-                                if (File.Exists(deletedFilePath))
+                                if (File.Exists(referPagePath))
                                 {
-                                    pageDoc.Load(deletedFilePath);
+                                    pageDoc.Load(referPagePath);
                                     XmlNodeList referPortletNodeList = pageDoc.SelectNodes("//Portlet[@ReferPage=" + SiteUserHelper.XPathLiteral(refNode.Attributes["Name"].Value) + "]");
                                     for (int j = 0; j < referPortletNodeList.Count; j++)
                                     {
                                         referPortletNodeList[j].Attributes["ReferPage"].Value = "";
                                     }
-                                    pageDoc.Save(deletedFilePath);
+                                    pageDoc.Save(referPagePath);
                                 }
                             }
                         }
@@ -684,132 +684,132 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
         }
     }
 
-    protected void AddExtraAttribute(XmlNode siteNode, XmlDocument siteDoc)
+    protected void AddExtraAttribute(XmlNode pageNode, XmlDocument siteDoc)
     {
         XmlAttribute xa;
-        if (siteNode.Attributes["AllowPageCache"] != null)
+        if (pageNode.Attributes["AllowPageCache"] != null)
         {
-            siteNode.Attributes["AllowPageCache"].Value = AllowPageCache.SelectedValue.ToLower();
+            pageNode.Attributes["AllowPageCache"].Value = AllowPageCache.SelectedValue.ToLower();
         }
         else
         {
             xa = siteDoc.CreateAttribute("AllowPageCache");
             xa.Value = AllowPageCache.SelectedValue.ToLower();
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
         }
 
-        if (siteNode.Attributes["CacheDuration"] != null)
+        if (pageNode.Attributes["CacheDuration"] != null)
         {
-            siteNode.Attributes["CacheDuration"].Value = PageCacheTime.Text;
+            pageNode.Attributes["CacheDuration"].Value = PageCacheTime.Text;
         }
         else
         {
             xa = siteDoc.CreateAttribute("CacheDuration");
             xa.Value = PageCacheTime.Text;
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
         }
         if (AllowPageCache.SelectedValue == "no" || AllowPageCache.SelectedValue == "")
         {
-            siteNode.Attributes["CacheDuration"].Value = "";
+            pageNode.Attributes["CacheDuration"].Value = "";
         }
         else
         {
-            if (PageCacheTime.Text.Trim() != "") siteNode.Attributes["CacheDuration"].Value = PageCacheTime.Text;
+            if (PageCacheTime.Text.Trim() != "") pageNode.Attributes["CacheDuration"].Value = PageCacheTime.Text;
             else
             {
-                siteNode.Attributes["CacheDuration"].Value = siteDoc.SelectSingleNode("//Site").Attributes["PageCacheTime"].Value;
+                pageNode.Attributes["CacheDuration"].Value = siteDoc.SelectSingleNode("//Site").Attributes["PageCacheTime"].Value;
             }
         }
 
 
 
-        if (siteNode.Attributes["EffectiveFrom"] != null)
+        if (pageNode.Attributes["EffectiveFrom"] != null)
         {
-            siteNode.Attributes["EffectiveFrom"].Value = EffectiveFrom.Text;
+            pageNode.Attributes["EffectiveFrom"].Value = EffectiveFrom.Text;
         }
         else
         {
             xa = siteDoc.CreateAttribute("EffectiveFrom");
             xa.Value = EffectiveFrom.Text;
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
         }
 
-        if (siteNode.Attributes["EffectiveTo"] != null)
+        if (pageNode.Attributes["EffectiveTo"] != null)
         {
-            siteNode.Attributes["EffectiveTo"].Value = EffectiveTo.Text;
+            pageNode.Attributes["EffectiveTo"].Value = EffectiveTo.Text;
         }
         else
         {
             xa = siteDoc.CreateAttribute("EffectiveTo");
             xa.Value = EffectiveTo.Text;
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
         }
 
-        if (siteNode.Attributes["RedirectTo"] != null)
+        if (pageNode.Attributes["RedirectTo"] != null)
         {
-            siteNode.Attributes["RedirectTo"].Value = RedirectTo.Text;
+            pageNode.Attributes["RedirectTo"].Value = RedirectTo.Text;
         }
         else
         {
             xa = siteDoc.CreateAttribute("RedirectTo");
             xa.Value = RedirectTo.Text;
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
         }
 
 
 
 
-        if (siteNode.Attributes["UpdateDate"] == null)
+        if (pageNode.Attributes["UpdateDate"] == null)
         {
-            xa = siteNode.OwnerDocument.CreateAttribute("UpdateDate");
+            xa = pageNode.OwnerDocument.CreateAttribute("UpdateDate");
             xa.Value = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
 
         }
         else
         {
-            siteNode.Attributes["UpdateDate"].Value = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+            pageNode.Attributes["UpdateDate"].Value = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
         }
-        if (siteNode.Attributes["CreateDate"] == null)
+        if (pageNode.Attributes["CreateDate"] == null)
         {
-            xa = siteNode.OwnerDocument.CreateAttribute("CreateDate");
+            xa = pageNode.OwnerDocument.CreateAttribute("CreateDate");
             xa.Value = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
         }
-        if (siteNode.Attributes["Status"] != null)
+        if (pageNode.Attributes["Status"] != null)
         {
-            siteNode.Attributes["Status"].Value = "Edited";
+            pageNode.Attributes["Status"].Value = "Edited";
         }
         else
         {
             xa = siteDoc.CreateAttribute("Status");
             xa.Value = "Drafted";
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
         }
 
         string UserID = SiteUserHelper.GetUserID(this.Context);
-        XmlNode updateUserNode = SiteUserHelper.GetSiteUserNode(siteNode, UserID, Request.UserHostAddress, Request.Browser.Browser);
+        XmlNode updateUserNode = SiteUserHelper.GetSiteUserNode(pageNode, UserID, Request.UserHostAddress, Request.Browser.Browser);
         string UserLogin = "";
         if (updateUserNode.Attributes["Login"] != null) UserLogin = updateUserNode.Attributes["Login"].Value;
 
 
 
-        if (siteNode.Attributes["CreateBy"] == null)
+        if (pageNode.Attributes["CreateBy"] == null)
         {
-            xa = siteNode.OwnerDocument.CreateAttribute("CreateBy");
+            xa = pageNode.OwnerDocument.CreateAttribute("CreateBy");
             xa.Value = UserLogin;
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
         }
 
-        if (siteNode.Attributes["UpdateBy"] == null)
+        if (pageNode.Attributes["UpdateBy"] == null)
         {
-            xa = siteNode.OwnerDocument.CreateAttribute("UpdateBy");
+            xa = pageNode.OwnerDocument.CreateAttribute("UpdateBy");
             xa.Value = UserLogin;
-            siteNode.Attributes.Append(xa);
+            pageNode.Attributes.Append(xa);
         }
         else
         {
-            siteNode.Attributes["UpdateBy"].Value = UserLogin;
+            pageNode.Attributes["UpdateBy"].Value = UserLogin;
         }
 
 
@@ -818,18 +818,18 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             XmlNode roleNode;
             if (UserRoleControl1.RoleSelectList.Items[i].Selected)
             {
-                roleNode = siteNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleControl1.RoleSelectList.Items[i].Value) + "]");
+                roleNode = pageNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleControl1.RoleSelectList.Items[i].Value) + "]");
 
                 if (roleNode == null)
                 {
-                    XmlNode m_CurrentElement = siteDoc.CreateNode(XmlNodeType.Element, "Allow", "");
+                    XmlNode newAllowNode = siteDoc.CreateNode(XmlNodeType.Element, "Allow", "");
                     XmlAttribute xa1 = siteDoc.CreateAttribute("Name");
                     xa1.Value = UserRoleControl1.RoleSelectList.Items[i].Value;
                     xa = siteDoc.CreateAttribute("Action");
                     xa.Value = "Access";
-                    m_CurrentElement.Attributes.Append(xa1);
-                    m_CurrentElement.Attributes.Append(xa);
-                    siteNode.AppendChild(m_CurrentElement);
+                    newAllowNode.Attributes.Append(xa1);
+                    newAllowNode.Attributes.Append(xa);
+                    pageNode.AppendChild(newAllowNode);
                 }
                 else
                 {
@@ -839,7 +839,7 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             }
             else
             {
-                roleNode = siteNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleControl1.RoleSelectList.Items[i].Value) + "]");
+                roleNode = pageNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleControl1.RoleSelectList.Items[i].Value) + "]");
                 if (roleNode != null)
                 {
                     roleNode.ParentNode.RemoveChild(roleNode);
@@ -860,10 +860,10 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
             string targetFileName = "";
             if (TemplateName.Text.Trim() == "") targetFileName = PageKey.Text.Trim() + "_TemplatePage.config";
             else targetFileName = TemplateName.Text.Trim() + ".config";
-            string targetFilePath = siteTemplateURL;
+            string targetFilePath = sharedTemplateURL;
 
             if (!Directory.Exists(Server.MapPath(targetFilePath))) Directory.CreateDirectory(Server.MapPath(targetFilePath));
-            string targetFullName = SecurityHelper.MapPathInside(targetFilePath + targetFileName, siteTemplateURL);
+            string targetFullName = SecurityHelper.MapPathInside(targetFilePath + targetFileName, sharedTemplateURL);
             if (File.Exists(sourceFullName))
             {
                 if (!FileOverWrite.Checked)
@@ -928,10 +928,10 @@ public class CommonControl_NavigationControl_PageWizardControl : System.Web.UI.U
 
                 XmlDocument siteDoc = new XmlDocument();
                 siteDoc.Load(Server.MapPath(uSiteKey));
-                XmlNode siteNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(PageTemplateList.SelectedValue) + "]");
-                if (siteNode != null && siteNode.Attributes["LayoutTemplateURL"].Value != "")
+                XmlNode templatePageNode = siteDoc.DocumentElement.SelectSingleNode("//Page[@Name=" + SiteUserHelper.XPathLiteral(PageTemplateList.SelectedValue) + "]");
+                if (templatePageNode != null && templatePageNode.Attributes["LayoutTemplateURL"].Value != "")
                 {
-                    LayoutTemplateList.SelectedValue = siteNode.Attributes["LayoutTemplateURL"].Value;
+                    LayoutTemplateList.SelectedValue = templatePageNode.Attributes["LayoutTemplateURL"].Value;
                 }
                 LayoutTemplateList.Enabled = false;
             }

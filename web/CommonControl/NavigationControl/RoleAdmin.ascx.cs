@@ -46,7 +46,7 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
             uSiteKey=Request["siteKey"].ToString(); 
         }
 
-        siteURL=uSiteKey.ToString().Substring(0,uSiteKey.LastIndexOf("/")+1);
+        siteURL=uSiteKey.Substring(0,uSiteKey.LastIndexOf("/")+1);
 
 
 
@@ -192,11 +192,11 @@ public class CommonControl_NavigationControl_RoleAdmin : System.Web.UI.UserContr
                             userList[i].Attributes["Role"].Value = RoleName.Text;
                         }
 
-                        XmlNodeList nodeResourceList = portletDoc.DocumentElement.SelectNodes("//Allow[@Name=" + SiteUserHelper.XPathLiteral(uRole) + "]");
+                        XmlNodeList allowNodeList = portletDoc.DocumentElement.SelectNodes("//Allow[@Name=" + SiteUserHelper.XPathLiteral(uRole) + "]");
 
-                        for (int i = 0; i < nodeResourceList.Count; i++)
+                        for (int i = 0; i < allowNodeList.Count; i++)
                             {
-                                nodeResourceList[i].Attributes["Name"].Value = RoleName.Text;
+                                allowNodeList[i].Attributes["Name"].Value = RoleName.Text;
                             }
 
                     }

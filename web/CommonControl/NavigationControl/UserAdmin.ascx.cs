@@ -29,7 +29,7 @@ public partial class CommonControl_NavigationControl_UserAdmin : System.Web.UI.U
        {
            this.uSiteKey = Request["siteKey"].ToString();
        }
-       siteURL = this.uSiteKey.ToString().Substring(0, this.uSiteKey.LastIndexOf("/") + 1);
+       siteURL = this.uSiteKey.Substring(0, this.uSiteKey.LastIndexOf("/") + 1);
        ErrorMsg.Text = "";
 
        if (Request["action"] != null && Request["action"].ToString().ToLower() == "edituser" && Request["Login"] != null && Request["Login"].ToString() != "")
@@ -263,63 +263,63 @@ public partial class CommonControl_NavigationControl_UserAdmin : System.Web.UI.U
         this.ActionButton_Click(sender, e);
     }
 
-    protected void AddExtraAttribute(System.Xml.XmlNode siteNode, System.Xml.XmlDocument siteDoc)
+    protected void AddExtraAttribute(System.Xml.XmlNode userNode, System.Xml.XmlDocument siteDoc)
     {
         XmlAttribute attribute;
-        if (siteNode.Attributes["HTMLEditor"] != null && this.HtmlEditorList.SelectedValue != "")
+        if (userNode.Attributes["HTMLEditor"] != null && this.HtmlEditorList.SelectedValue != "")
         {
-            siteNode.Attributes["HTMLEditor"].Value = this.HtmlEditorList.SelectedValue; ;
+            userNode.Attributes["HTMLEditor"].Value = this.HtmlEditorList.SelectedValue; ;
         }
         else
         {
             attribute = siteDoc.CreateAttribute("HTMLEditor");
             attribute.Value = this.HtmlEditorList.SelectedValue;
-            siteNode.Attributes.Append(attribute);
+            userNode.Attributes.Append(attribute);
         }
 
-        if (siteNode.Attributes["ScriptEditor"] != null && this.ScriptEditorList.SelectedValue != "")
+        if (userNode.Attributes["ScriptEditor"] != null && this.ScriptEditorList.SelectedValue != "")
         {
-            siteNode.Attributes["ScriptEditor"].Value = this.ScriptEditorList.SelectedValue; ;
+            userNode.Attributes["ScriptEditor"].Value = this.ScriptEditorList.SelectedValue; ;
         }
         else
         {
             attribute = siteDoc.CreateAttribute("ScriptEditor");
             attribute.Value = this.ScriptEditorList.SelectedValue;
-            siteNode.Attributes.Append(attribute);
+            userNode.Attributes.Append(attribute);
         }
 
-        if (siteNode.Attributes["ColorEditor"] != null && this.ColorEditorList.SelectedValue != "")
+        if (userNode.Attributes["ColorEditor"] != null && this.ColorEditorList.SelectedValue != "")
         {
-            siteNode.Attributes["ColorEditor"].Value = this.ColorEditorList.SelectedValue; ;
+            userNode.Attributes["ColorEditor"].Value = this.ColorEditorList.SelectedValue; ;
         }
         else
         {
             attribute = siteDoc.CreateAttribute("ColorEditor");
             attribute.Value = this.ColorEditorList.SelectedValue;
-            siteNode.Attributes.Append(attribute);
+            userNode.Attributes.Append(attribute);
         }
 
 
-        if (siteNode.Attributes["ImageEditor"] != null && this.ImageEditorList.SelectedValue != "")
+        if (userNode.Attributes["ImageEditor"] != null && this.ImageEditorList.SelectedValue != "")
         {
-            siteNode.Attributes["ImageEditor"].Value = this.ImageEditorList.SelectedValue; ;
+            userNode.Attributes["ImageEditor"].Value = this.ImageEditorList.SelectedValue; ;
         }
         else
         {
             attribute = siteDoc.CreateAttribute("ImageEditor");
             attribute.Value = this.ImageEditorList.SelectedValue;
-            siteNode.Attributes.Append(attribute);
+            userNode.Attributes.Append(attribute);
         }
 
-        if (siteNode.Attributes["DefaultEditorMode"] != null)
+        if (userNode.Attributes["DefaultEditorMode"] != null)
         {
-            siteNode.Attributes["DefaultEditorMode"].Value = this.DefaultEditMode.SelectedValue; 
+            userNode.Attributes["DefaultEditorMode"].Value = this.DefaultEditMode.SelectedValue; 
         }
         else
         {
             attribute = siteDoc.CreateAttribute("DefaultEditorMode");
             attribute.Value = this.DefaultEditMode.SelectedValue;
-            siteNode.Attributes.Append(attribute);
+            userNode.Attributes.Append(attribute);
         }
 
 

@@ -62,12 +62,11 @@ public partial class CommonControl_NavigationControl_UserLogin : System.Web.UI.U
                 try
                 {
                     
-                    System.Security.Principal.IPrincipal wp = HttpContext.Current.User;
-                    string uid = wp.Identity.Name;
-                    int lastSlash = uid.IndexOf("\\");
-                    if (lastSlash > 0)
+                    string uid = HttpContext.Current.User.Identity.Name;
+                    int slashIndex = uid.IndexOf("\\");
+                    if (slashIndex > 0)
                     {
-                        uid = uid.Substring(lastSlash+1);
+                        uid = uid.Substring(slashIndex+1);
                     }
                     this.UserID.Text = uid;
                     if (uid != null && uid != "")
@@ -161,9 +160,9 @@ public partial class CommonControl_NavigationControl_UserLogin : System.Web.UI.U
                 XmlAttribute browserAtt = siteDoc.CreateAttribute("Browser");
                 browserAtt.Value = Request.Browser.Browser;  
                 valid.Attributes.Append(browserAtt);
-                XmlAttribute loginAtt = siteDoc.CreateAttribute("VisitDateTime");
-                loginAtt.Value = DateTime.Now.ToFileTime().ToString();
-                valid.Attributes.Append(loginAtt);
+                XmlAttribute visitTimeAtt = siteDoc.CreateAttribute("VisitDateTime");
+                visitTimeAtt.Value = DateTime.Now.ToFileTime().ToString();
+                valid.Attributes.Append(visitTimeAtt);
 
                 userNode.AppendChild(valid);
 
@@ -224,20 +223,20 @@ public partial class CommonControl_NavigationControl_UserLogin : System.Web.UI.U
         }
 
         /// check preview site
-        string previewRootUrl = Server.MapPath(Request["PreviewSiteRootURL"].ToString());
-        string siteRootURL = Server.MapPath(Request["SiteRootURL"].ToString());
-        string previewSite = Server.MapPath(previewSiteKey);
-        string theSite = Server.MapPath(siteKey);
+        string previewRootPath = Server.MapPath(Request["PreviewSiteRootURL"].ToString());
+        string siteRootPath = Server.MapPath(Request["SiteRootURL"].ToString());
+        string previewSitePath = Server.MapPath(previewSiteKey);
+        string sitePath = Server.MapPath(siteKey);
         try
         {
-            if (!System.IO.Directory.Exists(previewRootUrl))
+            if (!System.IO.Directory.Exists(previewRootPath))
             {
-                PelsaTia.CommonHelper.SitePublishHelper.CopyPortletSite(siteRootURL, previewRootUrl, siteName, previewSiteName, true, false);
+                PelsaTia.CommonHelper.SitePublishHelper.CopyPortletSite(siteRootPath, previewRootPath, siteName, previewSiteName, true, false);
             }
 
-            if ( !System.IO.File.Exists(previewSite))
+            if ( !System.IO.File.Exists(previewSitePath))
             {
-                PelsaTia.CommonHelper.SitePublishHelper.CopyPortletFile(theSite, previewSite, siteName, previewSiteName);
+                PelsaTia.CommonHelper.SitePublishHelper.CopyPortletFile(sitePath, previewSitePath, siteName, previewSiteName);
             }
         }
         catch (Exception)
@@ -273,9 +272,9 @@ public partial class CommonControl_NavigationControl_UserLogin : System.Web.UI.U
                     XmlAttribute browserAtt = siteDoc.CreateAttribute("Browser");
                     browserAtt.Value = Request.Browser.Browser;
                     valid.Attributes.Append(browserAtt);
-                    XmlAttribute loginAtt = siteDoc.CreateAttribute("VisitDateTime");
-                    loginAtt.Value = DateTime.Now.ToFileTime().ToString();
-                    valid.Attributes.Append(loginAtt);
+                    XmlAttribute visitTimeAtt = siteDoc.CreateAttribute("VisitDateTime");
+                    visitTimeAtt.Value = DateTime.Now.ToFileTime().ToString();
+                    valid.Attributes.Append(visitTimeAtt);
 
                     userNode.AppendChild(valid);
 
