@@ -51,20 +51,20 @@ using System.Runtime.Remoting;
 			strTargetAppPath = this. ResolveUrl(strTargetAppPath);
 
 			
-			string str2Script ="";
+			string callbackScript ="";
 			if (Request["PreviewViewConfig"]!=null && Request["Page"]!=null && Request["PortletName"]!=null && Request["Instance"]!=null  && Request["Property"] !=null)
 				{
-					str2Script = "function PostProtletProperty(retValue) { $.post('"+ strTargetAppPath +"', { PreviewViewConfig: '" + HttpUtility.JavaScriptStringEncode(Request["PreviewViewConfig"].ToString()) +  "', Page:'" + HttpUtility.JavaScriptStringEncode(Request["Page"].ToString())+  "', pName:'" +  HttpUtility.JavaScriptStringEncode(Request["PortletName"].ToString()) +  "', pInstance:'" + HttpUtility.JavaScriptStringEncode(Request["Instance"].ToString()) + "', PropertyName:'"  + HttpUtility.JavaScriptStringEncode(Request["Property"].ToString()) + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
+					callbackScript = "function PostProtletProperty(retValue) { $.post('"+ strTargetAppPath +"', { PreviewViewConfig: '" + HttpUtility.JavaScriptStringEncode(Request["PreviewViewConfig"].ToString()) +  "', Page:'" + HttpUtility.JavaScriptStringEncode(Request["Page"].ToString())+  "', pName:'" +  HttpUtility.JavaScriptStringEncode(Request["PortletName"].ToString()) +  "', pInstance:'" + HttpUtility.JavaScriptStringEncode(Request["Instance"].ToString()) + "', PropertyName:'"  + HttpUtility.JavaScriptStringEncode(Request["Property"].ToString()) + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
 				}
 
 			
-			string strtestValue = "";
-			strtestValue = "~/" + Request["SiteName"] +  "/" + Request["Page"] + "?Target=/Component/PortletPropertyService.aspx";
+			string requestUrlValue = "";
+			requestUrlValue = "~/" + Request["SiteName"] +  "/" + Request["Page"] + "?Target=/Component/PortletPropertyService.aspx";
 			
-			strtestValue = strtestValue  + "&pName=" + Request["PortletName"];
-			strtestValue = strtestValue  + "&pInstance=" + Request["Instance"];
-			strtestValue = strtestValue  + "&PropertyName=" + Request["Property"];
-			requestURL.Value = strtestValue;
+			requestUrlValue = requestUrlValue  + "&pName=" + Request["PortletName"];
+			requestUrlValue = requestUrlValue  + "&pInstance=" + Request["Instance"];
+			requestUrlValue = requestUrlValue  + "&PropertyName=" + Request["Property"];
+			requestURL.Value = requestUrlValue;
 				
 			string strTargetInitJScript = "";
 			string strTargetCloseJScript = "";
@@ -98,7 +98,7 @@ using System.Runtime.Remoting;
 
 					 this.ClientScript.RegisterStartupScript(this.GetType(), "myopen", strTargetInitJScript, true);	
 					 this.ClientScript.RegisterStartupScript(this.GetType(), "myclose", strTargetCloseJScript, true);	
-					 this.ClientScript.RegisterStartupScript(this.GetType(), "myAjax", str2Script, true);	
+					 this.ClientScript.RegisterStartupScript(this.GetType(), "myAjax", callbackScript, true);	
 				}
 
 

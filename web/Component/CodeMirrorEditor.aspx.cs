@@ -145,26 +145,26 @@ using System.Web.Services;
 			
 
 
-			string str2Script ="";
+			string callbackScript ="";
 			if (Request["PreviewViewConfig"]!=null && Request["Page"]!=null && Request["PortletName"]!=null && Request["Instance"]!=null  && Request["Property"] !=null)
 				{
-					str2Script = "function PostProtletProperty(retValue) { $.post('"+ strTargetAppPath +"', { PreviewViewConfig: '" + HttpUtility.JavaScriptStringEncode(Request["PreviewViewConfig"].ToString()) +  "', Page:'" + HttpUtility.JavaScriptStringEncode(Request["Page"].ToString())+  "', pName:'" +  HttpUtility.JavaScriptStringEncode(Request["PortletName"].ToString()) +  "', pInstance:'" + HttpUtility.JavaScriptStringEncode(Request["Instance"].ToString()) + "', PropertyName:'"  + HttpUtility.JavaScriptStringEncode(Request["Property"].ToString()) + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
+					callbackScript = "function PostProtletProperty(retValue) { $.post('"+ strTargetAppPath +"', { PreviewViewConfig: '" + HttpUtility.JavaScriptStringEncode(Request["PreviewViewConfig"].ToString()) +  "', Page:'" + HttpUtility.JavaScriptStringEncode(Request["Page"].ToString())+  "', pName:'" +  HttpUtility.JavaScriptStringEncode(Request["PortletName"].ToString()) +  "', pInstance:'" + HttpUtility.JavaScriptStringEncode(Request["Instance"].ToString()) + "', PropertyName:'"  + HttpUtility.JavaScriptStringEncode(Request["Property"].ToString()) + "', PropertyValue: retValue },  function (data, textStatus) { }, 'xml');}";
 				}
 				
 			if ((requestFilePath.IndexOf("LayoutTemplate")!=(0-1)) && (requestFilePath.EndsWith(".ascx")==true))
 				{
-					string RequestURl = "";
-					RequestURl = Request.UrlReferrer.AbsoluteUri;
+					string referrerUrl = "";
+					referrerUrl = Request.UrlReferrer.AbsoluteUri;
 					
-					this.redirectURL = RequestURl.Substring(0,RequestURl.IndexOf("?")) + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
+					this.redirectURL = referrerUrl.Substring(0,referrerUrl.IndexOf("?")) + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
 					
-					str2Script = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');" +
+					callbackScript = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');" +
 												"try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}}";
 				}
 			else if ((requestFilePath.EndsWith(".asp")==true) || (requestFilePath.EndsWith(".htm")==true) || (requestFilePath.EndsWith(".html")==true) || (requestFilePath.EndsWith(".xml")==true))
 				{
 					this.redirectURL = this.ResolveUrl(requestFilePath);
-					str2Script = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');" +
+					callbackScript = "function PostProtletProperty(retValue) {$.post('" + strFileServicePath + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) +  "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');" +
 												"try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}};";
 				}				
 
@@ -193,13 +193,10 @@ using System.Web.Services;
 						{
 							if (!IsPostBack)
 							{
-								string   strLine;
-								strLine = "";
 								requestFilePath = this.ResolveUrl (requestFilePath);
 								if ((File.Exists(Server.MapPath(requestFilePath))))
 									{
-										strLine = File.ReadAllText(Server.MapPath(requestFilePath));
-										code.Value =strLine;
+										code.Value = File.ReadAllText(Server.MapPath(requestFilePath));
 									}
 								fileURL.Value = this.requestFilePath;
 							}
@@ -218,7 +215,7 @@ using System.Web.Services;
 
 					 this.ClientScript.RegisterStartupScript(this.GetType(), "myopen", strTargetInitJScript, true);	
 					 this.ClientScript.RegisterStartupScript(this.GetType(), "myclose", strTargetCloseJScript, true);	
-					 this.ClientScript.RegisterStartupScript(this.GetType(), "myAjax", str2Script, true);	
+					 this.ClientScript.RegisterStartupScript(this.GetType(), "myAjax", callbackScript, true);	
 					this.Page.ClientScript.RegisterClientScriptInclude("scriptmode", scriptmode);
 
 		}//Page Load
@@ -327,9 +324,9 @@ using System.Web.Services;
 								
 							if (toPublishLayoutNode.Attributes["Name"]==null)
 								{
-									XmlAttribute buffstatus = buffDoc.CreateAttribute("Name");	
-									buffstatus.Value = propName;
-									toPublishLayoutNode.Attributes.Append(buffstatus);
+									XmlAttribute nameAttr = buffDoc.CreateAttribute("Name");	
+									nameAttr.Value = propName;
+									toPublishLayoutNode.Attributes.Append(nameAttr);
 								}
 							else
 								{
@@ -339,9 +336,9 @@ using System.Web.Services;
 								
 							if (toPublishLayoutNode.Attributes["URL"]==null)
 								{
-									XmlAttribute buffstatus = buffDoc.CreateAttribute("URL");	
-									buffstatus.Value = this.requestFilePath;
-									toPublishLayoutNode.Attributes.Append(buffstatus);
+									XmlAttribute urlAttr = buffDoc.CreateAttribute("URL");	
+									urlAttr.Value = this.requestFilePath;
+									toPublishLayoutNode.Attributes.Append(urlAttr);
 								}
 							else
 								{
@@ -350,9 +347,9 @@ using System.Web.Services;
 								
 							if (toPublishLayoutNode.Attributes["UpdateDate"]==null)
 								{
-									XmlAttribute buffstatus = buffDoc.CreateAttribute("UpdateDate");	
-									buffstatus.Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");  
-									toPublishLayoutNode.Attributes.Append(buffstatus);
+									XmlAttribute updateDateAttr = buffDoc.CreateAttribute("UpdateDate");	
+									updateDateAttr.Value = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");  
+									toPublishLayoutNode.Attributes.Append(updateDateAttr);
 								}
 							else
 								{

@@ -34,8 +34,7 @@ public partial class Component_DatePicker : PropertyEditorPage
             pickdateStr = Request["pickdate"].ToString();
             if (pickdateStr != "")
             {
-                DateTime dd = DateTime.Parse(pickdateStr);
-                CalendarControl.SelectedDate = dd;
+                CalendarControl.SelectedDate = DateTime.Parse(pickdateStr);
             }
         }
 
@@ -46,9 +45,9 @@ public partial class Component_DatePicker : PropertyEditorPage
 
 
         String results = CalendarControl.SelectedDate.ToShortDateString();
-        String dateVisibleStr = "var targetLayout=window.parent.document.getElementById('LayoutDIV');targetLayout.style.display = 'block';";
+        String showLayoutScript = "var targetLayout=window.parent.document.getElementById('LayoutDIV');targetLayout.style.display = 'block';";
         String newScriptStr = "";
-        newScriptStr = "sourceObj.value = '" + results + "';var targetFrame = window.parent.document.getElementById('Editorframe');targetFrame.style.display = 'none';" + dateVisibleStr;
+        newScriptStr = "sourceObj.value = '" + results + "';var targetFrame = window.parent.document.getElementById('Editorframe');targetFrame.style.display = 'none';" + showLayoutScript;
 
         ClientScript.RegisterStartupScript(this.GetType(), "myclose", newScriptStr, true);
     }

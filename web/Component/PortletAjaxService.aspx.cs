@@ -47,17 +47,17 @@ public class Component_PortletAjaxService : PropertyEditorPage
     protected override void Render(HtmlTextWriter writer)
     {
         PortalPanel.WebPage = this.Page;
-        string site_Path = "";
+        string viewConfigPath = "";
 
         if (Request["PreviewSiteKey"] != null && Request["PreviewSiteKey"].ToString() != "")
         {
             string siteKey = Request["PreviewSiteKey"].ToString();
-            site_Path = Server.MapPath(Request["PreviewViewConfig"].ToString());
+            viewConfigPath = Server.MapPath(Request["PreviewViewConfig"].ToString());
         }
         else if (Request["SiteKey"] != null && Request["SiteKey"].ToString() != "")
         {
             string siteKey = Request["SiteKey"].ToString();
-            site_Path = Server.MapPath(Request["ViewConfig"].ToString());
+            viewConfigPath = Server.MapPath(Request["ViewConfig"].ToString());
         }
 
         if (Request["Max"] != null && Request["Max"].ToString().ToLower() == "true")
@@ -78,7 +78,7 @@ public class Component_PortletAjaxService : PropertyEditorPage
             CloseButton.Visible = false;
         }
 
-        PortalPanel.PortletConfigurePath = site_Path;
+        PortalPanel.PortletConfigurePath = viewConfigPath;
         PortalPanel.UserSelectedPortletList = "";
 
         if (Request["ActionMode"] != null && Request["ActionMode"].ToString() != "")
@@ -86,8 +86,7 @@ public class Component_PortletAjaxService : PropertyEditorPage
             PortalPanel.WindowsState = Request["ActionMode"].ToString();
         }
 
-        string user_ID = SiteUserHelper.GetUserID(this.Context);
-        PortalPanel.UserID = user_ID;
+        PortalPanel.UserID = SiteUserHelper.GetUserID(this.Context);
 
         string portlet_Html = PortalPanel.RenderPortlettoXML(PortletContainer, Request["PortletName"].ToString(), Request["Instance"].ToString(), "html");
 

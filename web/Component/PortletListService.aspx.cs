@@ -31,8 +31,7 @@ public partial class Component_PortletListService : PropertyEditorPage
 
             PortalPanel.SiteConfigurePath = siteConfigPath;
             PortalPanel.PortletConfigurePath = viewConfigPath;
-            String userIDStr = SiteUserHelper.GetUserID(Context);
-            PortalPanel.UserID = userIDStr;
+            PortalPanel.UserID = SiteUserHelper.GetUserID(Context);
         }
         else
         {

@@ -28,8 +28,7 @@ public partial class Component_PortletPropertyService : PropertyEditorPage
         PortalPanel.SiteConfigurePath = Server.MapPath(siteConfigPath);
         PortalPanel.PortletConfigurePath = viewConfigPath;
         PortalPanel.UserSelectedPortletList = "";
-        String userIDStr = SiteUserHelper.GetUserID(Context);
-        PortalPanel.UserID = userIDStr;
+        PortalPanel.UserID = SiteUserHelper.GetUserID(Context);
         String result = "";
         //获取客户端请求参数
         if (Request["Page"] != null && Request["pName"] != null && Request["pInstance"] != null && Request["PropertyName"] != null && Request["PropertyValue"] != null)
@@ -37,10 +36,10 @@ public partial class Component_PortletPropertyService : PropertyEditorPage
             result = PortalPanel.SavePortletProperty(Request["Page"].ToString(), Request["pName"].ToString(), Request["pInstance"].ToString(), Request["PropertyName"].ToString(), Request["PropertyValue"].ToString());
         }
     
-        String destHTML = "<?xml version=\"1.0\" encoding=\"utf-8\" ?>";
-        destHTML = destHTML + "<result>"+result+"</result>";
+        String responseXml = "<?xml version=\"1.0\" encoding=\"utf-8\" ?>";
+        responseXml = responseXml + "<result>"+result+"</result>";
         Response.ContentType = "text/xml";
         //绑定返回给客户端的数据
-        writer.Write(destHTML);
+        writer.Write(responseXml);
     }
 }

@@ -29,17 +29,17 @@ public class Component_PortletServiceProcess : PropertyEditorPage
         }
         try
         {
-            string site_Path = "";
+            string viewConfigPath = "";
 
             if (Request["PreviewSiteKey"] != null && Request["PreviewSiteKey"].ToString() != "")
             {
                 string siteKey = Request["PreviewSiteKey"].ToString();
-                site_Path = Server.MapPath(Request["PreviewViewConfig"].ToString());
+                viewConfigPath = Server.MapPath(Request["PreviewViewConfig"].ToString());
             }
             else if (Request["SiteKey"] != null && Request["SiteKey"].ToString() != "")
             {
                 string siteKey = Request["SiteKey"].ToString();
-                site_Path = Server.MapPath(Request["ViewConfig"].ToString());
+                viewConfigPath = Server.MapPath(Request["ViewConfig"].ToString());
             }
 
 
@@ -53,12 +53,10 @@ public class Component_PortletServiceProcess : PropertyEditorPage
             }
 
             PortalPanel.UserSelectedPortletList = "";
-            PortalPanel.PortletConfigurePath = site_Path;
+            PortalPanel.PortletConfigurePath = viewConfigPath;
 
-            string user_ID = SiteUserHelper.GetUserID(this.Context);
-            PortalPanel.UserID = user_ID;
-            string user_Role = SiteUserHelper.GetUserRole(this.Context);
-            PortalPanel.UserRole = user_Role;
+            PortalPanel.UserID = SiteUserHelper.GetUserID(this.Context);
+            PortalPanel.UserRole = SiteUserHelper.GetUserRole(this.Context);
 
             string portlet_Html = PortalPanel.RenderPortlettoXML(PortletContainer, Request["PortletName"].ToString(), Request["Instance"].ToString(), "html");
 

@@ -131,11 +131,11 @@ public class Component_RoleSelectEditor : PropertyEditorPage
         {
             tempRoleList = tempRoleList.Substring(0, tempRoleList.Length - 1);
         }
-        string LableJS = @"var targetLayout=window.parent.document.getElementById('LayoutDIV');targetLayout.style.display = 'block';";
+        string showLayoutScript = @"var targetLayout=window.parent.document.getElementById('LayoutDIV');targetLayout.style.display = 'block';";
         script = script + "sourceObj.value = '" + tempRoleList + "';saveEditor('"
                                     + tempRoleList
                                     + "');var targetFrame = window.parent.document.getElementById('Editorframe');targetFrame.style.display = 'none';"
-                                    + LableJS;
+                                    + showLayoutScript;
 
         ClientScript.RegisterStartupScript(GetType(), "myclose", script, true);
     }
@@ -150,16 +150,16 @@ public class Component_RoleSelectEditor : PropertyEditorPage
                 XmlNode allowNode = portletNode.SelectSingleNode("Allow[@Name=" + SiteUserHelper.XPathLiteral(UserRoleControl1.RoleSelectList.Items[i].Value) + "]");
                 if (allowNode == null)
                 {
-                    XmlNode roleList = pageDoc.CreateNode(XmlNodeType.Element, "Allow", "");
+                    XmlNode newAllowNode = pageDoc.CreateNode(XmlNodeType.Element, "Allow", "");
                     //Name
                     XmlAttribute roleNameAttribute = pageDoc.CreateAttribute("Name");
                     roleNameAttribute.Value = UserRoleControl1.RoleSelectList.Items[i].Value;
                     //Action
                     XmlAttribute actionAttribute = pageDoc.CreateAttribute("Action");
                     actionAttribute.Value = "Access";
-                    roleList.Attributes.Append(roleNameAttribute);
-                    roleList.Attributes.Append(actionAttribute);
-                    portletNode.AppendChild(roleList);
+                    newAllowNode.Attributes.Append(roleNameAttribute);
+                    newAllowNode.Attributes.Append(actionAttribute);
+                    portletNode.AppendChild(newAllowNode);
                 }
                 else
                 {

@@ -66,7 +66,7 @@ public partial class Component_SiteListService : System.Web.UI.Page
         }
         else if (action == "delete")
         {
-            page = DeleteSelectedPage( page);
+            page = DeleteSelectedSite( page);
             String destURL = "";
             if (page != "")
             {
@@ -89,7 +89,7 @@ public partial class Component_SiteListService : System.Web.UI.Page
         else if (action == "paste")
         {
 
-            page = PasteSelectedPage(page);
+            page = PasteSelectedSite(page);
             String destURL = "";
             if (page != "")
             {
@@ -127,13 +127,13 @@ public partial class Component_SiteListService : System.Web.UI.Page
         
 
     }
-    private String DeleteSelectedPage(String targetPageName)
+    private String DeleteSelectedSite(String targetSiteName)
     {
        
         try
         {
              portletDoc.Load(siteListPath);
-             XmlNode selectSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(targetPageName) + "]");
+             XmlNode selectSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(targetSiteName) + "]");
              if (selectSite != null)
              {
                  if (selectSite.Attributes["AllowDelete"] != null && selectSite.Attributes["AllowDelete"].Value.ToLower() == "false")
@@ -161,29 +161,29 @@ public partial class Component_SiteListService : System.Web.UI.Page
         }
 
         
-        return targetPageName;
+        return targetSiteName;
     }
-    private String PasteSelectedPage(String targetSiteName)
+    private String PasteSelectedSite(String targetSiteName)
     {
      
-        String pageName = "";
-        String originalPageName = "";
+        String cloneSiteName = "";
+        String sourceSiteName = "";
         try
         {
             if (Session["CurrentSelectedSite"] != null)
             {
-                originalPageName = Session["CurrentSelectedSite"].ToString();
+                sourceSiteName = Session["CurrentSelectedSite"].ToString();
                 portletDoc.Load(siteListPath);
-                XmlNode selectSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(originalPageName) + "]");
+                XmlNode selectSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(sourceSiteName) + "]");
                 XmlNode TargetSelectSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(targetSiteName) + "]");
                 if (selectSite != null && TargetSelectSite != null)
                 {
                     // clone a new site element
                     XmlNode targetSite = selectSite.CloneNode(false);
-                    pageName = selectSite.Attributes["Name"].Value + "Clone";
-                    targetSite.Attributes["Name"].Value = pageName;
+                    cloneSiteName = selectSite.Attributes["Name"].Value + "Clone";
+                    targetSite.Attributes["Name"].Value = cloneSiteName;
                     targetSite.Attributes["Key"].Value = System.Guid.NewGuid().ToString();
-                    targetSite.Attributes["Configuration"].Value = selectSite.Attributes["Configuration"].Value.Replace("/" + originalPageName + "/", "/" + pageName + "/");
+                    targetSite.Attributes["Configuration"].Value = selectSite.Attributes["Configuration"].Value.Replace("/" + sourceSiteName + "/", "/" + cloneSiteName + "/");
                     if (targetSite.Attributes["Status"] != null)
                     {
                         targetSite.Attributes["Status"].Value = "Added";
@@ -196,7 +196,7 @@ public partial class Component_SiteListService : System.Web.UI.Page
                     }
                     
                     // If the new site element exist, then to remove it
-                    XmlNode existSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(pageName) + "]");
+                    XmlNode existSite = portletDoc.SelectSingleNode("//Site[@Name=" + SiteUserHelper.XPathLiteral(cloneSiteName) + "]");
                     if (existSite != null)
                     {
                         TargetSelectSite.ParentNode.InsertAfter(targetSite, TargetSelectSite);
@@ -210,10 +210,10 @@ public partial class Component_SiteListService : System.Web.UI.Page
                     
                     //Copy all related page files
                     String siteRootURL= ConfigurationManager.AppSettings["SitesRootURL"].ToString();
-                    String targetSiteRootPath = Server.MapPath(siteRootURL+pageName);
+                    String targetSiteRootPath = Server.MapPath(siteRootURL+cloneSiteName);
                     String sourceSiteConfig=selectSite.Attributes["Configuration"].Value;
                     String sourceSiteRootPath = Server.MapPath(sourceSiteConfig.Substring(0,sourceSiteConfig.LastIndexOf("/")));
-                    SitePublishHelper.CopyPortletSite(sourceSiteRootPath, targetSiteRootPath, originalPageName, pageName, true, false);
+                    SitePublishHelper.CopyPortletSite(sourceSiteRootPath, targetSiteRootPath, sourceSiteName, cloneSiteName, true, false);
 
                     portletDoc.Save(siteListPath);
                 }
@@ -222,11 +222,11 @@ public partial class Component_SiteListService : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            pageName = "";
+            cloneSiteName = "";
            
         }
 
        
-        return pageName;
+        return cloneSiteName;
     }
 }

@@ -96,11 +96,11 @@ public partial class Component_SourceCodeEditor : PropertyEditorPage
         }
 
 
-        String reAjaxScript = "";
+        String referrerUrl = "";
         if (requestFilePath.IndexOf("LayoutTemplate") != -1 && requestFilePath.EndsWith(".ascx"))
         {
-            reAjaxScript = Request.UrlReferrer.AbsoluteUri;
-            redirectURL = reAjaxScript.Substring(0, reAjaxScript.IndexOf("?")) + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
+            referrerUrl = Request.UrlReferrer.AbsoluteUri;
+            redirectURL = referrerUrl.Substring(0, referrerUrl.IndexOf("?")) + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
             callbackScript = "function PostProtletProperty(retValue) {$.post('" + fileServiceURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}}";
 
         }

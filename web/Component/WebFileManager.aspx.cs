@@ -24,13 +24,13 @@ public class Component_WebFileManager : PropertyEditorPage
             {
                 return;
             }
-            string entry_RootURLKey = ConfigurationManager.AppSettings["EntryRootURL"].ToString();
-            string sitesroot_URLKey = ConfigurationManager.AppSettings["SitesRootURL"].ToString();
-            string configPath = entry_RootURLKey + "/SharedLibrary/eXtplorer/config/conf.php";
+            string entryRootUrl = ConfigurationManager.AppSettings["EntryRootURL"].ToString();
+            string sitesRootUrl = ConfigurationManager.AppSettings["SitesRootURL"].ToString();
+            string configPath = entryRootUrl + "/SharedLibrary/eXtplorer/config/conf.php";
             string file_configPath = Server.MapPath(configPath);
             string siteRoot_URL = Request["SiteRootURL"].ToString();
             string siteRoot_Path = Server.MapPath(siteRoot_URL);
-            if (!IsInsideFolder(siteRoot_Path, Server.MapPath(sitesroot_URLKey)))
+            if (!IsInsideFolder(siteRoot_Path, Server.MapPath(sitesRootUrl)))
             {
                 return;
             }
@@ -41,30 +41,29 @@ public class Component_WebFileManager : PropertyEditorPage
             string currentPagePath = Server.MapPath(configPath);
             lock (configLock)
             {
-                FileStream oStreamRead = new FileStream(file_configPath, FileMode.Open);
+                FileStream configStream = new FileStream(file_configPath, FileMode.Open);
                 string strReplacedReadString = "";
-                using (StreamReader oCSSFileRead = new StreamReader(oStreamRead))
+                using (StreamReader configReader = new StreamReader(configStream))
                 {
-                    while (oCSSFileRead.Peek() >= 0)
+                    while (configReader.Peek() >= 0)
                     {
-                        string strtemp = oCSSFileRead.ReadLine();
-                        if (strtemp.Contains("home_dir"))
+                        string line = configReader.ReadLine();
+                        if (line.Contains("home_dir"))
                         {
-                            string new_dir = "$GLOBALS[\"home_dir\"]='" + siteRoot_Path.Replace("\\", "\\\\").Replace("'", "\\'") + "'";
-                            strtemp = new_dir;
+                            line = "$GLOBALS[\"home_dir\"]='" + siteRoot_Path.Replace("\\", "\\\\").Replace("'", "\\'") + "'";
                         }
-                        strReplacedReadString = strReplacedReadString + strtemp + "\r\n";
+                        strReplacedReadString = strReplacedReadString + line + "\r\n";
                     }
                 }
-                oStreamRead.Close();
-                oStreamRead = new FileStream(file_configPath, FileMode.Truncate);
-                using (StreamWriter ww = new StreamWriter(oStreamRead))
+                configStream.Close();
+                configStream = new FileStream(file_configPath, FileMode.Truncate);
+                using (StreamWriter configWriter = new StreamWriter(configStream))
                 {
-                    ww.Write(strReplacedReadString);
+                    configWriter.Write(strReplacedReadString);
 
-                    ww.Close();
+                    configWriter.Close();
 
-                    oStreamRead.Close();
+                    configStream.Close();
 
                 }
             }
