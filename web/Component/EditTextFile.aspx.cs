@@ -25,7 +25,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
     private string pageName = "";
     private string previewSiteName = "";
     private string selectedPageList = "";
-    private string filename = "";
+    private string fileExtension = "";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -98,17 +98,15 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
 
             redirectURL = requestURLValue.Split('?')[0] + "?action=selectLayout&PreviewPageTemplateURL=" + previewFileURL + "&EditAdmin=false";
             jsContent = "function PostProtletProperty(retValue) {$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) { }, 'json');try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}}";
-            string ajaxCont = jsContent;
 
-            jsContent = ajaxCont + "function PostDeletePreview(){$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteDelete:'FileDelete' },  function (data, textStatus) { }, 'json');};try {document.getElementById('InlineFrame').src='';} catch(e){}";
+            jsContent = jsContent + "function PostDeletePreview(){$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteDelete:'FileDelete' },  function (data, textStatus) { }, 'json');};try {document.getElementById('InlineFrame').src='';} catch(e){}";
         }
         else
         {
             redirectURL = ResolveUrl("~/Redirect.aspx?DirectURL=" + previewFileURL);
             jsContent = "function PostProtletProperty(retValue) {$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteSave:'FileEdit', FileValue: retValue },  function (data, textStatus) {window.status=data.result; }, 'json');try {document.getElementById('InlineFrame').src='" + HttpUtility.JavaScriptStringEncode(redirectURL) + "';} catch(e){}};";
-            string ajaxCont = jsContent;
 
-            jsContent = ajaxCont + "function PostDeletePreview(){$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteDelete:'FileDelete' },  function (data, textStatus) { alert(data.result)}, 'json');};try {document.getElementById('InlineFrame').src='';}catch(e){}";
+            jsContent = jsContent + "function PostDeletePreview(){$.post('" + thisPageURL + "', { path: '" + HttpUtility.JavaScriptStringEncode(requestFilePath) + "', RemoteDelete:'FileDelete' },  function (data, textStatus) { alert(data.result)}, 'json');};try {document.getElementById('InlineFrame').src='';}catch(e){}";
         }
 
         iPanelJsContent = @" try {
@@ -131,8 +129,8 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
         //##setting appropriate syntax for different file extension, javascript,css etc.
         if ((requestFilePath.Trim() != "") && (requestFilePath.LastIndexOf(".") != -1))
         {
-            filename = requestFilePath.Substring(requestFilePath.LastIndexOf("."));
-            switch (filename.ToLower())
+            fileExtension = requestFilePath.Substring(requestFilePath.LastIndexOf("."));
+            switch (fileExtension.ToLower())
             {
                 case ".js":
                     iPanelJsContent = iPanelJsContent.Replace("syntax: \"Basic\"", "syntax: \"JS\"");
@@ -169,7 +167,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
             }
 
             //File is cs
-            if (filename.ToLower() == ".cs")
+            if (fileExtension.ToLower() == ".cs")
             {
                 this.SaveButton.OnClientClick = "javascript:return compileSourceCode();";
             }
@@ -218,7 +216,7 @@ public partial class Component_EditTextFile : PelsaTia.PropertyEditorPage
                     this.Errormsg.Text = "File was saved successfully";
 
                     //if file is cs
-                    if (filename.ToLower() == ".cs")
+                    if (fileExtension.ToLower() == ".cs")
                     {
                         string assemblyDir = requestFilePath.Substring(0, requestFilePath.LastIndexOf("/") + 1);
 

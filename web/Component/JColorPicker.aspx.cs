@@ -29,7 +29,7 @@ public partial class Component_JColorPicker : PropertyEditorPage
 
 
 		// Signal Color
-		string signalrColor = "#" + Request["Selected_Color"].ToString();
+		string selectedColor = "#" + Request["Selected_Color"].ToString();
 
 		String postBackURL = "~/Component/PortletPropertyService.aspx";
 		postBackURL = ResolveUrl(postBackURL);
@@ -60,7 +60,7 @@ public partial class Component_JColorPicker : PropertyEditorPage
 			+ "\";";
 
 		String popupColorCode = "$(document).ready(function()"
-							  + "      {$.jPicker.List[0].color.active.val('hex', '" + HttpUtility.JavaScriptStringEncode(signalrColor) + "', this);});";
+							  + "      {$.jPicker.List[0].color.active.val('hex', '" + HttpUtility.JavaScriptStringEncode(selectedColor) + "', this);});";
 
 		// Register the popup code
 		ClientScript.RegisterStartupScript(

@@ -60,7 +60,7 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 		else if (action == "delete")
 		{
 			// delete mode just delete the selected page (except first page)
-			page = DeleteSelectedPage(page);
+			page = DeleteSelectedTemplate(page);
 			String postBackURL = "";
 			if (page != "")
 			{
@@ -83,7 +83,7 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 		else if (action == "paste")
 		{
 			// paste mode just paste the page to target page
-			page = PasteSelectedPage(page);
+			page = PasteSelectedTemplate(page);
 			String postBackURL = "";
 			if (page != "")
 			{
@@ -118,15 +118,15 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 	
 	#endregion
 
-	#region DeleteSelectedPage
-	private string DeleteSelectedPage(string targetPageName)
+	#region DeleteSelectedTemplate
+	private string DeleteSelectedTemplate(string targetTemplateName)
 	{
 		try
 		{
 			String path = SecurityHelper.MapPathInside(site, SyririoGlobal.sitesTopURL);
 			XmlDocument document = new XmlDocument();
 			document.Load(path);
-			XmlNode node = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(targetPageName) + "]");
+			XmlNode node = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(targetTemplateName) + "]");
 
 			if (node != null)
 			{
@@ -151,35 +151,35 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 		catch (Exception)
 		{ }
 
-		return targetPageName;
+		return targetTemplateName;
 	}
 	#endregion
 
-	#region PasteSelectedPage
-	private string PasteSelectedPage(string targetPageName)
+	#region PasteSelectedTemplate
+	private string PasteSelectedTemplate(string targetTemplateName)
 	{
-		String newSelectedPage = "";
-		String sourcePage = "";
+		String newTemplateName = "";
+		String sourceTemplateName = "";
 
 		String path = SecurityHelper.MapPathInside(site, SyririoGlobal.sitesTopURL);
 		try
 		{
 			if (Session["CurrentSelectedLayoutTemplate"] != null)
 			{
-				sourcePage = Session["CurrentSelectedLayoutTemplate"].ToString();
+				sourceTemplateName = Session["CurrentSelectedLayoutTemplate"].ToString();
 				XmlDocument document = new XmlDocument();
 				document.Load(path);
-				XmlNode source = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(sourcePage) + "]");
-				XmlNode target = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(targetPageName) + "]");
+				XmlNode source = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(sourceTemplateName) + "]");
+				XmlNode target = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(targetTemplateName) + "]");
 
 				if (source != null && target != null)
 				{
 					// Clone node
 					XmlNode cloned = source.CloneNode(false);
-					newSelectedPage = source.Attributes["Name"].Value + "Clone";
+					newTemplateName = source.Attributes["Name"].Value + "Clone";
 
 					// Set Clone information
-					cloned.Attributes["Name"].Value = newSelectedPage;
+					cloned.Attributes["Name"].Value = newTemplateName;
 					cloned.Attributes["Title"].Value = source.Attributes["Title"].Value + "Clone";
 					cloned.Attributes["URL"].Value = source.Attributes["URL"].Value.Replace(".", "Clone.");
 					
@@ -195,7 +195,7 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 					}
 
 					// Check duplicated node
-					XmlNode toDelete = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(newSelectedPage) + "]");
+					XmlNode toDelete = document.SelectSingleNode("//LayoutTemplate[@Name=" + SiteUserHelper.XPathLiteral(newTemplateName) + "]");
 					
 					// Insert paste information
 					if (toDelete != null)
@@ -216,9 +216,9 @@ public partial class Component_TemplateTreeService : PropertyEditorPage
 				}
 			}
 		}
-		catch (Exception) { newSelectedPage = ""; }
+		catch (Exception) { newTemplateName = ""; }
 
-		return newSelectedPage;
+		return newTemplateName;
 	}
 	#endregion
 }
