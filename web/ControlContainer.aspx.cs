@@ -122,8 +122,8 @@ public partial class ControlContainerPage : System.Web.UI.Page
                 ctl = LoadControl(controlURL);
             else
             {
-                Type pageTypeByName = Type.GetType(controlURL);
-                ctl = LoadControl(pageTypeByName, null);
+                Type controlTypeByName = Type.GetType(controlURL);
+                ctl = LoadControl(controlTypeByName, null);
             }
 
             if (ctl == null) return;
@@ -181,13 +181,13 @@ public partial class ControlContainerPage : System.Web.UI.Page
                                 case "ListItemCollection":
                                     {
                                         ListItemCollection items = new ListItemCollection();
-                                        string[] testArry = selectedDependNode.Attributes[i].Value.Split('|');
-                                        for (int j = 0; j < testArry.Length; j++)
+                                        string[] itemPairs = selectedDependNode.Attributes[i].Value.Split('|');
+                                        for (int j = 0; j < itemPairs.Length; j++)
                                         {
-                                            string testStr = testArry[j];
+                                            string itemPair = itemPairs[j];
                                             ListItem newItem = new ListItem();
-                                            newItem.Text = testStr.Split(',')[0];
-                                            newItem.Value = testStr.Split(',')[1];
+                                            newItem.Text = itemPair.Split(',')[0];
+                                            newItem.Value = itemPair.Split(',')[1];
                                             items.Add(newItem);
                                         }
                                         if (items != null)

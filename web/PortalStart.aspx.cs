@@ -358,7 +358,7 @@ public void ProcessContextRequest()
 
     RootURL = currentSiteConfigURL.Substring(0, currentSiteConfigURL.LastIndexOf("/") + 1);
 
-    String currentConfigURL = "";
+    String previewViewConfigURL = "";
 
     String PreviewSiteName = sitekey + "_Preview";
 
@@ -367,28 +367,28 @@ public void ProcessContextRequest()
     // get preview enviroment site key
     PreviewSiteKey = currentSiteConfigURL.Replace("/" + sitekey + "/", "/" + PreviewSiteName + "/");
 
-    String CurrentRequestSiteKey = "";
+    String siteConfigPath = "";
 
 
     if ((Request["EditAdmin"] != null && Request["EditAdmin"].ToString() != ""))
     {
-        CurrentRequestSiteKey = Server.MapPath(PreviewSiteKey);
+        siteConfigPath = Server.MapPath(PreviewSiteKey);
     }
     else
     {
-        CurrentRequestSiteKey = Server.MapPath(currentSiteConfigURL);
+        siteConfigPath = Server.MapPath(currentSiteConfigURL);
     }
 
-    siteDoc.Load(CurrentRequestSiteKey);
+    siteDoc.Load(siteConfigPath);
 
     userID = PelsaTia.CommonHelper.SiteUserHelper.GetUserID(this.Context);
 
 
 
     // check the site manage settings
-    string flagSite = PelsaTia.CommonHelper.SiteUserHelper.GetSiteStatus(siteDoc, CurrentRequestSiteKey, sitekey, PreviewSiteName, Request["Activation"], userID, Request.UserHostAddress, Request.Browser.Browser, ref pageCahceTime,ref loginValid, ref userRole, ref sessionExpired);
+    string siteStatus = PelsaTia.CommonHelper.SiteUserHelper.GetSiteStatus(siteDoc, siteConfigPath, sitekey, PreviewSiteName, Request["Activation"], userID, Request.UserHostAddress, Request.Browser.Browser, ref pageCahceTime,ref loginValid, ref userRole, ref sessionExpired);
 
-    if (flagSite != "true")
+    if (siteStatus != "true")
     {
         targetUrl = "~/ErrorPage.aspx?Message=This site is not activated yet ! plaease activate it from the contact mail !";
         Server.Transfer(targetUrl);
@@ -450,19 +450,19 @@ public void ProcessContextRequest()
     para += "&PreviewSiteKey=" + PreviewSiteKey;
     para += "&PreviewSiteRootURL=" + RootURL.Replace("/" + sitekey + "/", "/" + sitekey + "_Preview/");
 
-    currentConfigURL = ConfigURL.Replace("/" + sitekey + "/", "/" + PreviewSiteName + "/");
+    previewViewConfigURL = ConfigURL.Replace("/" + sitekey + "/", "/" + PreviewSiteName + "/");
 
-    string temppath = "";
+    string viewConfigURL = "";
     if (Request["Preview"] != null && Request["Preview"].ToString() != "")
     {
-        temppath = currentConfigURL;
+        viewConfigURL = previewViewConfigURL;
     }
     else
     {
-        temppath = ConfigURL;
+        viewConfigURL = ConfigURL;
     }
 
-    currentViewConfigPath = this.Page.MapPath(temppath);
+    currentViewConfigPath = this.Page.MapPath(viewConfigURL);
 
     const String PageURLParameterName = "Page";
     const String ViewConfigURLParameterName = "ViewConfig";
@@ -473,9 +473,9 @@ public void ProcessContextRequest()
     const String PageTemplateURLParameterName = "PageTemplateURL";
 
     para += "&" + PageURLParameterName + "=" + pageName;
-    para += "&" + ViewConfigURLParameterName + "=" + Server.UrlEncode(temppath);
+    para += "&" + ViewConfigURLParameterName + "=" + Server.UrlEncode(viewConfigURL);
     para += "&" + SaveConfigureURLParameterName + "=" + Server.UrlEncode(ConfigURL);
-    para += "&PreviewViewConfig=" + Server.UrlEncode(currentConfigURL);
+    para += "&PreviewViewConfig=" + Server.UrlEncode(previewViewConfigURL);
 
     if (Request["Action"] != null)
         para += "&" + UserActionParameterName + "=" + Request["Action"].ToString();
@@ -590,7 +590,7 @@ public void ProcessContextRequest()
     if (Request["Mode"] != null && Request["Mode"].ToString().ToLower() == "editordownload")
     {
         string editorname = "";
-        string historyFileName = "";
+        string downloadURL = "";
 
         //get editor name from request context
         if (Request["EditorName"] != null)
@@ -598,10 +598,10 @@ public void ProcessContextRequest()
 
         //get file name from request context
         if (Request["DownloadURL"] != null)
-            historyFileName = Request["DownloadURL"].ToString();
+            downloadURL = Request["DownloadURL"].ToString();
 
         //process download request
-        Response.Write(ProcessEditorDownload(editorname, historyFileName,userID));
+        Response.Write(ProcessEditorDownload(editorname, downloadURL,userID));
 
         Response.End();
 
@@ -612,7 +612,7 @@ public void ProcessContextRequest()
     if (Request["Mode"] != null && Request["Mode"].ToString().ToLower() == "editorrollback")
     {
         string editorname = "";
-        string historyFileName = "";
+        string downloadURL = "";
 
         //get editor name from request context
         if (Request["EditorName"] != null)
@@ -620,10 +620,10 @@ public void ProcessContextRequest()
 
         //get source file name from request context
         if (Request["DownloadURL"] != null)
-            historyFileName = Request["DownloadURL"].ToString();
+            downloadURL = Request["DownloadURL"].ToString();
 
         //process rollback request
-        Response.Write(ProcessEditorRollback(editorname, historyFileName, userID));
+        Response.Write(ProcessEditorRollback(editorname, downloadURL, userID));
 
         Response.End();
 
@@ -642,7 +642,7 @@ public void ProcessContextRequest()
     {
         string packageName = "";
         string packageVersion = "";
-        string root = "";
+        string packageSourceName = "";
 
         //get package name from request context
         if (Request["PackageName"] != null)
@@ -654,10 +654,10 @@ public void ProcessContextRequest()
 
         //get package source from request context
         if (Request["Source"] != null)
-            root = Request["Source"].ToString();
+            packageSourceName = Request["Source"].ToString();
 
         String logPath = this.Page.MapPath(SyririoGlobal.packageListURL);
-        PelsaTia.CommonHelper.NuGetWebClient client = new PelsaTia.CommonHelper.NuGetWebClient(root);
+        PelsaTia.CommonHelper.NuGetWebClient client = new PelsaTia.CommonHelper.NuGetWebClient(packageSourceName);
         client.packageLogPath = logPath;
 
         client.currentUser = userID;
@@ -674,7 +674,7 @@ public void ProcessContextRequest()
     {
         string packageName = "";
         string packageVersion = "";
-        string root = "";
+        string packageSourceName = "";
 
         //get package name from request context
         if (Request["PackageName"] != null)
@@ -686,16 +686,16 @@ public void ProcessContextRequest()
 
         //get package source from request context
         if (Request["Source"] != null)
-            root = Request["Source"].ToString();
+            packageSourceName = Request["Source"].ToString();
 
         String logPath = this.Page.MapPath(SyririoGlobal.packageListURL);
-        PelsaTia.CommonHelper.NuGetWebClient client2 = new PelsaTia.CommonHelper.NuGetWebClient(root);
-        client2.packageLogPath = logPath;
+        PelsaTia.CommonHelper.NuGetWebClient client = new PelsaTia.CommonHelper.NuGetWebClient(packageSourceName);
+        client.packageLogPath = logPath;
 
-        client2.currentUser = userID;
+        client.currentUser = userID;
 
         //process uninstall request
-        Response.Write(client2.UnInstallPackage(packageName, packageVersion));
+        Response.Write(client.UnInstallPackage(packageName, packageVersion));
 
         Response.End();
 
@@ -707,7 +707,7 @@ public void ProcessContextRequest()
     {
         string packageName = "";
         string packageVersion = "";
-        string root = "";
+        string packageSourceName = "";
 
         //get package name from request context
         if (Request["PackageName"] != null)
@@ -719,16 +719,16 @@ public void ProcessContextRequest()
 
         //get package source from request context
         if (Request["Source"] != null)
-            root = Request["Source"].ToString();
+            packageSourceName = Request["Source"].ToString();
 
         String logPath = this.Page.MapPath(SyririoGlobal.packageListURL);
-        PelsaTia.CommonHelper.NuGetWebClient client3 = new PelsaTia.CommonHelper.NuGetWebClient(root);
-        client3.packageLogPath = logPath;
+        PelsaTia.CommonHelper.NuGetWebClient client = new PelsaTia.CommonHelper.NuGetWebClient(packageSourceName);
+        client.packageLogPath = logPath;
 
-        client3.currentUser = userID;
+        client.currentUser = userID;
 
         //process update request
-        Response.Write(client3.UpdatePackage(packageName, packageVersion));
+        Response.Write(client.UpdatePackage(packageName, packageVersion));
 
         Response.End();
 
@@ -798,11 +798,11 @@ public void ProcessContextRequest()
 // append information to master form as hideen field, help the javascript in cleint to work !
 void AddPostParameter(string key, string value)
 {
-    HtmlInputHidden hide1 = new HtmlInputHidden();
-    hide1.ClientIDMode = ClientIDMode.Static;
-    hide1.ID = key;
-    hide1.Value = Server.UrlEncode(value);
-    masterform.Controls.Add(hide1);
+    HtmlInputHidden hiddenField = new HtmlInputHidden();
+    hiddenField.ClientIDMode = ClientIDMode.Static;
+    hiddenField.ID = key;
+    hiddenField.Value = Server.UrlEncode(value);
+    masterform.Controls.Add(hiddenField);
 }
 
 

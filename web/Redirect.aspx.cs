@@ -18,25 +18,25 @@ public partial class Redirect : System.Web.UI.Page
         if (directUrl == null || directUrl == "") // default to permission 
         {
             directUrl = "/PermissionPage.htm";
-            string setValueJs = "openModalDialogue('Alert','" + directUrl + "','380','380');";
+            string startupScript = "openModalDialogue('Alert','" + directUrl + "','380','380');";
             
-            ClientScript.RegisterStartupScript(this.GetType(), "myredirect", setValueJs,true);
+            ClientScript.RegisterStartupScript(this.GetType(), "myredirect", startupScript,true);
         }
         else if (Request["SiteKey"] != null)
         {
             // both addresses stay paths on this host: leading slashes are dropped and the rest path-encoded
             string url = "/" + HttpUtility.UrlPathEncode(Request["SiteKey"].ToString().TrimStart('/', '\\'));
-            string setValueJS = "window.top.location='" + HttpUtility.JavaScriptStringEncode(url) + "'";
+            string startupScript = "window.top.location='" + HttpUtility.JavaScriptStringEncode(url) + "'";
 
-            ClientScript.RegisterStartupScript(this.GetType(), "myredirect", setValueJS,true);
+            ClientScript.RegisterStartupScript(this.GetType(), "myredirect", startupScript,true);
         }
         else
         {
             string url = "/" + HttpUtility.UrlPathEncode(Request["DirectURL"].ToString().TrimStart('/', '\\'));
             Random rnd = new Random();
-            string setValueJS = "window.location.href='" + HttpUtility.JavaScriptStringEncode(url) + (url.Contains("?") ? "&" : "?") + "seed=" + rnd.Next().ToString() + "'";
+            string startupScript = "window.location.href='" + HttpUtility.JavaScriptStringEncode(url) + (url.Contains("?") ? "&" : "?") + "seed=" + rnd.Next().ToString() + "'";
 
-            ClientScript.RegisterStartupScript(this.GetType(), "myredirect", setValueJS,true);
+            ClientScript.RegisterStartupScript(this.GetType(), "myredirect", startupScript,true);
         }
     }
 }
